@@ -1,0 +1,16 @@
+/// <summary>
+/// Records stamina used by type and the elapsed time.
+/// </summary>
+public class DataUsedStamina {
+
+	public int amountUsed;
+	public int staminaType;
+	public long elapsedTime;
+
+    public DataUsedStamina(int staminaType, int amountUsed, long elapsedTime)
+    {
+		this.amountUsed = amountUsed;
+		this.staminaType = staminaType;
+		this.elapsedTime = elapsedTime;
+	}
+}

@@ -1,0 +1,14 @@
+/// <summary>
+/// Global toggles, all off by default.
+/// </summary>
+public class DevCheats
+{
+    public static bool devEasyCombat = false;
+    public static bool devHardCombat = false;
+    public static bool devToughHeroes = false;
+    public static bool devFriendlyHeroes = false;
+    public static int devFriendBoost = 0;
+    public static bool ignoreSocialLinks = false;
+
+
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// initDummyData has an empty body and sets up no data.
+/// </summary>
+public class InitDummyBattle
+{
+	public static void initDummyData ()
+	{
+	}
+}
