@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
-using Bridenex.iQuest;
 
 /// <summary>
 /// Keeps one performance record per game state and logs them all when the app loses focus.

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections;
 using DarkTonic.MasterAudio;
 using I2.Loc;
-using MEC;
 
 /// <summary>
 /// Animates a hero's token bar from its count before the gain to its count after it, with a looping

@@ -8,7 +8,6 @@ using UnityEngine.Analytics;
 using UnityEngine.Events;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.Purchasing;
-using Facebook.Unity;
 using DB = Database;
 
 public partial class IntroTutorialManager : MonoBehaviour {

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;
 using I2.Loc;
-using MEC;
 using System.Collections.Generic;
 using DG.Tweening;
 

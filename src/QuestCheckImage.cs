@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 using System.Collections.Generic;
 
-using CodeStage.AntiCheat.ObscuredTypes;
-using BestHTTP.JSON;
 using I2.Loc;
 using Quests;
 

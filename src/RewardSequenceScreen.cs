@@ -8,7 +8,6 @@ using DG.Tweening;
 using Spine.Unity;
 using Spine;
 using ServerObjects;
-using MovementEffects;
 
 public class RewardSequenceScreen : GameMenu
 {

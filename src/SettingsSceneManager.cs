@@ -1,4 +1,3 @@
-using SpicyLib;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

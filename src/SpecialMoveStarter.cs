@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ZenreTro;
 
 /// <summary>
 /// Picks and builds the friendship combo a friendly hero may add to an attack.

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Core.UI;
 using I2.Loc;
 using ServerObjects;
-using Facebook.Unity;
 
 
 

@@ -2,7 +2,6 @@ using Core;
 using DB;
 using Debug = UnityEngine.Debug;
 using I2.Loc;
-using ModelMath;
 using ServerObjects;
 using UI.Controllers;
 using UI.Models;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine.Purchasing;
 using UnityEngine;
 using ServerObjects;
-using Prime31;
 
 namespace VALBEVIK
 {

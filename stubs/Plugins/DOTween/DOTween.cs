@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace DG.Tweening {
-	public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InBack, OutBack, InOutBack }
+	public enum Ease { Linear, InSine, OutQuad, InBack, OutBack }
 
 	public abstract class Tween {
 		internal UnityEngine.Object target;
@@ -19,21 +19,14 @@ namespace DG.Tweening {
 		internal abstract void Begin();
 		internal abstract void Apply(float t);
 
+		// OutQuad is the default ease.
 		internal float Eased(float t) {
 			float s = overshoot;
 			switch (ease) {
 				case Ease.Linear: return t;
 				case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-				case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-				case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1f);
-				case Ease.InQuad: return t * t;
-				case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 				case Ease.InBack: return t * t * ((s + 1f) * t - s);
 				case Ease.OutBack: t -= 1f; return t * t * ((s + 1f) * t + s) + 1f;
-				case Ease.InOutBack:
-					s *= 1.525f;
-					if (t < 0.5f) { t *= 2f; return 0.5f * (t * t * ((s + 1f) * t - s)); }
-					t = t * 2f - 2f; return 0.5f * (t * t * ((s + 1f) * t + s) + 2f);
 				default: return 1f - (1f - t) * (1f - t);
 			}
 		}
@@ -60,19 +53,18 @@ namespace DG.Tweening {
 	}
 
 	public class Tweener : Tween {
-		readonly Func<float> capture;
-		readonly Action<float, float> apply;
-		float from;
+		readonly Action begin;
+		readonly Action<float> apply;
 
-		// apply(eased t, start captured when the tween starts): the shortcuts below lerp their own values.
-		internal Tweener(UnityEngine.Object target, float duration, Func<float> capture, Action<float, float> apply) {
+		// begin captures the start value when the tween starts; apply(eased t) sets the value between start and end.
+		internal Tweener(UnityEngine.Object target, float duration, Action begin, Action<float> apply) {
 			this.target = target;
 			this.duration = duration;
-			this.capture = capture;
+			this.begin = begin;
 			this.apply = apply;
 		}
-		internal override void Begin() { from = capture == null ? 0f : capture(); }
-		internal override void Apply(float t) { apply(t, from); }
+		internal override void Begin() { begin(); }
+		internal override void Apply(float t) { apply(t); }
 	}
 
 	public static class DOTween {
@@ -135,10 +127,9 @@ namespace DG.Tweening {
 		static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 		static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return new Vector3(Lerp(a.x, b.x, t), Lerp(a.y, b.y, t), Lerp(a.z, b.z, t)); }
 
-		// Vector tweens keep their start in a captured holder (the float start of Tweener is unused).
 		static Tweener VectorTween(UnityEngine.Object target, float duration, Func<Vector3> get, Func<Vector3, float, Vector3> at, Action<Vector3> set) {
 			Vector3 start = Vector3.zero;
-			return DOTween.Add(new Tweener(target, duration, () => { start = get(); return 0f; }, (t, _) => set(at(start, t))));
+			return DOTween.Add(new Tweener(target, duration, () => start = get(), t => set(at(start, t))));
 		}
 
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {
@@ -146,9 +137,10 @@ namespace DG.Tweening {
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
-			return DOTween.Add(new Tweener(target, duration, () => target.localPosition.x, (t, from) => {
+			float start = 0f;
+			return DOTween.Add(new Tweener(target, duration, () => start = target.localPosition.x, t => {
 				Vector3 p = target.localPosition;
-				target.localPosition = new Vector3(Lerp(from, endValue, t), p.y, p.z);
+				target.localPosition = new Vector3(Lerp(start, endValue, t), p.y, p.z);
 			}));
 		}
 
@@ -177,18 +169,19 @@ namespace DG.Tweening {
 
 		public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false) {
 			Vector2 start = Vector2.zero;
-			return DOTween.Add(new Tweener(target, duration, () => { start = target.anchoredPosition; return 0f; },
-				(t, _) => target.anchoredPosition = new Vector2(Lerp(start.x, endValue.x, t), Lerp(start.y, endValue.y, t))));
+			return DOTween.Add(new Tweener(target, duration, () => start = target.anchoredPosition,
+				t => target.anchoredPosition = new Vector2(Lerp(start.x, endValue.x, t), Lerp(start.y, endValue.y, t))));
 		}
 
 		public static Tweener DOColor(this Graphic target, Color endValue, float duration) {
 			Color start = endValue;
-			return DOTween.Add(new Tweener(target, duration, () => { start = target.color; return 0f; },
-				(t, _) => target.color = new Color(Lerp(start.r, endValue.r, t), Lerp(start.g, endValue.g, t), Lerp(start.b, endValue.b, t), Lerp(start.a, endValue.a, t))));
+			return DOTween.Add(new Tweener(target, duration, () => start = target.color,
+				t => target.color = new Color(Lerp(start.r, endValue.r, t), Lerp(start.g, endValue.g, t), Lerp(start.b, endValue.b, t), Lerp(start.a, endValue.a, t))));
 		}
 
 		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) {
-			return DOTween.Add(new Tweener(target, duration, () => target.alpha, (t, from) => target.alpha = Lerp(from, endValue, t)));
+			float start = 0f;
+			return DOTween.Add(new Tweener(target, duration, () => start = target.alpha, t => target.alpha = Lerp(start, endValue, t)));
 		}
 
 		public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
