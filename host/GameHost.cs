@@ -16,6 +16,10 @@ namespace Host {
 		public const float MaxRunSeconds = 120f;
 		static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 		static Assembly s_Game;
+		// The game's server stand-in of the running world.
+		public static GameServer.Server Server { get; private set; }
+		// The scenes built since the world started, in order.
+		public static readonly List<string> ScenesLoaded = new List<string>();
 
 		public static string RepoRoot {
 			get {
@@ -32,19 +36,33 @@ namespace Host {
 		}
 
 		// A fresh world: objects, scenes, PlayerPrefs folder and the tables hooked in; then the first scene.
-		public static void Boot(string userDir, string scene = "real_start_scene") {
+		// serverDir: the server stand-in's user folder (default: userDir/server).
+		public static void Boot(string userDir, string scene = "real_start_scene", string serverDir = null) {
 			Engine.Reset();
 			s_Prefabs.Clear();
+			ScenesLoaded.Clear();
 			Engine.DataPath = Path.Combine(RepoRoot, "data");
 			Directory.CreateDirectory(userDir);
 			Application.persistentDataPath = Path.GetFullPath(userDir);
+			Server?.Dispose();
+			Server = new GameServer.Server(serverDir ?? Path.Combine(userDir, "server"), Engine.DataPath);
+			Server.Start();
+			PointGameAtServer();
 			Engine.SceneBuilder = BuildScene;
 			Engine.PrefabBuilder = BuildPrefab;
 			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
 			RunUntilIdle();
 		}
 
+		// The endpoints URL the code names is pointed at the server stand-in by its setting.
+		static void PointGameAtServer() {
+			Type endpoints = FindType("EndpointManager");
+			FieldInfo url = endpoints?.GetField("endpointsUrl", BindingFlags.Static | BindingFlags.Public);
+			if (url != null) url.SetValue(null, Server.EndpointsUrl);
+		}
+
 		static bool BuildScene(string name) {
+			ScenesLoaded.Add(name);
 			if (!Tables.Scenes.TryGetValue(name, out Entry[] entries)) return false;
 			foreach (Entry e in entries) {
 				var go = new GameObject(e.Name);

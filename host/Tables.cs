@@ -14,8 +14,8 @@ namespace Host {
 	public static class Tables {
 		// Scene name -> its root objects.
 		public static readonly Dictionary<string, Entry[]> Scenes = new Dictionary<string, Entry[]> {
-			{ "real_start_scene", new[] { new Entry("RealStartSceneManager", "RealStartSceneManager") } },
-			{ "StartScene", new[] { new Entry("StartSceneManager", "StartSceneManager").With("introTutorialPrefab", "IntroTutorialManager") } },
+			{ "real_start_scene", new[] { new Entry("RealStartSceneManager", "RealStartSceneManager").With("elogPrefab", "ELog").With("loadingManagerPrefab", "LoadingManager") } },
+			{ "StartScene", new[] { new Entry("StartSceneManager", "StartSceneManager").With("introTutorialPrefab", "IntroTutorialManager").With("loadingManager", "LoadingManager") } },
 			{ "SocialAccountCheck", new[] { new Entry("SocialAccountCheckSceneManager", "SocialAccountCheckSceneManager") } },
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
 			{ "Village", new[] { new Entry("VillageManager", "VillageManager") } },
@@ -43,6 +43,10 @@ namespace Host {
 		// Prefab name -> its components.
 		public static readonly Dictionary<string, Entry> Prefabs = new Dictionary<string, Entry> {
 			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialManager") },
+			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager") },
+			{ "ELog", new Entry("ELog", "ELog") },
+			{ "MasterAudio", new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio") },
+			{ "LanguageSourceMain", new Entry("LanguageSourceMain", "I2.Loc.LanguageSource") },
 		};
 	}
 }

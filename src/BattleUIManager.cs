@@ -316,7 +316,7 @@ public class BattleUIManager : MonoBehaviour
 
         if (BattleInitData.isBattleTest)
         {
-			Core.LoadingManager.Instance.ShowBigLoad(null, -1, () => {
+			LoadingManager.Instance.ShowBigLoad(null, -1, () => {
 				UnityEngine.SceneManagement.SceneManager.LoadScene("PostBattleClear");
 			});
         }

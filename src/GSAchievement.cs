@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using DB.QuestDB;
+using static DB.QuestDB;
 
 [Serializable]
 public class GSAchievement : GSStaticData<GSAchievement>, IStaticData

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// One row per level, holding total and to-next experience for each rarity from 1 (common) to 5

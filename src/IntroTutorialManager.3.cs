@@ -1770,7 +1770,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				}
 
 				// Once started, the step waits for the menu to return to its main state.
-				while (startQuestMenu.currentState != menu_SideQuests.ScreenState.main)
+				while (startQuestMenu.currentState != menu_SideQuests.ScreenState.progress)
 				{
 					yield return null;
 				}

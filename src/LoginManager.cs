@@ -326,8 +326,8 @@ public class LoginManager : MonoBehaviour {
 
             string loginUsername = login.userData.username;
 
-            // Reads the password from the "pass" key, while login and create use "userPass".
-            BlitzHelper.currentUser = new LocalUser(BlitzPlayerPrefs.GetInt("userID", 0), loginUsername, BlitzPlayerPrefs.GetString("pass"), exp, currency, items, units, keys, stamina, pets, pvpDefenders, numTrophies, pvpDailyWins, pvpChestResetTS, activeQuests, dailyShopHero, dailyHeroPieceLegacy, dailyHeroPieces, abGroups, creationTimestamp, login.eventData != null ? login.eventData.challengeEventBattlesRewardsCollected : null);           
+            // Reads the password from the "userPass" key, where create and login keep it.
+            BlitzHelper.currentUser = new LocalUser(BlitzPlayerPrefs.GetInt("userID", 0), loginUsername, BlitzPlayerPrefs.GetString("userPass"), exp, currency, items, units, keys, stamina, pets, pvpDefenders, numTrophies, pvpDailyWins, pvpChestResetTS, activeQuests, dailyShopHero, dailyHeroPieceLegacy, dailyHeroPieces, abGroups, creationTimestamp, login.eventData != null ? login.eventData.challengeEventBattlesRewardsCollected : null);           
             ELog.setUserID(BlitzHelper.currentUser.ID);
 
             // friendships are partitioned by the first classID

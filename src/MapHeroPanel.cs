@@ -132,7 +132,7 @@ public class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         SimpleSetUp(c.classID, c.displayPower);
     }
 
-    public void SimpleSetUp(int classID, float power, bool forceUnitID = false) {
+    public void SimpleSetUp(int classID, float power = 0, bool forceUnitID = false) {
         
         heroImage = m_CharacterPortrait.GetComponent<Image>();
 

@@ -23,8 +23,8 @@ public class PlaySFXButton : MonoBehaviour {
 	}
 
 	void PlaySound() {
-		// Button_None lets the component sit on a button without making any sound.
-		if ( buttonType != AudioManager.ButtonType.Button_None ) {
+		// NONE lets the component sit on a button without making any sound.
+		if ( buttonType != AudioManager.ButtonType.NONE ) {
 			Singleton<AudioManager>.Instance.PlayButtonSound(buttonType);
 		}
 	}

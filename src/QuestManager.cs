@@ -452,7 +452,7 @@ public class QuestManager {
                 continue;
             }
 
-            if (questDailyData.goalType != (int)DB.QuestDB.GoalType.SummonHeroes) {
+            if (questDailyData.goalType != (int)DB.QuestDB.GoalType.Summon) {
                 continue;
             }
 
@@ -475,7 +475,7 @@ public class QuestManager {
 
         foreach (ActiveQuest activeQuest in activeQuests) {
             DB.QuestDB.QuestDaily questDailyData = DB.QuestDB.GetDataForActiveQuest(activeQuest);
-            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.AwakenHeroes) {
+            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.Awakening) {
                 // Adds the whole count as the delta.
                 progressesToUpdate[activeQuest] = count;
             }
@@ -490,7 +490,7 @@ public class QuestManager {
 
         foreach (ActiveQuest activeQuest in activeQuests) {
             DB.QuestDB.QuestDaily questDailyData = DB.QuestDB.GetDataForActiveQuest(activeQuest);
-            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.LevelSkills) {
+            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.LevelSkill) {
                 progressesToUpdate[activeQuest] = count;
             }
         }
@@ -530,7 +530,7 @@ public class QuestManager {
 
         foreach (ActiveQuest activeQuest in activeQuests) {
             DB.QuestDB.QuestDaily questDailyData = DB.QuestDB.GetDataForActiveQuest(activeQuest);
-            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.PetTrain) {
+            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.LevelPet) {
                 progressesToUpdate[activeQuest] = 1;
             }
         }
@@ -544,7 +544,7 @@ public class QuestManager {
 
         foreach (ActiveQuest activeQuest in activeQuests) {
             DB.QuestDB.QuestDaily questDailyData = DB.QuestDB.GetDataForActiveQuest(activeQuest);
-            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.HeroRankUp) {
+            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.RankupHero) {
                 progressesToUpdate[activeQuest] = 1;
             }
         }
@@ -559,10 +559,10 @@ public class QuestManager {
         foreach (ActiveQuest activeQuest in activeQuests) {
             DB.QuestDB.QuestDaily questDailyData = DB.QuestDB.GetDataForActiveQuest(activeQuest);
 
-            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.KingdomBrawl) {
+            if (questDailyData.goalType == (int)DB.QuestDB.GoalType.BrawlComplete) {
                 progressesToUpdate[activeQuest] = 1;
 
-            } else if (questDailyData.goalType == (int)DB.QuestDB.GoalType.KingdomBrawlTop && placementIndex == 0) {
+            } else if (questDailyData.goalType == (int)DB.QuestDB.GoalType.BrawlChampion && placementIndex == 0) {
                 progressesToUpdate[activeQuest] = 1;
             }
         }

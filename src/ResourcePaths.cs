@@ -33,6 +33,12 @@ public class ResourcePaths
     /// Same folder as PATH_ITEM_ICONS; both must be changed together if the folder moves.
     /// </summary>
     public static readonly string PATH_ITEM_AND_CURRENCY = "Sprites/Bundled/ItemAndCurrencyIcons/";
+    /// <summary>
+    /// The Resources root itself, for paths written out in full after it.
+    /// </summary>
+    public static readonly string PATH_RESOURCES = "";
+    public static readonly string PATH_CHARACTERS = "Characters/";
+    public static readonly string S_IMAGE_CLASS_AVATAR_SUFFIX = "_avatar";
     public static readonly string LISTITEM_ANYTHING_RESOURCES_PATH = "UI/ListItems/listItem_Anything";
 
 	public static readonly string PATH_STORY_MENU = "menus/menu_StoryPopup";

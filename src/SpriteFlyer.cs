@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
@@ -61,6 +62,20 @@ public class SpriteFlyer : MonoBehaviour
 		}
     }
 	
+	public const int FLYING_CURRENCY_SPRITES = 5;
+
+	/// <summary>
+	/// Bursts a few currency sprites out of the anchor and waits until the last one has flown back
+	/// into it.
+	/// </summary>
+	public static IEnumerator FlyingCurrencySpriteRoutine(int currencyType, RectTransform anchor)
+	{
+		CreateFlyingCurrencySprite(FlyerAnimType.BurstAndFlyToPoint, anchor, anchor, FLYING_CURRENCY_SPRITES, currencyType);
+		yield return null;
+		while (anchor != null && anchor.Find("flyingSprite") != null)
+			yield return null;
+	}
+
 	public static void CreateStaminaFlyingSprite (FlyerAnimType flyAnim, Transform aParent, RectTransform rtTargetPoint, int quantity)
     {
     	for( int i = 0; i < quantity; i++ )

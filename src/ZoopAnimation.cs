@@ -44,7 +44,7 @@ public class ZoopAnimation : MonoBehaviour
 		zoopAnimation.EndCurrentZoop(true);
 	}
 		
-	public static void StartZoop(GameObject gameObject, bool active, System.Action onComplete = null)
+	public static void StartZoop(GameObject gameObject, bool active = true, System.Action onComplete = null)
 	{
 		ZoopAnimation zoopAnimation = gameObject.GetComponent<ZoopAnimation>();
 		if (zoopAnimation == null)
@@ -102,7 +102,7 @@ public class ZoopAnimation : MonoBehaviour
 		ZoopEvent(active, ZOOP_DURATION, ZOOP_SCALE, active ? DEFAULT_CURVE_IN : DEFAULT_CURVE_OUT, forceReAnimate);
 	}
 
-	public void ZoopEvent(bool active, float zoopDuration, float zoopScale, AnimationCurve curve, bool forceReAnimate)
+	public void ZoopEvent(bool active, float zoopDuration, float zoopScale, AnimationCurve curve, bool forceReAnimate = false)
 	{
 		//if we are trying to zoop in the same direction we're already going in, don't stop and resume.	
 		bool zoopVectorMatches = (m_IsZooping && m_ActiveAfterZoop == active);

@@ -93,13 +93,13 @@ public class menu_Pvp : GameMenu
 	private void OnEnable()
 	{
 		VillageManager.Instance.SetTopVisible(
-			school: true,
-			back: false,
-			currency: true,
-			mission: false,
-			settings: false,
-			revive: false,
-			powerup: false
+			true,
+			false,
+			true,
+			false,
+			false,
+			false,
+			false
 		);
 		VillageManager.Instance.SetBottomVisible(false);
 		isClosing = false;
@@ -109,14 +109,14 @@ public class menu_Pvp : GameMenu
 	public override void CloseMenu()
 	{
 		VillageManager.Instance.SetTopVisible(
-			school: true,
-			back: true,
-			currency: true,
-			mission: true,
-			settings: true,
-			revive: true,
-			powerup: true,
-			finish: false
+			true,
+			true,
+			true,
+			true,
+			true,
+			true,
+			true,
+			false
 		);
 
 		VillageManager.Instance.SetBottomVisible(true);

@@ -67,6 +67,7 @@ namespace DB
             friendshipCombo = 10,
             BrawlComplete = 11,
             BrawlChampion = 12,
+            CookingIngredient = 13,
         }
 
         private static Dictionary<int,QuestDaily> dailyQuests = null;

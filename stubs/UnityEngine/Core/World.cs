@@ -55,6 +55,8 @@ namespace UnityEngine {
 			s_PendingScene = null; s_ActiveScene = ""; s_SceneIndex = 0; AssetScope = 0; FillNew = false;
 			Time.ResetClock();
 			PlayerPrefs.Reload();
+			Debug.Errors.Clear();
+			SceneManager.ClearEvents();
 		}
 
 		internal static void Register(GameObject g) {

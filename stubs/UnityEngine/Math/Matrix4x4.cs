@@ -40,6 +40,24 @@ namespace UnityEngine
 			return m;
 		}
 
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 x = q * new Vector3(s.x, 0f, 0f), y = q * new Vector3(0f, s.y, 0f), z = q * new Vector3(0f, 0f, s.z);
+			Matrix4x4 m = identity;
+			m.m00 = x.x; m.m10 = x.y; m.m20 = x.z;
+			m.m01 = y.x; m.m11 = y.y; m.m21 = y.z;
+			m.m02 = z.x; m.m12 = z.y; m.m22 = z.z;
+			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
+			return m;
+		}
+
+		public Vector3 MultiplyPoint(Vector3 p)
+		{
+			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+			Vector3 r = new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
+			return w == 0f || w == 1f ? r : r / w;
+		}
+
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture,

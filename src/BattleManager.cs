@@ -1,0 +1,276 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using ServerObjects;
+
+/// <summary>
+/// Runs a battle in the Battle scene from BattleInitData: spawns the heroes and each wave, takes
+/// turns in speed order (the player picks skill and target on a hero's turn unless auto battle is
+/// on), applies skills through EffectProcessor and raises onBattleOver when a side is wiped out.
+/// The animation side (ActionController sequences, boss intros, camera rails) is left out: a turn
+/// applies its effects at once and waits a short fixed time.
+/// </summary>
+public class BattleManager : MonoBehaviour
+{
+	public enum BattleState
+	{
+		INIT,
+		WAVE_START,
+		PLAYER_SKILL_SELECTION,
+		ENEMY_TURN,
+		EXECUTING,
+		BATTLE_OVER
+	}
+
+	public delegate void battleOver(bool playerWin, List<BattleCharacter> defeatedEnemies);
+	public static event battleOver onBattleOver;
+	public delegate void characterTapped(BattleCharacter battleCharacter);
+	public static event characterTapped onCharacterTapped;
+
+	public class CharacterManager
+	{
+		public Dictionary<int, BattleCharacter> heroes = new Dictionary<int, BattleCharacter>();
+		public Dictionary<int, BattleCharacter> enemies = new Dictionary<int, BattleCharacter>();
+
+		public IEnumerable<BattleCharacter> GetTeam(bool heroTeam) { return heroTeam ? heroes.Values : enemies.Values; }
+		public IEnumerable<BattleCharacter> GetAll() { return heroes.Values.Concat(enemies.Values); }
+
+		/// <summary>Team 1 = heroes, team 2 = enemies.</summary>
+		public List<Character> getChars(int team)
+		{
+			return GetTeam(team == 1).Select(x => x.character).ToList();
+		}
+	}
+
+	public class SkillManager
+	{
+		public BattleCharacter m_TargetedCharacter;
+	}
+
+	public const float TURN_DELAY = 0.5f;
+
+	static BattleManager s_Instance;
+	static BattleState s_State = BattleState.INIT;
+
+	public CharacterManager characterManager = new CharacterManager();
+	public CharTurnManager characterTurnManager = new CharTurnManager();
+	public SkillManager skillManager = new SkillManager();
+	public RailManager map;
+	public int currentGroup;
+	public bool isHeroesTurn;
+	public bool delayStart;
+	public bool isTutorialBattle;
+
+	readonly List<BattleCharacter> m_DefeatedEnemies = new List<BattleCharacter>();
+	BattleCharacter m_ChosenTarget;
+
+	public static BattleManager Instance() { return s_Instance; }
+
+	public static BattleState GetCurrentState() { return s_State; }
+
+	/// <summary>Puts what the server granted for a won battle into the result data the screens read.</summary>
+	public static void RewardsReceived(ServerObj_Response resp, bool win)
+	{
+		if (resp == null || !win) return;
+		if (resp.curAdded != null) BattleOverData.currencyGained = resp.curAdded;
+		BattleInitData.lastBattleWon = true;
+	}
+
+	void Awake()
+	{
+		s_Instance = this;
+		s_State = BattleState.INIT;
+	}
+
+	void OnDestroy()
+	{
+		if (s_Instance == this) s_Instance = null;
+	}
+
+	IEnumerator Start()
+	{
+		yield return null;
+		if (map == null) map = FindObjectOfType<RailManager>();
+		if (map == null)
+		{
+			map = new GameObject("Map").AddComponent<RailManager>();
+			map.m_MapID = BattleInitData.mapID;
+		}
+		if (BattleInitData.heroes == null || BattleInitData.enemies == null)
+		{
+			Debug.LogError("BattleManager: no battle data.");
+			yield break;
+		}
+		for (int i = 0; i < BattleInitData.heroes.Length; i++)
+		{
+			if (BattleInitData.heroes[i] == null) continue;
+			characterManager.heroes[i] = Spawn(BattleInitData.heroes[i], true, i);
+		}
+		while (delayStart) yield return null;
+
+		for (currentGroup = 0; currentGroup < BattleInitData.enemies.Count; currentGroup++)
+		{
+			s_State = BattleState.WAVE_START;
+			SpawnWave(BattleInitData.enemies[currentGroup]);
+			BattleUIManager ui = BattleUIManager.Instance();
+			if (ui != null)
+			{
+				ui.updateProgressText(currentGroup);
+				yield return StartCoroutine(ui.ShowWaveIndicator(BattleInitData.areaName, BattleInitData.levelName, currentGroup + 1, BattleInitData.enemies.Count));
+			}
+			characterTurnManager.Clear();
+			while (HeroesAlive() && EnemiesAlive())
+			{
+				BattleCharacter actor = characterTurnManager.NextTurn(characterManager.GetAll().ToList());
+				if (actor == null) break;
+				yield return StartCoroutine(Turn(actor));
+				actor.TickStatusEffects();
+				yield return new WaitForSeconds(TURN_DELAY);
+			}
+			if (!HeroesAlive())
+			{
+				EndBattle(false);
+				yield break;
+			}
+		}
+		EndBattle(true);
+	}
+
+	BattleCharacter Spawn(Character c, bool heroTeam, int index)
+	{
+		var go = new GameObject((heroTeam ? "Hero_" : "Enemy_") + index + "_" + c.classID);
+		go.transform.SetParent(transform, false);
+		go.transform.position = new Vector3(heroTeam ? -3f : 3f, 0f, index * 2f);
+		BattleChar model = go.AddComponent<BattleChar>();
+		if (!heroTeam) model.flip();
+		BattleCharacter bc = go.AddComponent<BattleCharacter>();
+		bc.battleChar = model;
+		c.hp = Mathf.RoundToInt((float)c.maxHP);
+		bc.Setup(c, heroTeam, index);
+		return bc;
+	}
+
+	void SpawnWave(Character[] wave)
+	{
+		foreach (BattleCharacter old in characterManager.enemies.Values)
+		{
+			if (old != null) Destroy(old.gameObject);
+		}
+		characterManager.enemies.Clear();
+		for (int i = 0; i < wave.Length; i++)
+		{
+			if (wave[i] == null) continue;
+			characterManager.enemies[i] = Spawn(wave[i], false, i);
+		}
+	}
+
+	bool HeroesAlive() { return characterManager.heroes.Values.Any(x => !x.isDead); }
+	bool EnemiesAlive() { return characterManager.enemies.Values.Any(x => !x.isDead); }
+
+	public IEnumerable<BattleCharacter> GetEnemyTeam() { return characterManager.enemies.Values; }
+
+	static bool Usable(Skill s) { return s != null && !s.isLocked && s.currentCooldown <= 0 && s.isEnabled; }
+
+	IEnumerator Turn(BattleCharacter actor)
+	{
+		isHeroesTurn = actor.isHeroTeam;
+		BattleUIManager ui = BattleUIManager.Instance();
+		bool auto = PlayerPrefs.GetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0) != 0;
+		Skill skill;
+		BattleCharacter target;
+		if (actor.isHeroTeam && !auto && ui != null)
+		{
+			m_ChosenTarget = null;
+			skillManager.m_TargetedCharacter = null;
+			actor.selectedSkill = null;
+			s_State = BattleState.PLAYER_SKILL_SELECTION;
+			ui.initSkillMenu(actor.activeSkills, actor.character);
+			ui.bottomPanel.battleCharacter = actor;
+			ui.showBottomBar();
+			int first = actor.activeSkills.FindIndex(Usable);
+			if (first >= 0) ui.tutorialSkillSelect(first);
+			while (m_ChosenTarget == null) yield return null;
+			skill = actor.selectedSkill;
+			target = m_ChosenTarget;
+		}
+		else
+		{
+			s_State = BattleState.ENEMY_TURN;
+			ChooseAction(actor, out skill, out target);
+		}
+		if (skill == null || target == null) yield break;
+		s_State = BattleState.EXECUTING;
+		if (ui != null)
+		{
+			ui.hideSkillMenu();
+			ui.ShowSkillActivation(skill);
+		}
+		Execute(actor, skill, target);
+	}
+
+	/// <summary>AI: a usable skill (in order when useSkillsInSequence, else at random) on a random valid target.</summary>
+	void ChooseAction(BattleCharacter actor, out Skill skill, out BattleCharacter target)
+	{
+		skill = null;
+		target = null;
+		List<Skill> usable = actor.activeSkills.Where(s => Usable(s) && (actor.isHeroTeam || s.aiUsable || actor.activeSkills.Count == 1)).ToList();
+		if (usable.Count == 0) usable = actor.activeSkills.Where(Usable).ToList();
+		if (usable.Count == 0) return;
+		skill = System.Convert.ToBoolean(actor.character.useSkillsInSequence) ? usable[0] : usable[Random.Range(0, usable.Count)];
+		List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(actor, skill));
+		if (targets.Count == 0) return;
+		target = targets[Random.Range(0, targets.Count)];
+		actor.selectedSkill = skill;
+	}
+
+	void Execute(BattleCharacter actor, Skill skill, BattleCharacter target)
+	{
+		List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(actor, skill));
+		if (skill.numTargets == 1 || targets.Count == 0) targets = new List<BattleCharacter> { target };
+		foreach (BattleCharacter t in targets)
+		{
+			new EffectProcessor(skill.SpawnEffects(actor, t)).Process();
+		}
+		List<Effect> casterEffects = skill.SpawnCasterEffects(actor, target);
+		if (casterEffects != null) new EffectProcessor(casterEffects).Process();
+		skill.currentCooldown = skill.cooldown;
+		foreach (BattleCharacter e in characterManager.enemies.Values)
+		{
+			if (e.isDead && !m_DefeatedEnemies.Contains(e)) m_DefeatedEnemies.Add(e);
+		}
+	}
+
+	/// <summary>Valid targets for the active character's skill (the UI marks them).</summary>
+	public List<BattleCharacter> setupTargetIndicators(Character character, Skill skill)
+	{
+		BattleCharacter caster = character.battleCharacter ?? characterTurnManager.activeCharacter;
+		return SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(caster, skill));
+	}
+
+	/// <summary>A tap on a character: on the player's turn a valid target confirms the selected skill.</summary>
+	public void charClicked(BattleCharacter battleCharacter)
+	{
+		if (onCharacterTapped != null) onCharacterTapped(battleCharacter);
+		if (s_State != BattleState.PLAYER_SKILL_SELECTION || battleCharacter == null) return;
+		BattleCharacter actor = characterTurnManager.activeCharacter;
+		if (actor == null || actor.selectedSkill == null) return;
+		List<BattleCharacter> targets = setupTargetIndicators(actor.character, actor.selectedSkill);
+		if (!targets.Contains(battleCharacter))
+		{
+			if (BattleUIManager.Instance() != null)
+				BattleUIManager.Instance().ShowCombatInfoError(I2.Loc.ScriptLocalization.TXT_SCRIPTS_CombatInfo_NoPossibleTargets);
+			return;
+		}
+		skillManager.m_TargetedCharacter = battleCharacter;
+		m_ChosenTarget = battleCharacter;
+	}
+
+	void EndBattle(bool win)
+	{
+		s_State = BattleState.BATTLE_OVER;
+		isHeroesTurn = false;
+		BattleInitData.lastBattleWon = win;
+		if (onBattleOver != null) onBattleOver(win, new List<BattleCharacter>(m_DefeatedEnemies));
+	}
+}

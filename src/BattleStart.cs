@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Newtonsoft.Json;
+using ServerObjects;
+
+/// <summary>
+/// Fills BattleInitData for a PvE or PvP battle and sends the game to it (PreBattleClear → Battle).
+/// </summary>
+public static class BattleStart
+{
+	public const string SAVED_KEY = "BattleStartAuthenticationSaved";
+
+	class SavedStart
+	{
+		public int battleID;
+		public List<int> unitIDs;
+		public int pvpID;
+	}
+
+	/// <summary>
+	/// Records that the battle with these heroes has started (saved under BattleStartAuthenticationSaved
+	/// until the battle is over, so an interrupted start is known) and sets the battle ID. There is no
+	/// separate start message: the server learns the battle from battleOver. onStarted/onFailed may be null.
+	/// </summary>
+	public static void BattleStartAuthentication(int battleID, List<int> unitIDs, Action onStarted, Action onFailed)
+	{
+		if (battleID <= 0)
+		{
+			if (onFailed != null) onFailed();
+			return;
+		}
+		BattleInitData.SetBattleID(battleID);
+		var saved = new SavedStart { battleID = battleID, unitIDs = unitIDs ?? new List<int>(), pvpID = 0 };
+		PlayerPrefs.SetString(SAVED_KEY, JsonConvert.SerializeObject(saved));
+		PlayerPrefs.Save();
+		if (onStarted != null) onStarted();
+	}
+
+	/// <summary>PvE: build the enemy waves from BattleDB, fill BattleInitData, then load PreBattleClear.</summary>
+	public static void StartBattle(int battleID, List<Character> heroes)
+	{
+		BattleInitData.Reset();
+		BattleInitData.heroes = heroes.Where(h => h != null).ToArray();
+		BattleInitData.enemies = new List<Character[]>();
+		Dictionary<int, List<Character>> waves = DB.BattleDB.GetBattleEnemies(battleID);
+		foreach (int group in waves.Keys.OrderBy(k => k))
+		{
+			BattleInitData.enemies.Add(waves[group].ToArray());
+		}
+		DB.BattleDB.BattleDBItem battle;
+		if (DB.BattleDB.s_Battles != null && DB.BattleDB.s_Battles.TryGetValue(battleID, out battle))
+		{
+			BattleInitData.mapID = battle.mapID;
+			BattleInitData.difficulty = battle.difficulty;
+			BattleInitData.levelName = battle.localizedDisplayName;
+			DB.BattleDB.BattleZone zone;
+			if (DB.BattleDB.s_BattleZones != null && DB.BattleDB.s_BattleZones.TryGetValue(battle.zoneID, out zone))
+			{
+				BattleInitData.areaName = zone.localizedName;
+			}
+			BattleInitData.battleHasBeenBeatenBefore = DB.BattleDB.BattleIsBeaten(battleID);
+		}
+		BattleStartAuthentication(battleID, BattleInitData.heroes.Select(h => h.unitID).ToList(), null, null);
+		SceneManager.LoadScene("PreBattleClear");
+	}
+
+	/// <summary>PvP: one wave of the opponent's defenders against the player's team.</summary>
+	public static void StartMultBattle(List<Character> heroes, List<Character> enemies, int pvpID, pvpOppData opponent)
+	{
+		BattleInitData.Reset();
+		BattleInitData.heroes = heroes.Where(h => h != null).ToArray();
+		BattleInitData.enemies = new List<Character[]> { enemies.Where(e => e != null).ToArray() };
+		BattleInitData.pvpID = pvpID;
+		BattleInitData.pvpOpponentData = opponent;
+		BattleInitData.mapID = 1;
+		BattleInitData.playerTrophies = BlitzHelper.currentUser.pvpTrophies;
+		BattleInitData.areaName = string.Empty;
+		BattleInitData.levelName = opponent != null && !string.IsNullOrEmpty(opponent.username) ? opponent.username : string.Empty;
+		var saved = new SavedStart { battleID = 0, unitIDs = BattleInitData.heroes.Select(h => h.unitID).ToList(), pvpID = pvpID };
+		PlayerPrefs.SetString(SAVED_KEY, JsonConvert.SerializeObject(saved));
+		PlayerPrefs.Save();
+		SceneManager.LoadScene("PreBattleClear");
+	}
+}
