@@ -47,18 +47,14 @@ namespace Host {
 			Server?.Dispose();
 			Server = new GameServer.Server(serverDir ?? Path.Combine(userDir, "server"), Engine.DataPath);
 			Server.Start();
-			PointGameAtServer();
+			// The endpoints URL the code names is pointed at the server stand-in by its setting.
+			EndpointManager.endpointsUrl = Server.EndpointsUrl;
 			Engine.SceneBuilder = BuildScene;
 			Engine.PrefabBuilder = BuildPrefab;
+			// The game's own statics start over as its RestartGame clears them.
+			StartSceneManager.RestartGame();
 			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
 			RunUntilIdle();
-		}
-
-		// The endpoints URL the code names is pointed at the server stand-in by its setting.
-		static void PointGameAtServer() {
-			Type endpoints = FindType("EndpointManager");
-			FieldInfo url = endpoints?.GetField("endpointsUrl", BindingFlags.Static | BindingFlags.Public);
-			if (url != null) url.SetValue(null, Server.EndpointsUrl);
 		}
 
 		static bool BuildScene(string name) {
