@@ -51,8 +51,12 @@ namespace Host {
 			EndpointManager.endpointsUrl = Server.EndpointsUrl;
 			Engine.SceneBuilder = BuildScene;
 			Engine.PrefabBuilder = BuildPrefab;
-			// The game's own statics start over as its RestartGame clears them.
+			// The game's own statics start over as its RestartGame clears them, and its plain
+			// singletons as a new process would have them.
 			StartSceneManager.RestartGame();
+			foreach (Type t in typeof(StartSceneManager).Assembly.GetTypes())
+				if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonWithoutMonoBehaviour<>))
+					t.BaseType.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
 			RunUntilIdle();
 		}
@@ -151,7 +155,7 @@ namespace Host {
 			sb.AppendLine("scene: " + ActiveScene);
 			Type menu = FindType("GameMenu");
 			if (menu != null) {
-				var open = UnityEngine.Object.FindObjectsOfType(menu).Select(o => ((Component)o).GetType().Name).ToList();
+				var open = UnityEngine.Object.FindObjectsOfType(menu).Select(o => o.name + " (" + o.GetType().Name + ")").ToList();
 				sb.AppendLine("menus: " + (open.Count == 0 ? "(none)" : string.Join(", ", open)));
 			}
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())

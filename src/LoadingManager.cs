@@ -55,7 +55,7 @@ public class LoadingManager : Singleton<LoadingManager> {
 
 	void Awake() {
 		if (transform.parent == null) DontDestroyOnLoad(gameObject);
-		SetActive(m_BigLoad, false);
+		SetBigLoadActive(false);
 		SetActive(m_SmallLoad, false);
 		SetActive(m_InputBlocker, false);
 		SetActive(m_TxtBytes != null ? m_TxtBytes.gameObject : null, false);
@@ -72,7 +72,7 @@ public class LoadingManager : Singleton<LoadingManager> {
 		if (!m_BigShown) {
 			m_BigShown = true;
 			m_BigTarget = 1f;
-			SetActive(m_BigLoad, true);
+			SetBigLoadActive(true);
 			ShowTip();
 		}
 		if (onShown != null) m_OnBigShown.Add(onShown);
@@ -88,7 +88,7 @@ public class LoadingManager : Singleton<LoadingManager> {
 		if (instant) {
 			m_BigAlpha = 0f;
 			ApplyAlpha();
-			SetActive(m_BigLoad, false);
+			SetBigLoadActive(false);
 		}
 		RunShownCallbacks();
 	}
@@ -151,7 +151,7 @@ public class LoadingManager : Singleton<LoadingManager> {
 		m_BigAlpha = Mathf.MoveTowards(m_BigAlpha, m_BigTarget, step);
 		m_SmallAlpha = Mathf.MoveTowards(m_SmallAlpha, m_SmallTarget, step * Mathf.Max(m_SmallMax, 0.01f));
 		ApplyAlpha();
-		if (!m_BigShown && m_BigAlpha <= 0f) SetActive(m_BigLoad, false);
+		if (!m_BigShown && m_BigAlpha <= 0f) SetBigLoadActive(false);
 		if (!m_SmallShown && m_SmallAlpha <= 0f) SetActive(m_SmallLoad, false);
 
 		if (m_ApproachTarget >= 0f) {
@@ -185,6 +185,13 @@ public class LoadingManager : Singleton<LoadingManager> {
 	void UpdateBar() {
 		if (m_ProgressFill != null) m_ProgressFill.fillAmount = m_Progress;
 		if (m_TxtProgress != null) m_TxtProgress.text = Mathf.RoundToInt(m_Progress * 100f) + "%";
+	}
+
+	// The bar and its texts belong to the big load and show and hide with it.
+	void SetBigLoadActive(bool active) {
+		SetActive(m_BigLoad, active);
+		foreach (Component part in new Component[] { m_ProgressFill, m_TxtProgress, m_TxtTip })
+			SetActive(part != null ? part.gameObject : null, active);
 	}
 
 	static void SetActive(GameObject go, bool active) {

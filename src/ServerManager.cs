@@ -107,7 +107,9 @@ public class ServerManager : Singleton<ServerManager> {
 	}
 
 	/// <summary>
-	/// Brings the local player in line with what the server reports it changed.
+	/// Brings the local player in line with what the server reports it changed. Currency follows the
+	/// totals the server reports; rewards shown to the player (curAdded) are credited by the menus that
+	/// show them.
 	/// </summary>
 	void ApplyResponse(ServerObj_Response resp) {
 		LocalUser user = BlitzHelper.currentUser;
@@ -115,15 +117,12 @@ public class ServerManager : Singleton<ServerManager> {
 		if (resp.keysAdded != null) {
 			foreach (keyObj k in resp.keysAdded) AddCount(user.keys, k.keyID, k.quantity);
 		}
-		if (resp.itemsAdded != null) {
-			foreach (itemsAddedObj i in resp.itemsAdded) AddCount(user.items, i.itemID, i.quantity);
-		}
-		if (resp.removedItems != null) {
-			foreach (itemsRemovedObj i in resp.removedItems) AddCount(user.items, i.itemID, -i.quantity);
-		}
-		if (resp.userExpAdded != null) {
-			user.exp += resp.userExpAdded.Sum();
-		}
+		if (resp.cur != null || resp.currency != null) CurrencyManager.ApplyResponse(resp, "server");
+		ItemManager.ApplyResponse(resp, "server");
+		LevelManager.ApplyResponse(resp);
+		PetManager.ApplyResponse(resp, "server");
+		Singleton<StaminaManager>.Instance.ApplyResponse(resp, "server");
+		Singleton<QuickLootStaminaManager>.Instance.ApplyResponse(resp, "server");
 		if (resp.unitsAdded != null) {
 			foreach (var pair in resp.unitsAdded) UnitManager.UnitsAltered(pair.Value, "server");
 		}

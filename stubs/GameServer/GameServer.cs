@@ -40,6 +40,9 @@ namespace GameServer {
 		public long creationTimestamp;
 		public string abTest = "A";
 		public int logins;
+		public List<JObject> sideQuests = new List<JObject>();
+		public Dictionary<int, long> resetTimers = new Dictionary<int, long>();
+		public long sideQuestLastRefresh;
 	}
 
 	public class Server : IDisposable {
@@ -160,6 +163,8 @@ namespace GameServer {
 					Save(user);
 					return Ok();
 				}
+				case "doResetableAction": return DoResetableAction(user, (int)msg["type"]);
+				case "getSideQuests": return Ok(new { sideQuests = user.sideQuests, sideQuestLastRefresh = user.sideQuestLastRefresh });
 				default: return Fail("unknown cmd " + cmd);
 			}
 		}
@@ -223,6 +228,28 @@ namespace GameServer {
 				ABGroups = new[] { user.abTest == "B" ? 1 : 0 }
 			};
 			return Ok(new { DBTime = NowMs(), userData });
+		}
+
+		public const int FREE_SUMMON = 1, DAILY_SUMMON_KEY_ITEM = 210;
+
+		// A resetable action happens again once its ResetTimeDB period has passed; the free summon
+		// gives the daily summon key.
+		string DoResetableAction(User user, int type) {
+			JToken row = Table("ResetTimeDB")?.FirstOrDefault(r => (int)r["ID"] == type);
+			if (row == null) return Fail("unknown reset type " + type);
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			user.resetTimers.TryGetValue(type, out long last);
+			var itemsAdded = new List<object>();
+			if (now >= last + (int)row["sec"]) {
+				user.resetTimers[type] = last = now;
+				if (type == FREE_SUMMON) {
+					user.items.TryGetValue(DAILY_SUMMON_KEY_ITEM, out int have);
+					user.items[DAILY_SUMMON_KEY_ITEM] = have + 1;
+					itemsAdded.Add(new { itemID = DAILY_SUMMON_KEY_ITEM, quantity = 1 });
+				}
+				Save(user);
+			}
+			return Ok(new { resetTimers = new[] { new { ID = type, lastResetTS = last } }, itemsAdded });
 		}
 
 		string CheckLinkedAccounts(User user, JObject msg) {

@@ -30,8 +30,16 @@ namespace UnityEngine {
 	internal static class AssetLoader {
 		static readonly string[] s_TextExt = { ".json", ".txt", ".bytes", ".csv", ".xml" };
 
+		// An untyped load of art tells its kind by the folder it sits in.
+		static readonly (string folder, Type type)[] s_ArtFolders = {
+			("material", typeof(Material)), ("sprite", typeof(Sprite)), ("texture", typeof(Texture2D)), ("audio", typeof(AudioClip)), ("sound", typeof(AudioClip))
+		};
+
 		internal static Object Load(string folder, string path, Type type) {
-			if (type == null) type = typeof(Object);
+			if (type == null || type == typeof(Object)) {
+				string dir = (Path.GetDirectoryName(path) ?? "").ToLowerInvariant();
+				type = s_ArtFolders.Where(a => dir.Contains(a.folder)).Select(a => a.type).FirstOrDefault() ?? typeof(Object);
+			}
 			string shortName = Path.GetFileNameWithoutExtension(path);
 			if (type == typeof(TextAsset) || type == typeof(Object)) {
 				string file = FindFile(folder, path);

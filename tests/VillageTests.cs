@@ -1,0 +1,33 @@
+using System.Linq;
+using DarkTonic.MasterAudio;
+using Host;
+using Xunit;
+
+public class VillageTests {
+	[Fact]
+	public void HubShowsThePlayerAndPlaysVillageMusic() {
+		using (var world = new GameWorld()) {
+			Assert.Equal("Village", GameHost.ActiveScene);
+			string shown = world.Do("show");
+			Assert.Contains("txtUsername: " + BlitzHelper.currentUser.GetUsername(), shown);
+			Assert.Contains("txtLevel: 1", shown);
+			Assert.Contains("txtCrowns: 50", shown);
+			Assert.Contains("txtCoins: 1 000", shown);
+			Assert.Contains(MasterAudio.Recorded, line => line.Contains("ms_village"));
+		}
+	}
+
+	[Fact]
+	public void VillageButtonsOpenTheirMenusAndBackClosesThem() {
+		using (var world = new GameWorld()) {
+			string shown = world.Do("tap VillageManager.ButtonChangeAccountName");
+			Assert.Contains("Menu_AccountName(Clone) (menu_AccountName)", shown);
+			Assert.Contains("Menu_AccountName(Clone)/txtInputName/m_TextComponent: " + BlitzHelper.currentUser.GetUsername(), shown);
+			Assert.Contains("menus: (none)", world.Do("tap VillageManager.ButtonContextualBack"));
+			foreach (var button in new[] { ("ButtonOptions", "Menu_Options(Clone)"), ("ButtonMap", "(menu_Map)"), ("ButtonShop", "(menu_Shop)"), ("ButtonQuests", "(menu_SideQuests)") }) {
+				Assert.Contains(button.Item2, world.Do("tap VillageManager." + button.Item1));
+				Assert.Contains("menus: (none)", world.Do("tap VillageManager.ButtonContextualBack"));
+			}
+		}
+	}
+}
