@@ -45,6 +45,7 @@ namespace Host {
 			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialManager") },
 			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager") },
 			{ "ELog", new Entry("ELog", "ELog") },
+			{ "PopupCanvas", new Entry("PopupCanvas", "PopupManager") },
 			{ "MasterAudio", new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio") },
 			{ "LanguageSourceMain", new Entry("LanguageSourceMain", "I2.Loc.LanguageSource") },
 			// the village's menus: each VillageManager.MenuType name -> its menu class

@@ -31,3 +31,27 @@ public class VillageTests {
 		}
 	}
 }
+
+public class AccountNameTests {
+	static bool SaveAllowedFor(GameWorld world, string name) {
+		GameHost.Find<menu_AccountName>().txtInputName.text = name;
+		world.Do("tap menu_AccountName.InputChanged");
+		return GameHost.Find<menu_AccountName>().buttSave.interactable;
+	}
+
+	[Fact]
+	public void NameRulesThenSaveRenamesOnTheServerAndInTheHub() {
+		using (var world = new GameWorld()) {
+			world.Do("tap VillageManager.ButtonChangeAccountName");
+			Assert.False(SaveAllowedFor(world, "Ann"));
+			Assert.False(SaveAllowedFor(world, "Annabelle Lee X"));
+			Assert.False(SaveAllowedFor(world, "Ann#Lee"));
+			Assert.False(SaveAllowedFor(world, "Sir Shitalot"));
+			Assert.True(SaveAllowedFor(world, "Hero Anna"));
+			string shown = world.Do("tap menu_AccountName.ButtonSave");
+			Assert.Contains("menus: (none)", shown);
+			Assert.Contains("txtUsername: Hero Anna", shown);
+			Assert.Equal("Hero Anna", GameHost.Server.GetUser(BlitzHelper.currentUser.ID).username);
+		}
+	}
+}

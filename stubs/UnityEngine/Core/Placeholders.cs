@@ -138,6 +138,7 @@ namespace UnityEngine {
 		}
 
 		static object RemapValue(object v, Type declared, Dictionary<object, object> map, int depth) {
+			if (v == null) return null;
 			if (v is Object) return map.TryGetValue(v, out object m) ? m : v;
 			if (v is Array arr && depth < 3) {
 				Type et = arr.GetType().GetElementType();
