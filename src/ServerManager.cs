@@ -45,12 +45,6 @@ public class ServerManager : Singleton<ServerManager> {
 		}
 	}
 
-	int m_Pending;
-
-	public bool IsBusy() {
-		return m_Pending > 0;
-	}
-
 	/// <summary>
 	/// Posts the json in the named form field to Settings.serverAddress and hands the raw reply to the
 	/// callback; a failed request hands on an unsuccessful reply with the error.
@@ -60,12 +54,10 @@ public class ServerManager : Singleton<ServerManager> {
 	}
 
 	IEnumerator DoSend(string field, string json, string msgName, Action<string> callback) {
-		m_Pending++;
 		WWWForm form = new WWWForm();
 		form.AddField(field, json);
 		WWW www = new WWW(Settings.serverAddress, form);
 		yield return www;
-		m_Pending--;
 		string text = www.text;
 		if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(text)) {
 			Debug.LogError("ServerManager: " + msgName + " failed: " + www.error);
@@ -156,11 +148,10 @@ public class ServerManager : Singleton<ServerManager> {
 	}
 
 	/// <summary>
-	/// Forgets requests in flight (their replies still arrive but nothing waits on them).
+	/// Drops the requests in flight: their callbacks are not called.
 	/// </summary>
 	public void ClearData() {
 		StopAllCoroutines();
-		m_Pending = 0;
 	}
 
 	public override void Reset() {

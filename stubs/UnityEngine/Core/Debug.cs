@@ -6,12 +6,9 @@ namespace UnityEngine {
 	public static class Debug {
 		public static bool isDebugBuild { get { return true; } }
 		public static bool Quiet;
-		// Every error and exception logged since the world started (tests read it).
-		public static readonly List<string> Errors = new List<string>();
 
 		static void Write(LogType type, object message, Object context) {
 			string text = message == null ? "Null" : message.ToString();
-			if (type == LogType.Error || type == LogType.Exception) Errors.Add(text);
 			if (!Quiet || type == LogType.Error || type == LogType.Exception) Console.Error.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
 			Application.RaiseLog(text, type);
 		}

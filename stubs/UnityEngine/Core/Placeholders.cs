@@ -51,7 +51,6 @@ namespace UnityEngine {
 		static Component Child(GameObject owner, string name, Type type) {
 			var go = new GameObject(name);
 			go.m_IsPlaceholder = true;
-			bool wasAsset = owner.m_IsAsset;
 			go.transform.SetParent(owner.transform, false);
 			if (typeof(RectTransform).IsAssignableFrom(type) || owner.transform is RectTransform) World.SwapToRect(go);
 			if (typeof(Transform).IsAssignableFrom(type)) return go.transform;

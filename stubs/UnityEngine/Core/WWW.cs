@@ -18,8 +18,6 @@ namespace UnityEngine {
 
 	public class WWW : CustomYieldInstruction, IDisposable {
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-		// Every URL asked for, in order (tests read it).
-		public static readonly List<string> Requests = new List<string>();
 		readonly int m_DoneFrame;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
@@ -32,7 +30,6 @@ namespace UnityEngine {
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
 			m_DoneFrame = Time.frameCount + 1;
-			Requests.Add(url);
 			try {
 				if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) {
 					string path = new Uri(url).LocalPath;

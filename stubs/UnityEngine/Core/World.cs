@@ -55,7 +55,6 @@ namespace UnityEngine {
 			s_PendingScene = null; s_ActiveScene = ""; s_SceneIndex = 0; AssetScope = 0; FillNew = false;
 			Time.ResetClock();
 			PlayerPrefs.Reload();
-			Debug.Errors.Clear();
 			SceneManager.ClearEvents();
 		}
 
