@@ -9,6 +9,9 @@ namespace Host {
 		public Dictionary<string, string> Prefabs = new Dictionary<string, string>();
 		public Entry(string name, params string[] components) { Name = name; Components = components; }
 		public Entry With(string field, string prefab) { Prefabs[field] = prefab; return this; }
+		// inspector wiring: "field" (a Button's onClick) or "field.event" -> a public method of the component
+		public Dictionary<string, string> Wiring = new Dictionary<string, string>();
+		public Entry Wire(string fieldEvent, string method) { Wiring[fieldEvent] = method; return this; }
 	}
 
 	public static class Tables {
@@ -25,7 +28,7 @@ namespace Host {
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
 			{ "ConnectionScene", new[] { new Entry("ConnectionSceneManager", "ConnectionSceneManager") } },
-			{ "TestBattleSetup", new[] { new Entry("InitDummyBattle", "InitDummyBattle") } },
+			{ "TestBattleSetup", new Entry[0] },
 			{ "MainMenu", new[] { new Entry("MainMenuManager", "MainMenuManager") } },
 			// dev scenes
 			{ "DevStart", new[] { new Entry("DevStartManager", "DevStartManager") } },
@@ -40,12 +43,43 @@ namespace Host {
 			{ "IntroTest", new[] { new Entry("IntroTestManager", "IntroTestManager") } },
 		};
 
+		// Inspector arrays ("Type.field" -> entries): the sizes the code's constants name
+		// (subMenu_HeroPicker.MAX_UNITS, submenu_sideQuestTeamSelect.MAX_UNITS, the four skills a hero has).
+		public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
+			{ "BattleUIManager.playerCharacterUIHandlers", 4 },
+			{ "BattleUIManager.opponentCharacterUIHandlers", 4 },
+			{ "SkillSelectionPanelBehaviour.mSkillButtons", 4 },
+			{ "menu_BattleTester.heroSlots", 4 },
+			{ "SubMenu_PvpTeamSelect.m_PlayerUnits", 4 },
+			{ "SubMenu_PvpTeamSelect.m_EnemyUnits", 4 },
+			{ "MapHeroWindows.m_Windows", 4 },
+			{ "submenu_sideQuestTeamSelect.m_PlayerUnits", 6 },
+			{ "SideQuestFrame.slotHero", 6 },
+			{ "SideQuestListItem.slotData", 6 },
+		};
+
+		// Sub-screens: fields whose object stands under its owner, inactive until the code shows it.
+		public static readonly string[] SubScreens = {
+			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
+			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup",
+		};
+
+		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
+		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
+		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
+			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
+			{ "IntroTestManager.m_TestButtonSample", null },
+			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
+			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
+			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
+		};
+
 		// Prefab name -> its components.
 		public static readonly Dictionary<string, Entry> Prefabs = new Dictionary<string, Entry> {
 			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialManager") },
 			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager") },
 			{ "ELog", new Entry("ELog", "ELog") },
-			{ "PopupCanvas", new Entry("PopupCanvas", "PopupManager") },
+			{ "PopupCanvas", new Entry("PopupCanvas", "Canvas", "PopupManager") },
 			{ "MasterAudio", new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio") },
 			{ "LanguageSourceMain", new Entry("LanguageSourceMain", "I2.Loc.LanguageSource") },
 			// the village's menus: each VillageManager.MenuType name -> its menu class
@@ -67,7 +101,7 @@ namespace Host {
 			{ "Menu_Map", new Entry("Menu_Map", "menu_Map") },
 			{ "Menu_Mail", new Entry("Menu_Mail", "menu_Mail") },
 			{ "Menu_DailyQuests", new Entry("Menu_DailyQuests", "menu_DailyGoals") },
-			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName") },
+			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("txtInputName.onValueChanged", "InputChanged").Wire("buttSave", "ButtonSave") },
 			{ "Menu_EventChallenge", new Entry("Menu_EventChallenge", "menu_EventChallenge") },
 			{ "Menu_DailyRewards", new Entry("Menu_DailyRewards", "menu_DailyRewards") },
 			{ "Menu_ReceiveRewards", new Entry("Menu_ReceiveRewards", "GameMenu") },

@@ -1,3 +1,4 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,9 @@ public class LoginFailureTests {
 			Assert.Null(BlitzHelper.currentUser);
 			Assert.False(LoginManager.loggedIn);
 			Assert.Contains("m_TitleText: Connection Issue", world.Do("show"));
+			// Its Okay restarts the game from the first scene, into the same refused login.
+			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_OkayButtonParent/m_OkayButton");
+			Assert.Equal(2, GameHost.ScenesLoaded.Count(s => s == "real_start_scene"));
 		}
 	}
 }

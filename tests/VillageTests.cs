@@ -18,6 +18,16 @@ public class VillageTests {
 	}
 
 	[Fact]
+	public void ReturningPlayersVillageShowsThePackPreviewThenAnswersItsButtons() {
+		using (var world = new GameWorld()) {
+			world.Boot();
+			Assert.Contains("Menu_ShopPackPreview(Clone)/m_TxtItemName: NEW BUYER PACK A", world.Do("show"));
+			Assert.Contains("menus: (none)", world.Do("tap menu_ShopPackPreview.CloseMenu"));
+			Assert.Contains("(menu_Map)", world.Do("tap VillageManager.ButtonMap"));
+		}
+	}
+
+	[Fact]
 	public void VillageButtonsOpenTheirMenusAndBackClosesThem() {
 		using (var world = new GameWorld()) {
 			string shown = world.Do("tap VillageManager.ButtonChangeAccountName");
@@ -33,22 +43,23 @@ public class VillageTests {
 }
 
 public class AccountNameTests {
+	const string Field = "VillageManager/m_MenuParent/Menu_AccountName(Clone)/txtInputName", Save = "VillageManager/m_MenuParent/Menu_AccountName(Clone)/buttSave";
+
 	static bool SaveAllowedFor(GameWorld world, string name) {
-		GameHost.Find<menu_AccountName>().txtInputName.text = name;
-		world.Do("tap menu_AccountName.InputChanged");
-		return GameHost.Find<menu_AccountName>().buttSave.interactable;
+		return !world.Do("type " + Field + " " + name).Contains("[button] " + Save + " (not interactable)");
 	}
 
 	[Fact]
-	public void NameRulesThenSaveRenamesOnTheServerAndInTheHub() {
+	public void TypedNameFollowsTheRulesThenSaveRenamesOnTheServerAndInTheHub() {
 		using (var world = new GameWorld()) {
 			world.Do("tap VillageManager.ButtonChangeAccountName");
 			Assert.False(SaveAllowedFor(world, "Ann"));
+			Assert.Contains("press: " + Save + " is not interactable", world.Do("press " + Save));
 			Assert.False(SaveAllowedFor(world, "Annabelle Lee X"));
 			Assert.False(SaveAllowedFor(world, "Ann#Lee"));
 			Assert.False(SaveAllowedFor(world, "Sir Shitalot"));
 			Assert.True(SaveAllowedFor(world, "Hero Anna"));
-			string shown = world.Do("tap menu_AccountName.ButtonSave");
+			string shown = world.Do("press " + Save);
 			Assert.Contains("menus: (none)", shown);
 			Assert.Contains("txtUsername: Hero Anna", shown);
 			Assert.Equal("Hero Anna", GameHost.Server.GetUser(BlitzHelper.currentUser.ID).username);

@@ -8,9 +8,19 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public static class Placeholders {
-		public static int MaxDepth = 3;
+		public static int MaxDepth = 6;
 		const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		[ThreadStatic] static List<Type> s_Path;
+		// The host's inspector data, keyed "DeclaringType.field": how many entries an array holds;
+		// sub-screens (a GameObject or component field whose object stands under its owner, inactive
+		// until the code shows it); and fields whose object sits in a panel (the code reaches its
+		// parent): the panel is the owner's GameObject field of that name (inactive until shown), or
+		// for null a panel of its own.
+		public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
+		public static readonly HashSet<string> SubScreens = new HashSet<string>();
+		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string>();
+
+		static string Key(FieldInfo f) { return f.DeclaringType.Name + "." + f.Name; }
 
 		internal static IEnumerable<FieldInfo> InspectorFields(Type type) {
 			for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
@@ -26,33 +36,111 @@ namespace UnityEngine {
 		}
 
 		// Fills each null inspector reference of a component: a child holding the field's component type,
-		// a blank prefab for GameObject fields, empty collections, new plain serializable objects, "" strings.
+		// a blank prefab for GameObject fields, empty collections (or the host's entries), new plain
+		// serializable objects (their references filled the same way), "" strings.
 		public static void Fill(Component c) {
 			if (s_Path == null) s_Path = new List<Type>();
 			if (s_Path.Count >= MaxDepth || c.gameObject == null) { FillPlain(c); return; }
 			s_Path.Add(c.GetType());
 			try {
-				foreach (FieldInfo f in InspectorFields(c.GetType())) {
-					if (f.GetValue(c) != null && !(f.GetValue(c) is Object o && !Alive(o))) continue;
-					Type ft = f.FieldType;
-					if (ft == typeof(GameObject)) f.SetValue(c, BlankPrefab(f.Name));
-					else if (typeof(Component).IsAssignableFrom(ft)) {
-						if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) continue;
-						f.SetValue(c, Child(c.gameObject, f.Name, ft));
-					} else if (typeof(Object).IsAssignableFrom(ft)) {
-						if (!ft.IsAbstract) { var a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; f.SetValue(c, a); }
-					} else FillValue(c, f, 0);
-				}
+				foreach (FieldInfo f in InspectorFields(c.GetType())) FillField(c, c.gameObject, f, 0);
 			} finally { s_Path.RemoveAt(s_Path.Count - 1); }
 		}
 
 		static bool Alive(Object o) { return Object.Alive(o); }
 
-		static Component Child(GameObject owner, string name, Type type) {
+		static void FillField(object owner, GameObject host, FieldInfo f, int depth) {
+			object v = f.GetValue(owner);
+			Type ft = f.FieldType;
+			if (ft.IsArray) { FillArray(owner, host, f, (Array)v, depth); return; }
+			if (v is Object o ? Alive(o) : v != null) {
+				if (IsPlain(ft) && ft.IsSerializable && depth < 3) foreach (FieldInfo g in InspectorFields(v.GetType())) if (g.FieldType != ft) FillField(v, host, g, depth + 1);
+				return;
+			}
+			if (ft == typeof(GameObject)) {
+				if (SubScreens.Contains(Key(f)) || InPanel.Any(p => p.Value == f.Name && p.Key.StartsWith(f.DeclaringType.Name + "."))) PanelOf(owner, host, f.Name);
+				else f.SetValue(owner, BlankPrefab(f.Name));
+			} else if (typeof(Component).IsAssignableFrom(ft)) {
+				if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) return;
+				if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) { f.SetValue(owner, PrefabOf(f.Name, ft)); return; }
+				GameObject parent = host;
+				if (InPanel.TryGetValue(Key(f), out string panel)) parent = panel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, panel);
+				Component made = Child(parent, f.Name, ft);
+				f.SetValue(owner, made);
+				if (SubScreens.Contains(Key(f))) made.gameObject.SetActive(false);
+			} else if (typeof(Object).IsAssignableFrom(ft)) {
+				if (!ft.IsAbstract) { var a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; f.SetValue(owner, a); }
+			} else if (IsPlain(ft) && ft.IsSerializable && depth < 3) {
+				object p = Activator.CreateInstance(ft);
+				f.SetValue(owner, p);
+				foreach (FieldInfo g in InspectorFields(ft)) if (g.FieldType != ft) FillField(p, host, g, depth + 1);
+			} else FillValue(owner, f, depth);
+		}
+
+		// An array keeps its entries; it grows to the host's size, and null entries of a plain class are made.
+		static void FillArray(object owner, GameObject host, FieldInfo f, Array arr, int depth) {
+			Type et = f.FieldType.GetElementType();
+			int size = ArraySizes.TryGetValue(Key(f), out int n) ? n : 0;
+			if (arr == null || arr.Length < size) {
+				Array grown = Array.CreateInstance(et, Math.Max(size, arr == null ? 0 : arr.Length));
+				if (arr != null) Array.Copy(arr, grown, arr.Length);
+				for (int i = arr == null ? 0 : arr.Length; i < grown.Length; i++) {
+					if (et == typeof(GameObject)) grown.SetValue(NewChild(host, f.Name), i);
+					else if (typeof(Component).IsAssignableFrom(et) && !et.IsAbstract && !s_Path.Contains(et)) grown.SetValue(Child(host, f.Name, et), i);
+				}
+				f.SetValue(owner, arr = grown);
+			}
+			if (!IsPlain(et) || depth >= 3) return;
+			for (int i = 0; i < arr.Length; i++) {
+				object e = arr.GetValue(i) ?? Activator.CreateInstance(et);
+				arr.SetValue(e, i);
+				foreach (FieldInfo g in InspectorFields(et)) if (g.FieldType != et) FillField(e, host, g, depth + 1);
+			}
+		}
+
+		// A plain class of the game's (not an engine object, string, delegate or System type); a field
+		// holds one when it is serializable, an array's entries whatever it is.
+		static bool IsPlain(Type t) {
+			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t != typeof(string)
+				&& !t.IsArray && !t.IsGenericType && t.GetConstructor(Type.EmptyTypes) != null
+				&& (t.Namespace == null || !(t.Namespace.StartsWith("System") || t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("Newtonsoft")));
+		}
+
+		// The owner's GameObject field of that name, made a child of the owner (inactive) if it is unset.
+		static GameObject PanelOf(object owner, GameObject host, string field) {
+			FieldInfo pf = null;
+			for (Type t = owner.GetType(); pf == null && t != null; t = t.BaseType) pf = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
+			if (pf.GetValue(owner) is GameObject g && Alive(g) && g.transform.parent != null) return g;
+			GameObject made = NewChild(host, field);
+			made.SetActive(false);
+			pf.SetValue(owner, made);
+			return made;
+		}
+
+		// A field named as a prefab holds a blank prefab (an asset) with the field's component.
+		static Component PrefabOf(string name, Type type) {
+			Component made = null;
+			Engine.MakeAsset(() => {
+				var g = new GameObject(name);
+				g.m_IsPlaceholder = true;
+				if (typeof(RectTransform).IsAssignableFrom(type) || typeof(UI.Graphic).IsAssignableFrom(type) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(type)) World.SwapToRect(g);
+				made = typeof(Transform).IsAssignableFrom(type) ? g.transform : g.AddComponent(type);
+				return g;
+			});
+			return made;
+		}
+
+		static GameObject NewChild(GameObject owner, string name) {
 			var go = new GameObject(name);
 			go.m_IsPlaceholder = true;
 			go.transform.SetParent(owner.transform, false);
-			if (typeof(RectTransform).IsAssignableFrom(type) || owner.transform is RectTransform) World.SwapToRect(go);
+			if (owner.transform is RectTransform) World.SwapToRect(go);
+			return go;
+		}
+
+		static Component Child(GameObject owner, string name, Type type) {
+			GameObject go = NewChild(owner, name);
+			if (typeof(RectTransform).IsAssignableFrom(type) && !(go.transform is RectTransform)) World.SwapToRect(go);
 			if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
 			return go.AddComponent(type);
 		}

@@ -1,6 +1,9 @@
-// Stand-in for the Unity engine: UnityEngine.Events.UnityEvent (runtime listeners only; scenes' persistent wiring is not written).
+// Stand-in for the Unity engine: UnityEngine.Events.UnityEvent: runtime listeners, and the persistent
+// (inspector) listeners that the host's tables wire in place of the unwritten scenes and prefabs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events {
 	// Runtime listeners belong to one event object: a copy made by Instantiate starts with none, as in Unity,
@@ -16,6 +19,23 @@ namespace UnityEngine.Events {
 				return m_Calls;
 			}
 		}
+		// A persistent call: a method of an object, with no argument or the event's own; Instantiate
+		// clones it with its target pointed at the clone, and RemoveAllListeners leaves it.
+		[Serializable] public class PersistentCall { public Object target; public string method; }
+		protected List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+		// Not Unity's runtime API: the editor's wiring of a listener in the inspector.
+		public void AddPersistentListener(Object target, string method) { m_PersistentCalls.Add(new PersistentCall { target = target, method = method }); }
+
+		protected void InvokePersistent(params object[] args) {
+			foreach (PersistentCall p in m_PersistentCalls.ToList()) {
+				if (!Object.Alive(p.target)) continue;
+				MethodInfo m = p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == p.method && x.GetParameters().Length == args.Length)
+					?? p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == p.method && x.GetParameters().Length == 0);
+				if (m == null) { Debug.LogError("UnityEvent: " + p.target.GetType().Name + " has no method " + p.method); continue; }
+				try { m.Invoke(p.target, m.GetParameters().Length == 0 ? null : args); } catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+			}
+		}
 		protected void AddCall(Delegate call) { if (call != null) Calls.Add(call); }
 		protected void RemoveCall(Delegate call) { if (call != null) Calls.RemoveAll(c => c.Equals(call)); }
 		// Listeners added or removed while the event runs take effect from the next Invoke.
@@ -27,20 +47,20 @@ namespace UnityEngine.Events {
 	public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) { AddCall(call); }
 		public void RemoveListener(UnityAction call) { RemoveCall(call); }
-		public void Invoke() { foreach (Delegate d in CallsSnapshot()) ((UnityAction)d)(); }
+		public void Invoke() { InvokePersistent(); foreach (Delegate d in CallsSnapshot()) ((UnityAction)d)(); }
 	}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase {
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0) { foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0>)d)(arg0); }
+		public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0>)d)(arg0); }
 	}
 
 	[Serializable]
 	public class UnityEvent<T0, T1> : UnityEventBase {
 		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+		public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (Delegate d in CallsSnapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
 	}
 }
