@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -24,7 +25,8 @@ namespace GameServer {
 		public Dictionary<int, int> unitKeys = new Dictionary<int, int>();
 	}
 
-	public class User {
+	// A stored user; each area's file adds the state it keeps (partial).
+	public partial class User {
 		public int userID;
 		public string pass;
 		public string username;
@@ -45,7 +47,15 @@ namespace GameServer {
 		public long sideQuestLastRefresh;
 	}
 
-	public class Server : IDisposable {
+	// Names the cmd a method of the server answers: string Method(User user, JObject msg).
+	[AttributeUsage(AttributeTargets.Method)]
+	public class CmdAttribute : Attribute {
+		public readonly string Name;
+		public CmdAttribute(string name) { Name = name; }
+	}
+
+	// Each area's cmds are in a file of their own beside this one (partial), found by their [Cmd].
+	public partial class Server : IDisposable {
 		readonly string m_DataFolder;
 		readonly string m_GameData;
 		readonly Dictionary<int, User> m_Users = new Dictionary<int, User>();
@@ -165,7 +175,11 @@ namespace GameServer {
 				}
 				case "doResetableAction": return DoResetableAction(user, (int)msg["type"]);
 				case "getSideQuests": return Ok(new { sideQuests = user.sideQuests, sideQuestLastRefresh = user.sideQuestLastRefresh });
-				default: return Fail("unknown cmd " + cmd);
+				default:
+					MethodInfo handler = typeof(Server).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+						.FirstOrDefault(m => m.GetCustomAttribute<CmdAttribute>()?.Name == cmd);
+					if (handler == null) return Fail("unknown cmd " + cmd);
+					try { return (string)handler.Invoke(this, new object[] { user, msg }); } catch (TargetInvocationException e) { throw e.InnerException ?? e; }
 			}
 		}
 
