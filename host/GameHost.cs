@@ -334,11 +334,11 @@ namespace Host {
 			string rest = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : null;
 			switch (words[0]) {
 				case "quit": Quit(); return null;
-				case "press": return Then(rest == null ? "press: name a path" : Press(rest));
-				case "click": return Then(Click(rest));
+				case "press": return Then(rest == null ? "press: name a path" : InFrame(() => Press(rest)));
+				case "click": return Then(InFrame(() => Click(rest)));
 				case "type":
 					if (words.Length < 2) return "type: use type PATH TEXT";
-					return Then(TypeInto(words[1], rest.Substring(words[1].Length).TrimStart()));
+					return Then(InFrame(() => TypeInto(words[1], rest.Substring(words[1].Length).TrimStart())));
 				case "show": return Show();
 				case "wait":
 					Wait(float.Parse(words.Length > 1 ? words[1] : "1", System.Globalization.CultureInfo.InvariantCulture));
@@ -350,9 +350,20 @@ namespace Host {
 					return Show();
 				case "tap":
 					if (words.Length < 2) return "tap: use Type.Method [args]";
-					return Then(Tap(words[1], words.Skip(2).ToArray()));
+					return Then(InFrame(() => Tap(words[1], words.Skip(2).ToArray())));
 				default: return "commands: tap [PATH/]Type.Method [args] | press PATH | type PATH TEXT | click [PATH] | show | wait SECONDS | scene NAME | quit";
 			}
+		}
+
+		// The player's hand acts in a frame, after the Updates, as the event system does: what it destroys
+		// or the scene it loads is gone at the end of that frame, before any further Update.
+		static string InFrame(Func<string> act) {
+			string result = null;
+			Action once = null;
+			once = () => { Engine.FrameUpdate -= once; result = act(); };
+			Engine.FrameUpdate += once;
+			Engine.Step();
+			return result;
 		}
 
 		// Runs the game until it is idle after an action, then shows it (after the refusal, if any).

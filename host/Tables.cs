@@ -61,7 +61,7 @@ namespace Host {
 		// Sub-screens: fields whose object stands under its owner, inactive until the code shows it.
 		public static readonly string[] SubScreens = {
 			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
-			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup",
+			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup", "LoginManager.m_MenuAccountError3",
 		};
 
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
@@ -101,7 +101,7 @@ namespace Host {
 			{ "Menu_Map", new Entry("Menu_Map", "menu_Map") },
 			{ "Menu_Mail", new Entry("Menu_Mail", "menu_Mail") },
 			{ "Menu_DailyQuests", new Entry("Menu_DailyQuests", "menu_DailyGoals") },
-			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("txtInputName.onValueChanged", "InputChanged").Wire("buttSave", "ButtonSave") },
+			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("txtInputName.onValueChanged", "InputChanged").Wire("txtInputName.onEndEdit", "InputDone").Wire("buttSave", "ButtonSave") },
 			{ "Menu_EventChallenge", new Entry("Menu_EventChallenge", "menu_EventChallenge") },
 			{ "Menu_DailyRewards", new Entry("Menu_DailyRewards", "menu_DailyRewards") },
 			{ "Menu_ReceiveRewards", new Entry("Menu_ReceiveRewards", "GameMenu") },

@@ -9,6 +9,7 @@ public sealed class GameWorld : IDisposable {
 
 	public GameWorld(string scene = "real_start_scene") {
 		UnityEngine.Debug.Quiet = true;
+		GooglePlayGames.PlayGamesPlatform.TestOnlySignIn(null, null);
 		Boot(scene);
 	}
 

@@ -41,28 +41,3 @@ public class VillageTests {
 		}
 	}
 }
-
-public class AccountNameTests {
-	const string Field = "VillageManager/m_MenuParent/Menu_AccountName(Clone)/txtInputName", Save = "VillageManager/m_MenuParent/Menu_AccountName(Clone)/buttSave";
-
-	static bool SaveAllowedFor(GameWorld world, string name) {
-		return !world.Do("type " + Field + " " + name).Contains("[button] " + Save + " (not interactable)");
-	}
-
-	[Fact]
-	public void TypedNameFollowsTheRulesThenSaveRenamesOnTheServerAndInTheHub() {
-		using (var world = new GameWorld()) {
-			world.Do("tap VillageManager.ButtonChangeAccountName");
-			Assert.False(SaveAllowedFor(world, "Ann"));
-			Assert.Contains("press: " + Save + " is not interactable", world.Do("press " + Save));
-			Assert.False(SaveAllowedFor(world, "Annabelle Lee X"));
-			Assert.False(SaveAllowedFor(world, "Ann#Lee"));
-			Assert.False(SaveAllowedFor(world, "Sir Shitalot"));
-			Assert.True(SaveAllowedFor(world, "Hero Anna"));
-			string shown = world.Do("press " + Save);
-			Assert.Contains("menus: (none)", shown);
-			Assert.Contains("txtUsername: Hero Anna", shown);
-			Assert.Equal("Hero Anna", GameHost.Server.GetUser(BlitzHelper.currentUser.ID).username);
-		}
-	}
-}

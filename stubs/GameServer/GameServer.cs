@@ -157,11 +157,9 @@ namespace GameServer {
 			if (cmd == "user.create") return CreateUser(msg);
 			User user = Authenticate(msg);
 			if (cmd == "user.login") return user == null ? JsonConvert.SerializeObject(new { success = false, error = "bad credentials", code = 1 }) : Login(user, msg);
+			if (cmd == "checkLinkedAccounts") return CheckLinkedAccounts(user, msg);
 			if (user == null) return Fail("not logged in");
 			switch (cmd) {
-				case "checkLinkedAccounts": return CheckLinkedAccounts(user, msg);
-				case "removeSocialLink": return RemoveSocialLink(msg);
-				case "changeAccountName": return ChangeAccountName(user, msg);
 				case "giveUserExp": {
 					long exp = (long)msg["exp"];
 					user.exp += exp;
@@ -217,8 +215,7 @@ namespace GameServer {
 				foreach (var c in (JObject)start["currency"]) user.currency[int.Parse(c.Key)] = (long)c.Value;
 				foreach (int classID in start["classIDs"].Values<int>()) AddUnit(user, classID);
 			}
-			string googlePlayID = (string)msg["googlePlayID"];
-			if (!string.IsNullOrEmpty(googlePlayID)) user.socialLinks["GP"] = googlePlayID;
+			Link(user, (string)msg["googlePlayID"]);
 			m_Users[user.userID] = user;
 			Save(user);
 			return Ok(new { loginType = 0, user.userID, user.pass, flarePlatformUserID = "", flarePass = "", user.abTest });
@@ -233,8 +230,7 @@ namespace GameServer {
 
 		string Login(User user, JObject msg) {
 			user.logins++;
-			string googlePlayID = (string)msg["googlePlayID"];
-			if (!string.IsNullOrEmpty(googlePlayID)) user.socialLinks["GP"] = googlePlayID;
+			Link(user, (string)msg["googlePlayID"]);
 			Save(user);
 			var userData = new {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
@@ -264,30 +260,6 @@ namespace GameServer {
 				Save(user);
 			}
 			return Ok(new { resetTimers = new[] { new { ID = type, lastResetTS = last } }, itemsAdded });
-		}
-
-		string CheckLinkedAccounts(User user, JObject msg) {
-			string platform = (string)msg["platform"], platformID = (string)msg["platformID"];
-			User linked = m_Users.Values.FirstOrDefault(u => u.socialLinks.TryGetValue(platform ?? "", out string id) && id == platformID);
-			if (linked == null) return Ok();
-			return Ok(new { accountConflicts = new { linked.userID, level = 1, platform, platformID, linked.username, password = linked.pass } });
-		}
-
-		string RemoveSocialLink(JObject msg) {
-			User linked;
-			if (!m_Users.TryGetValue((int)msg["linkedUserID"], out linked) || linked.pass != (string)msg["linkedPass"]) return Fail("bad credentials");
-			linked.socialLinks.Remove((string)msg["platform"]);
-			Save(linked);
-			return Ok();
-		}
-
-		string ChangeAccountName(User user, JObject msg) {
-			string name = ((string)msg["name"] ?? "").Trim();
-			if (name.Length == 0) return Fail("empty name");
-			if (m_Users.Values.Any(u => u != user && string.Equals(u.username, name, StringComparison.OrdinalIgnoreCase))) return Fail("name taken");
-			user.username = name;
-			Save(user);
-			return Ok();
 		}
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: AndroidJavaObject / AndroidJavaClass, answering as an absent Android service (never throws).
+// Stand-in for the Unity engine: AndroidJavaObject / AndroidJavaClass, answering as an absent Android service (never throws);
+// Google Play services answer present only while a test has signed a player in.
 using System;
 using System.Collections.Generic;
 
@@ -13,11 +14,15 @@ namespace UnityEngine {
 			{ "isGooglePlayServicesAvailable", 1 },  // ConnectionResult.SERVICE_MISSING
 		};
 
+		// Set by the sign-in stand-in's test-only switch: Google Play services answer present (0, SUCCESS).
+		public static bool TestOnlyPlayServices;
+
 		readonly string m_ClassName;
 		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className ?? ""; }
 
 		protected T Answer<T>(string member) {
 			Calls.Add(m_ClassName + "." + member);
+			if (TestOnlyPlayServices && member == "isGooglePlayServicesAvailable") return default(T);
 			if (s_Absent.TryGetValue(member, out object v) && v is T t) return t;
 			if (typeof(T) == typeof(string)) return (T)(object)"";
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(m_ClassName + "." + member);

@@ -29,7 +29,7 @@ namespace UnityEngine.SocialPlatforms {
 		}
 
 		readonly ILocalUser m_LocalUser = new SignedOutUser();
-		public ILocalUser localUser { get { return m_LocalUser; } }
+		public virtual ILocalUser localUser { get { return m_LocalUser; } }
 		public void ReportScore(long score, string board, Action<bool> callback) { callback?.Invoke(false); }
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback?.Invoke(false); }
 		public void ShowAchievementsUI() { }
