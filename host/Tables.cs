@@ -21,7 +21,7 @@ namespace Host {
 			{ "StartScene", new[] { new Entry("StartSceneManager", "StartSceneManager").With("introTutorialPrefab", "IntroTutorialManager").With("loadingManager", "LoadingManager") } },
 			{ "SocialAccountCheck", new[] { new Entry("SocialAccountCheckSceneManager", "SocialAccountCheckSceneManager") } },
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
-			{ "Village", new[] { new Entry("VillageManager", "VillageManager") } },
+			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
 			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
@@ -72,6 +72,12 @@ namespace Host {
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
+			{ "menu_SideQuests.QuestFrameSpawn", "progressGO" }, { "menu_SideQuests.QuestListItemSpawn", "questListGO" },
+			{ "menu_SideQuests.refreshQuestButton", "questListGO" }, { "menu_SideQuests.refreshTimeText", "refreshTimeGO" },
+			{ "SideQuestFrame.questTitleText", "inProgress" }, { "SideQuestFrame.timeLeftText", "inProgress" }, { "SideQuestFrame.speedUpButton", "inProgress" },
+			{ "SideQuestFrame.speedUpCostText", "inProgress" }, { "SideQuestFrame.progressBarButton", "inProgress" }, { "SideQuestFrame.rewardChestButton", "inProgress" },
+			{ "SideQuestFrame.failedButton", "failed" }, { "SideQuestFrame.openChestButton", "ready" }, { "SideQuestFrame.chestImage", "ready" },
+			{ "SideQuestFrame.pickQuestButton", "empty" }, { "SideQuestFrame.levelUnlockText", "locked" },
 		};
 
 		// Prefab name -> its components.

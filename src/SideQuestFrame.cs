@@ -49,6 +49,7 @@ public class SideQuestFrame : MonoBehaviour
   public void Initialize(UserSideQuest userSideQuest)
   {
     currentUserSideQuest = userSideQuest;
+    stopUpdate = true;
     // Slot numbers are zero-based while the unlock features are numbered from one.
     int unlockLevel = GSLevelUnlock.ByFeature("side quest slot " + (slotNumber + 1));
     // Level lock is checked first, so a locked slot hides any quest data it holds.

@@ -362,6 +362,7 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
                 m_PlayerUnits[i].m_CharacterPortrait.m_RarityImage.gameObject.SetActive(true);
                 m_PlayerUnits[i].m_CharacterPortrait.m_iconPlus.gameObject.SetActive(false);
                 m_PlayerUnits[i].SimpleSetUp(BlitzHelper.currentUser.units[this.m_SelectedUnits[i]].classID, heroPower, true);
+                m_PlayerUnits[i].m_UnitID = this.m_SelectedUnits[i];
                 m_PlayerUnits[i].m_HeroPower.transform.parent.gameObject.SetActive(true);
                 m_PlayerUnits[i].Unselect();
 

@@ -42,9 +42,7 @@ namespace GameServer {
 		public long creationTimestamp;
 		public string abTest = "A";
 		public int logins;
-		public List<JObject> sideQuests = new List<JObject>();
 		public Dictionary<int, long> resetTimers = new Dictionary<int, long>();
-		public long sideQuestLastRefresh;
 	}
 
 	// Names the cmd a method of the server answers: string Method(User user, JObject msg).
@@ -91,6 +89,7 @@ namespace GameServer {
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			Url = "http://127.0.0.1:" + port + "/";
+			s_StartMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - (long)(UnityEngine.Time.realtimeSinceStartup * 1000.0);
 			m_Listener = new HttpListener();
 			m_Listener.Prefixes.Add(Url);
 			m_Listener.Start();
@@ -151,7 +150,10 @@ namespace GameServer {
 			return o.ToString(Formatting.None);
 		}
 
-		static long NowMs() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+		// The world's clock: the wall clock at the start plus the engine's simulated time since, so that a
+		// wait in the game is a wait here too.
+		static long s_StartMs;
+		static long NowMs() { return s_StartMs + (long)(UnityEngine.Time.realtimeSinceStartup * 1000.0); }
 
 		string Dispatch(string cmd, JObject msg) {
 			if (cmd == "user.create") return CreateUser(msg);
@@ -174,7 +176,6 @@ namespace GameServer {
 					return Ok();
 				}
 				case "doResetableAction": return DoResetableAction(user, (int)msg["type"]);
-				case "getSideQuests": return Ok(new { sideQuests = user.sideQuests, sideQuestLastRefresh = user.sideQuestLastRefresh });
 				default:
 					MethodInfo handler = typeof(Server).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
 						.FirstOrDefault(m => m.GetCustomAttribute<CmdAttribute>()?.Name == cmd);
