@@ -1,0 +1,109 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Host;
+using Xunit;
+
+public class SideQuestTests {
+	const string Menu = "VillageManager/m_MenuParent/menu_SideQuests(Clone)/";
+	const string Frame = Menu + "progressGO/QuestFrameSpawn/questFramePrefab(Clone)/";
+	const string Team = Menu + "teamSelectGO/";
+
+	static GameServer.User ServerUser() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
+
+	// Opens the list for the first slot and picks the quest of that name: its team select shows.
+	static string Pick(GameWorld world, string quest) {
+		world.Do("tap VillageManager.ButtonQuests");
+		string shown = world.Do("tap SideQuestFrame.PickQuestClicked");
+		string item = shown.Split('\n').First(l => l.EndsWith("/questName: " + quest)).Split(new[] { "/questName" }, System.StringSplitOptions.None)[0];
+		return world.Do("press " + item + "/button");
+	}
+
+	[Fact]
+	public void QuestSentWithATeamEndsAfterItsDurationAndItsChestGivesTheReward() {
+		using (var world = new GameWorld()) {
+			Assert.Contains(Team + "m_QuestTitleText: The Lost Caravan", Pick(world, "The Lost Caravan"));
+			string shown = world.Do("tap submenu_sideQuestTeamSelect.ButtonAutoTeam");
+			Assert.Contains(Team + "m_PowerText: 932", shown);
+			Assert.Contains(Team + "m_SuccessRateText: 100%", shown);
+			shown = world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			Assert.Contains(Frame + "inProgress/questTitleText: The Lost Caravan", shown);
+			Assert.Contains("listItem_PvpMainHorizontalReward(Clone)[1]/quantityText: x20", world.Do("tap SideQuestFrame.RewardChestClicked"));
+			Assert.Contains("[button] " + Frame + "ready/openChestButton", world.Do("wait 900"));
+			shown = world.Do("tap SideQuestFrame.OpenChestClicked");
+			Assert.Contains("Menu_RewardSequence(Clone)/titleText: SILVER VAULT KEY", shown);
+			Assert.Equal(1, ServerUser().items[204]);
+			Assert.Equal(20L, ServerUser().exp);
+			Assert.Contains("Menu_RewardSequence(Clone)/titleText: XP", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
+			shown = world.Do("tap RewardSequenceScreen.BackgroundButtonPressed");
+			Assert.Contains("[button] " + Frame + "empty/pickQuestButton", shown);
+			Assert.Empty(ServerUser().sideQuests);
+			Assert.Equal(20L, BlitzHelper.currentUser.exp);
+		}
+	}
+
+	[Fact]
+	public void SpeedUpChargesCrownsByTheTimeLeftAndEndsTheQuestAtOnce() {
+		using (var world = new GameWorld()) {
+			Pick(world, "The Lost Caravan");
+			world.Do("tap submenu_sideQuestTeamSelect.ButtonAutoTeam");
+			Assert.Contains(Frame + "inProgress/speedUpCostText: 9", world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked"));
+			string shown = world.Do("tap SideQuestFrame.SpeedUpClicked");
+			Assert.Contains("txtCrowns: 41", shown);
+			Assert.Contains("[button] " + Frame + "ready/openChestButton", shown);
+			Assert.Equal(41L, ServerUser().currency[1]);
+			Assert.DoesNotContain("completeSideQuest", GameHost.Server.Commands);
+		}
+	}
+
+	[Fact]
+	public void TeamMustMeetTheRequirementAndATooWeakOneFailsAndItsFrameClears() {
+		using (var world = new GameWorld()) {
+			Pick(world, "Shadows in the Fen");
+			// The first slot asks for a Dark hero: the Cleric is refused, the Rogue alone has 62%.
+			Assert.DoesNotContain(Team + "m_PlayerUnits/m_HeroPowerPanel", world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 2"));
+			string shown = world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 0");
+			Assert.Contains(Team + "m_SuccessRateText: 62%", shown);
+			Assert.Contains("[button] " + Team + "m_StartGameButton", shown);
+			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			Assert.Contains("[button] " + Frame + "failed/failedButton", world.Do("tap SideQuestFrame.SpeedUpClicked"));
+			shown = world.Do("tap SideQuestFrame.FailedClicked");
+			Assert.Contains(Menu + "questListGO/QuestListItemSpawn/QuestListItemPrefab(Clone)/questName", shown);
+			Assert.Empty(ServerUser().sideQuests);
+			Assert.Empty(ServerUser().items);
+			Assert.Equal(0L, ServerUser().exp);
+		}
+	}
+
+	[Fact]
+	public void RefreshGivesANewListThenWaitsForItsInterval() {
+		using (var world = new GameWorld()) {
+			world.Do("tap VillageManager.ButtonQuests");
+			world.Do("tap SideQuestFrame.PickQuestClicked");
+			int[] before = ServerUser().sideQuestsToPickFrom.Select(q => q.ID).ToArray();
+			world.Do("press " + Menu + "questListGO/refreshQuestButton");
+			string shown = world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_YesButtonParent/m_YesButton");
+			Assert.Contains("questName: The Mage's Errand", shown);
+			Assert.DoesNotContain("questName: Knight's Vigil", shown);
+			Assert.Contains(Menu + "refreshTimeGO/refreshTimeText: 59TXT_SCRIPTS_Time_Minute", shown);
+			Assert.Empty(ServerUser().sideQuestsToPickFrom.Select(q => q.ID).Intersect(before));
+			Assert.Contains("is not interactable", world.Do("press " + Menu + "questListGO/refreshQuestButton"));
+		}
+	}
+
+	[Fact]
+	public void TheHeroChosenIsTheOneSentWhenTwoShareAClass() {
+		using (var world = new GameWorld()) {
+			GameServer.User user = ServerUser();
+			user.units[4] = new GameServer.Unit { unitID = 4, classID = 86 };
+			File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
+			world.Boot();
+			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			Pick(world, "The Lost Caravan");
+			// Strongest first: the Rogue, the Mage, then the two Clerics (the later one first).
+			world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 2");
+			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			Assert.Equal(new[] { 4 }, ServerUser().sideQuests.Single().units);
+		}
+	}
+}
