@@ -6,7 +6,8 @@ using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// The player's achievement progress (counts towards each GSAchievement's num), kept per user in
-/// BlitzPlayerPrefs and reported to the social platform when signed in.
+/// BlitzPlayerPrefs, told to the server with the goal-progress message and reported to the social
+/// platform when signed in.
 /// </summary>
 public class AchievementManager : Singleton<AchievementManager> {
 	const string PREF_KEY = "achievementProgress";
@@ -62,7 +63,7 @@ public class AchievementManager : Singleton<AchievementManager> {
 			.Select(Achievement.ActiveQuestFromAchievement).ToList();
 	}
 
-	/// <summary>Adds amount towards the achievement, saves, and reports the new percentage.</summary>
+	/// <summary>Adds amount towards the achievement, saves, tells the server and reports the new percentage.</summary>
 	public void RecordProgress(string achievementID, int amount) {
 		if (string.IsNullOrEmpty(achievementID) || amount == 0) {
 			return;
@@ -81,6 +82,7 @@ public class AchievementManager : Singleton<AchievementManager> {
 		count = Mathf.Clamp(count + amount, 0, num);
 		m_Progress[achievementID] = count;
 		BlitzPlayerPrefs.SetString(m_LoadedKey ?? PrefKey(), JsonConvert.SerializeObject(m_Progress));
+		ServerManager.Instance.SendMSG_setDailyGoalProgress(new[] { new ServerManager.GoalProgressObj(-1, (float)count / num) { achievementID = achievementID } }, null);
 
 		if (Social.localUser != null && Social.localUser.authenticated) {
 			Social.ReportProgress(achievementID, 100.0 * count / num, ok => { });

@@ -54,6 +54,13 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 		}
 	}
 
+	// Leaving the app queues the reminders.
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+			ClearAndBuildLocalNotificationQueue();
+	}
+
 	public void ClearAndBuildLocalNotificationQueue()
 	{
 		// Clearing first keeps reminders from earlier builds from piling up on top of the new

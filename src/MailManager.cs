@@ -1,11 +1,17 @@
 using System;
+using ServerObjects;
 
 /// <summary>
-/// The village asks it for new mail before its other start-up checks; mail comes with the server's
-/// replies, so there is nothing to fetch and the check goes straight on.
+/// The player's mail. The village asks for it before its other start-up checks; any server reply
+/// that carries mail replaces what is kept (ServerManager).
 /// </summary>
 public static class MailManager {
+	public static Mail[] mail = new Mail[0];
+
+	/// <summary>Fetches the mail, then goes on whatever the reply.</summary>
 	public static void CheckForMail(Action onDone) {
-		if (onDone != null) onDone();
+		ServerManager.Instance.SendMSG_getMail(resp => {
+			if (onDone != null) onDone();
+		});
 	}
 }

@@ -22,7 +22,7 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 		{
 			if (staticNotification.cancelOnLogin)
 			{
-				CancelNotification(staticNotification.id);
+				CancelNotification(staticNotification.type);
 			}
 		}
 	}

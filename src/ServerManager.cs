@@ -35,9 +35,11 @@ public class ServerManager : Singleton<ServerManager> {
 		}
 	}
 
+	/// <summary>A goal's new progress (0..1): a daily goal by its ActiveQuest.ID, an achievement by its id.</summary>
 	public class GoalProgressObj {
 		public int questID;
 		public float progress;
+		public string achievementID;
 
 		public GoalProgressObj(int questID, float progress) {
 			this.questID = questID;
@@ -133,6 +135,7 @@ public class ServerManager : Singleton<ServerManager> {
 		if (resp.dailyShopHero != null) user.dailyShopHero = resp.dailyShopHero;
 		if (resp.dailyHeroPiecesNew != null) user.dailyHeroPiecesNew = resp.dailyHeroPiecesNew;
 		if (resp.activeQuests != null) user.activeQuests = resp.activeQuests;
+		if (resp.mail != null) MailManager.mail = resp.mail;
 	}
 
 	static void AddCount(Dictionary<int, int> counts, int id, int quantity) {
@@ -210,6 +213,10 @@ public class ServerManager : Singleton<ServerManager> {
 
 	public void SendMSG_cancelRichIOSNotification(string msgID, Action<ServerObj_Response> callback) {
 		Send("cancelRichIOSNotification", Args("msgID", msgID), callback);
+	}
+
+	public void SendMSG_getMail(Action<ServerObj_Response> callback) {
+		Send("getMail", null, callback);
 	}
 
 	// --- quests ---

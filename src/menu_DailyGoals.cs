@@ -1,22 +1,41 @@
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Daily quests (or, with showChallenges false, the achievement-style goals) and their progress.</summary>
+/// <summary>
+/// The goals menu: the visible daily goals (or, with showDaily false, the achievements still open),
+/// a row each with its progress; a finished daily goal is claimed from its row. Opening it marks the
+/// goals seen.
+/// </summary>
 public class menu_DailyGoals : GameMenu
 {
 	public Text txtCount;
+	public Transform m_ListParent;
 	public bool showingDaily { get; private set; }
 	public List<ActiveQuest> quests { get; private set; }
 
 	public void Setup(bool showDaily)
 	{
 		showingDaily = showDaily;
-		quests = BlitzHelper.currentUser != null && BlitzHelper.currentUser.activeQuests != null
-			? new List<ActiveQuest>(BlitzHelper.currentUser.activeQuests)
-			: new List<ActiveQuest>();
-		if (txtCount != null)
-			txtCount.text = quests.Count.ToString();
+		quests = showDaily
+			? BlitzHelper.currentUser.activeQuests.Where(q => q.IsVisible()).ToList()
+			: Singleton<AchievementManager>.Instance.GetActiveAchievementsAsQuests();
+		foreach (Transform row in m_ListParent)
+			Destroy(row.gameObject);
+		foreach (ActiveQuest quest in quests)
+			listItem_DailyQuest.InstantiateAsQuest(quest, this).transform.SetParent(m_ListParent, false);
+		txtCount.text = quests.Count.ToString();
+		QuestManager.Instance.MarkQuestsSeen();
 		NotificationManager.Get().ClearNotifications(NotificationManager.NotificationType.New, NotificationManager.NotificationCategory.DailyGoal, true);
+	}
+
+	/// <summary>A finished goal's reward came with its last progress; claiming takes it off the list.</summary>
+	public void Claim(ActiveQuest quest)
+	{
+		AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
+		QuestManager.Instance.RemoveQuest(quest);
+		Setup(showingDaily);
 	}
 
 	protected override void OnEnable()

@@ -1,6 +1,6 @@
 using UnityEngine.UI;
 
-/// <summary>The challenge event's menu; opening it marks the event seen for 24 hours.</summary>
+/// <summary>The challenge event's menu: its title and time left; opening it marks the event seen for 24 hours.</summary>
 public class menu_EventChallenge : GameMenu
 {
 	public Text txtTitle;
@@ -13,8 +13,8 @@ public class menu_EventChallenge : GameMenu
 		if (challengeEvent == null)
 			return;
 		challengeEvent.MarkSeen();
-		if (txtTitle != null)
-			txtTitle.text = challengeEvent.id;
+		LocUtil.LocalizeAndAssignText(txtTitle, challengeEvent.title);
+		LocUtil.AssignText(txtTimeLeft, TimeStringConverter.SecToString((int)challengeEvent.schedule.timeRemaining.TotalSeconds, TimeStringConverter.timeFormat.dayHourMinSec_Letters));
 	}
 
 	public void ButtonClose()

@@ -239,9 +239,10 @@ namespace GameServer {
 			var userData = new {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
 				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp,
-				ABGroups = new[] { user.abTest == "B" ? 1 : 0 }
+				ABGroups = new[] { user.abTest == "B" ? 1 : 0 },
+				activeQuests = TodaysGoals(user)
 			};
-			return Ok(new { DBTime = NowMs(), userData });
+			return Ok(new { DBTime = NowMs(), userData, eventData = EventData(user) });
 		}
 
 		public const int FREE_SUMMON = 1, DAILY_SUMMON_KEY_ITEM = 210;
@@ -251,6 +252,7 @@ namespace GameServer {
 		string DoResetableAction(User user, int type) {
 			JToken row = Table("ResetTimeDB")?.FirstOrDefault(r => (int)r["ID"] == type);
 			if (row == null) return Fail("unknown reset type " + type);
+			if (type == DAILY_REWARD) return ClaimDailyReward(user, row);
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			user.resetTimers.TryGetValue(type, out long last);
 			var itemsAdded = new List<object>();
