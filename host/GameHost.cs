@@ -68,7 +68,8 @@ namespace Host {
 
 		static List<(FieldInfo field, object value)> s_Statics;
 
-		// The first start records the game's static fields as its types initialize them; each later
+		// The first start records the game's static fields as its types initialize them (with those of
+		// the closed generic bases its types derive from, e.g. a table's GSStaticData<T>); each later
 		// start puts them back (collections copied afresh), as a second start of the host would have them.
 		static void RestoreStatics() {
 			if (s_Statics != null) {
@@ -76,7 +77,8 @@ namespace Host {
 				return;
 			}
 			s_Statics = new List<(FieldInfo, object)>();
-			foreach (Type t in typeof(StartSceneManager).Assembly.GetTypes()) {
+			Type[] types = typeof(StartSceneManager).Assembly.GetTypes();
+			foreach (Type t in types.Concat(types.Select(x => x.BaseType).Where(b => b != null && b.IsConstructedGenericType && b.Assembly == typeof(StartSceneManager).Assembly)).Distinct()) {
 				if (t.ContainsGenericParameters) continue;
 				FieldInfo[] fields = t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();

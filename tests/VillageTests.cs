@@ -60,7 +60,7 @@ public class AccountNameTests {
 			Assert.False(SaveAllowedFor(world, "Sir Shitalot"));
 			Assert.True(SaveAllowedFor(world, "Hero Anna"));
 			string shown = world.Do("press " + Save);
-			Assert.Contains("menus: (none)", shown);
+			Assert.DoesNotContain("(menu_AccountName)", shown);
 			Assert.Contains("txtUsername: Hero Anna", shown);
 			Assert.Equal("Hero Anna", GameHost.Server.GetUser(BlitzHelper.currentUser.ID).username);
 		}

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DarkTonic.MasterAudio;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GoalsTests {
+	const string Goals = "VillageManager/m_MenuParent/Menu_DailyQuests(Clone)/m_ListParent/";
+
+	// Goblins of the first road battle, as a won battle hands them to QuestManager.
+	static List<Character> Defeated(int count) {
+		return Enumerable.Range(0, count).Select(i => Character.FromCharacter(GSCharacter.ByClassID(58), 0, 0)).ToList();
+	}
+
+	static GameServer.User Stored() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
+
+	static bool QuestDot() { return GameHost.FindPath("QuestCheckImage/imgNotification").activeSelf; }
+
+	[Fact]
+	public void WonBattleMovesTheDailyGoalAndTheAchievementOnTheServerAndInTheGoalsMenu() {
+		using (var world = new GameWorld()) {
+			QuestManager.Instance.BattleComplete(true, false, Defeated(3));
+			world.Do("wait 1");
+			Assert.Equal(0.3f, Stored().dailyGoals.Single(g => g.questID == 1).progress, 3);
+			Assert.Equal(0.03f, Stored().achievements["monster_slayer"], 3);
+			string shown = world.Do("tap VillageManager.ButtonDailyQusts");
+			Assert.Contains("txtCount: 3", shown);
+			Assert.Contains("txtName: Monster Hunter", shown);
+			Assert.Contains("txtProgress: 3/10", shown);
+		}
+	}
+
+	[Fact]
+	public void FinishedGoalIsRewardedOnceAndClaimedFromTheMenuWhileTheDotFollowsNewAndFinishedGoals() {
+		using (var world = new GameWorld()) {
+			Assert.True(QuestDot());
+			world.Do("tap VillageManager.ButtonDailyQusts");
+			Assert.False(QuestDot());
+			QuestManager.Instance.BattleComplete(true, false, Defeated(12));
+			world.Do("wait 1");
+			QuestManager.Instance.BattleComplete(true, false, Defeated(2));
+			world.Do("wait 1");
+			Assert.Equal(1, Stored().items[201]);
+			Assert.Equal(1, BlitzHelper.currentUser.items[201]);
+			Assert.DoesNotContain(Stored().dailyGoals, g => g.questID == 1);
+			Assert.True(QuestDot());
+			world.Do("tap VillageManager.ButtonContextualBack");
+			Assert.Contains("listItem_DailyQuest(Clone)/txtProgress: 10/10", world.Do("tap VillageManager.ButtonDailyQusts"));
+			string shown = world.Do("press " + Goals + "listItem_DailyQuest(Clone)/buttClaim");
+			Assert.Contains("txtCount: 2", shown);
+			Assert.DoesNotContain("Monster Hunter", shown);
+			Assert.False(QuestDot());
+		}
+	}
+
+	[Fact]
+	public void DailyRewardOpensOnTheDaysFirstVisitGrantsItsRewardAndStaysShutOnTheNext() {
+		using (var world = new GameWorld()) {
+			Assert.DoesNotContain("(menu_DailyRewards)", world.Do("show"));
+			ServerManager.Instance.SendMSG_addKey(DB.BattleDB.s_Battles[DB.BattleDB.EASY_BATTLE_ID_CAERNHOLME_1].winKey, true);
+			world.Boot();
+			string shown = world.Do("show");
+			Assert.Contains("Menu_DailyRewards(Clone)/m_ListParent/listItem_DailyRewards(Clone)/txtName: basic vault key", shown);
+			Assert.Contains("listItem_DailyRewards(Clone)[6]/txtName: Knight", shown);
+			Assert.Contains("menus: (none)", world.Do("press VillageManager/m_MenuParent/Menu_DailyRewards(Clone)/m_ButtonClaim"));
+			Assert.Equal(1, Stored().items[201]);
+			Assert.Equal(1, Stored().dailyReward.dayClaimed);
+			world.Boot();
+			Assert.DoesNotContain("(menu_DailyRewards)", world.Do("show"));
+		}
+	}
+
+	[Fact]
+	public void CurrentChallengeEventOpensOnceAndItsBadgeOpensItAgain() {
+		using (var world = new GameWorld()) {
+			string shown = world.Do("show");
+			Assert.Contains("Menu_EventChallenge(Clone)/txtTitle: Trials of the Moon", shown);
+			Assert.Contains("m_TrackingBadgeParent/listItem_TrackerBadge(Clone)/m_BarText: Ends in ", shown);
+			world.Boot();
+			Assert.DoesNotContain("(menu_EventChallenge)", world.Do("show"));
+			Assert.Contains("txtTitle: Trials of the Moon", world.Do("tap listItem_TrackerBadge.ButtonPressed"));
+		}
+	}
+
+	[Fact]
+	public void StoredMailIsListed() {
+		using (var world = new GameWorld()) {
+			Stored().mail.Add(JObject.FromObject(new { ID = 1, title = "Welcome", message = "Thanks for playing!" }));
+			world.Do("scene Village");
+			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			string shown = world.Do("tap VillageManager.ButtonMail");
+			Assert.Contains("Menu_Mail(Clone)/txtCount: 1", shown);
+			Assert.Contains("Menu_Mail(Clone)/m_ListParent/txtMailTemplate(Clone): Welcome: Thanks for playing!", shown);
+		}
+	}
+
+	[Fact]
+	public void LeavingTheGameQueuesTheLocalNotifications() {
+		using (var world = new GameWorld()) {
+			Assert.Null(world.Do("quit"));
+			// the no-login reminders, the first after 3 days
+			Assert.Equal(7, LocalNotification.Recorded.Count(l => l.Contains("LocalNotifications_NoLogin")));
+			Assert.Contains(LocalNotification.Recorded, l => l.StartsWith("SendNotification") && l.Contains(" 259200000 "));
+			Assert.True(PlayerPrefs.HasKey("droidNotifyPref"));
+		}
+	}
+
+	[Fact]
+	public void RichPushScheduledOutsideTheQuietHoursIsStoredAndCancelledAtTheNextLogin() {
+		using (var world = new GameWorld()) {
+			// lands at noon the day after tomorrow with the row's day of delay
+			int period = (int)(DateTime.Today.AddDays(2).AddHours(12) - DateTime.Now).TotalSeconds - 86400;
+			Singleton<PushNotificationManager>.Instance.ScheduleNotification(RichIOSNotificationType.Inactive01, 0, period);
+			world.Do("wait 1");
+			Assert.Equal("Your heroes are waiting for you!", (string)Stored().richNotifications.Values.Single()["text"]);
+			world.Boot();
+			Assert.Empty(Stored().richNotifications);
+		}
+	}
+
+	[Fact]
+	public void OptionsVolumeIsSavedAndHeardBySoundStandIn() {
+		using (var world = new GameWorld()) {
+			world.Do("tap VillageManager.ButtonOptions");
+			world.Do("tap AudioManager.SetSFXVolume 0");
+			float volume;
+			Assert.True(MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume));
+			Assert.Equal(AudioManager.VOLUMES[0], volume);
+			world.Boot();
+			MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume);
+			Assert.Equal(AudioManager.VOLUMES[0], volume);
+			MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("MusicVolume", out volume);
+			Assert.Equal(AudioManager.VOLUMES[1], volume);
+		}
+	}
+}
