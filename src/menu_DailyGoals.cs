@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The goals menu: the visible daily goals (or, with showDaily false, the achievements still open),
 /// a row each with its progress; a finished daily goal is claimed from its row. Opening it marks the
-/// goals seen.
+/// goals seen, and fetches the day's goals first when none is left or one has expired.
 /// </summary>
 public class menu_DailyGoals : GameMenu
 {
@@ -18,7 +18,16 @@ public class menu_DailyGoals : GameMenu
 	public void Setup(bool showDaily)
 	{
 		showingDaily = showDaily;
-		quests = showDaily
+		ActiveQuest[] daily = BlitzHelper.currentUser.activeQuests;
+		if (showDaily && (daily.Length == 0 || daily.Any(q => DBTimeHelper.SecondsUntilTimestamp(q.expireTs) <= 0)))
+			QuestManager.Instance.RefreshQuestList(() => { if (this != null) Fill(); });
+		else
+			Fill();
+	}
+
+	void Fill()
+	{
+		quests = showingDaily
 			? BlitzHelper.currentUser.activeQuests.Where(q => q.IsVisible()).ToList()
 			: Singleton<AchievementManager>.Instance.GetActiveAchievementsAsQuests();
 		foreach (Transform row in m_ListParent)
@@ -35,7 +44,7 @@ public class menu_DailyGoals : GameMenu
 	{
 		AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 		QuestManager.Instance.RemoveQuest(quest);
-		Setup(showingDaily);
+		Fill();
 	}
 
 	protected override void OnEnable()

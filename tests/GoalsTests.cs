@@ -57,6 +57,16 @@ public class GoalsTests {
 	}
 
 	[Fact]
+	public void GoalsMenuFetchesTheDaysGoalsWhenItsOwnHaveExpired() {
+		using (var world = new GameWorld()) {
+			foreach (ActiveQuest quest in BlitzHelper.currentUser.activeQuests) quest.expireTs = 0;
+			Assert.Contains("txtCount: 3", world.Do("tap VillageManager.ButtonDailyQusts"));
+			Assert.Contains("getDailyQuests", GameHost.Server.Commands);
+			Assert.All(BlitzHelper.currentUser.activeQuests, q => Assert.True(DBTimeHelper.SecondsUntilTimestamp(q.expireTs) > 0));
+		}
+	}
+
+	[Fact]
 	public void DailyRewardOpensOnTheDaysFirstVisitGrantsItsRewardAndStaysShutOnTheNext() {
 		using (var world = new GameWorld()) {
 			Assert.DoesNotContain("(menu_DailyRewards)", world.Do("show"));
