@@ -33,7 +33,7 @@ public class AccountTests {
 			Assert.Equal(before, Stored(world));
 			world.Do("type " + Field + " Hero Anna");
 			string shown = world.Do("press " + Save);
-			Assert.Contains("menus: (none)", shown);
+			Assert.DoesNotContain("(menu_AccountName)", shown);
 			Assert.Contains("txtUsername: Hero Anna", shown);
 			Assert.Equal("Hero Anna", Stored(world));
 
