@@ -53,6 +53,7 @@ namespace Host {
 			Placeholders.ArraySizes.Clear();
 			foreach (var a in Tables.ArraySizes) Placeholders.ArraySizes[a.Key] = a.Value;
 			Placeholders.SubScreens.UnionWith(Tables.SubScreens);
+			Placeholders.LeftUnset.UnionWith(Tables.LeftUnset);
 			foreach (var p in Tables.InPanel) Placeholders.InPanel[p.Key] = p.Value;
 			Engine.SceneBuilder = BuildScene;
 			Engine.PrefabBuilder = BuildPrefab;

@@ -56,13 +56,18 @@ namespace Host {
 			{ "submenu_sideQuestTeamSelect.m_PlayerUnits", 6 },
 			{ "SideQuestFrame.slotHero", 6 },
 			{ "SideQuestListItem.slotData", 6 },
+			{ "menu_Shop.heroDealItems", 3 }, { "menu_Shop.categoryToggles", 4 }, { "menu_Shop.selectionImages", 4 }, { "menu_ShopBuyConfirmHeroes.imageRefRarity", 5 },
 		};
 
 		// Sub-screens: fields whose object stands under its owner, inactive until the code shows it.
 		public static readonly string[] SubScreens = {
 			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup",
+			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
 		};
+
+		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview).
+		public static readonly string[] LeftUnset = { "menu_Shop.menuShopPackPreview" };
 
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.

@@ -171,7 +171,7 @@ public class LocalUser
 		}
 		bool ok = have >= amount;
 		if (!ok && popupOnFalse)
-			OpenOutOfResourcesMenu(type);
+			OpenOutOfResourcesMenu(type, amount);
 		return ok;
 	}
 
@@ -185,16 +185,26 @@ public class LocalUser
 		return CurrencyManager.getCurrency(currencyID) >= amount;
 	}
 
-	static void OpenOutOfResourcesMenu(UserResoureType type)
+	static void OpenOutOfResourcesMenu(UserResoureType type, int amount)
 	{
 		VillageManager village = VillageManager.Instance;
 		if (village == null)
 			return;
 		switch (type) {
-			case UserResoureType.coins: village.OpenMenuAsync(VillageManager.MenuType.Menu_OutOfCoins); break;
-			case UserResoureType.gold: village.OpenMenuAsync(VillageManager.MenuType.Menu_OutOfCrowns); break;
+			case UserResoureType.coins: village.OpenMenuAsync<menu_ShopOOR>(VillageManager.MenuType.Menu_OutOfCoins, m => SetupOutOfResources(m, CurrencyManager.SOFT_CURRENCY_TYPE, amount)); break;
+			case UserResoureType.gold: village.OpenMenuAsync<menu_ShopOOR>(VillageManager.MenuType.Menu_OutOfCrowns, m => SetupOutOfResources(m, CurrencyManager.HARD_CURRENCY_TYPE, amount)); break;
 			case UserResoureType.kitsune: village.OpenMenuAsync(VillageManager.MenuType.Menu_OutOfKitsuneChips); break;
 			case UserResoureType.staminaPVE: village.OpenMenuAsync(VillageManager.MenuType.Menu_OutOfPVEStamina); break;
 		}
+	}
+
+	/// <summary>The popup names the shortfall for the open shop's row that costs this amount.</summary>
+	static void SetupOutOfResources(menu_ShopOOR menu, int currencyType, int amount)
+	{
+		menu_Shop shop = VillageManager.Instance.GetMenu<menu_Shop>(VillageManager.MenuType.Menu_Shop);
+		KeyValuePair<int, int> cost = new KeyValuePair<int, int>(currencyType, amount);
+		listItem_Shop row = shop == null ? null : shop.GetComponentsInChildren<listItem_Shop>().FirstOrDefault(i => StoreDB.GetStoreItemCost(i.m_StoreObj.craftingID).Equals(cost));
+		if (row != null)
+			menu.Setup(row, shop);
 	}
 }

@@ -200,6 +200,10 @@ public class ServerManager : Singleton<ServerManager> {
 		Send("storeBuyDailyHero", Args("classID", classID, "quantity", quantity), callback);
 	}
 
+	public void SendMSG_validateIAP(string productID, string receipt, Action<ServerObj_Response> callback) {
+		Send("validateIAP", Args("productID", productID, "receipt", receipt), callback);
+	}
+
 	public void SendMSG_doResetableAction(ResetTimerManager.ResetType type, Action<ServerObj_Response> callback) {
 		Send("doResetableAction", Args("type", (int)type), callback);
 	}

@@ -8,8 +8,7 @@ namespace VALBEVIK
 {
 	/// <summary>
 	/// Store purchases through Unity IAP. Each buy is kept as a PurchaseOperation until the store
-	/// answers. No receipt check exists on the game server here, so a purchase is never granted:
-	/// every buy ends in onFailure.
+	/// answers and the game server has checked the receipt and granted the product.
 	/// </summary>
 	public class IAPPurchaser : Singleton<IAPPurchaser>, IStoreListener
 	{
@@ -21,6 +20,10 @@ namespace VALBEVIK
 		{
 			if (transform.parent == null) DontDestroyOnLoad(gameObject);
 			ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+			// The products the store sells: the StoreDB Android IAP rows, the ones the shop prices and buys.
+			DB.StoreDB.StoreImport store = new ObjectSerializer<DB.StoreDB.StoreImport>().GetSerializedObjectFromTextAsset(DB.DBFileHelper.TestLoadFromAB("StoreDB"));
+			foreach (DB.StoreDB.IAPAndroid iap in store.IAPsAndroid)
+				builder.AddProduct(iap.productID, ProductType.Consumable);
 			UnityPurchasing.Initialize(this, builder);
 		}
 
@@ -68,12 +71,28 @@ namespace VALBEVIK
 			Debug.LogWarning("IAPPurchaser: store initialization failed: " + error);
 		}
 
+		/// <summary>
+		/// Paid: the server checks the receipt and grants the product; the purchase stays pending
+		/// until it has, then is confirmed and the caller gets the server's reply.
+		/// </summary>
 		public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
 		{
-			// Paid, but nothing on the server validates the receipt and grants it; it stays
-			// pending (unconfirmed) and the caller is told it failed.
 			Product product = e.purchasedProduct;
-			Fail(product, product.definition.id, "receipt not validated");
+			ServerManager.Instance.SendMSG_validateIAP(product.definition.id, product.receipt, resp => {
+				if (!resp.success)
+				{
+					Fail(product, product.definition.id, resp.error);
+					return;
+				}
+				m_Controller.ConfirmPendingPurchase(product);
+				PurchaseOperation op;
+				if (m_Pending.TryGetValue(product.definition.id, out op))
+				{
+					m_Pending.Remove(product.definition.id);
+					op.product = product;
+					op.onComplete?.Invoke(product, resp);
+				}
+			});
 			return PurchaseProcessingResult.Pending;
 		}
 

@@ -239,7 +239,8 @@ namespace GameServer {
 			var userData = new {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
 				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp,
-				ABGroups = new[] { user.abTest == "B" ? 1 : 0 }
+				ABGroups = new[] { user.abTest == "B" ? 1 : 0 },
+				dailyShopHero = DailyShopHero(user), stamina = user.stamina.Count > 0 ? user.stamina : null
 			};
 			return Ok(new { DBTime = NowMs(), userData });
 		}

@@ -1,5 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists the products it is given (with no
-// price: "" and 0) and never takes money. Every purchase fails with PurchasingUnavailable, unless a test
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists the products it is given (each at
+// a test price of $0.99) and never takes money. Every purchase fails with PurchasingUnavailable, unless a test
 // sets UnityPurchasing.TestOnlyPurchasesSucceed (off by default, cleared with each fresh world; nothing
 // in the game or the start sets it). Store answers come on the next frame; each call is recorded in
 // UnityPurchasing.Recorded.
@@ -127,7 +127,7 @@ namespace UnityEngine.Purchasing {
 
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) {
 			Recorded.Add("Initialize " + string.Join(",", builder.definitions.Select(d => d.id)));
-			Store store = new Store(builder.definitions.Select(d => new Product(d, new ProductMetadata())), listener);
+			Store store = new Store(builder.definitions.Select(d => new Product(d, new ProductMetadata("$0.99", d.id, "", "USD", 0.99m))), listener);
 			Later(() => listener.OnInitialized(store, store));
 		}
 

@@ -19,6 +19,8 @@ namespace UnityEngine {
 		public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
 		public static readonly HashSet<string> SubScreens = new HashSet<string>();
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string>();
+		// Fields the code fills itself (it loads the object when the field is null): left null.
+		public static readonly HashSet<string> LeftUnset = new HashSet<string>();
 
 		static string Key(FieldInfo f) { return f.DeclaringType.Name + "." + f.Name; }
 
@@ -52,6 +54,7 @@ namespace UnityEngine {
 		static void FillField(object owner, GameObject host, FieldInfo f, int depth) {
 			object v = f.GetValue(owner);
 			Type ft = f.FieldType;
+			if (LeftUnset.Contains(Key(f))) return;
 			if (ft.IsArray) { FillArray(owner, host, f, (Array)v, depth); return; }
 			if (v is Object o ? Alive(o) : v != null) {
 				if (IsPlain(ft) && ft.IsSerializable && depth < 3) foreach (FieldInfo g in InspectorFields(v.GetType())) if (g.FieldType != ft) FillField(v, host, g, depth + 1);

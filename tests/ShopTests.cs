@@ -1,0 +1,95 @@
+using System.Linq;
+using Host;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class ShopTests {
+	const string Shop = "VillageManager/m_MenuParent/Menu_Shop(Clone)/";
+	const string Rows = Shop + "purchasesList/m_Content/";
+
+	static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
+
+	static string OpenTab(GameWorld world, int tab) {
+		world.Do("tap VillageManager.ButtonShop");
+		return world.Do("tap menu_Shop.ButtonTabClicked " + tab);
+	}
+
+	[Fact]
+	public void CoinBuyThroughTheConfirmLowersCoinsAndGrantsTheKey() {
+		using (var world = new GameWorld()) {
+			string keys = OpenTab(world, 2);
+			Assert.Contains(Rows + "listItem_Shop(Clone)/txtName: BASIC SUMMON KEY", keys);
+			Assert.Contains(Rows + "listItem_Shop(Clone)/txtCost: 500", keys);
+			Assert.Contains("menuConfirmBuy/m_TxtCost: 500", world.Do("tap " + Rows + "listItem_Shop(Clone)/listItem_Shop.Button_buy"));
+			string shown = world.Do("tap menu_ShopBuyConfirm.ButtonOk");
+			Assert.Contains("txtCoins: 500", shown);
+			Assert.Contains("Menu_RewardSequence(Clone)/titleText: BASIC VAULT KEY", shown);
+			Assert.Equal(1, Stored.items[201]);
+			Assert.Equal(500, Stored.currency[2]);
+		}
+	}
+
+	[Fact]
+	public void UnaffordableCrownBuyOpensTheNotEnoughPopupWhoseButtonGoesToCurrencies() {
+		using (var world = new GameWorld()) {
+			OpenTab(world, 2);
+			string shown = world.Do("tap " + Rows + "listItem_Shop(Clone)[2]/listItem_Shop.Button_buy");
+			Assert.Contains("Menu_OutOfCrowns(Clone)/txtHeader: TXT_SCRIPTS_SHOP_NOTENOUGH CROWNS", shown);
+			Assert.Contains("Menu_OutOfCrowns(Clone)/TxtButtonLHeader: TXT_SCRIPTS_Shop_Buys 50 Crowns!", shown);
+			Assert.DoesNotContain("menuConfirmBuy", shown);
+			shown = world.Do("tap menu_ShopOOR.ButtonGotoShop");
+			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
+			Assert.Contains(Rows + "listItem_Shop(Clone)[1]/txtName: BAG OF COINS", shown);
+			Assert.False(Stored.items.ContainsKey(202));
+			Assert.Equal(50, Stored.currency[1]);
+		}
+	}
+
+	[Fact]
+	public void DailyHeroIsSoldUpToItsDayLimitThenRefused() {
+		using (var world = new GameWorld()) {
+			world.Do("tap VillageManager.ButtonShop");
+			int slot = new[] { Stored.dailyShopHero.Value<int>("classID1"), Stored.dailyShopHero.Value<int>("classID2"), Stored.dailyShopHero.Value<int>("classID3") }.ToList().IndexOf(41);
+			string deal = Shop + "heroDealItems" + (slot > 0 ? "[" + slot + "]" : "");
+			Assert.Contains(deal + "/txtName: Mage", world.Do("show"));
+			Assert.Contains("x1 </color>", world.Do("tap " + deal + "/Shop_HeroDealItem.ButtonSelected"));
+			string shown = world.Do("tap menu_ShopBuyConfirmHeroes.ButtonBuyConfirm");
+			Assert.Contains("txtCoins: 800", shown);
+			Assert.Contains(deal + "/txtRankProgress: 1/10", shown);
+			Assert.Contains("menuConfrmHeroes/buttonBuy (not interactable)", shown);
+			Assert.Equal(1, Stored.items[5041]);
+			world.Do("tap menu_ShopBuyConfirmHeroes.ButtonBuyConfirm");
+			Assert.Equal(1, Stored.items[5041]);
+			Assert.Equal(800, Stored.currency[2]);
+		}
+	}
+
+	[Fact]
+	public void RealMoneyPackShowsItsPriceAndEndsUnpaidWithNothingGranted() {
+		using (var world = new GameWorld()) {
+			Assert.Contains(Rows + "listItem_ShopPack(Clone)[1]/txtCost: $0.99", OpenTab(world, 4));
+			Assert.Contains("Menu_ShopPackPreview(Clone)/m_TxtCost: $0.99", world.Do("tap " + Rows + "listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy"));
+			world.Do("tap menu_ShopPackPreview.Button_Buy");
+			Assert.Contains("InitiatePurchase com.game.knightpack PurchasingUnavailable", UnityPurchasing.Recorded);
+			Assert.DoesNotContain("validateIAP", GameHost.Server.Commands);
+			Assert.Equal(3, Stored.units.Count);
+			Assert.Equal(50, Stored.currency[1]);
+		}
+	}
+
+	[Fact]
+	public void PaidPackIsCheckedByTheServerAndGrantsItsContentsOnce() {
+		using (var world = new GameWorld()) {
+			UnityPurchasing.TestOnlyPurchasesSucceed = true;
+			OpenTab(world, 4);
+			world.Do("tap " + Rows + "listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy");
+			string shown = world.Do("tap menu_ShopPackPreview.Button_Buy");
+			Assert.Contains("txtCrowns: 100", shown);
+			Assert.Contains("Menu_RewardSequence(Clone)", shown);
+			Assert.Contains(Stored.units.Values, u => u.classID == 25);
+			Assert.Equal(10, Stored.items[5025]);
+			Assert.Contains(UnityPurchasing.Recorded, r => r.StartsWith("ConfirmPendingPurchase com.game.knightpack"));
+			Assert.Single(Stored.transactions);
+		}
+	}
+}
