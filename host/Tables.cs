@@ -57,6 +57,7 @@ namespace Host {
 			{ "SideQuestFrame.slotHero", 6 },
 			{ "SideQuestListItem.slotData", 6 },
 			{ "menu_Shop.heroDealItems", 3 }, { "menu_Shop.categoryToggles", 4 }, { "menu_Shop.selectionImages", 4 }, { "menu_ShopBuyConfirmHeroes.imageRefRarity", 5 },
+			{ "subMenu_SummonResult.m_SkillBoxes", 3 }, { "listItem_Unit.m_RankIconImages", 4 }, { "listItem_Unit.m_GreyscaleMats", 2 },
 		};
 
 		// Sub-screens: fields whose object stands under its owner, inactive until the code shows it.
@@ -64,6 +65,7 @@ namespace Host {
 			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup",
 			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
+			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
 		};
 
 		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview).
@@ -89,7 +91,7 @@ namespace Host {
 			{ "LanguageSourceMain", new Entry("LanguageSourceMain", "I2.Loc.LanguageSource") },
 			// the village's menus: each VillageManager.MenuType name -> its menu class
 			{ "Menu_HeroSummoner", new Entry("Menu_HeroSummoner", "menu_HeroSummoner") },
-			{ "Menu_HeroCollection", new Entry("Menu_HeroCollection", "menu_HeroCollections") },
+			{ "Menu_HeroCollection", new Entry("Menu_HeroCollection", "menu_HeroCollections").Wire("m_ButtonRankup", "ButtonRankup") },
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
 			{ "Menu_Options", new Entry("Menu_Options", "GameMenu") },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
@@ -120,6 +122,9 @@ namespace Host {
 			{ "Menu_OutOfCrowns", new Entry("Menu_OutOfCrowns", "menu_ShopOOR") },
 			{ "Menu_OutOfKitsuneChips", new Entry("Menu_OutOfKitsuneChips", "menu_ShopOOR") },
 			{ "Menu_RewardSequence", new Entry("Menu_RewardSequence", "RewardSequenceScreen") },
+			// list items the code loads by name
+			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour") },
+			{ "listItem_Skill", new Entry("listItem_Skill", "listItem_Skill") },
 		};
 	}
 }

@@ -198,6 +198,8 @@ public class RewardSequenceScreen : GameMenu
 
     IEnumerator DisplayReward(bool hero = false)
     {
+        // A hero-piece card shows the token fill when it is tapped.
+        this.hero = hero;
         // Waits until MousePressed is set by the background button or the skip button. Every
         // caller in this file skips this wait once skipAll is set, so after a skip the rest of the
         // rewards are only built for the summary.
@@ -311,8 +313,6 @@ public class RewardSequenceScreen : GameMenu
         rewardCardItem.zoopText.color = new Color(rewardCardItem.zoopText.color.r, rewardCardItem.zoopText.color.g, rewardCardItem.zoopText.color.b, 1f);
         rewardCardItem.zoopText.gameObject.transform.localScale = Vector3.one;
 
-        // The hero field is never assigned in this file, so this branch runs only if it is set
-        // elsewhere.
         if (hero)
         {
             heroTokenFillMenu.gameObject.SetActive(true);
@@ -383,7 +383,7 @@ public class RewardSequenceScreen : GameMenu
                     SetHeroData(rci, c, item.quantity, true);
                     finalRewards.Add(rci);
                     if (!skipAll)
-                        yield return StartCoroutine(DisplayReward(false));
+                        yield return StartCoroutine(DisplayReward(true));
                 }
             }
         }

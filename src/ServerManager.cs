@@ -115,9 +115,9 @@ public class ServerManager : Singleton<ServerManager> {
 		PetManager.ApplyResponse(resp, "server");
 		Singleton<StaminaManager>.Instance.ApplyResponse(resp, "server");
 		Singleton<QuickLootStaminaManager>.Instance.ApplyResponse(resp, "server");
-		if (resp.unitsAdded != null) {
-			foreach (var pair in resp.unitsAdded) UnitManager.UnitsAltered(pair.Value, "server");
-		}
+		Character[] newUnits = resp.unitsAdded == null ? new Character[0] : resp.unitsAdded.Values.Where(u => !user.units.ContainsKey(u.unitID))
+			.Select(u => Character.FromCharacter(GSCharacter.ByClassID(u.classID), u.exp, u.unitID, u.unitKeys, u.rank)).ToArray();
+		if (newUnits.Length > 0) UnitManager.addUnits(newUnits, "server");
 		if (resp.unitData != null) {
 			UnitManager.UnitsAltered(resp.unitData, "server");
 		}
@@ -192,8 +192,9 @@ public class ServerManager : Singleton<ServerManager> {
 
 	// --- village, shop, timers ---
 
-	public void SendMSG_villageCraft(int craftingID, string source, int quantity, Action<ServerObj_Response> callback) {
-		Send("villageCraft", Args("craftingID", craftingID, "source", source, "quantity", quantity), callback);
+	/// <summary>unitID: the hero the recipe works on (a rank-up, a skill upgrade); -10 for none.</summary>
+	public void SendMSG_villageCraft(int craftingID, string source, int unitID, Action<ServerObj_Response> callback) {
+		Send("villageCraft", Args("craftingID", craftingID, "source", source, "unitID", unitID), callback);
 	}
 
 	public void SendMSG_storeBuyDailyHero(int classID, int quantity, Action<ServerObj_Response> callback) {

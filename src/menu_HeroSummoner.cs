@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -5,8 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The summoning portal menu. Preloaded by the village and only hidden when closed. Shows how many
-/// summon keys (item category Key) the player holds; a summon shows the result card and reports
-/// onHeroesSummoned.
+/// summon keys (item category Key) the player holds; a key dropped on the portal is crafted into a
+/// hero by the server, the portal plays and the result card shows it; onHeroesSummoned reports it.
 /// </summary>
 public class menu_HeroSummoner : GameMenu
 {
@@ -14,6 +15,7 @@ public class menu_HeroSummoner : GameMenu
 	public static event HeroesSummoned onHeroesSummoned;
 
 	public subMenu_SummonResult m_SummonResult;
+	public SummonPortalBehaviour m_SummonPortal;
 	public Text txtKeyCount;
 
 	public bool isDoingTutorialDrag = false;
@@ -26,6 +28,7 @@ public class menu_HeroSummoner : GameMenu
 	public void Initialize()
 	{
 		isInitialized = true;
+		m_SummonResult.m_SummonPortal = m_SummonPortal;
 		ForceCheckKeys();
 	}
 
@@ -78,28 +81,62 @@ public class menu_HeroSummoner : GameMenu
 		isDoingTutorialDrag = true;
 	}
 
-	/// <summary>The key was dropped on the portal.</summary>
+	/// <summary>
+	/// A key was dropped on the portal: the owned summon key first in the keys' sort order is
+	/// crafted with its hero egg recipe; the server's hero (or its pieces) is then shown.
+	/// </summary>
 	public void KeyDropped()
 	{
 		isDoingTutorialDrag = false;
+		LocalUser user = BlitzHelper.currentUser;
+		GSSummonKey key = GSSummonKey.data == null || user == null ? null
+			: GSSummonKey.data.Values.OrderBy(k => k.sortOrder).FirstOrDefault(k => ItemManager.GetItemCount(k.itemID) > 0);
+		int craftingID = key != null ? DB.CraftingDB.GetCraftingIDFromEggItem(key.itemID) : 0;
+		if (craftingID == 0 || m_SummonPortal.m_isSummoning)
+			return;
+		m_SummonPortal.StartSummon();
+		ServerManager.Instance.SendMSG_villageCraft(craftingID, "summon", -10, resp =>
+		{
+			if (resp.unitsAdded != null)
+				foreach (ServerObjects.unitDataObj unit in resp.unitsAdded.Values)
+					SummonHero(GSCharacter.ByClassID(unit.classID), 0);
+			if (resp.itemsAdded != null)
+				foreach (ServerObjects.itemsAddedObj pieces in resp.itemsAdded)
+					SummonHero(GSCharacter.ByTokenID(pieces.itemID), pieces.quantity);
+		});
 	}
 
-	/// <summary>Shows a summoned hero: a new hero, or hero pieces when it is already owned.</summary>
+	/// <summary>
+	/// Shows a summoned hero on the result card once the portal has played: a new hero, or hero
+	/// pieces when it is already owned.
+	/// </summary>
 	public void SummonHero(GSCharacter summoned, int heroPieceQuantity)
 	{
 		if (summoned == null)
 			return;
 		LocalUser user = BlitzHelper.currentUser;
 		Character owned = user != null ? user.GetUnitByClassID(summoned.classID) : null;
-		Character shown = owned ?? (summoned as Character);
-		if (m_SummonResult != null && shown != null)
-		{
-			m_SummonResult.gameObject.SetActive(true);
-			m_SummonResult.Setup(shown, owned != null, heroPieceQuantity);
-			m_SummonResult.Show();
-		}
-		if (onHeroesSummoned != null && shown != null)
+		Character shown = owned ?? Character.FromCharacter(summoned, 0, 0);
+		bool duplicate = owned != null && heroPieceQuantity > 0;
+		if (!m_SummonPortal.m_isSummoning)
+			m_SummonPortal.StartSummon();
+		m_SummonResult.Setup(shown, duplicate, heroPieceQuantity);
+		StartCoroutine(ShowResult(duplicate ? heroPieceQuantity : 0));
+		if (onHeroesSummoned != null)
 			onHeroesSummoned(shown);
+	}
+
+	/// <summary>The card shows once the portal has played; the piece bar then fills a piece at a time over 1.6 s.</summary>
+	IEnumerator ShowResult(int pieces)
+	{
+		while (m_SummonPortal.m_isSummoning)
+			yield return null;
+		m_SummonResult.Show();
+		for (int i = 0; i < pieces; i++)
+		{
+			yield return new WaitForSeconds(1.6f / pieces);
+			m_SummonResult.PerformHeroPieceIncrease();
+		}
 	}
 
 	/// <summary>The result card was closed.</summary>

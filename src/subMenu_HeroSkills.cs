@@ -6,9 +6,29 @@ using UnityEngine;
 /// </summary>
 public class subMenu_HeroSkills : MonoBehaviour
 {
+	const string LISTITEM_SKILL_RESOURCES_PATH = "UI/ListItems/listItem_Skill";
+
 	public List<listItem_Skill> m_SkillItems = new List<listItem_Skill>();
+	public SkillInfoPopup m_SkillInfo;
 
 	private string m_TutorialSkillID;
+
+	/// <summary>The hero's skills, one entry each; a tap on one opens its info and upgrade popup.</summary>
+	public void Setup(Character character)
+	{
+		foreach (listItem_Skill old in m_SkillItems)
+			if (old != null)
+				Destroy(old.gameObject);
+		m_SkillItems.Clear();
+		foreach (Skill skill in character.skills)
+		{
+			listItem_Skill item = Instantiate(Resources.Load<listItem_Skill>(LISTITEM_SKILL_RESOURCES_PATH));
+			item.transform.SetParent(transform, false);
+			item.Setup(character, skill);
+			item.m_Button.onClick.AddListener(() => m_SkillInfo.Setup(character, skill));
+			m_SkillItems.Add(item);
+		}
+	}
 
 	/// <summary>
 	/// Marks the skill with this id as the one the tutorial levels up.

@@ -33,7 +33,7 @@ namespace GameServer {
 			public JObject extra = new JObject();
 
 			public string Reply(User user) {
-				JObject o = JObject.FromObject(new { cur = user.currency, itemsAdded, removedItems, curAdded, unitsAdded, stamina, staminaTimestamp });
+				JObject o = JObject.FromObject(new { cur = user.currency, itemsAdded, removedItems, curAdded, unitsAdded = unitsAdded.Count > 0 ? unitsAdded : null, stamina, staminaTimestamp });
 				o.Merge(extra);
 				return Ok(o);
 			}
@@ -73,7 +73,7 @@ namespace GameServer {
 			JToken recipe = db["crafting"].FirstOrDefault(c => (int)c["ID"] == id);
 			if (recipe == null) return Fail("unknown recipe " + id);
 			List<JToken> reqs = db["craftingRequirement"].Where(r => (int)r["craftingID"] == id).ToList();
-			string unmet = Unmet(user, reqs) ?? CanCraft(user, id, (int)recipe["craftingType"]);
+			string unmet = Unmet(user, reqs) ?? CanCraft(user, msg, id, (int)recipe["craftingType"]);
 			if (unmet != null) return Fail(unmet);
 			var changes = new Changes();
 			foreach (JToken r in reqs) {
@@ -81,7 +81,7 @@ namespace GameServer {
 				if (type == REQ_ITEM) AddItem(user, (int)r["reqKey"], -(int)r["reqVal"], changes);
 				else if (type == REQ_CURRENCY) AddCurrency(user, (int)r["reqKey"], -(int)r["reqVal"]);
 			}
-			Craft(user, id, (int)recipe["craftingType"], changes);
+			Craft(user, msg, id, (int)recipe["craftingType"], changes);
 			Save(user);
 			return changes.Reply(user);
 		}

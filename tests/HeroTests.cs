@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using Newtonsoft.Json;
+using Xunit;
+
+public class HeroTests {
+	const string Result = "VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/m_SummonResult/";
+	const string Grid = "VillageManager/m_MenuParent/Menu_HeroGrid(Clone)/m_GridParent/";
+	const string Page = "VillageManager/m_MenuParent/Menu_HeroCollection(Clone)/";
+	const int GoldenKey = 202;
+	static readonly int[] GoldenGroup = { 88, 155, 183, 193 };
+
+	static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
+
+	// The stored user changed on the server stand-in, then the game started again (a new login).
+	static void Restart(GameWorld world, Action<GameServer.User> change) {
+		GameServer.User user = Stored;
+		change(user);
+		File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
+		world.Boot();
+		world.Do("tap menu_ShopPackPreview.CloseMenu");
+	}
+
+	static string Summon(GameWorld world) {
+		world.Do("tap VillageManager.ButtonSummoner");
+		return world.Do("tap menu_HeroSummoner.KeyDropped");
+	}
+
+	// The page of the owned hero of the class, opened from the hero grid.
+	static string OpenPage(GameWorld world, int classID) {
+		world.Do("tap VillageManager.ButtonHeroCollection");
+		int row = BlitzHelper.currentUser.units.Values.OrderByDescending(u => u.displayPower).ToList().FindIndex(u => u.classID == classID);
+		return world.Do("press " + Grid + "listItem_Unit(Clone)" + (row > 0 ? "[" + row + "]" : ""));
+	}
+
+	[Fact]
+	public void SummonWithAKeyLeavesANewHeroAndShowsItsCard() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.items[GoldenKey] = 1);
+			Character summoned = null;
+			menu_HeroSummoner.HeroesSummoned heard = c => summoned = c;
+			menu_HeroSummoner.onHeroesSummoned += heard;
+			try {
+				string shown = Summon(world);
+				GameServer.Unit unit = Stored.units.Values.Single(u => GoldenGroup.Contains(u.classID));
+				GSCharacter hero = GSCharacter.ByClassID(unit.classID);
+				Assert.Contains(Result + "m_TxtName: " + hero.name.ToUpper(), shown);
+				Assert.Contains(Result + "m_Rarity2: " + hero.rarityName.ToUpper(), shown);
+				Assert.Contains(Result + "m_SkillBoxes/txtName: Strike", shown);
+				Assert.False(Stored.items.ContainsKey(GoldenKey));
+				Assert.Equal(unit.unitID, summoned.unitID);
+				Assert.NotNull(BlitzHelper.currentUser.GetUnitByClassID(unit.classID));
+			} finally { menu_HeroSummoner.onHeroesSummoned -= heard; }
+		}
+	}
+
+	[Fact]
+	public void SummonOfAnOwnedClassAddsItsPieces() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => {
+				u.items[GoldenKey] = 1;
+				foreach (int c in GoldenGroup) u.units[u.units.Keys.Max() + 1] = new GameServer.Unit { unitID = u.units.Keys.Max() + 1, classID = c };
+			});
+			Summon(world);
+			string shown = world.Do("wait 2");
+			Assert.Equal(7, Stored.units.Count);
+			var pieces = Stored.items.Single(i => i.Key != GoldenKey);
+			Assert.InRange(pieces.Value, 15, 20);
+			Assert.Contains(Result + "txtHeroPieces: " + pieces.Value + " / 10", shown);
+		}
+	}
+
+	[Fact]
+	public void PiecesOfAnOwnedHeroFillItsTokenBarInTheRewards() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.units[9] = new GameServer.Unit { unitID = 9, classID = 25 });
+			UnityEngine.Purchasing.UnityPurchasing.TestOnlyPurchasesSucceed = true;
+			world.Do("tap VillageManager.ButtonShop");
+			world.Do("tap menu_Shop.ButtonTabClicked 4");
+			world.Do("tap VillageManager/m_MenuParent/Menu_Shop(Clone)/purchasesList/m_Content/listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy");
+			world.Do("tap menu_ShopPackPreview.Button_Buy");
+			Assert.Contains("Menu_RewardSequence(Clone)/heroTokenFillMenu/progressText: 10 / 10", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
+			Assert.Equal(5 + 10, Stored.items[5025]);
+			Assert.Single(Stored.units.Values, u => u.classID == 25);
+		}
+	}
+
+	[Fact]
+	public void HeroGridListsEveryOwnedHero() {
+		using (var world = new GameWorld()) {
+			string shown = world.Do("tap VillageManager.ButtonHeroCollection");
+			Assert.Equal(3, shown.Split('\n').Count(l => l.StartsWith(Grid) && l.Contains("/m_UnitInfoText: TXT_UI_GENERIC_LEVEL 1")));
+			Assert.Equal(BlitzHelper.currentUser.units.Keys.OrderBy(k => k),
+				GameHost.Find<menu_HeroGrid>().GetComponentsInChildren<listItem_Unit>().Select(i => i.GetUnitInfo().unitID).OrderBy(k => k));
+			Assert.Contains(Page + "txtName: Mage", OpenPage(world, 41));
+		}
+	}
+
+	[Fact]
+	public void RankUpTakesItsMaterialsAndIsRefusedWithoutThem() {
+		using (var world = new GameWorld()) {
+			Assert.Contains(Page + "m_ButtonRankup (not interactable)", OpenPage(world, 41));
+			world.Do("tap menu_HeroCollections.ButtonRankup");
+			Assert.Equal(1, Stored.units.Values.Single(u => u.classID == 41).rank);
+			Restart(world, u => u.items[5041] = 12);
+			string shown = OpenPage(world, 41);
+			Assert.Contains(Page + "txtRankupPieces: 12/10", shown);
+			shown = world.Do("press " + Page + "m_ButtonRankup");
+			Assert.Contains(Page + "txtRank: 2", shown);
+			Assert.Equal(2, Stored.units.Values.Single(u => u.classID == 41).rank);
+			Assert.Equal(2, Stored.items[5041]);
+			Assert.Equal(900, Stored.currency[2]);
+		}
+	}
+
+	[Fact]
+	public void SkillUpgradeGivesTheHeroTheNextLevelsKey() {
+		using (var world = new GameWorld()) {
+			int leveled = 0;
+			SkillInfoPopup.HeroSkillLeveled heard = n => leveled += n;
+			SkillInfoPopup.onHeroSkillLeveled += heard;
+			try {
+				OpenPage(world, 41);
+				Assert.Contains("m_SkillInfo/txtLevel: 1", world.Do("press " + Page + "m_Skills/listItem_Skill(Clone)/m_Button"));
+				string shown = world.Do("tap SkillInfoPopup.ButtonUpgrade");
+				Assert.Contains("m_SkillInfo/txtLevel: 2", shown);
+				Assert.Contains("m_SkillInfo/txtCost: 200", shown);
+				Assert.True(Stored.units.Values.Single(u => u.classID == 41).unitKeys.ContainsKey(1002));
+				Assert.Equal(900, Stored.currency[2]);
+				Assert.Equal(1, leveled);
+			} finally { SkillInfoPopup.onHeroSkillLeveled -= heard; }
+		}
+	}
+}
