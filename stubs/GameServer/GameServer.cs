@@ -154,6 +154,7 @@ namespace GameServer {
 		// wait in the game is a wait here too.
 		static long s_StartMs;
 		static long NowMs() { return s_StartMs + (long)(UnityEngine.Time.realtimeSinceStartup * 1000.0); }
+		static int NowSeconds() { return (int)(NowMs() / 1000); }
 
 		string Dispatch(string cmd, JObject msg) {
 			if (cmd == "user.create") return CreateUser(msg);
@@ -237,7 +238,8 @@ namespace GameServer {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
 				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp,
 				ABGroups = new[] { user.abTest == "B" ? 1 : 0 },
-				activeQuests = TodaysGoals(user)
+				activeQuests = TodaysGoals(user),
+				dailyShopHero = DailyShopHero(user), stamina = user.stamina.Count > 0 ? user.stamina : null
 			};
 			return Ok(new { DBTime = NowMs(), userData, eventData = EventData(user) });
 		}

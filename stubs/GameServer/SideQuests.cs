@@ -34,8 +34,6 @@ namespace GameServer {
 
 		float Property(string id) { return (float)Table("Properties")[id]["value"]; }
 
-		static int NowSeconds() { return (int)(NowMs() / 1000); }
-
 		// Decided the same for the same user and quest: a roll under the team's power share.
 		static Random RollFor(User user, int seed) { return new Random(user.userID * 7919 + seed); }
 
