@@ -50,6 +50,8 @@ namespace Host {
 			Server.Start();
 			// The endpoints URL the code names is pointed at the server stand-in by its setting.
 			EndpointManager.endpointsUrl = Server.EndpointsUrl;
+			// So is the dev assets host the battle tester asks for its server list.
+			WWW.Redirects["https://dev-assets.example/"] = Server.Url;
 			Placeholders.ArraySizes.Clear();
 			foreach (var a in Tables.ArraySizes) Placeholders.ArraySizes[a.Key] = a.Value;
 			Placeholders.SubScreens.UnionWith(Tables.SubScreens);

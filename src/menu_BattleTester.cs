@@ -19,8 +19,8 @@ public class menu_BattleTester : GameMenu
 		gameObject.SetActive(true);
 		availableClasses = GSStaticData<GSCharacter>.data == null ? new List<GSCharacter>() :
 			GSStaticData<GSCharacter>.data.Values.Where(c => c != null && c.enabled).ToList();
-		if (battleID <= 0 && DB.BattleDB.s_Battles != null && DB.BattleDB.s_Battles.Count > 0)
-			battleID = DB.BattleDB.s_Battles.Keys.Min();
+		if (battleID <= 0 && DB.BattleDB.GetAllBattles().Count > 0)
+			battleID = DB.BattleDB.GetAllBattles().Keys.Min();
 		if (battleIDInput != null) battleIDInput.text = battleID.ToString();
 		for (int i = 0; i < heroSlots.Length; i++)
 		{
@@ -36,13 +36,28 @@ public class menu_BattleTester : GameMenu
 		heroInfo.Setup(heroSlots[slot].character, heroSlots[slot]);
 	}
 
+	/// <summary>
+	/// A test battle: BattleInitData gets the slots' heroes and the battle's waves from BattleDB,
+	/// with no user, stamina or server start (the battle ends back in the tester).
+	/// </summary>
 	public void ButtonFight()
 	{
 		int parsed;
 		if (battleIDInput != null && int.TryParse(battleIDInput.text, out parsed)) battleID = parsed;
 		List<Character> heroes = heroSlots.Where(s => s != null && s.character != null).Select(s => s.character).ToList();
-		if (heroes.Count == 0 || battleID <= 0) return;
-		BattleStart.StartBattle(battleID, heroes);
+		DB.BattleDB.BattleDBItem battle;
+		if (heroes.Count == 0 || !DB.BattleDB.GetAllBattles().TryGetValue(battleID, out battle)) return;
+		BattleInitData.Reset();
 		BattleInitData.isBattleTest = true;
+		BattleInitData.SetBattleID(battleID);
+		BattleInitData.heroes = heroes.ToArray();
+		Dictionary<int, List<Character>> waves = DB.BattleDB.GetBattleEnemies(battleID);
+		BattleInitData.enemies = waves.Keys.OrderBy(k => k).Select(k => waves[k].ToArray()).ToList();
+		BattleInitData.mapID = battle.mapID;
+		BattleInitData.difficulty = battle.difficulty;
+		BattleInitData.levelName = battle.localizedDisplayName;
+		DB.BattleDB.BattleZone zone;
+		if (DB.BattleDB.GetAllBattleZones().TryGetValue(battle.zoneID, out zone)) BattleInitData.areaName = zone.localizedName;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("PreBattleClear");
 	}
 }

@@ -54,6 +54,13 @@ namespace GameServer {
 		public CmdAttribute(string name) { Name = name; }
 	}
 
+	// Names the path (a GET page) a method of the server answers: string Method().
+	[AttributeUsage(AttributeTargets.Method)]
+	public class PageAttribute : Attribute {
+		public readonly string Path;
+		public PageAttribute(string path) { Path = path; }
+	}
+
 	// Each area's cmds are in a file of their own beside this one (partial), found by their [Cmd].
 	public partial class Server : IDisposable {
 		readonly string m_DataFolder;
@@ -122,15 +129,9 @@ namespace GameServer {
 
 		string Handle(HttpListenerRequest req) {
 			string path = req.Url.AbsolutePath.Trim('/');
-			if (path == "endpoints") {
-				return JsonConvert.SerializeObject(new {
-					gameServer = GameUrl,
-					assetBundleLocation = new Uri(Path.Combine(m_GameData, "AssetBundles") + Path.DirectorySeparatorChar).AbsoluteUri,
-					jsonLocation = Url + "json/",
-					enviroment = "dev",
-					analyticsServer = Url + "analytics"
-				});
-			}
+			if (path == "endpoints") return JsonConvert.SerializeObject(Endpoints());
+			MethodInfo page = typeof(Server).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).FirstOrDefault(m => m.GetCustomAttribute<PageAttribute>()?.Path == path);
+			if (page != null) return (string)page.Invoke(this, null);
 			if (path != "game") return Fail("unknown path " + path);
 			string body;
 			using (var reader = new StreamReader(req.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
@@ -142,6 +143,16 @@ namespace GameServer {
 				Commands.Add(cmd);
 				return Dispatch(cmd, msg);
 			}
+		}
+
+		object Endpoints() {
+			return new {
+				gameServer = GameUrl,
+				assetBundleLocation = new Uri(Path.Combine(m_GameData, "AssetBundles") + Path.DirectorySeparatorChar).AbsoluteUri,
+				jsonLocation = Url + "json/",
+				enviroment = "dev",
+				analyticsServer = Url + "analytics"
+			};
 		}
 
 		static string Fail(string error) { return JsonConvert.SerializeObject(new { success = false, error }); }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: WWW and WWWForm. The request is made at once (real HTTP for http:,
-// a file read for file:) and reports done on the next frame.
+// a file read for file:) and reports done on the next frame. Redirects (set by the host) points an
+// address the code names at this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,12 +24,15 @@ namespace UnityEngine {
 		string m_Error;
 		public string url { get; }
 		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
+		// URL prefix -> the prefix it is asked at instead.
+		public static readonly Dictionary<string, string> Redirects = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form?.data, form?.headers) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
+			foreach (var r in Redirects) if (url.StartsWith(r.Key, StringComparison.OrdinalIgnoreCase)) url = r.Value + url.Substring(r.Key.Length);
 			m_DoneFrame = Time.frameCount + 1;
 			try {
 				if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) {
