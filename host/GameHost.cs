@@ -120,7 +120,7 @@ namespace Host {
 			return true;
 		}
 
-		static GameObject BuildPrefab(string name) {
+		internal static GameObject BuildPrefab(string name) {
 			if (s_Prefabs.TryGetValue(name, out GameObject cached) && cached) return cached;
 			if (!Tables.Prefabs.TryGetValue(name, out Entry e)) return null;
 			GameObject go = Engine.MakeAsset(() => { var g = new GameObject(e.Name); AddComponents(g, e, "prefab " + name); return g; });
@@ -140,6 +140,7 @@ namespace Host {
 					if (f == null || prefab == null) continue;
 					f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.GetComponent(f.FieldType));
 				}
+				foreach (var v in e.Values) t.GetField(v.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, v.Value(go));
 				Placeholders.Fill(c);
 				foreach (var w in e.Wiring) Wire(c, w.Key, w.Value, where);
 				any = true;

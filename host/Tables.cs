@@ -1,5 +1,7 @@
 // The scene table and the prefab table: what each unwritten scene and prefab holds.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Host {
 	public class Entry {
@@ -12,6 +14,9 @@ namespace Host {
 		// inspector wiring: "field" (a Button's onClick) or "field.event" -> a public method of the component
 		public Dictionary<string, string> Wiring = new Dictionary<string, string>();
 		public Entry Wire(string fieldEvent, string method) { Wiring[fieldEvent] = method; return this; }
+		// inspector data: field -> its value, made from the object being built
+		public Dictionary<string, Func<GameObject, object>> Values = new Dictionary<string, Func<GameObject, object>>();
+		public Entry Set(string field, Func<GameObject, object> value) { Values[field] = value; return this; }
 	}
 
 	public static class Tables {
@@ -25,22 +30,28 @@ namespace Host {
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
 			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
-			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager") } },
+			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
 			{ "ConnectionScene", new[] { new Entry("ConnectionSceneManager", "ConnectionSceneManager") } },
 			{ "TestBattleSetup", new Entry[0] },
 			{ "MainMenu", new[] { new Entry("MainMenuManager", "MainMenuManager") } },
 			// dev scenes
-			{ "DevStart", new[] { new Entry("DevStartManager", "DevStartManager") } },
+			{ "DevStart", new[] { new Entry("DevStartManager", "DevStartManager").With("loadingManager", "LoadingManager"), new Entry("DevTutorialProgress", "DevTutorialProgress") } },
 			{ "AudioTest", new[] { new Entry("AudioTestManager", "AudioTestManager") } },
 			{ "BattleTextTester", new[] { new Entry("BattleTextTester", "BattleTextTester") } },
-			{ "CameraRailTester", new[] { new Entry("CameraRailTester", "CameraRailTester") } },
+			{ "CameraRailTester", new[] { new Entry("CameraRailTester", "Camera", "CameraRailTester"), DevScenes.Map } },
 			{ "MovementTester", new[] { new Entry("MovementTester", "MovementTester") } },
-			{ "StatusEffectTester", new[] { new Entry("StatusEffectTester", "StatusEffectTester") } },
+			{ "StatusEffectTester", new[] { new Entry("StatusEffectTester", "StatusEffectTester").Set("m_Effects", DevScenes.StatusMaterials).Set("m_Tester", go => DevScenes.Child<MeshRenderer>(go, "Tester", 0).gameObject) } },
 			{ "TestActionScene", new[] { new Entry("TestActionSceneManager", "TestActionSceneManager") } },
-			{ "UIAnimatorTest", new[] { new Entry("UIAnimatorTest", "UIAnimatorTest") } },
+			{ "UIAnimatorTest", new[] { new Entry("UIAnimatorTest", "UIAnimatorTest").Set("m_AnimationHandlers", DevScenes.UIAnimations) } },
 			{ "AnimReplacementTester", new[] { new Entry("AnimReplacementTester", "AnimReplacementTester") } },
-			{ "IntroTest", new[] { new Entry("IntroTestManager", "IntroTestManager") } },
+			{ "IntroTest", new[] { new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio"), new Entry("IntroManager", "IntroManager"),
+				new Entry("IntroTestManager", "IntroTestManager").Set("m_TestButtonSample", go => DevScenes.ButtonSample(go, "Intros")).Set("m_TestIntros", DevScenes.IntroTests).Set("m_TestCharacters", DevScenes.Heroes) } },
+			{ "ActionHistoryManager", new[] { new Entry("ActionHistoryManager", "ActionHistoryManager").Set("m_CharacterButtonSample", go => DevScenes.ButtonSample(go, "Characters").transform), new Entry("Hero", "ActionStateHandler") } },
+			{ "LoadMapFromBundle", new[] { new Entry("LoadMapFromBundle", "LoadMapFromBundle").Set("m_MapBundlePath", _ => DevScenes.MapBundle).Set("m_MapPrefabName", _ => DevScenes.Map.Name) } },
+			{ "MapTestHack", new[] { new Entry("MapTestHack", "MapTestHack").Set("on", _ => true).Set("testABPath", _ => "map_test") } },
+			{ "SpeedSim", new[] { new Entry("SpeedSim", "SpeedSim").Set("turns", _ => 12).Set("people", DevScenes.People) } },
+			{ "SpeedSim2", new[] { new Entry("SpeedSim2", "SpeedSim2").Set("turns", _ => 12).Set("people", DevScenes.People2) } },
 		};
 
 		// Inspector arrays ("Type.field" -> entries): the sizes the code's constants name
@@ -62,13 +73,14 @@ namespace Host {
 		public static readonly string[] SubScreens = {
 			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup", "LoginManager.m_MenuAccountError3",
+			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel",
 		};
 
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
-			{ "IntroTestManager.m_TestButtonSample", null },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
@@ -82,6 +94,8 @@ namespace Host {
 			{ "PopupCanvas", new Entry("PopupCanvas", "Canvas", "PopupManager") },
 			{ "MasterAudio", new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio") },
 			{ "LanguageSourceMain", new Entry("LanguageSourceMain", "I2.Loc.LanguageSource") },
+			{ "MainMenu Canvas", new Entry("MainMenu Canvas", "Canvas", "MainMenuCanvasManager") },
+			{ "Map_Test", DevScenes.Map },
 			// the village's menus: each VillageManager.MenuType name -> its menu class
 			{ "Menu_HeroSummoner", new Entry("Menu_HeroSummoner", "menu_HeroSummoner") },
 			{ "Menu_HeroCollection", new Entry("Menu_HeroCollection", "menu_HeroCollections") },

@@ -10,15 +10,17 @@ public class SettingsSceneManager : MonoBehaviour {
     Canvas uiCanvas;
     
     /// <summary>
-    /// Opening this scene directly sends the player through StartScene first.
+    /// Opening this scene directly sends the player through StartScene first; StartScene's own
+    /// visit (the dev launcher's test battle) opens it once.
     /// </summary>
     void Awake() {
         // if app starte from settings scene
-        if (!BlitzHelper.startSceneRan) {
+        if (!BlitzHelper.startSceneRan && !Settings.loadCustomSettingsScene) {
             // load start scene
             SceneManager.LoadScene("StartScene");            
             return;
         }
+        Settings.loadCustomSettingsScene = false;
 
         Resources.UnloadUnusedAssets();
     }

@@ -95,15 +95,23 @@ namespace UnityEngine {
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
 	}
 
-	// An asset bundle is a folder of data/AssetBundles/<bundle>.
+	// An asset bundle is a folder of data/AssetBundles/<bundle>, or a file naming its assets one a line
+	// (prefabs among them built from the host's table).
 	public class AssetBundle : Object {
 		internal string m_Folder;
+		HashSet<string> m_Names;
 		static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
 
 		internal static AssetBundle FromFolder(string folder) {
 			if (!Directory.Exists(folder)) return null;
 			var b = new AssetBundle { m_Folder = folder };
 			b.name = Path.GetFileName(folder.TrimEnd('/', '\\'));
+			s_Loaded.Add(b);
+			return b;
+		}
+		internal static AssetBundle FromFile(string file) {
+			var b = new AssetBundle { m_Folder = file, m_Names = new HashSet<string>(File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0)) };
+			b.name = Path.GetFileName(file);
 			s_Loaded.Add(b);
 			return b;
 		}
@@ -122,7 +130,7 @@ namespace UnityEngine {
 
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-		public Object LoadAsset(string name, Type type) { return AssetLoader.Load(m_Folder, name, type); }
+		public Object LoadAsset(string name, Type type) { return m_Names == null || m_Names.Contains(name) ? AssetLoader.Load(m_Folder, name, type) : null; }
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) {

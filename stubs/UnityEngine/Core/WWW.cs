@@ -37,7 +37,7 @@ namespace UnityEngine {
 			try {
 				if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) {
 					string path = new Uri(url).LocalPath;
-					if (File.Exists(path)) m_Bytes = File.ReadAllBytes(path);
+					if (File.Exists(path)) { m_Bytes = File.ReadAllBytes(path); m_File = path; }
 					else if (Directory.Exists(path)) m_Bundle = AssetBundle.FromFolder(path);
 					else m_Error = "Couldn't open file " + path;
 				} else {
@@ -60,6 +60,7 @@ namespace UnityEngine {
 		}
 
 		AssetBundle m_Bundle;
+		string m_File;
 		public bool isDone { get { return Time.frameCount >= m_DoneFrame; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
@@ -68,7 +69,7 @@ namespace UnityEngine {
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 		public byte[] bytes { get { return m_Bytes; } }
 		public int bytesDownloaded { get { return m_Bytes.Length; } }
-		public AssetBundle assetBundle { get { return m_Bundle; } }
+		public AssetBundle assetBundle { get { return m_Bundle ?? (m_File == null ? null : m_Bundle = AssetBundle.FromFile(m_File)); } }
 		public Texture2D texture { get { return new Texture2D(2, 2) { name = url }; } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
