@@ -50,6 +50,8 @@ namespace Host {
 			Server.Start();
 			// The endpoints URL the code names is pointed at the server stand-in by its setting.
 			EndpointManager.endpointsUrl = Server.EndpointsUrl;
+			// So is the dev assets host the battle tester asks for its server list.
+			WWW.Redirects["https://dev-assets.example/"] = Server.Url;
 			Placeholders.ArraySizes.Clear();
 			foreach (var a in Tables.ArraySizes) Placeholders.ArraySizes[a.Key] = a.Value;
 			Placeholders.SubScreens.UnionWith(Tables.SubScreens);
@@ -121,7 +123,7 @@ namespace Host {
 			return true;
 		}
 
-		static GameObject BuildPrefab(string name) {
+		internal static GameObject BuildPrefab(string name) {
 			if (s_Prefabs.TryGetValue(name, out GameObject cached) && cached) return cached;
 			if (!Tables.Prefabs.TryGetValue(name, out Entry e)) return null;
 			GameObject go = Engine.MakeAsset(() => { var g = new GameObject(e.Name); AddComponents(g, e, "prefab " + name); return g; });
@@ -141,6 +143,7 @@ namespace Host {
 					if (f == null || prefab == null) continue;
 					f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.GetComponent(f.FieldType));
 				}
+				foreach (var v in e.Values) t.GetField(v.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, v.Value(go));
 				Placeholders.Fill(c);
 				foreach (var w in e.Wiring) Wire(c, w.Key, w.Value, where);
 				any = true;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: WWW and WWWForm. The request is made at once (real HTTP for http:,
-// a file read for file:) and reports done on the next frame.
+// a file read for file:) and reports done on the next frame. Redirects (set by the host) points an
+// address the code names at this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,17 +24,20 @@ namespace UnityEngine {
 		string m_Error;
 		public string url { get; }
 		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
+		// URL prefix -> the prefix it is asked at instead.
+		public static readonly Dictionary<string, string> Redirects = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form?.data, form?.headers) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
+			foreach (var r in Redirects) if (url.StartsWith(r.Key, StringComparison.OrdinalIgnoreCase)) url = r.Value + url.Substring(r.Key.Length);
 			m_DoneFrame = Time.frameCount + 1;
 			try {
 				if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) {
 					string path = new Uri(url).LocalPath;
-					if (File.Exists(path)) m_Bytes = File.ReadAllBytes(path);
+					if (File.Exists(path)) { m_Bytes = File.ReadAllBytes(path); m_File = path; }
 					else if (Directory.Exists(path)) m_Bundle = AssetBundle.FromFolder(path);
 					else m_Error = "Couldn't open file " + path;
 				} else {
@@ -56,6 +60,7 @@ namespace UnityEngine {
 		}
 
 		AssetBundle m_Bundle;
+		string m_File;
 		public bool isDone { get { return Time.frameCount >= m_DoneFrame; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
@@ -64,7 +69,7 @@ namespace UnityEngine {
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 		public byte[] bytes { get { return m_Bytes; } }
 		public int bytesDownloaded { get { return m_Bytes.Length; } }
-		public AssetBundle assetBundle { get { return m_Bundle; } }
+		public AssetBundle assetBundle { get { return m_Bundle ?? (m_File == null ? null : m_Bundle = AssetBundle.FromFile(m_File)); } }
 		public Texture2D texture { get { return new Texture2D(2, 2) { name = url }; } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
