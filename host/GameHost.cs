@@ -148,7 +148,9 @@ namespace Host {
 		// An inspector wiring: the event of the object in a field of the component calls a method of it.
 		static void Wire(Component c, string fieldEvent, string method, string where) {
 			string[] parts = fieldEvent.Split('.');
-			object holder = c.GetType().GetField(parts[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
+			FieldInfo field = c.GetType().GetField(parts[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (field == null) return;	// another component of the entry holds it
+			object holder = field.GetValue(c);
 			object ev = holder?.GetType().GetProperty(parts.Length > 1 ? parts[1] : "onClick")?.GetValue(holder);
 			if (ev is UnityEngine.Events.UnityEventBase unityEvent) unityEvent.AddPersistentListener(c, method);
 			else Debug.LogWarning("[Host] " + where + ": no event " + fieldEvent + " on " + c.GetType().Name);

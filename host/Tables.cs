@@ -23,7 +23,7 @@ namespace Host {
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
 			{ "Village", new[] { new Entry("VillageManager", "VillageManager") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
-			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager") } },
+			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
@@ -54,6 +54,8 @@ namespace Host {
 			{ "SubMenu_PvpTeamSelect.m_EnemyUnits", 4 },
 			{ "MapHeroWindows.m_Windows", 4 },
 			{ "submenu_sideQuestTeamSelect.m_PlayerUnits", 6 },
+			{ "subMenu_HeroPicker.m_PlayerUnits", 4 },
+			{ "RewardSequencePVE.m_HeroXPBars", 4 },
 			{ "SideQuestFrame.slotHero", 6 },
 			{ "SideQuestListItem.slotData", 6 },
 		};
@@ -62,13 +64,14 @@ namespace Host {
 		public static readonly string[] SubScreens = {
 			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup",
+			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot",
 		};
 
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
-			{ "IntroTestManager.m_TestButtonSample", null },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
@@ -98,7 +101,7 @@ namespace Host {
 			{ "Menu_PvpBattleStats", new Entry("Menu_PvpBattleStats", "menu_PvpBattleStats") },
 			{ "Menu_PvpLeaderboard", new Entry("Menu_PvpLeaderboard", "menu_PvpLeaderboard") },
 			{ "Menu_HeroGrid", new Entry("Menu_HeroGrid", "menu_HeroGrid") },
-			{ "Menu_Map", new Entry("Menu_Map", "menu_Map") },
+			{ "Menu_Map", new Entry("Menu_Map", "menu_Map").Wire("m_FightButton", "ButtonFight").Wire("m_QuickLootButton", "ButtonQuickLoot") },
 			{ "Menu_Mail", new Entry("Menu_Mail", "menu_Mail") },
 			{ "Menu_DailyQuests", new Entry("Menu_DailyQuests", "menu_DailyGoals") },
 			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("txtInputName.onValueChanged", "InputChanged").Wire("buttSave", "ButtonSave") },

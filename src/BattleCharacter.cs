@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A character taking part in a battle: its profile (character), side, slot, skills for this battle
-/// and the status effects on it.
+/// and the status effects on it. A tap on its object picks it as the target.
 /// </summary>
 public class BattleCharacter : MonoBehaviour
 {
@@ -36,6 +36,13 @@ public class BattleCharacter : MonoBehaviour
 		}
 	}
 
+	/// <summary>A tap on the character (unless the tutorial holds selection back).</summary>
+	void OnMouseUpAsButton()
+	{
+		BattleManager bm = BattleManager.Instance();
+		if (bm != null && !IntroTutorialManager.blockCharacterSelection) bm.charClicked(this);
+	}
+
 	/// <summary>How many living allies (self included) share this character's race.</summary>
 	public int GetSameRaceCount()
 	{
@@ -49,17 +56,27 @@ public class BattleCharacter : MonoBehaviour
 
 	public void RemoveStatus(EffectType type) { statusEffects.RemoveAll(e => e.type == type); }
 
+	/// <summary>Adds a status; past its type's maxStacks the oldest of that type goes.</summary>
 	public void AddStatus(Effect effect)
 	{
 		if (effect.effectType != null && effect.effectType.maxStacks > 0)
 		{
-			List<Effect> same = statusEffects.Where(e => e.type == effect.type).ToList();
+			List<Effect> same = statusEffects.Where(e => e.effectType == effect.effectType).ToList();
 			if (same.Count >= effect.effectType.maxStacks) statusEffects.Remove(same[0]);
 		}
 		statusEffects.Add(effect);
 	}
 
-	/// <summary>End of this character's turn: durations count down; expired effects go.</summary>
+	/// <summary>The start of this character's turn: skill cooldowns count down.</summary>
+	public void TickCooldowns()
+	{
+		foreach (Skill s in activeSkills)
+		{
+			if (s.currentCooldown > 0) s.currentCooldown = s.currentCooldown - 1;
+		}
+	}
+
+	/// <summary>The end of this character's turn: durations count down; expired effects go.</summary>
 	public void TickStatusEffects()
 	{
 		foreach (Effect e in statusEffects)
@@ -67,9 +84,5 @@ public class BattleCharacter : MonoBehaviour
 			if (!e.isPermanent) e.duration--;
 		}
 		statusEffects.RemoveAll(e => !e.isPermanent && e.duration <= 0);
-		foreach (Skill s in activeSkills)
-		{
-			if (s.currentCooldown > 0) s.currentCooldown = s.currentCooldown - 1;
-		}
 	}
 }

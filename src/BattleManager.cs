@@ -92,11 +92,7 @@ public class BattleManager : MonoBehaviour
 	{
 		yield return null;
 		if (map == null) map = FindObjectOfType<RailManager>();
-		if (map == null)
-		{
-			map = new GameObject("Map").AddComponent<RailManager>();
-			map.m_MapID = BattleInitData.mapID;
-		}
+		if (map == null) map = LoadMap(BattleInitData.mapID);
 		if (BattleInitData.heroes == null || BattleInitData.enemies == null)
 		{
 			Debug.LogError("BattleManager: no battle data.");
@@ -125,7 +121,6 @@ public class BattleManager : MonoBehaviour
 				BattleCharacter actor = characterTurnManager.NextTurn(characterManager.GetAll().ToList());
 				if (actor == null) break;
 				yield return StartCoroutine(Turn(actor));
-				actor.TickStatusEffects();
 				yield return new WaitForSeconds(TURN_DELAY);
 			}
 			if (!HeroesAlive())
@@ -137,6 +132,17 @@ public class BattleManager : MonoBehaviour
 		EndBattle(true);
 	}
 
+	/// <summary>The battle map of MapDB (its prefab's RailManager); a plain one when the map is unknown.</summary>
+	static RailManager LoadMap(int mapID)
+	{
+		DB.MapDB.MapItem item;
+		GameObject prefab = DB.MapDB.getAllMaps() != null && DB.MapDB.getAllMaps().TryGetValue(mapID, out item) ? Singleton<ABM>.Instance.loadAsset<GameObject>(item.assetName) : null;
+		GameObject go = prefab != null ? Instantiate(prefab) : new GameObject("Map");
+		RailManager rail = go.GetComponent<RailManager>() ?? go.AddComponent<RailManager>();
+		rail.m_MapID = mapID;
+		return rail;
+	}
+
 	BattleCharacter Spawn(Character c, bool heroTeam, int index)
 	{
 		var go = new GameObject((heroTeam ? "Hero_" : "Enemy_") + index + "_" + c.classID);
@@ -146,8 +152,10 @@ public class BattleManager : MonoBehaviour
 		if (!heroTeam) model.flip();
 		BattleCharacter bc = go.AddComponent<BattleCharacter>();
 		bc.battleChar = model;
-		c.hp = Mathf.RoundToInt((float)c.maxHP);
 		bc.Setup(c, heroTeam, index);
+		c.hp = c.maxHP;
+		if (heroTeam) map.AddMember(go.transform, index);
+		else if (c.isBoss) map.AddBoss(go.transform, index);
 		return bc;
 	}
 
@@ -163,6 +171,7 @@ public class BattleManager : MonoBehaviour
 			if (wave[i] == null) continue;
 			characterManager.enemies[i] = Spawn(wave[i], false, i);
 		}
+		if (wave.Any(e => e != null && e.isBoss)) map.SetupBossIntro();
 	}
 
 	bool HeroesAlive() { return characterManager.heroes.Values.Any(x => !x.isDead); }
@@ -172,41 +181,69 @@ public class BattleManager : MonoBehaviour
 
 	static bool Usable(Skill s) { return s != null && !s.isLocked && s.currentCooldown <= 0 && s.isEnabled; }
 
+	/// <summary>
+	/// One turn: cooldowns count down, damage and healing over time land, a frozen or tangled
+	/// character loses the turn, a charged skill is released; otherwise the player picks skill and
+	/// target (unless auto battle is or gets switched on) or the AI does. Durations count down at
+	/// the end.
+	/// </summary>
 	IEnumerator Turn(BattleCharacter actor)
 	{
 		isHeroesTurn = actor.isHeroTeam;
-		BattleUIManager ui = BattleUIManager.Instance();
-		bool auto = PlayerPrefs.GetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0) != 0;
-		Skill skill;
-		BattleCharacter target;
-		if (actor.isHeroTeam && !auto && ui != null)
+		actor.TickCooldowns();
+		EffectProcessor.StartTurn(actor);
+		if (!actor.isDead && !EffectProcessor.SkipsTurn(actor))
 		{
-			m_ChosenTarget = null;
-			skillManager.m_TargetedCharacter = null;
-			actor.selectedSkill = null;
-			s_State = BattleState.PLAYER_SKILL_SELECTION;
-			ui.initSkillMenu(actor.activeSkills, actor.character);
-			ui.bottomPanel.battleCharacter = actor;
-			ui.showBottomBar();
-			int first = actor.activeSkills.FindIndex(Usable);
-			if (first >= 0) ui.tutorialSkillSelect(first);
-			while (m_ChosenTarget == null) yield return null;
-			skill = actor.selectedSkill;
-			target = m_ChosenTarget;
+			BattleUIManager ui = BattleUIManager.Instance();
+			Skill skill = null;
+			BattleCharacter target = null;
+			ChargeUpEffect charge = (ChargeUpEffect)actor.statusEffects.FirstOrDefault(e => e is ChargeUpEffect);
+			if (charge != null)
+			{
+				actor.statusEffects.Remove(charge);
+				skill = charge.chargeUpSkill;
+				skill.isChargeUpHit = true;
+				target = charge.applyTo;
+				if (target == null || target.isDead) target = RandomTarget(actor, skill);
+			}
+			else if (actor.isHeroTeam && !menu_BattleOptions.IsAutoBattle() && ui != null)
+			{
+				m_ChosenTarget = null;
+				skillManager.m_TargetedCharacter = null;
+				actor.selectedSkill = null;
+				s_State = BattleState.PLAYER_SKILL_SELECTION;
+				ui.initSkillMenu(actor.activeSkills, actor.character);
+				ui.bottomPanel.battleCharacter = actor;
+				ui.showBottomBar();
+				int first = actor.activeSkills.FindIndex(Usable);
+				if (first >= 0) ui.tutorialSkillSelect(first);
+				while (m_ChosenTarget == null && !menu_BattleOptions.IsAutoBattle()) yield return null;
+				skill = actor.selectedSkill;
+				target = m_ChosenTarget;
+			}
+			if (target == null)
+			{
+				s_State = BattleState.ENEMY_TURN;
+				ChooseAction(actor, out skill, out target);
+			}
+			if (skill != null && target != null)
+			{
+				s_State = BattleState.EXECUTING;
+				if (ui != null)
+				{
+					ui.hideSkillMenu();
+					ui.ShowSkillActivation(skill);
+				}
+				Execute(actor, skill, target);
+			}
 		}
-		else
-		{
-			s_State = BattleState.ENEMY_TURN;
-			ChooseAction(actor, out skill, out target);
-		}
-		if (skill == null || target == null) yield break;
-		s_State = BattleState.EXECUTING;
-		if (ui != null)
-		{
-			ui.hideSkillMenu();
-			ui.ShowSkillActivation(skill);
-		}
-		Execute(actor, skill, target);
+		actor.TickStatusEffects();
+	}
+
+	static BattleCharacter RandomTarget(BattleCharacter actor, Skill skill)
+	{
+		List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(actor, skill));
+		return targets.Count == 0 ? null : targets[Random.Range(0, targets.Count)];
 	}
 
 	/// <summary>AI: a usable skill (in order when useSkillsInSequence, else at random) on a random valid target.</summary>
@@ -214,26 +251,30 @@ public class BattleManager : MonoBehaviour
 	{
 		skill = null;
 		target = null;
-		List<Skill> usable = actor.activeSkills.Where(s => Usable(s) && (actor.isHeroTeam || s.aiUsable || actor.activeSkills.Count == 1)).ToList();
-		if (usable.Count == 0) usable = actor.activeSkills.Where(Usable).ToList();
+		List<Skill> usable = actor.activeSkills.Where(s => Usable(s) && (actor.isHeroTeam || s.aiUsable) && RandomTarget(actor, s) != null).ToList();
 		if (usable.Count == 0) return;
-		skill = System.Convert.ToBoolean(actor.character.useSkillsInSequence) ? usable[0] : usable[Random.Range(0, usable.Count)];
-		List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(actor, skill));
-		if (targets.Count == 0) return;
-		target = targets[Random.Range(0, targets.Count)];
+		skill = actor.character.useSkillsInSequence ? usable[0] : usable[Random.Range(0, usable.Count)];
+		target = RandomTarget(actor, skill);
 		actor.selectedSkill = skill;
 	}
 
+	/// <summary>
+	/// The skill and each skill of its sequence hit the target (every possible target when it has
+	/// more than one); its caster effects land once; it goes on cooldown.
+	/// </summary>
 	void Execute(BattleCharacter actor, Skill skill, BattleCharacter target)
 	{
-		List<BattleCharacter> targets = SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(actor, skill));
-		if (skill.numTargets == 1 || targets.Count == 0) targets = new List<BattleCharacter> { target };
-		foreach (BattleCharacter t in targets)
+		foreach (Skill s in skill.sequence)
 		{
-			new EffectProcessor(skill.SpawnEffects(actor, t)).Process();
+			List<BattleCharacter> targets = s.numTargets == 1 ? new List<BattleCharacter> { target }
+				: SkillTargetManager.SkillTarget.ToCharacterList(SkillTargetManager.GetAllPossibleTargets(actor, s));
+			foreach (BattleCharacter t in targets)
+			{
+				new EffectProcessor(s.SpawnEffects(actor, t)).Process();
+			}
+			List<Effect> casterEffects = s.SpawnCasterEffects(actor, target);
+			if (casterEffects != null) new EffectProcessor(casterEffects).Process();
 		}
-		List<Effect> casterEffects = skill.SpawnCasterEffects(actor, target);
-		if (casterEffects != null) new EffectProcessor(casterEffects).Process();
 		skill.currentCooldown = skill.cooldown;
 		foreach (BattleCharacter e in characterManager.enemies.Values)
 		{

@@ -21,9 +21,9 @@ public static class BattleStart
 	}
 
 	/// <summary>
-	/// Records that the battle with these heroes has started (saved under BattleStartAuthenticationSaved
-	/// until the battle is over, so an interrupted start is known) and sets the battle ID. There is no
-	/// separate start message: the server learns the battle from battleOver. onStarted/onFailed may be null.
+	/// Tells the server the battle with these heroes starts (it spends the battle's stamina) and
+	/// records it under BattleStartAuthenticationSaved until the battle is over, so an interrupted
+	/// start is known. onStarted runs once the server agreed, onFailed when it refused; both may be null.
 	/// </summary>
 	public static void BattleStartAuthentication(int battleID, List<int> unitIDs, Action onStarted, Action onFailed)
 	{
@@ -36,14 +36,31 @@ public static class BattleStart
 		var saved = new SavedStart { battleID = battleID, unitIDs = unitIDs ?? new List<int>(), pvpID = 0 };
 		PlayerPrefs.SetString(SAVED_KEY, JsonConvert.SerializeObject(saved));
 		PlayerPrefs.Save();
-		if (onStarted != null) onStarted();
+		ServerManager.Instance.SendMSG_battleStart(battleID, saved.unitIDs, resp =>
+		{
+			if (!resp.success)
+			{
+				PlayerPrefs.DeleteKey(SAVED_KEY);
+				if (onFailed != null) onFailed();
+				return;
+			}
+			Singleton<AnalyticsManager>.Instance.DoBattleStart(resp, null, "pve", battleID, saved.unitIDs, DB.BattleDB.GetBattleStaminaCost(battleID));
+			if (onStarted != null) onStarted();
+		});
 	}
 
-	/// <summary>PvE: build the enemy waves from BattleDB, fill BattleInitData, then load PreBattleClear.</summary>
-	public static void StartBattle(int battleID, List<Character> heroes)
+	/// <summary>
+	/// PvE: refused (the out-of-stamina menu opens) when the battle's stamina cost is more than the
+	/// player has; else the server starts it, then BattleInitData gets the heroes (copies, so the
+	/// battle's hp stays out of the owned units) and the enemy waves of BattleDB, and PreBattleClear
+	/// loads.
+	/// </summary>
+	public static bool StartBattle(int battleID, List<Character> heroes)
 	{
+		if (!BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.staminaPVE, DB.BattleDB.GetBattleStaminaCost(battleID), true))
+			return false;
 		BattleInitData.Reset();
-		BattleInitData.heroes = heroes.Where(h => h != null).ToArray();
+		BattleInitData.heroes = heroes.Where(h => h != null).Select(h => Character.FromCharacter(h, h.exp, h.unitID, h.unitKeys, h.rank)).ToArray();
 		BattleInitData.enemies = new List<Character[]>();
 		Dictionary<int, List<Character>> waves = DB.BattleDB.GetBattleEnemies(battleID);
 		foreach (int group in waves.Keys.OrderBy(k => k))
@@ -63,8 +80,8 @@ public static class BattleStart
 			}
 			BattleInitData.battleHasBeenBeatenBefore = DB.BattleDB.BattleIsBeaten(battleID);
 		}
-		BattleStartAuthentication(battleID, BattleInitData.heroes.Select(h => h.unitID).ToList(), null, null);
-		SceneManager.LoadScene("PreBattleClear");
+		BattleStartAuthentication(battleID, BattleInitData.heroes.Select(h => h.unitID).ToList(), () => SceneManager.LoadScene("PreBattleClear"), null);
+		return true;
 	}
 
 	/// <summary>PvP: one wave of the opponent's defenders against the player's team.</summary>

@@ -26,7 +26,7 @@ public class Character : GSCharacter
 	public float aiOverride;
 	public BattleInitChar.BossType bossType = BattleInitChar.BossType.NotBoss;
 	/// <summary>Current hp in battle; starts at maxHP.</summary>
-	public int hp;
+	public float hp;
 
 	[JsonIgnore, NonSerialized]
 	public BattleCharacter battleCharacter;
@@ -276,37 +276,55 @@ public class Character : GSCharacter
 		return s;
 	}
 
-	[JsonIgnore]
-	public int maxHP { get { return Mathf.Max(1, Mathf.RoundToInt(ComputeStats().hp)); } }
+	/// <summary>A stat as buffs and debuffs on the character (previewed ones too) change it: each adds its amount as a fraction.</summary>
+	float Buffed(float value, StatType stat)
+	{
+		float f = 1f;
+		foreach (Effect e in GetEffectsOfType(EffectType.Buff).Concat(GetEffectsOfType(EffectType.Debuff)))
+			if (e.effectType != null && e.effectType.statAffected == stat)
+				f += e.amount;
+		return value * Mathf.Max(0f, f);
+	}
 
 	[JsonIgnore]
-	public float attackDamageBasic { get { return ComputeStats().att; } }
+	public float maxHP { get { return Mathf.Max(1f, Mathf.Round(Buffed(ComputeStats().hp, StatType.maxHp))); } }
 
 	[JsonIgnore]
-	public float defenseRating { get { return ComputeStats().def; } }
+	public float attackDamageBasic { get { return Buffed(ComputeStats().att, StatType.attackPower); } }
 
 	[JsonIgnore]
-	public float speed { get { return ComputeStats().spd; } }
+	public float defenseRating { get { return Buffed(ComputeStats().def, StatType.defense); } }
 
 	[JsonIgnore]
-	public float Crit { get { return ComputeStats().crit; } }
+	public float speed { get { return Buffed(ComputeStats().spd, StatType.speed); } }
 
 	[JsonIgnore]
-	public float CritDamage { get { return ComputeStats().critDmg; } }
+	public float Crit { get { return Buffed(ComputeStats().crit, StatType.crit); } }
 
 	[JsonIgnore]
-	public float skillPower { get { return ComputeStats().special; } }
+	public float CritDamage { get { return Buffed(ComputeStats().critDmg, StatType.critDamage); } }
+
+	[JsonIgnore]
+	public float skillPower { get { return Buffed(ComputeStats().special, StatType.skillPower); } }
 
 	[JsonIgnore]
 	public float penetration { get { return ComputeStats().pen; } }
 
 	/// <summary>
-	/// Damage factor against a target: penetration (a percentage) raises it, nothing lowers it
-	/// below 1.
+	/// Damage factor against a target from the affinities (ClassDB.Affinity): each is strong against
+	/// the next in order (the last against the first) and weak against the one before it.
 	/// </summary>
 	public float GetDamageModifier(Character target)
 	{
-		return 1f + Mathf.Max(0f, penetration) / 100f;
+		ClassDB.Affinity a, b;
+		if (target == null || !Enum.TryParse(affinity, true, out a) || !Enum.TryParse(target.affinity, true, out b))
+			return 1f;
+		int count = Enum.GetValues(typeof(ClassDB.Affinity)).Length;
+		if ((int)b == (int)a % count + 1)
+			return GSProperties.ByIdAsFloat("affinity strong damage modifier");
+		if ((int)a == (int)b % count + 1)
+			return GSProperties.ByIdAsFloat("affinity weak damage modifier");
+		return 1f;
 	}
 
 	/// <summary>

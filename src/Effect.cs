@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// One effect of a skill in a battle: who casts it, on whom, how strong. Built from a static "Effect"
-/// row (GSEffect) by FromStaticEffect; EffectProcessor applies it.
+/// row (GSEffect) by FromStaticEffect; EffectProcessor applies it. The skill's fraction sets its
+/// strength: damage and damage over time are that share of the caster's attack, heals, regeneration,
+/// shields and revives that share of the target's max hp, buffs and debuffs change their stat by it,
+/// marks and reflects by it.
 /// </summary>
 public class Effect
 {
@@ -41,46 +44,65 @@ public class Effect
 		amount = fraction;
 	}
 
+	/// <summary>
+	/// Attack (or the previous hit of the sequence) times fraction, times the affinity modifier and
+	/// the target's marks, lowered by the target's defense (less the caster's penetration).
+	/// </summary>
 	public float ComputeDamage()
 	{
 		if (caster == null || applyTo == null) return 0f;
 		Character c = caster.character, t = applyTo.character;
-		float attack = (float)c.attackDamageBasic;
-		float defense = Mathf.Max(0f, (float)t.defenseRating);
+		float defense = Mathf.Max(0f, t.defenseRating * (1f - Mathf.Clamp01(c.penetration / 100f)));
 		float modifier = c.GetDamageModifier(t);
+		float marks = 1f + t.GetEffectsOfType(EffectType.Mark).Sum(m => m.amount);
 		// A follow-up in a sequence scales from the previous hit when it has one.
-		float baseAmount = previousAmount > 0f ? previousAmount : attack;
-		float dmg = baseAmount * fraction * modifier * 100f / (100f + defense);
-		breakdown = string.Format("{0} dmg: base {1} x fraction {2} x modifier {3} x def {4} = {5}",
-			sourceSkill != null ? sourceSkill.id : "?", baseAmount, fraction, modifier, defense, dmg);
+		float baseAmount = previousAmount > 0f ? previousAmount : c.attackDamageBasic;
+		float dmg = baseAmount * fraction * modifier * marks * 100f / (100f + defense);
+		breakdown = string.Format("{0} dmg: base {1} x fraction {2} x modifier {3} x marks {4} x def {5} = {6}",
+			sourceSkill != null ? sourceSkill.id : "?", baseAmount, fraction, modifier, marks, defense, dmg);
 		return Mathf.Max(0f, dmg);
 	}
 
 	public float ComputeHeal()
 	{
 		if (caster == null || applyTo == null) return 0f;
-		float heal = (float)applyTo.character.maxHP * fraction;
+		float heal = applyTo.character.maxHP * fraction;
 		breakdown = string.Format("heal: maxHP {0} x fraction {1} = {2}", applyTo.character.maxHP, fraction, heal);
 		return Mathf.Max(0f, heal);
+	}
+
+	/// <summary>The strength a status keeps while it lasts (see the class summary).</summary>
+	float StatusAmount()
+	{
+		switch (type)
+		{
+			case EffectType.Poison:
+			case EffectType.Burning:
+			case EffectType.Corruption:
+				return caster != null ? caster.character.attackDamageBasic * fraction : 0f;
+			case EffectType.Shield:
+			case EffectType.WyldShield:
+			case EffectType.Regenerate:
+				return applyTo != null ? applyTo.character.maxHP * fraction : 0f;
+			default:
+				return fraction;
+		}
 	}
 
 	public static Effect FromStaticEffect(GSEffect staticEffect, Skill skill, BattleCharacter caster, BattleCharacter target, float fraction)
 	{
 		if (staticEffect == null) return null;
 		var list = new List<Effect>();
-		Effect first = null, prev = null;
-		List<GSEffect> statics = staticEffect.staticSequence;
-		if (statics == null || statics.Count == 0) statics = new List<GSEffect> { staticEffect };
-		foreach (GSEffect gs in statics)
+		Effect prev = null;
+		foreach (GSEffect gs in staticEffect.staticSequence)
 		{
 			Effect e = Create(gs, skill, caster, target, fraction);
-			if (first == null) first = e;
 			if (prev != null) prev.sequenceEffect = e;
 			list.Add(e);
 			prev = e;
 		}
 		foreach (Effect e in list) e.sequence = list;
-		return first;
+		return list[0];
 	}
 
 	static Effect Create(GSEffect gs, Skill skill, BattleCharacter caster, BattleCharacter target, float fraction)
@@ -91,63 +113,43 @@ public class Effect
 		else e = new Effect();
 		e.staticEffect = gs;
 		e.type = gs.type;
-		List<GSEffectType> types = GSEffectType.AllByType(gs.type);
-		e.effectType = types != null && types.Count > 0 ? types[0] : null;
+		e.property = gs.property ?? string.Empty;
+		// The effect type row of this type; for a buff or debuff the one for the stat it names.
+		List<GSEffectType> types = GSEffectType.AllByType(gs.type) ?? new List<GSEffectType>();
+		e.effectType = types.FirstOrDefault(t => t.statAffected.ToString() == e.property) ?? types.FirstOrDefault();
 		e.sourceSkill = skill;
 		e.caster = caster;
 		// A skill's caster effect lands on the caster; every other effect on the target.
 		e.applyTo = skill != null && skill.staticCasterEffect == gs ? caster : target;
 		e.fraction = fraction;
-		e.chance = Optional(gs, "chance", 1f);
-		e.duration = (int)Optional(gs, "duration", 0f);
+		e.chance = gs.chance;
+		e.duration = gs.duration;
 		e.isPermanent = e.duration < 0 || (skill != null && skill.isPassive);
-		e.stacksRequired = Math.Max(1, (int)Optional(gs, "stacksRequired", 1f));
-		e.amount = Optional(gs, "amount", fraction);
-		e.property = OptionalString(gs, "property");
+		e.stacksRequired = Math.Max(1, gs.stacksRequired);
+		e.amount = e.StatusAmount();
+		if (e.isBuffOrDebuff) e.InitializeBuffOrDebuff();
 		if (e is ChargeUpEffect)
 		{
-			string chargeSkillID = OptionalString(gs, "chargeUpSkillID");
-			GSSkill chargeSkill = string.IsNullOrEmpty(chargeSkillID) ? null : GSSkill.ByID(chargeSkillID);
-			((ChargeUpEffect)e).chargeUpSkill = chargeSkill != null ? Skill.FromStaticSkill(chargeSkill, skill != null ? skill.character : null) : skill;
+			GSSkill charged = string.IsNullOrEmpty(gs.chargeUpSkillID) ? null : GSSkill.ByID(gs.chargeUpSkillID);
+			((ChargeUpEffect)e).chargeUpSkill = charged != null ? Skill.FromStaticSkill(charged, skill != null ? skill.character : null) : skill;
 		}
 		return e;
 	}
-
-	// The static effect table's optional columns, read by name so rows without them keep the defaults.
-	static float Optional(object row, string name, float fallback)
-	{
-		object v = Member(row, name);
-		if (v == null) return fallback;
-		try { return Convert.ToSingle(v); } catch { return fallback; }
-	}
-
-	static string OptionalString(object row, string name)
-	{
-		object v = Member(row, name);
-		return v == null ? string.Empty : v.ToString();
-	}
-
-	static object Member(object row, string name)
-	{
-		Type t = row.GetType();
-		FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.Instance);
-		if (f != null) return f.GetValue(row);
-		PropertyInfo p = t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-		return p != null && p.CanRead && p.GetIndexParameters().Length == 0 ? p.GetValue(row) : null;
-	}
 }
 
-/// <summary>An effect that casts another skill (chargeUpSkill) when it fires.</summary>
+/// <summary>
+/// Charges a stronger skill: the caster spends its next turn casting chargeUpSkill on the target.
+/// </summary>
 public class ChargeUpEffect : Effect
 {
 	public Skill chargeUpSkill;
 }
 
-/// <summary>A buff or debuff: changes a stat by fraction while it lasts.</summary>
+/// <summary>A buff or debuff: changes its effect type's stat by fraction (a debuff lowers it) while it lasts.</summary>
 public class StatChangeEffect : Effect
 {
 	public override void InitializeBuffOrDebuff()
 	{
-		amount = fraction;
+		amount = type == EffectType.Debuff ? -Mathf.Abs(fraction) : Mathf.Abs(fraction);
 	}
 }

@@ -4,7 +4,8 @@ using Newtonsoft.Json;
 
 /// <summary>
 /// A row of the Effect table: what it does (type) and the effect that follows it (sequenceID);
-/// chance, duration, stacksRequired, amount, property and chargeUpSkillID are optional columns.
+/// chance, duration (turns; -1 lasts the battle), stacksRequired, property (the stat a buff or
+/// debuff changes) and chargeUpSkillID are optional columns.
 /// </summary>
 [Serializable]
 public class GSEffect : GSStaticData<GSEffect>, IStaticData
@@ -14,7 +15,6 @@ public class GSEffect : GSStaticData<GSEffect>, IStaticData
 	public float chance = 1f;
 	public int duration;
 	public int stacksRequired = 1;
-	public float amount;
 	public string property;
 	public string chargeUpSkillID;
 

@@ -242,7 +242,7 @@ public class Skill : GSSkill
 		}
 		set
 		{
-			_currentCooldown = 0;
+			_currentCooldown = value;
 		}
 	}
 	

@@ -127,9 +127,10 @@ public class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 			m_HeroLvl.color = c.rarityColor;
 		}
 
-        // Called last, so mPower, m_ClassID and m_UnitID finally come from the given class and
-        // power.
+        // Called last, so mPower and m_ClassID finally come from the given class and power; the
+        // unit stays the one given (SimpleSetUp takes the first owned unit of the class).
         SimpleSetUp(c.classID, c.displayPower);
+        m_UnitID = c.unitID;
     }
 
     public void SimpleSetUp(int classID, float power = 0, bool forceUnitID = false) {

@@ -256,6 +256,10 @@ public class ServerManager : Singleton<ServerManager> {
 		Send("quickLoot", Args("battleID", battleID), callback);
 	}
 
+	public void SendMSG_battleStart(int battleID, List<int> unitIDs, Action<ServerObj_Response> callback) {
+		Send("battleStart", Args("battleID", battleID, "unitIDs", unitIDs), callback);
+	}
+
 	public void SendMSG_battleOver(FriendshipObj[] friendships, Action<ServerObj_Response> callback) {
 		Send("battleOver", Args("battleID", BattleInitData.GetBattleID(), "won", BattleInitData.lastBattleWon, "friendships", friendships), callback);
 	}

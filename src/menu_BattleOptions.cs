@@ -13,7 +13,17 @@ public class menu_BattleOptions : GameMenu
 	protected override void OnEnable()
 	{
 		base.OnEnable();
-		if (m_AutoBattleToggle != null) m_AutoBattleToggle.isOn = IsAutoBattle();
+		if (m_AutoBattleToggle != null)
+		{
+			m_AutoBattleToggle.isOn = IsAutoBattle();
+			m_AutoBattleToggle.onValueChanged.AddListener(SetAutoBattle);
+		}
+	}
+
+	protected override void OnDisable()
+	{
+		base.OnDisable();
+		if (m_AutoBattleToggle != null) m_AutoBattleToggle.onValueChanged.RemoveListener(SetAutoBattle);
 	}
 
 	public void ToggleAutoBattle()

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The world map: locations (battle zones), each with missions per difficulty. Selecting a mission
-/// remembers it; Fight starts it with the player's strongest heroes.
+/// remembers it; Fight opens the hero picker for it, Quick Loot the quick loot of a beaten one.
 /// </summary>
 public class menu_Map : GameMenu
 {
 	public const string LAST_SELECTED_LOCATION_PREFKEY = "LastSelectedLocationIndex";
-	public const int MAX_HEROES = 4;
 
 	public static int s_SelectedDifficulty;
 	public static bool s_PlayingIslandUnlockSequence;
@@ -50,6 +50,10 @@ public class menu_Map : GameMenu
 	public MapMissionPicker m_MissionPicker;
 	public LocationCarousel m_LocationCarousel;
 	public bool m_CarouselReady = true;
+	public subMenu_HeroPicker m_HeroPicker;
+	public DB.SubMenu_QuickLoot m_QuickLoot;
+	public Button m_FightButton;
+	public Button m_QuickLootButton;
 
 	int m_LocationIndex = -1;
 	int m_MissionIndex = -1;
@@ -61,6 +65,9 @@ public class menu_Map : GameMenu
 	{
 		if (m_LocationCarousel == null) m_LocationCarousel = gameObject.AddComponent<LocationCarousel>();
 		if (m_Locations == null || m_Locations.Length == 0) m_Locations = BuildLocations();
+		// The quick loot panel works on this map; its Go button starts it.
+		m_QuickLoot.m_MenuMap = this;
+		m_QuickLoot.m_ButtonStart.onClick.AddListener(m_QuickLoot.ButtonGO);
 	}
 
 	/// <summary>One location per battle zone, its missions per difficulty in battle ID order.</summary>
@@ -95,6 +102,8 @@ public class menu_Map : GameMenu
 		base.OpenMenu();
 		int saved = PlayerPrefs.GetInt(LAST_SELECTED_LOCATION_PREFKEY, 0);
 		SetLocation(saved >= 0 && saved < m_Locations.Length ? saved : 0);
+		// The village shows the small load while the map loads; the map ends it once set up.
+		Singleton<LoadingManager>.Instance.HideSmallLoad();
 	}
 
 	public MapLocation.Mission[] CurrentMissions()
@@ -126,6 +135,7 @@ public class menu_Map : GameMenu
 		if (index < 0 || index >= CurrentMissions().Length) return;
 		m_MissionIndex = index;
 		PlayerPrefs.SetInt("LastSelectedMissionIndex", index);
+		m_QuickLootButton.gameObject.SetActive(DB.BattleDB.BattleQuickLootUnlocked(GetBattleID()));
 	}
 
 	/// <summary>The selected mission's battle, or 0 when none is selected.</summary>
@@ -139,9 +149,13 @@ public class menu_Map : GameMenu
 	{
 		int battleID = GetBattleID();
 		if (battleID <= 0 || !DB.BattleDB.BattleIsUnlocked(battleID)) return;
-		List<Character> heroes = BlitzHelper.currentUser.units.Values
-			.OrderByDescending(u => u.displayPower).Take(MAX_HEROES).ToList();
-		if (heroes.Count == 0) return;
-		BattleStart.StartBattle(battleID, heroes);
+		m_HeroPicker.Setup(CurrentMissions()[m_MissionIndex]);
+	}
+
+	public void ButtonQuickLoot()
+	{
+		if (!DB.BattleDB.BattleQuickLootUnlocked(GetBattleID())) return;
+		m_QuickLoot.gameObject.SetActive(true);
+		m_QuickLoot.Setup();
 	}
 }

@@ -238,7 +238,7 @@ namespace GameServer {
 			Save(user);
 			var userData = new {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
-				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp,
+				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp, user.stamina, user.friends,
 				ABGroups = new[] { user.abTest == "B" ? 1 : 0 }
 			};
 			return Ok(new { DBTime = NowMs(), userData });

@@ -111,6 +111,7 @@ namespace UnityEngine {
 			FieldInfo pf = null;
 			for (Type t = owner.GetType(); pf == null && t != null; t = t.BaseType) pf = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
 			if (pf.GetValue(owner) is GameObject g && Alive(g) && g.transform.parent != null) return g;
+			if (pf.GetValue(owner) is Component pc && Alive(pc)) return pc.gameObject;
 			GameObject made = NewChild(host, field);
 			made.SetActive(false);
 			pf.SetValue(owner, made);
