@@ -64,14 +64,14 @@ namespace Host {
 		public static readonly string[] SubScreens = {
 			"menu_SideQuests.teamSelectGO", "menu_SideQuests.progressGO", "menu_SideQuests.questListGO",
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup",
-			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot",
+			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission",
 		};
 
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
-			{ "IntroTestManager.m_TestButtonSample", null }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },

@@ -109,6 +109,7 @@ public class BattleManager : MonoBehaviour
 		{
 			s_State = BattleState.WAVE_START;
 			SpawnWave(BattleInitData.enemies[currentGroup]);
+			yield return StartCoroutine(PlayStory(DB.StoryDB.storyType.battleBefore));
 			BattleUIManager ui = BattleUIManager.Instance();
 			if (ui != null)
 			{
@@ -128,8 +129,19 @@ public class BattleManager : MonoBehaviour
 				EndBattle(false);
 				yield break;
 			}
+			yield return StartCoroutine(PlayStory(DB.StoryDB.storyType.battleAfter));
 		}
 		EndBattle(true);
+	}
+
+	/// <summary>The story StoryDB has for this battle's wave (its BattleDB group) before or after it, until closed.</summary>
+	IEnumerator PlayStory(DB.StoryDB.storyType when)
+	{
+		int battleID = BattleInitData.GetBattleID(), group = currentGroup + 1;
+		if (!DB.StoryDB.BattleWaveHasPreCutscene(battleID, group, (int)when)) yield break;
+		bool closed = false;
+		PopupManager.Instance().NewStoryPopup(DB.StoryDB.GetStoryEntry(battleID, group, (int)when), () => closed = true);
+		while (!closed) yield return null;
 	}
 
 	/// <summary>The battle map of MapDB (its prefab's RailManager); a plain one when the map is unknown.</summary>

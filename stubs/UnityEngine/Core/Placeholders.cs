@@ -59,6 +59,7 @@ namespace UnityEngine {
 			}
 			if (ft == typeof(GameObject)) {
 				if (SubScreens.Contains(Key(f)) || InPanel.Any(p => p.Value == f.Name && p.Key.StartsWith(f.DeclaringType.Name + "."))) PanelOf(owner, host, f.Name);
+				else if (InPanel.TryGetValue(Key(f), out string inPanel)) f.SetValue(owner, NewChild(inPanel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, inPanel), f.Name));
 				else f.SetValue(owner, BlankPrefab(f.Name));
 			} else if (typeof(Component).IsAssignableFrom(ft)) {
 				if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) return;

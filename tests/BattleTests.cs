@@ -1,0 +1,284 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// The map, the hero picker and battles as a player drives them.
+public class BattleTests {
+	const string Map = "VillageManager/m_MenuParent/Menu_Map(Clone)", Picker = Map + "/m_HeroPicker";
+	const string Missions = Map + "/m_MissionPicker/m_ScrollRect/m_Content/", Mission = "m_MissionPanelPrefab(Clone)", Boss = "m_MissionPanelBossPrefab(Clone)";
+	const string Continue = "BattleUIManager/rewardSequencePVE/m_ContinueButton";
+	// The picker lists the new player's heroes strongest first: the Rogue, the Mage, the Cleric.
+	const int ROGUE = 0, MAGE = 1, CLERIC = 2;
+
+	static GameServer.User User() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
+
+	static string Hero(int panel) { return Picker + "/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (panel == 0 ? "" : "[" + panel + "]") + "/m_Button"; }
+
+	// What the server stand-in holds changes, then the game starts again and the player goes back to the hub.
+	static void Restart(GameWorld world, System.Action<GameServer.User> change) {
+		GameServer.User user = User();
+		change(user);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(user));
+		world.Boot();
+		world.Do("tap menu_ShopPackPreview.CloseMenu");
+	}
+
+	// Map, a mission of a location, Fight, the picked heroes, Start.
+	static string StartBattle(GameWorld world, int location, string mission, params int[] heroes) {
+		world.Do("tap VillageManager.ButtonMap");
+		world.Do("tap menu_Map.SetLocation " + location);
+		world.Do("press " + Missions + mission + "/m_SelectButton");
+		world.Do("press " + Map + "/m_FightButton");
+		foreach (int hero in heroes) world.Do("press " + Hero(hero));
+		return world.Do("press " + Picker + "/m_StartGameButton");
+	}
+
+	static string WaitFor(GameWorld world, string text) {
+		string shown = world.Do("show");
+		for (int i = 0; i < 20 && !shown.Contains(text); i++) shown = world.Do("wait 15");
+		Assert.Contains(text, shown);
+		return shown;
+	}
+
+	[Fact]
+	public void PickedTeamFightsForTheBattlesStaminaIsKeptAndHeroesAwayOnQuestsCantBePicked() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.sideQuests.Add(JObject.FromObject(new { ID = 1, sideQuestID = 1, endTS = int.MaxValue, complete = 0, slot = 0, units = new[] { 1 } })));
+			world.Do("tap VillageManager.ButtonMap");
+			world.Do("press " + Map + "/m_FightButton");
+			world.Do("press " + Hero(CLERIC));
+			string shown = world.Do("press " + Hero(ROGUE));
+			Assert.Contains(Picker + "/m_PlayerPowerTotal: 932", shown);
+			Assert.Contains(Picker + "/m_StaminaCost: 6", shown);
+			world.Do("press " + Hero(MAGE));
+			world.Do("press " + Picker + "/m_StartGameButton");
+			Assert.Equal("Battle", GameHost.ActiveScene);
+			Assert.Equal(new[] { 58, 41 }, BattleInitData.heroes.Select(h => h.classID).ToArray());
+			Assert.Equal(6, User().stamina[StaminaManager.STAMINA_TYPE].amountUsed);
+			Assert.Equal(26f, Singleton<StaminaManager>.Instance.GetStamina());
+
+			world.Do("tap menu_BattleOptions.ButtonFlee");
+			Assert.Equal("Village", GameHost.ActiveScene);
+			Assert.Equal(0, User().exp);
+			world.Do("tap VillageManager.ButtonMap");
+			shown = world.Do("press " + Map + "/m_FightButton");
+			Assert.Contains(Picker + "/m_PlayerUnits/m_HeroPowerPanel/m_HeroPower: 932", shown);
+			Assert.Contains(Picker + "/m_PlayerUnits[1]/m_HeroPowerPanel/m_HeroPower: 864", shown);
+		}
+	}
+
+	[Fact]
+	public void ShortStaminaOpensTheOutOfStaminaMenuInsteadOfTheBattle() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.stamina[1] = new GameServer.Stamina { staminaType = 1, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+			string shown = StartBattle(world, 0, Mission, ROGUE);
+			Assert.Equal("Village", GameHost.ActiveScene);
+			Assert.Contains("(menu_ShopOOR)", shown);
+			Assert.DoesNotContain("battleStart", GameHost.Server.Commands);
+			Assert.Equal(30, User().stamina[1].amountUsed);
+		}
+	}
+
+	[Fact]
+	public void TappingAnEnemyHitsItWithTheChosenSkillAndATapOnAnAllyIsRefused() {
+		using (var world = new GameWorld()) {
+			StartBattle(world, 0, Mission, ROGUE);
+			Assert.Equal(BattleManager.BattleState.PLAYER_SKILL_SELECTION, BattleManager.GetCurrentState());
+			BattleCharacter first = BattleManager.Instance().characterManager.enemies[0], second = BattleManager.Instance().characterManager.enemies[1];
+			world.Do("click BattleUIManager/bm/Hero_0_58");
+			Assert.Equal("TXT_SCRIPTS_CombatInfo_NoPossibleTargets", BattleUIManager.Instance().combatInfoError.text);
+			Assert.Equal(first.character.maxHP, first.character.hp);
+
+			world.Do("press BattleUIManager/skillSelectionPanel/mSkillButtons[1]/mButton");
+			world.Do("click BattleUIManager/bm/Enemy_1_58");
+			Assert.True(second.character.hp < second.character.maxHP);
+			Assert.True(second.HasStatus(EffectType.Poison));
+			Assert.Equal(1, BattleManager.Instance().characterManager.heroes[0].activeSkills[1].currentCooldown);
+		}
+	}
+
+	[Fact]
+	public void AWonBattleGrantsItsRewardsShowsThemAndTheMapUnlocksTheNext() {
+		using (var world = new GameWorld()) {
+			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
+			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			string shown = WaitFor(world, Continue);
+			GameServer.User user = User();
+			Assert.Equal(1, user.keys[20101]);
+			Assert.Equal(10, user.exp);
+			Assert.InRange(user.currency[2], 1050, 1100);
+			Assert.All(user.units.Values, u => Assert.InRange(u.exp, 10, 20));
+			Assert.Single(user.items);
+			Assert.Contains("rewardSequencePVE/m_ExpText: +10", shown);
+			Assert.Contains("rewardSequencePVE/m_CurrencyText: " + (user.currency[2] - 1000), shown);
+			Assert.Contains("rewardSequencePVE/m_Currency/m_BaseCurrency: " + user.currency[2], shown);
+			Assert.Contains("rewardSequencePVE/m_HeroXPBars[2]/m_XPText", shown);
+
+			shown = world.Do("press " + Continue);
+			Assert.Equal("Village", GameHost.ActiveScene);
+			Assert.Contains("(menu_Map)", shown);
+			Assert.Contains("[button] " + Missions + Boss + "/m_SelectButton\n", shown.Replace("\r", ""));
+		}
+	}
+
+	[Fact]
+	public void ALostBattleShowsTheLostPanelAndGrantsNothing() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.keys[20207] = 1);
+			StartBattle(world, 3, Mission, MAGE);
+			world.Do("tap menu_BattleOptions.SetAutoBattle true");
+			WaitFor(world, "[button] BattleUIManager/battleLostPanel/battleLostPanelButton");
+			Assert.DoesNotContain("battleOver", GameHost.Server.Commands);
+			Assert.Equal(0, User().exp);
+			Assert.Equal(1000, User().currency[2]);
+			Assert.False(User().keys.ContainsKey(20303));
+			world.Do("press BattleUIManager/battleLostPanel/battleLostPanelButton");
+			Assert.Equal("Village", GameHost.ActiveScene);
+			Assert.False(BattleInitData.lastBattleWon);
+		}
+	}
+
+	[Fact]
+	public void QuickLootOfABeatenBattleSpendsItsStaminaAndGrantsItsDrop() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.keys[20101] = 1);
+			world.Do("tap VillageManager.ButtonMap");
+			Assert.DoesNotContain(Map + "/m_QuickLootButton", world.Do("press " + Missions + Boss + "/m_SelectButton"));
+			world.Do("press " + Missions + Mission + "/m_SelectButton");
+			Assert.Contains(Map + "/m_QuickLoot/m_EnergyCost: 6", world.Do("press " + Map + "/m_QuickLootButton"));
+			string shown = world.Do("press " + Map + "/m_QuickLoot/m_ButtonStart");
+			Assert.Contains("(RewardSequenceScreen)", shown);
+			GameServer.User user = User();
+			Assert.Equal(6, user.stamina[1].amountUsed);
+			Assert.Equal(1, user.stamina[2].amountUsed);
+			Assert.InRange(user.currency[2], 1050, 1100);
+			Assert.True(user.items[5025] > 0);
+			Assert.Contains("txtQuickLoot: 4", shown);
+		}
+	}
+
+	[Fact]
+	public void AutoBattleSwitchedOnMidTurnFightsThroughTheBossWave() {
+		using (var world = new GameWorld()) {
+			Restart(world, u => u.keys[20101] = 1);
+			StartBattle(world, 0, Boss, ROGUE, MAGE, CLERIC);
+			Assert.Equal(BattleManager.BattleState.PLAYER_SKILL_SELECTION, BattleManager.GetCurrentState());
+			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			Assert.True(menu_BattleOptions.IsAutoBattle());
+			WaitFor(world, Continue);
+			Assert.Equal(3, BattleManager.Instance().currentGroup);
+			Assert.True(BattleManager.Instance().GetEnemyTeam().Single().character.isBoss);
+			Assert.Equal(1, User().keys[20107]);
+		}
+	}
+
+	[Fact]
+	public void AFailedBattleOverShowsAnErrorWhoseOkayLeavesTheBattle() {
+		using (var world = new GameWorld()) {
+			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
+			User().battleInProgress = 0;
+			world.Do("tap menu_BattleOptions.SetAutoBattle true");
+			WaitFor(world, "Error Completing Battle");
+			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_OkayButtonParent/m_OkayButton");
+			Assert.Equal("Village", GameHost.ActiveScene);
+			Assert.False(User().keys.ContainsKey(20101));
+		}
+	}
+}
+
+// The battle rules: damage, status effects and turn order, on characters made from the game's tables.
+public class BattleRuleTests {
+	static BattleCharacter Fighter(int classID, bool hero = true, int slot = 0) {
+		BattleCharacter bc = new GameObject("Fighter").AddComponent<BattleCharacter>();
+		bc.Setup(Character.FromCharacter(GSCharacter.ByClassID(classID), 0, 100 + slot), hero, slot);
+		bc.tutorialCantCrit = true;
+		return bc;
+	}
+
+	static float Hit(BattleCharacter caster, BattleCharacter target, string effect, float fraction) {
+		return EffectProcessor.Apply(Effect.FromStaticEffect(GSEffect.ByID(effect), null, caster, target, fraction));
+	}
+
+	[Fact]
+	public void DamageFollowsAttackAffinityMarksAndDefenseAndShieldsAndReflectsTakeTheirShare() {
+		using (new GameWorld()) {
+			BattleCharacter rogue = Fighter(58), archer = Fighter(33, false), knight = Fighter(25, false), other = Fighter(58, false);
+			Assert.Equal(103f, Hit(rogue, archer, "dmg_basic", 1f));	// 100 x 1.5 (Dark over Gaea) x 100/145
+			Assert.Equal(52f, Hit(rogue, knight, "dmg_basic", 1f));	// 100 x 0.75 (Wyld over Dark) x 100/145
+			Assert.Equal(67f, Hit(rogue, other, "dmg_basic", 1f));
+			Hit(rogue, other, "mark_basic", 0.3f);
+			Assert.Equal(87f, Hit(rogue, other, "dmg_basic", 1f));
+
+			Hit(archer, archer, "shield_basic", 0.2f);	// absorbs 180
+			float hp = archer.character.hp;
+			Assert.Equal(0f, Hit(rogue, archer, "dmg_basic", 1f));
+			Assert.Equal(26f, Hit(rogue, archer, "dmg_basic", 1f));
+			Assert.Equal(hp - 26f, archer.character.hp);
+			Assert.False(archer.HasStatus(EffectType.Shield));
+
+			Hit(knight, knight, "reflect_basic", 0.5f);
+			float rogueHP = rogue.character.hp;
+			Assert.Equal(52f, Hit(rogue, knight, "dmg_basic", 1f));
+			Assert.Equal(rogueHP - 26f, rogue.character.hp);
+		}
+	}
+
+	[Fact]
+	public void StatusEffectsTickBlockChangeStatsStackAndExpire() {
+		using (new GameWorld()) {
+			BattleCharacter rogue = Fighter(58), warlock = Fighter(155), target = Fighter(58, false);
+			float max = target.character.maxHP;
+			Hit(rogue, target, "poison_basic", 0.25f);
+			EffectProcessor.StartTurn(target);
+			Assert.Equal(max - 25f, target.character.hp);
+			Hit(rogue, target, "wound_basic", 1f);
+			Assert.Equal(0f, Hit(rogue, target, "heal_basic", 0.3f));
+			Hit(rogue, target, "cleanse_basic", 1f);
+			Assert.False(target.HasStatus(EffectType.Poison) || target.HasStatus(EffectType.Wound));
+			Hit(rogue, target, "regen_basic", 0.01f);
+			EffectProcessor.StartTurn(target);
+			Assert.Equal(max - 15f, target.character.hp);
+
+			Hit(rogue, target, "tangle_basic", 1f);
+			Assert.True(EffectProcessor.SkipsTurn(target));
+			target.TickStatusEffects();
+			Assert.False(EffectProcessor.SkipsTurn(target));
+
+			Hit(rogue, target, "attack_up", 0.25f);
+			Hit(rogue, target, "defense_down", 0.3f);
+			Assert.Equal(125f, target.character.attackDamageBasic, 3);
+			Assert.Equal(35f, target.character.defenseRating, 3);
+			target.TickStatusEffects();
+			target.TickStatusEffects();
+			Assert.Equal(100f, target.character.attackDamageBasic, 3);
+
+			for (int i = 0; i < 4; i++) Hit(rogue, target, "poison_basic", 0.25f);
+			Assert.Equal(3, target.statusEffects.Count(e => e.type == EffectType.Poison));
+
+			float hp = target.character.hp;
+			Assert.Equal(0f, Hit(warlock, target, "corrupt_basic", 1f));
+			Assert.Equal(0f, Hit(warlock, target, "corrupt_basic", 1f));
+			Assert.Equal(110f, Hit(warlock, target, "corrupt_basic", 1f));
+			Assert.Equal(hp - 110f, target.character.hp);
+			Assert.False(target.HasStatus(EffectType.Corruption));
+
+			target.character.hp = 0;
+			Assert.Equal(max / 2, Hit(rogue, target, "revive_basic", 0.5f));
+		}
+	}
+
+	[Fact]
+	public void TurnsGoFastestFirstHeroesFirstOnTiesAndSkipTheFallen() {
+		using (new GameWorld()) {
+			BattleCharacter cleric = Fighter(86, true, 0), rogue = Fighter(58, true, 1), enemyRogue = Fighter(58, false, 0), archer = Fighter(33, false, 1);
+			var all = new List<BattleCharacter> { cleric, rogue, enemyRogue, archer };
+			var turns = new CharTurnManager();
+			Assert.Equal(new[] { rogue, enemyRogue, archer, cleric }, Enumerable.Range(0, 4).Select(i => turns.NextTurn(all)).ToArray());
+			enemyRogue.character.hp = 0;
+			Assert.Equal(new[] { rogue, archer, cleric, rogue }, Enumerable.Range(0, 4).Select(i => turns.NextTurn(all)).ToArray());
+		}
+	}
+}
