@@ -122,6 +122,7 @@ public class BattleManager : MonoBehaviour
 				BattleCharacter actor = characterTurnManager.NextTurn(characterManager.GetAll().ToList());
 				if (actor == null) break;
 				yield return StartCoroutine(Turn(actor));
+				m_DefeatedEnemies.AddRange(characterManager.enemies.Values.Where(e => e.isDead && !m_DefeatedEnemies.Contains(e)));
 				yield return new WaitForSeconds(TURN_DELAY);
 			}
 			if (!HeroesAlive())
@@ -288,10 +289,6 @@ public class BattleManager : MonoBehaviour
 			if (casterEffects != null) new EffectProcessor(casterEffects).Process();
 		}
 		skill.currentCooldown = skill.cooldown;
-		foreach (BattleCharacter e in characterManager.enemies.Values)
-		{
-			if (e.isDead && !m_DefeatedEnemies.Contains(e)) m_DefeatedEnemies.Add(e);
-		}
 	}
 
 	/// <summary>Valid targets for the active character's skill (the UI marks them).</summary>
