@@ -28,7 +28,7 @@ namespace Host {
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
 			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
-			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager") } },
+			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
@@ -65,6 +65,8 @@ namespace Host {
 			{ "SubMenu_PvpTeamSelect.m_EnemyUnits", 4 },
 			{ "MapHeroWindows.m_Windows", 4 },
 			{ "submenu_sideQuestTeamSelect.m_PlayerUnits", 6 },
+			{ "subMenu_HeroPicker.m_PlayerUnits", 4 },
+			{ "RewardSequencePVE.m_HeroXPBars", 4 },
 			{ "SideQuestFrame.slotHero", 6 },
 			{ "SideQuestListItem.slotData", 6 },
 			{ "menu_Shop.heroDealItems", 3 }, { "menu_Shop.categoryToggles", 4 }, { "menu_Shop.selectionImages", 4 }, { "menu_ShopBuyConfirmHeroes.imageRefRarity", 5 },
@@ -78,6 +80,7 @@ namespace Host {
 			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
 			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
 			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel",
+			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission",
 		};
 
 		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview).
@@ -87,7 +90,7 @@ namespace Host {
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
-			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
@@ -125,7 +128,7 @@ namespace Host {
 			{ "Menu_PvpBattleStats", new Entry("Menu_PvpBattleStats", "menu_PvpBattleStats") },
 			{ "Menu_PvpLeaderboard", new Entry("Menu_PvpLeaderboard", "menu_PvpLeaderboard") },
 			{ "Menu_HeroGrid", new Entry("Menu_HeroGrid", "menu_HeroGrid") },
-			{ "Menu_Map", new Entry("Menu_Map", "menu_Map") },
+			{ "Menu_Map", new Entry("Menu_Map", "menu_Map").Wire("m_FightButton", "ButtonFight").Wire("m_QuickLootButton", "ButtonQuickLoot") },
 			{ "Menu_Mail", new Entry("Menu_Mail", "menu_Mail") },
 			{ "Menu_DailyQuests", new Entry("Menu_DailyQuests", "menu_DailyGoals") },
 			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("txtInputName.onValueChanged", "InputChanged").Wire("txtInputName.onEndEdit", "InputDone").Wire("buttSave", "ButtonSave") },

@@ -247,7 +247,7 @@ namespace GameServer {
 			Save(user);
 			var userData = new {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
-				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp,
+				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp, user.friends,
 				ABGroups = new[] { user.abTest == "B" ? 1 : 0 },
 				activeQuests = TodaysGoals(user),
 				dailyShopHero = DailyShopHero(user), stamina = user.stamina.Count > 0 ? user.stamina : null

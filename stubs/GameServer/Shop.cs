@@ -7,15 +7,8 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer {
-	public class StaminaUse {
-		public int staminaType;
-		public int amountUsed;
-		public long elapsedTime;
-	}
-
 	public partial class User {
 		public JObject dailyShopHero;
-		public Dictionary<int, StaminaUse> stamina = new Dictionary<int, StaminaUse>();
 		public HashSet<string> transactions = new HashSet<string>();
 	}
 
@@ -122,19 +115,11 @@ namespace GameServer {
 			}
 		}
 
-		// PvE stamina as the client counts it: used below the level's maximum at a time, one point back
-		// each regen interval; a refill is added to what has come back.
+		// A refill is added to the PvE stamina that has come back (Battle.cs keeps the stamina).
 		void AddStamina(User user, int amount, Changes changes) {
-			JToken levels = Table("AccountLevelDB");
-			JToken level = levels.Children<JProperty>().Select(p => p.Value).Where(l => (long)l["exp"] <= user.exp).OrderBy(l => (int)l["level"]).Last();
-			int max = (int)level["maxStamPVE"];
-			double regen = (double)Table("Properties")["stamina regen seconds"]["value"];
-			if (!user.stamina.TryGetValue(1, out StaminaUse use)) user.stamina[1] = use = new StaminaUse { staminaType = 1 };
+			float current = CurrentStamina(user, PVE_STAMINA);
 			long now = NowSeconds();
-			int current = max - use.amountUsed;
-			if (current < max) current = Math.Min(max, current + (int)((now - use.elapsedTime) / regen));
-			use.amountUsed = max - (current + amount);
-			use.elapsedTime = now;
+			user.stamina[PVE_STAMINA] = new Stamina { staminaType = PVE_STAMINA, amountUsed = (int)Math.Round(StaminaMax(user, PVE_STAMINA) - (current + amount)), elapsedTime = now };
 			changes.stamina = current + amount;
 			changes.staminaTimestamp = now;
 		}

@@ -62,6 +62,7 @@ namespace UnityEngine {
 			}
 			if (ft == typeof(GameObject)) {
 				if (SubScreens.Contains(Key(f)) || InPanel.Any(p => p.Value == f.Name && p.Key.StartsWith(f.DeclaringType.Name + "."))) PanelOf(owner, host, f.Name);
+				else if (InPanel.TryGetValue(Key(f), out string inPanel)) f.SetValue(owner, NewChild(inPanel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, inPanel), f.Name));
 				else f.SetValue(owner, BlankPrefab(f.Name));
 			} else if (typeof(Component).IsAssignableFrom(ft)) {
 				if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) return;
@@ -114,6 +115,7 @@ namespace UnityEngine {
 			FieldInfo pf = null;
 			for (Type t = owner.GetType(); pf == null && t != null; t = t.BaseType) pf = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
 			if (pf.GetValue(owner) is GameObject g && Alive(g) && g.transform.parent != null) return g;
+			if (pf.GetValue(owner) is Component pc && Alive(pc)) return pc.gameObject;
 			GameObject made = NewChild(host, field);
 			made.SetActive(false);
 			pf.SetValue(owner, made);
