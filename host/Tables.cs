@@ -28,7 +28,7 @@ namespace Host {
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
 			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
-			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage") } },
+			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("Main Camera", "Camera") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },

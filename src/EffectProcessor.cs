@@ -53,10 +53,10 @@ public class EffectProcessor
 				if (dead) return 0f;
 				float dmg = e.ComputeDamage();
 				Character attacker = e.caster.character;
-				if (!e.caster.tutorialCantCrit && Random.Range(0f, 100f) < attacker.Crit)
+				if (!e.caster.tutorialCantCrit && Random.value < attacker.Crit)
 				{
 					e.isCrit = true;
-					dmg *= attacker.CritDamage / 100f;
+					dmg *= attacker.CritDamage;
 				}
 				e.amount = Damage(target, dmg, e.caster);
 				return e.amount;

@@ -7,11 +7,11 @@ using Xunit;
 
 // The map, the hero picker and battles as a player drives them.
 public class BattleTests {
-	const string Map = "VillageManager/m_MenuParent/Menu_Map(Clone)", Picker = Map + "/m_HeroPicker";
-	const string Missions = Map + "/m_MissionPicker/m_ScrollRect/m_Content/", Mission = "m_MissionPanelPrefab(Clone)", Boss = "m_MissionPanelBossPrefab(Clone)";
-	const string Continue = "BattleUIManager/rewardSequencePVE/m_ContinueButton";
+	internal const string Map = "VillageManager/m_MenuParent/Menu_Map(Clone)", Picker = Map + "/m_HeroPicker";
+	internal const string Missions = Map + "/m_MissionPicker/m_ScrollRect/m_Content/", Mission = "m_MissionPanelPrefab(Clone)", Boss = "m_MissionPanelBossPrefab(Clone)";
+	internal const string Continue = "BattleUIManager/rewardSequencePVE/m_ContinueButton";
 	// The picker lists the new player's heroes strongest first: the Rogue, the Mage, the Cleric.
-	const int ROGUE = 0, MAGE = 1, CLERIC = 2;
+	internal const int ROGUE = 0, MAGE = 1, CLERIC = 2;
 
 	static GameServer.User User() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
 
@@ -27,7 +27,7 @@ public class BattleTests {
 	}
 
 	// Map, a mission of a location, Fight, the picked heroes, Start.
-	static string StartBattle(GameWorld world, int location, string mission, params int[] heroes) {
+	internal static string StartBattle(GameWorld world, int location, string mission, params int[] heroes) {
 		world.Do("tap VillageManager.ButtonMap");
 		world.Do("tap menu_Map.SetLocation " + location);
 		world.Do("press " + Missions + mission + "/m_SelectButton");
@@ -36,7 +36,7 @@ public class BattleTests {
 		return world.Do("press " + Picker + "/m_StartGameButton");
 	}
 
-	static string WaitFor(GameWorld world, string text) {
+	internal static string WaitFor(GameWorld world, string text) {
 		string shown = world.Do("show");
 		for (int i = 0; i < 20 && !shown.Contains(text); i++) shown = world.Do("wait 15");
 		Assert.Contains(text, shown);

@@ -33,8 +33,11 @@ public class DevSceneTests {
 			Assert.Equal(DB.BattleDB.GetBattleEnemies(101).Count, BattleInitData.enemies.Count);
 			Assert.Null(BlitzHelper.currentUser);
 
-			world.Do("tap menu_BattleOptions.FleeNoQuestionsAsked");
+			// Auto battle fights it to its end, which returns to the tester.
+			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			for (int i = 0; i < 20 && GameHost.ActiveScene == "Battle"; i++) world.Do("wait 30");
 			Assert.Equal("BattleTester", GameHost.ActiveScene);
+			Assert.Contains("PostBattleClear", GameHost.ScenesLoaded);
 			Assert.Empty(GameHost.Server.Commands);
 		}
 	}

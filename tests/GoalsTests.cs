@@ -22,14 +22,17 @@ public class GoalsTests {
 	[Fact]
 	public void WonBattleMovesTheDailyGoalAndTheAchievementOnTheServerAndInTheGoalsMenu() {
 		using (var world = new GameWorld()) {
-			QuestManager.Instance.BattleComplete(true, false, Defeated(3));
-			world.Do("wait 1");
-			Assert.Equal(0.3f, Stored().dailyGoals.Single(g => g.questID == 1).progress, 3);
-			Assert.Equal(0.03f, Stored().achievements["monster_slayer"], 3);
+			// The first road battle, two goblins, won with auto battle; then back to the village.
+			BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE, BattleTests.MAGE);
+			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			BattleTests.WaitFor(world, BattleTests.Continue);
+			world.Do("press " + BattleTests.Continue);
+			Assert.Equal(0.2f, Stored().dailyGoals.Single(g => g.questID == 1).progress, 3);
+			Assert.Equal(0.02f, Stored().achievements["monster_slayer"], 3);
 			string shown = world.Do("tap VillageManager.ButtonDailyQusts");
 			Assert.Contains("txtCount: 3", shown);
 			Assert.Contains("txtName: Monster Hunter", shown);
-			Assert.Contains("txtProgress: 3/10", shown);
+			Assert.Contains("txtProgress: 2/10", shown);
 		}
 	}
 
