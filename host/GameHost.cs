@@ -54,9 +54,12 @@ namespace Host {
 			WWW.Redirects["https://dev-assets.example/"] = Server.Url;
 			Placeholders.ArraySizes.Clear();
 			foreach (var a in Tables.ArraySizes) Placeholders.ArraySizes[a.Key] = a.Value;
-			Placeholders.SubScreens.UnionWith(Tables.SubScreens);
+			Placeholders.SubScreens.UnionWith(Tables.SubScreens.Concat(Tables.PvpSubScreens));
 			Placeholders.LeftUnset.UnionWith(Tables.LeftUnset);
 			foreach (var p in Tables.InPanel) Placeholders.InPanel[p.Key] = p.Value;
+			foreach (var e in Tables.Events) Placeholders.Events[e.Key] = e.Value;
+			foreach (var e in Tables.FieldPrefabs) Placeholders.FieldPrefabs[e.Key] = e.Value;
+			Placeholders.Roots.UnionWith(Tables.Roots);
 			Engine.SceneBuilder = BuildScene;
 			Engine.PrefabBuilder = BuildPrefab;
 			// The game's own statics start over as a new process would have them, then as its

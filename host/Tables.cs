@@ -28,7 +28,7 @@ namespace Host {
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
 			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
-			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage") } },
+			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("token_pvp_mainmesh", "MeshRenderer") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
@@ -70,6 +70,7 @@ namespace Host {
 			{ "SideQuestFrame.slotHero", 6 },
 			{ "SideQuestListItem.slotData", 6 },
 			{ "menu_Shop.heroDealItems", 3 }, { "menu_Shop.categoryToggles", 4 }, { "menu_Shop.selectionImages", 4 }, { "menu_ShopBuyConfirmHeroes.imageRefRarity", 5 },
+			{ "ScaleBounce.m_TargetTransforms", 4 },
 			{ "subMenu_SummonResult.m_SkillBoxes", 3 }, { "listItem_Unit.m_RankIconImages", 4 }, { "listItem_Unit.m_GreyscaleMats", 2 },
 		};
 
@@ -83,6 +84,24 @@ namespace Host {
 			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission",
 		};
 
+		// The arena's sub-screens, animation events and buttons wherever their owner is made (the
+		// inspector's wiring: "Type.field" -> a public method of Type), the result screen (a root of
+		// the battle scene of its own) and the list item prefabs.
+		public static readonly string[] PvpSubScreens = {
+			"menu_Pvp.mainWindow", "menu_Pvp.subMenuTournamentEnd", "menu_Pvp.submenuPvpTournyRewards", "menu_Pvp.toolTipTrophies", "menu_Pvp.toolTipTourny", "menu_Pvp.toolTipArenaChest",
+		};
+		public static readonly Dictionary<string, string> Events = new Dictionary<string, string> {
+			{ "menu_Pvp.gauntletChestAnimation", "InitializeRewardsSequenceEvent" },
+			{ "subMenu_TournamentEnd.collectRewardsButton", "ButtonCollectRewards" }, { "subMenu_TournamentEnd.chestAnimationSequence", "PlayRewardSequence" },
+			{ "SubMenu_PvpTeamSelect.m_StartGameButton", "StartBattle" }, { "SubMenu_PvpTeamSelect.m_NewEnemyButton", "ButtonNewOpponent" },
+			{ "RewardSequencePVP2.m_VictorySpawnSequence", "UpdateValuesEvent" }, { "RewardSequencePVP2.m_DefeatSpawnSequence", "UpdateValuesEvent" },
+			{ "RewardSequencePVP2.m_VictoryDespawnSequence", "SequenceEndEvent" }, { "RewardSequencePVP2.m_DefeatDespawnSequence", "SequenceEndEvent" },
+		};
+		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
+		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
+			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
+		};
+
 		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview).
 		public static readonly string[] LeftUnset = { "menu_Shop.menuShopPackPreview" };
 
@@ -90,6 +109,7 @@ namespace Host {
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
+			{ "SubMenu_PvpTeamSelect.m_NewEnemyButton", "m_NewEnemyButtonFrame" }, { "SubMenu_PvpTeamSelect.m_NewEnemyCost", "m_NewEnemyButtonFrame" },
 			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
@@ -121,7 +141,7 @@ namespace Host {
 			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop") },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },
 			{ "Menu_UserLevelPopup", new Entry("Menu_UserLevelPopup", "menu_UserLevelPopup") },
-			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp") },
+			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp").Wire("fightButton", "StartMatchmaking").Wire("battleLogsButton", "ShowBattleLogs").Wire("leaderboardButton", "ShowLeaderboard").Wire("gauntletChestButton", "ButtonGauntletChest") },
 			{ "Menu_PvpMatchFound", new Entry("Menu_PvpMatchFound", "menu_PvpMatchFound") },
 			{ "Menu_PvpMatchFoundOLD", new Entry("Menu_PvpMatchFoundOLD", "GameMenu") },
 			{ "Menu_PvpBattleLogs", new Entry("Menu_PvpBattleLogs", "menu_PvpBattleLogs") },
@@ -148,6 +168,9 @@ namespace Host {
 			// list items the code loads by name
 			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour") },
 			{ "listItem_Skill", new Entry("listItem_Skill", "listItem_Skill") },
+			{ "listItem_PvpBattleLog", new Entry("listItem_PvpBattleLog", "RectTransform", "listItem_PvpBattleLog") },
+			{ "listItem_PvpMainHorizontalReward", new Entry("listItem_PvpMainHorizontalReward", "listItem_PvpMainHorizontalReward") },
+			{ "listItem_PvpLeaderboardEnd", new Entry("listItem_PvpLeaderboardEnd", "listItem_PvpLeaderboardEnd") },
 		};
 	}
 }

@@ -60,7 +60,7 @@ public static class BattleStart
 		if (!BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.staminaPVE, DB.BattleDB.GetBattleStaminaCost(battleID), true))
 			return false;
 		BattleInitData.Reset();
-		BattleInitData.heroes = heroes.Where(h => h != null).Select(h => Character.FromCharacter(h, h.exp, h.unitID, h.unitKeys, h.rank)).ToArray();
+		BattleInitData.heroes = Copies(heroes);
 		BattleInitData.enemies = new List<Character[]>();
 		Dictionary<int, List<Character>> waves = DB.BattleDB.GetBattleEnemies(battleID);
 		foreach (int group in waves.Keys.OrderBy(k => k))
@@ -84,16 +84,34 @@ public static class BattleStart
 		return true;
 	}
 
-	/// <summary>PvP: one wave of the opponent's defenders against the player's team.</summary>
+	/// <summary>Copies of the heroes, so the battle's hp stays out of the owned units.</summary>
+	static Character[] Copies(List<Character> heroes)
+	{
+		return heroes.Where(h => h != null).Select(h => Character.FromCharacter(h, h.exp, h.unitID, h.unitKeys, h.rank)).ToArray();
+	}
+
+	/// <summary>
+	/// PvP: one wave of the opponent's defenders against the player's team. A battle before the
+	/// placement keys are all held is a placement match (its enemies are faked); the ranks of both
+	/// players in the brawl are kept for the result screen.
+	/// </summary>
 	public static void StartMultBattle(List<Character> heroes, List<Character> enemies, int pvpID, pvpOppData opponent)
 	{
 		BattleInitData.Reset();
-		BattleInitData.heroes = heroes.Where(h => h != null).ToArray();
+		BattleInitData.heroes = Copies(heroes);
 		BattleInitData.enemies = new List<Character[]> { enemies.Where(e => e != null).ToArray() };
 		BattleInitData.pvpID = pvpID;
 		BattleInitData.pvpOpponentData = opponent;
+		BattleInitData.pvpFaked = DB.PvpDB.s_PlacementMatchkeys.Any(k => !BlitzHelper.currentUser.keys.ContainsKey(k));
 		BattleInitData.mapID = 1;
 		BattleInitData.playerTrophies = BlitzHelper.currentUser.pvpTrophies;
+		Singleton<BrawlManager>.Instance.GetBrawl(brawl =>
+		{
+			BrawlUser player = brawl == null ? null : brawl.UserByID(BlitzHelper.currentUser.ID);
+			BrawlUser opp = brawl == null || opponent == null ? null : brawl.UserByID(opponent.userID);
+			BattleInitData.playerBrawlRank = player != null ? player.rank : 0;
+			BattleInitData.opponentBrawlRank = opp != null ? opp.rank : 0;
+		});
 		BattleInitData.areaName = string.Empty;
 		BattleInitData.levelName = opponent != null && !string.IsNullOrEmpty(opponent.username) ? opponent.username : string.Empty;
 		var saved = new SavedStart { battleID = 0, unitIDs = BattleInitData.heroes.Select(h => h.unitID).ToList(), pvpID = pvpID };

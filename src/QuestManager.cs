@@ -113,7 +113,7 @@ public class QuestManager {
     /// <param name="isWin">Whether the battle was won.</param>
     private void BattleComplete(bool isWin, bool isPvp, List<BattleCharacter> defeatedEnemies) {
         // Converts BattleCharacter to Character and forwards to the public overload.
-        BattleComplete(isWin, isPvp, defeatedEnemies.Select(x => x.character).ToList());
+        BattleComplete(isWin, isPvp, (defeatedEnemies ?? new List<BattleCharacter>()).Select(x => x.character).ToList());
     }
 
     /// <summary>

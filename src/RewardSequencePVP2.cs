@@ -30,6 +30,7 @@ public class RewardSequencePVP2 : MonoBehaviour
 	public UIAnimationSequence m_DefeatDespawnSequence;
 
 	public GameObject m_OkayButton;
+	public PvpTokenFillMenu m_TokenFillMenu;
 
 	bool m_Victory;
 	bool m_OkayPressed;
@@ -78,6 +79,11 @@ public class RewardSequencePVP2 : MonoBehaviour
 			m_VictorySpawnSequence.Play();
 		else
 			m_DefeatSpawnSequence.Play();
+
+		// A win fills the daily-win bar; a win that earned a chest fills it to the end.
+		m_TokenFillMenu.gameObject.SetActive(false);
+		if (m_Victory)
+			StartCoroutine(m_TokenFillMenu.DoFill(respObj.itemsAdded != null || respObj.keysAdded != null || respObj.curAdded != null, brawl.tier));
 
 		m_OkayButton.SetActive(true);
 	}

@@ -136,6 +136,8 @@ public class ServerManager : Singleton<ServerManager> {
 		if (resp.dailyHeroPiecesNew != null) user.dailyHeroPiecesNew = resp.dailyHeroPiecesNew;
 		if (resp.activeQuests != null) user.activeQuests = resp.activeQuests;
 		if (resp.mail != null) MailManager.mail = resp.mail;
+		if (resp.numTrophies >= 0) user.pvpTrophies = resp.numTrophies;
+		if (resp.pvpChestResetTS > 0) user.pvpChestResetTS = resp.pvpChestResetTS;
 	}
 
 	static void AddCount(Dictionary<int, int> counts, int id, int quantity) {

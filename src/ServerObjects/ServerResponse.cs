@@ -56,7 +56,10 @@ namespace ServerObjects
         public int[] userExpAdded;
         public int battleID;
         public int pvpID;
-        public int numTrophies;
+        /// <summary>
+        /// Like stamina, -1 means no value was sent.
+        /// </summary>
+        public int numTrophies = -1;
         public int pvpDayWins;
         public long pvpChestResetTS;
         public itemsAddedObj chestItemAdded;

@@ -244,6 +244,7 @@ namespace GameServer {
 		string Login(User user, JObject msg) {
 			user.logins++;
 			Link(user, (string)msg["googlePlayID"]);
+			PvpDay(user);
 			Save(user);
 			var userData = new {
 				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,

@@ -21,6 +21,14 @@ namespace UnityEngine {
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string>();
 		// Fields the code fills itself (it loads the object when the field is null): left null.
 		public static readonly HashSet<string> LeftUnset = new HashSet<string>();
+		// The inspector's wiring of a field's object to a public method of the field's owner (keyed
+		// "DeclaringType.field", wherever the owner is made): a button's click, or an animation
+		// sequence's event (one more entry of its event list).
+		public static readonly Dictionary<string, string> Events = new Dictionary<string, string>();
+		// Fields whose object is a root of the scene of its own (a world-space canvas), not under its owner.
+		public static readonly HashSet<string> Roots = new HashSet<string>();
+		// Prefab fields that hold a prefab of the host's table (keyed "DeclaringType.field").
+		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string>();
 
 		static string Key(FieldInfo f) { return f.DeclaringType.Name + "." + f.Name; }
 
@@ -63,7 +71,7 @@ namespace UnityEngine {
 			if (ft == typeof(GameObject)) {
 				if (SubScreens.Contains(Key(f)) || InPanel.Any(p => p.Value == f.Name && p.Key.StartsWith(f.DeclaringType.Name + "."))) PanelOf(owner, host, f.Name);
 				else if (InPanel.TryGetValue(Key(f), out string inPanel)) f.SetValue(owner, NewChild(inPanel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, inPanel), f.Name));
-				else f.SetValue(owner, BlankPrefab(f.Name));
+				else f.SetValue(owner, (FieldPrefabs.TryGetValue(Key(f), out string prefab) ? Engine.PrefabBuilder?.Invoke(prefab) : null) ?? BlankPrefab(f.Name));
 			} else if (typeof(Component).IsAssignableFrom(ft)) {
 				if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) return;
 				if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) { f.SetValue(owner, PrefabOf(f.Name, ft)); return; }
@@ -71,6 +79,8 @@ namespace UnityEngine {
 				if (InPanel.TryGetValue(Key(f), out string panel)) parent = panel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, panel);
 				Component made = Child(parent, f.Name, ft);
 				f.SetValue(owner, made);
+				if (Events.TryGetValue(Key(f), out string method) && owner is Object target) WireEvent(made, target, method);
+				if (Roots.Contains(Key(f))) made.transform.SetParent(null, false);
 				if (SubScreens.Contains(Key(f))) made.gameObject.SetActive(false);
 			} else if (typeof(Object).IsAssignableFrom(ft)) {
 				if (!ft.IsAbstract) { var a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; f.SetValue(owner, a); }
@@ -148,6 +158,20 @@ namespace UnityEngine {
 			if (typeof(RectTransform).IsAssignableFrom(type) && !(go.transform is RectTransform)) World.SwapToRect(go);
 			if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
 			return go.AddComponent(type);
+		}
+
+		static void WireEvent(Component made, Object target, string method) {
+			object ev = made.GetType().GetProperty("onClick")?.GetValue(made);
+			if (ev == null) {
+				FieldInfo list = InspectorFields(made.GetType()).First(l => l.FieldType.IsArray && InspectorFields(l.FieldType.GetElementType()).Any(e => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(e.FieldType)));
+				Array entries = (Array)list.GetValue(made), grown = Array.CreateInstance(list.FieldType.GetElementType(), entries.Length + 1);
+				Array.Copy(entries, grown, entries.Length);
+				object entry = Activator.CreateInstance(grown.GetType().GetElementType());
+				grown.SetValue(entry, entries.Length);
+				list.SetValue(made, grown);
+				ev = InspectorFields(entry.GetType()).Select(e => e.GetValue(entry)).OfType<UnityEngine.Events.UnityEventBase>().First();
+			}
+			((UnityEngine.Events.UnityEventBase)ev).AddPersistentListener(target, method);
 		}
 
 		// Plain objects: collections empty, strings "", serializable classes new.
@@ -229,23 +253,26 @@ namespace UnityEngine {
 			}
 		}
 
+		// Deep enough for an animation sequence's event list: entry, event, its calls, a call's target.
+		const int REMAP_DEPTH = 5;
+
 		static object RemapValue(object v, Type declared, Dictionary<object, object> map, int depth) {
 			if (v == null) return null;
 			if (v is Object) return map.TryGetValue(v, out object m) ? m : v;
-			if (v is Array arr && depth < 3) {
+			if (v is Array arr && depth < REMAP_DEPTH) {
 				Type et = arr.GetType().GetElementType();
 				if (et.IsPrimitive) return arr.Clone();
 				Array copy = Array.CreateInstance(et, arr.Length);
 				for (int i = 0; i < arr.Length; i++) copy.SetValue(RemapValue(arr.GetValue(i), et, map, depth + 1), i);
 				return copy;
 			}
-			if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>) && depth < 3) {
+			if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>) && depth < REMAP_DEPTH) {
 				var copy = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object e in list) copy.Add(RemapValue(e, null, map, depth + 1));
 				return copy;
 			}
 			Type vt = v.GetType();
-			if (depth < 3 && vt.IsClass && vt.IsSerializable && !(v is string) && !(v is Delegate) && vt.Namespace != "System" && !vt.IsGenericType) {
+			if (depth < REMAP_DEPTH && vt.IsClass && vt.IsSerializable && !(v is string) && !(v is Delegate) && vt.Namespace != "System" && !vt.IsGenericType) {
 				object copy = ShallowCopy(v);
 				foreach (FieldInfo f in vt.GetFields(FIELDS)) {
 					if (f.IsStatic || f.IsInitOnly) continue;
