@@ -159,7 +159,7 @@ public class LocalUser
 	/// currency), kitsune (quick-loot tokens) or PvE stamina. When not and popupOnFalse, the
 	/// matching out-of-resources menu opens in the village.
 	/// </summary>
-	public bool UserHasResources(UserResoureType type, int amount, bool popupOnFalse = false)
+	public bool UserHasResources(UserResoureType type, int amount, bool popupOnFalse = true)
 	{
 		float have;
 		switch (type) {

@@ -84,7 +84,7 @@ public class subMenu_TournamentEnd : MonoBehaviour
 
 
         // playerIndex stays 0 if the current user is not in the list. The shown rank is index + 1,
-        // and that index also picks the reward tier.
+        // and that rank also picks the reward tier.
         this.playerIndex = 0;
         for (int i = 0; i < this.brawl.users.Count; i++)
         {
@@ -131,7 +131,7 @@ public class subMenu_TournamentEnd : MonoBehaviour
 
     /// <summary>
     /// Builds a client-side response from the reward table so the reward screen can show it. Every
-    /// tier whose rankMin to rankMax range holds the zero-based playerIndex adds its rewards, and
+    /// tier whose rankMin to rankMax range holds the rank shown (playerIndex + 1) adds its rewards, and
     /// overlapping tiers add to each other.
     /// </summary>
     private void StartRewardSequence(RewardSequenceScreen rewardSequenceScreen)
@@ -145,7 +145,7 @@ public class subMenu_TournamentEnd : MonoBehaviour
         {
             for (int i = 0; i < pvpTournyRewards.Count; i++)
             {
-                if (playerIndex >= pvpTournyRewards[i].rankMin && playerIndex <= pvpTournyRewards[i].rankMax)
+                if (playerIndex + 1 >= pvpTournyRewards[i].rankMin && playerIndex + 1 <= pvpTournyRewards[i].rankMax)
                 {
                     for (int j = 0; j < pvpTournyRewards[i].rewards.Length; j++)
                     {

@@ -155,7 +155,7 @@ namespace GameServer {
 			if ((int)msg["oppID"] != user.pvpMatchOpp) return Ok(new { pvpID = 0 });
 			user.pvpMatchID = ++user.pvpMatches;
 			Save(user);
-			return Ok(new { pvpID = user.pvpMatchID, battleID = 0 });
+			return Ok(new { pvpID = user.pvpMatchID });
 		}
 
 		[Cmd("pvpEndMatch")]
