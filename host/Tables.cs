@@ -26,9 +26,16 @@ namespace Host {
 			{ "StartScene", new[] { new Entry("StartSceneManager", "StartSceneManager").With("introTutorialPrefab", "IntroTutorialManager").With("loadingManager", "LoadingManager") } },
 			{ "SocialAccountCheck", new[] { new Entry("SocialAccountCheckSceneManager", "SocialAccountCheckSceneManager") } },
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
-			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
+			{ "Village", new[] { new Entry("VillageManager", "VillageManager").Set("m_ButtonWorld", Hub.Button("Butt_World", UITutorialType.Village_ButtonWorld)).Wire("m_ButtonWorld", "ButtonMap")
+				.Set("m_ButtonHeroes", Hub.Button("Heroes", UITutorialType.Village_ButtonHeroes)).Wire("m_ButtonHeroes", "ButtonHeroCollection")
+				.Set("m_ButtonSummon", Hub.Button("Button_Summoner", UITutorialType.Village_ButtonSummon)).Wire("m_ButtonSummon", "ButtonSummoner")
+				.Set("m_ButtonStore", Hub.Button("Butt_Shop", UITutorialType.Village_ButtonShop)).Wire("m_ButtonStore", "ButtonShop")
+				.Set("m_ButtonArena", Hub.Button("m_ButtonArena", UITutorialType.Village_ButtonArena)).Wire("m_ButtonArena", "ButtonPvp")
+				.Set("m_ButtonGoals", Hub.Button("m_ButtonGoals", UITutorialType.Village_ButtonGoals)).Wire("m_ButtonGoals", "ButtonDailyQusts")
+				.Set("m_ButtonQuests", Hub.Button("m_ButtonQuests", UITutorialType.Village_ButtonQuests)).Wire("m_ButtonQuests", "ButtonQuests"),
+				new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
-			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage") } },
+			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("Main Camera", "Camera") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
@@ -79,7 +86,7 @@ namespace Host {
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup", "LoginManager.m_MenuAccountError3",
 			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
 			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
-			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel",
+			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel", "IntroTutorialOverlay.skipButton", "IntroTutorialOverlay.overlayButton",
 			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission",
 		};
 
@@ -90,7 +97,8 @@ namespace Host {
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
-			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "IntroTutorialOverlay.arrowGeneralTextBox", "arrowGeneral" }, { "IntroTutorialOverlay.arrowGeneralText", "arrowGeneralTextBox" },
+			{ "IntroTutorialOverlay.zoopUseAoeTextHead", "zoopUseAoe" }, { "IntroTutorialOverlay.zoopUseAoeTextBody", "zoopUseAoe" }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
@@ -104,7 +112,7 @@ namespace Host {
 
 		// Prefab name -> its components.
 		public static readonly Dictionary<string, Entry> Prefabs = new Dictionary<string, Entry> {
-			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialManager") },
+			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialOverlay", "IntroTutorialManager").Set("overlay", go => go.GetComponent<IntroTutorialOverlay>()).Wire("overlayButton", "ButtonOverlayPressed") },
 			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager") },
 			{ "ELog", new Entry("ELog", "ELog") },
 			{ "PopupCanvas", new Entry("PopupCanvas", "Canvas", "PopupManager") },
@@ -118,7 +126,7 @@ namespace Host {
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
 			{ "Menu_Options", new Entry("Menu_Options", "GameMenu") },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
-			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop") },
+			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Set("panelItems", Hub.Panel("Panel_ShopList")) },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },
 			{ "Menu_UserLevelPopup", new Entry("Menu_UserLevelPopup", "menu_UserLevelPopup") },
 			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp") },

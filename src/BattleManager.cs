@@ -230,7 +230,8 @@ public class BattleManager : MonoBehaviour
 				ui.showBottomBar();
 				int first = actor.activeSkills.FindIndex(Usable);
 				if (first >= 0) ui.tutorialSkillSelect(first);
-				while (m_ChosenTarget == null && !menu_BattleOptions.IsAutoBattle()) yield return null;
+				// In a tutorial battle the heroes' turns play themselves while the tutorial blocks the player's picks.
+				while (m_ChosenTarget == null && !menu_BattleOptions.IsAutoBattle() && !(isTutorialBattle && IntroTutorialManager.blockCharacterSelection)) yield return null;
 				skill = actor.selectedSkill;
 				target = m_ChosenTarget;
 			}

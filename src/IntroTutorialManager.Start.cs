@@ -31,8 +31,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	/// <summary>Intro checkpoint number (1..N) to the key the server keeps for it.</summary>
 	public static readonly Dictionary<int, int> checkpointKeys = new Dictionary<int, int>()
 	{
-		{ 1, 7001 }, { 2, 7002 }, { 3, 7003 }, { 4, 7004 },
-		{ 5, 7005 }, { 6, 7006 }, { 7, 7007 }, { 8, 7008 },
+		{ 1, 7001 }, { 2, 7002 }, { 3, 7003 }, { 4, 7004 }, { 5, 7005 }, { 6, 7006 },
 	};
 
 	/// <summary>Key owned once the whole intro is done.</summary>
@@ -162,12 +161,16 @@ public partial class IntroTutorialManager : MonoBehaviour
 		savedIntroProgress = GetIntroTutorialProgress();
 		checkpointsCleared = 0;
 		inCheckpoint = false;
+		// The intro's battles take the heroes its summon steps gave; a resume finds those it already
+		// gave among the player's heroes.
 		availableClasses.Clear();
-		foreach (Character unit in BlitzHelper.currentUser.units.Values)
+		foreach (string stepId in sequence)
 		{
-			if (!availableClasses.Contains(unit.classID))
+			TutorialStep summon;
+			if (TutorialData.Instance.steps.TryGetValue(stepId, out summon) && summon.type == "summon" && summon.character != null
+				&& BlitzHelper.currentUser.GetUnitByClassID(summon.character.classID) != null)
 			{
-				availableClasses.Add(unit.classID);
+				availableClasses.Add(summon.character.classID);
 			}
 		}
 		UIStateHelper_SetAllTutorialStartState();
@@ -226,13 +229,52 @@ public partial class IntroTutorialManager : MonoBehaviour
 			yield break;
 		}
 
-		yield return ExecuteStep(step);
+		// The buttons a step allows are usable while it runs.
+		if (step.allowedUIButtons != null)
+		{
+			foreach (UITutorialType uiType in step.allowedUIButtons)
+			{
+				UIStateHelper_SetActiveForStep(uiType);
+			}
+		}
+
+		// The intro brings up the village itself where it waits for it in the start scene: after its
+		// first slides, and when a resume rebuilds a checkpoint in the village.
+		if (m_RunningIntro && step.type == "waitForVillage" && SceneManager.GetActiveScene().name == "StartScene")
+		{
+			StartCoroutine(LoadVillage());
+		}
+
+		if (step.type == "battle")
+		{
+			// A battle step holds until its battle is left, while the steps after it (startWave, the
+			// intro battle's prompts) act during that battle: it runs beside them, and the sequence
+			// goes on once the battle has started.
+			bool ended = false;
+			StartCoroutine(RunThen(ExecuteStep(step), () => ended = true));
+			while (!ended && (BattleManager.Instance() == null || !BattleManager.Instance().isTutorialBattle))
+			{
+				yield return null;
+			}
+			// The loader the step put up before the scene change comes down once the battle is there.
+			Singleton<LoadingManager>.Instance.HideBigLoad(false);
+		}
+		else
+		{
+			yield return ExecuteStep(step);
+		}
 
 		foreach (UITutorialType uiType in stepUIStatesToDisable)
 		{
 			Singleton<UITutorialStateManager>.Instance.SetEnabled(uiType, false, true);
 		}
 		stepUIStatesToDisable.Clear();
+	}
+
+	private IEnumerator RunThen(IEnumerator routine, System.Action then)
+	{
+		yield return routine;
+		then();
 	}
 
 	/// <summary>
@@ -359,15 +401,28 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 	/// <summary>
 	/// Ends a guided step when the player has done what it asks: "map"/"back" wait for the overlay's
-	/// prompt button, "open..." wait for a menu, "dragHero_Map"/"dragHero_SideQuest" show the drag
-	/// hint until a hero is placed, "useAoe" shows the hint; anything else waits for a tap (or the
-	/// step's duration when it has one).
+	/// prompt button, "open:MENU"/"close:MENU" for that village menu (a VillageManager.MenuType) to
+	/// be open or closed, "tutorialShop" for the shop, then shows it on its keys in the tutorial's
+	/// mode (only the tutorial key for sale), "buyKey" for a summon key in hand, "dragHero_Map"/"dragHero_SideQuest" show
+	/// the drag hint until a hero is placed, "useAoe" shows the hint; anything else waits for a tap
+	/// (or the step's duration when it has one).
 	/// </summary>
 	private IEnumerator SpecialAction(IntroTutorialStep step)
 	{
 		string action = step.specialAction;
 		float duration = step.duration * TutorialData.Instance.timescale;
 		float nonSkip = step.nonSkipableDuration * TutorialData.Instance.timescale;
+		int colon = string.IsNullOrEmpty(action) ? -1 : action.IndexOf(':');
+		if (colon > 0)
+		{
+			var menu = (VillageManager.MenuType)System.Enum.Parse(typeof(VillageManager.MenuType), action.Substring(colon + 1));
+			bool open = action.StartsWith("open");
+			while (VillageManager.Instance == null || VillageManager.Instance.IsMenuOpen(menu) != open || VillageManager.Instance.IsLoading(menu))
+			{
+				yield return null;
+			}
+			yield break;
+		}
 		switch (action)
 		{
 			case "map":
@@ -384,32 +439,15 @@ public partial class IntroTutorialManager : MonoBehaviour
 				overlay.SpecialActionComplete = null;
 				break;
 			}
-			case "openMap":
-				while (FindObjectOfType<menu_Map>() == null)
+			case "tutorialShop":
+				while (VillageManager.Instance == null || !VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Shop))
 				{
 					yield return null;
 				}
+				VillageManager.Instance.GetMenu<menu_Shop>(VillageManager.MenuType.Menu_Shop).Setup(menu_Shop.StoreCategory.keys, true);
 				break;
-			case "openHeroes":
-				while (FindObjectOfType<menu_HeroCollections>() == null)
-				{
-					yield return null;
-				}
-				break;
-			case "openSummoner":
-				while (FindObjectOfType<menu_HeroSummoner>() == null)
-				{
-					yield return null;
-				}
-				break;
-			case "openShop":
-				while (FindObjectOfType<menu_Shop>() == null)
-				{
-					yield return null;
-				}
-				break;
-			case "openSideQuests":
-				while (VillageManager.Instance == null || !VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.menu_SideQuests))
+			case "buyKey":
+				while (BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.Key) <= 0)
 				{
 					yield return null;
 				}

@@ -108,14 +108,19 @@ public class menu_HeroSummoner : GameMenu
 
 	/// <summary>
 	/// Shows a summoned hero on the result card once the portal has played: a new hero, or hero
-	/// pieces when it is already owned.
+	/// pieces when it is already owned. A hero the player doesn't own yet (the tutorial's summon, not
+	/// a key's) is crafted from its hero egg, so it joins the player.
 	/// </summary>
 	public void SummonHero(GSCharacter summoned, int heroPieceQuantity)
 	{
 		if (summoned == null)
 			return;
+		summoned = GSCharacter.ByClassID(summoned.classID) ?? summoned;
 		LocalUser user = BlitzHelper.currentUser;
 		Character owned = user != null ? user.GetUnitByClassID(summoned.classID) : null;
+		int heroEgg = owned == null ? DB.CraftingDB.GetHeroEggCraftingID(summoned.classID) : 0;
+		if (heroEgg > 0)
+			ServerManager.Instance.SendMSG_villageCraft(heroEgg, "summon", -10, null);
 		Character shown = owned ?? Character.FromCharacter(summoned, 0, 0);
 		bool duplicate = owned != null && heroPieceQuantity > 0;
 		if (!m_SummonPortal.m_isSummoning)

@@ -1,20 +1,34 @@
 using System;
 using System.IO;
 using Host;
+using Newtonsoft.Json.Linq;
 
 // A fresh world for a test: its own PlayerPrefs folder and its own server stand-in folder.
 public sealed class GameWorld : IDisposable {
 	public readonly string UserDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	public string ServerDir { get { return Path.Combine(UserDir, "server"); } }
 
-	public GameWorld(string scene = "real_start_scene") {
+	readonly bool m_Intro;
+
+	// A new player goes through the intro tutorial; unless a test plays it, each start skips it the way
+	// the dev launcher does (its "new user" and "do intro" off).
+	public GameWorld(string scene = "real_start_scene", bool intro = false) {
 		UnityEngine.Debug.Quiet = true;
 		GooglePlayGames.PlayGamesPlatform.TestOnlySignIn(null, null);
+		m_Intro = intro;
 		Boot(scene);
 	}
 
 	// Starts the game again on the same folders, as a second start of the host would.
 	public void Boot(string scene = "real_start_scene") {
+		if (!m_Intro) {
+			string prefs = Path.Combine(UserDir, "playerprefs.json");
+			JObject values = File.Exists(prefs) ? JObject.Parse(File.ReadAllText(prefs)) : new JObject();
+			values["devStart_doIntro"] = 0;
+			values["devStart_newUser"] = 0;
+			Directory.CreateDirectory(UserDir);
+			File.WriteAllText(prefs, values.ToString());
+		}
 		GameHost.Boot(UserDir, scene, ServerDir);
 	}
 

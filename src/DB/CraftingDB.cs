@@ -157,6 +157,26 @@ namespace DB
 			return 0;
 		}
 		
+		/// <summary>
+		/// The HeroEgg crafting whose output is the hero item of this class, or 0 if none.
+		/// </summary>
+		public static int GetHeroEggCraftingID(int classID)
+		{
+			if (s_CraftingData == null) { init(); }
+			foreach (var c in s_CraftingData.crafting)
+			{
+				if (c.craftingType != (int)CraftingType.HeroEgg)
+					continue;
+				foreach (var item in GetCraftingItems(c.ID))
+				{
+					Item hero = ItemDB.GetItem(item.itemID);
+					if (hero != null && hero.category == (int)global::ItemCategory.HeroAcquisition && ItemDB.GetItemAttributes(item.itemID).Exists(a => a.val1 == classID))
+						return c.ID;
+				}
+			}
+			return 0;
+		}
+
 		public static List<cItem> GetCraftingItems(int craftingID)
 		{
 			

@@ -1,0 +1,29 @@
+// The inspector data of the village hub that host/Tables.cs names: its buttons and panels under the
+// names the tutorial finds them by, each button gated by a UITutorialStateHandler of its type.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host {
+	static class Hub {
+		internal static Func<GameObject, object> Button(string name, UITutorialType type) {
+			return owner => {
+				GameObject go = Panel(name)(owner) as GameObject;
+				go.AddComponent<Image>();
+				Button button = go.AddComponent<Button>();
+				go.AddComponent<UITutorialStateHandler>().SetUIType(type);
+				return button;
+			};
+		}
+
+		internal static Func<GameObject, object> Panel(string name) {
+			return owner => {
+				var go = new GameObject(name, typeof(RectTransform));
+				go.SetActive(false);
+				go.transform.SetParent(owner.transform, false);
+				go.SetActive(true);
+				return go;
+			};
+		}
+	}
+}
