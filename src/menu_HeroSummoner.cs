@@ -60,6 +60,9 @@ public class menu_HeroSummoner : GameMenu
 		{
 			VillageManager.Instance.SetBottomVisible(false);
 			VillageManager.Instance.SetTopVisible(true, false, true, true, true, true, true, false);
+			// The summoner review starts only from here, once the summoner opens.
+			if (IntroTutorialManager.Instance != null && !IntroTutorialManager.isTutorial)
+				IntroTutorialManager.Instance.ForceConditionalTutorialCheck(IntroTutorialManager.ConditionalTutType.SUMMONER_REVIEW);
 		}
 	}
 

@@ -88,6 +88,8 @@ public class subMenu_HeroPicker : MonoBehaviour
 		m_StaminaCost.text = DB.BattleDB.GetBattleStaminaCost(mission.m_BattleID).ToString();
 		SetupOpponentProperties();
 		InitHeroes();
+		// A tutorial may be waiting for the picker of its mission (the pre-Caernholme properties).
+		if (IntroTutorialManager.Instance != null) IntroTutorialManager.Instance.ConditionalTutorialsCheck();
 	}
 
 	/// <summary>Slots open to the player: all of them in PvP, else the fourth from its unlock level.</summary>

@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using Host;
+using Newtonsoft.Json;
 using Xunit;
 
 // The intro tutorial and the conditional tutorials as a new player meets them.
@@ -34,14 +36,13 @@ public class TutorialTests {
 		Assert.NotEqual("Battle", GameHost.ActiveScene);
 	}
 
-	// From the first start to the name entry: the slides, the heroes the summoner gives, the intro battle.
-	static void ToTheName(GameWorld world) {
-		world.Do("click");
-		world.Do("click");
-		Read(world);
-		world.Do("press VillageManager/Button_Summoner");
-		Fight(world);
-		world.Do("wait 10");
+	// The stored user changed on the server stand-in, then the game started again.
+	static void Restart(GameWorld world, System.Action<GameServer.User> change) {
+		GameServer.User user = Stored;
+		change(user);
+		File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
+		world.Boot();
+		world.Do("tap menu_ShopPackPreview.CloseMenu");
 	}
 
 	[Fact]
@@ -84,6 +85,98 @@ public class TutorialTests {
 			Assert.Contains("[button] VillageManager/Butt_World\n", Read(world));
 			Assert.True(Stored.keys.ContainsKey(IntroTutorialManager.KEY_TUTORIAL_END_1));
 			Assert.False(IntroTutorialManager.isTutorial);
+		}
+	}
+
+	[Fact]
+	public void ARestartMidIntroResumesAtItsLastCheckpoint() {
+		using (var world = new GameWorld(intro: true)) {
+			world.Do("click");
+			world.Do("click");
+			Read(world);
+			world.Do("press VillageManager/Button_Summoner");
+			Assert.Equal("Battle", GameHost.ActiveScene);
+			world.Boot();
+			Assert.Equal(3, IntroTutorialManager.GetIntroTutorialProgress());
+			Assert.Equal("Battle", GameHost.ActiveScene);
+			Assert.Equal(new[] { 183, 155 }, BattleInitData.heroes.Select(h => h.classID).ToArray());
+			Assert.Equal(5, Stored.units.Count);
+			Assert.DoesNotContain("m_TxtName", world.Do("show"));
+		}
+	}
+
+	[Fact]
+	public void TheDevPanelsProgressIsWhereTheIntroStarts() {
+		using (var world = new GameWorld("DevStart", intro: true)) {
+			world.Do("tap DevTutorialProgress.OpenDevPanel");
+			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_YesButtonParent/m_YesButton");
+			world.Do("type DevTutorialProgress/m_DevPanel/m_DevProgressInputField 4");
+			Assert.Contains("[toggle] DevStartManager/newUserToggle off", world.Do("show"));
+			world.Do("tap DevStartManager.startGame");
+			Assert.Contains("(menu_AccountName)", world.Do("click"));
+			Assert.Equal(4, IntroTutorialManager.GetIntroTutorialProgress());
+		}
+	}
+
+	[Fact]
+	public void AtLevelTenTheArenaThenTheSideQuestTutorialsRunOnce() {
+		const string Quests = "VillageManager/m_MenuParent/menu_SideQuests(Clone)/", Frame = Quests + "progressGO/QuestFrameSpawn/questFramePrefab(Clone)/";
+		using (var world = new GameWorld()) {
+			Restart(world, u => { u.exp = 4500; u.units[4] = new GameServer.Unit { unitID = 4, classID = 183 }; });
+			world.Do("tap menu_UserLevelPopup.CloseMenu");
+			string shown = world.Do("show");
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_ArenaUnlocked", shown);
+			Assert.Contains("[button] VillageManager/Butt_World (not interactable)", shown);
+			Read(world);
+			world.Do("press VillageManager/m_ButtonArena");
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_ArenaFirstBattle", world.Do("show"));
+			Read(world);
+
+			Assert.Contains("[button] VillageManager/m_ButtonArena (not interactable)", Read(world));
+			world.Do("press VillageManager/m_ButtonQuests");
+			world.Do("press " + Frame + "empty/pickQuestButton");
+			Assert.Contains("QuestListItemPrefab(Clone)/questName: Natalia's Patrol", world.Do("show"));
+			world.Do("press " + Quests + "questListGO/QuestListItemSpawn/QuestListItemPrefab(Clone)/button");
+			// Natalia's panel, the one the tutorial leaves in the list (strongest first, the later of a tie first).
+			world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected " + BlitzHelper.currentUser.units.Values.OrderBy(u => u.displayPower).Reverse().ToList().FindIndex(u => u.classID == 183));
+			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			Assert.Equal(new[] { 4 }, Stored.sideQuests.Single().units);
+			Read(world);
+			world.Do("press " + Frame + "inProgress/speedUpButton");
+			Assert.Equal(50, Stored.currency[1]);
+			world.Do("press " + Frame + "ready/openChestButton");
+			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_SideQuestsMore", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
+			Assert.Contains("[button] VillageManager/Butt_World\n", Read(world));
+			Assert.Equal(1, Stored.items[201]);
+			Assert.All(new[] { 7204, 7213, 7214, 7215, 7216 }, key => Assert.True(Stored.keys.ContainsKey(key)));
+
+			world.Boot();
+			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			Assert.DoesNotContain("m_StoryPopup", world.Do("wait 5"));
+		}
+	}
+
+	[Fact]
+	public void AFirstDefeatGivesThePotionsOnce() {
+		const string Map = "VillageManager/m_MenuParent/Menu_Map(Clone)";
+		using (var world = new GameWorld()) {
+			System.Action flee = () => {
+				world.Do("tap VillageManager.ButtonMap");
+				world.Do("press " + Map + "/m_FightButton");
+				world.Do("press " + Map + "/m_HeroPicker/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)/m_Button");
+				world.Do("press " + Map + "/m_HeroPicker/m_StartGameButton");
+				world.Do("tap menu_BattleOptions.ButtonFlee");
+			};
+			flee();
+			Assert.Equal(26f, Singleton<StaminaManager>.Instance.GetStamina());
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_FirstDefeat", world.Do("show"));
+			Read(world);
+			world.Do("wait 5");
+			Assert.Equal(58f, Singleton<StaminaManager>.Instance.GetStamina());
+			Assert.True(Stored.keys.ContainsKey(7202));
+			flee();
+			Assert.DoesNotContain("m_StoryPopup", world.Do("show"));
 		}
 	}
 }

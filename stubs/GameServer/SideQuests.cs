@@ -120,7 +120,8 @@ namespace GameServer {
 			UserSideQuest quest = UnderWay(user, msg);
 			if (quest == null) return Fail("no such quest under way");
 			double cost = Property("side quest speed up scale") * Math.Pow(Math.Max(0, quest.endTS - NowSeconds()), Property("side quest speed up exponent"));
-			long crowns = (long)Math.Ceiling(Math.Max(1, cost));
+			// The tutorial's quest (type 4) speeds up for free, as its frame shows.
+			long crowns = (int)SideQuest(quest)["type"] == 4 ? 0 : (long)Math.Ceiling(Math.Max(1, cost));
 			user.currency.TryGetValue(1, out long have);
 			if (have < crowns) return Fail("not enough crowns");
 			user.currency[1] = have - crowns;
