@@ -26,7 +26,14 @@ namespace Host {
 			{ "StartScene", new[] { new Entry("StartSceneManager", "StartSceneManager").With("introTutorialPrefab", "IntroTutorialManager").With("loadingManager", "LoadingManager") } },
 			{ "SocialAccountCheck", new[] { new Entry("SocialAccountCheckSceneManager", "SocialAccountCheckSceneManager") } },
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
-			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
+			{ "Village", new[] { new Entry("VillageManager", "VillageManager").Set("m_ButtonWorld", Hub.Button("Butt_World", UITutorialType.Village_ButtonWorld)).Wire("m_ButtonWorld", "ButtonMap")
+				.Set("m_ButtonHeroes", Hub.Button("Heroes", UITutorialType.Village_ButtonHeroes)).Wire("m_ButtonHeroes", "ButtonHeroCollection")
+				.Set("m_ButtonSummon", Hub.Button("Button_Summoner", UITutorialType.Village_ButtonSummon)).Wire("m_ButtonSummon", "ButtonSummoner")
+				.Set("m_ButtonStore", Hub.Button("Butt_Shop", UITutorialType.Village_ButtonShop)).Wire("m_ButtonStore", "ButtonShop")
+				.Set("m_ButtonArena", Hub.Button("m_ButtonArena", UITutorialType.Village_ButtonArena)).Wire("m_ButtonArena", "ButtonPvp")
+				.Set("m_ButtonGoals", Hub.Button("m_ButtonGoals", UITutorialType.Village_ButtonGoals)).Wire("m_ButtonGoals", "ButtonDailyQusts")
+				.Set("m_ButtonQuests", Hub.Button("m_ButtonQuests", UITutorialType.Village_ButtonQuests)).Wire("m_ButtonQuests", "ButtonQuests"),
+				new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
 			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("Main Camera", "Camera"), new Entry("token_pvp_mainmesh", "MeshRenderer") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
@@ -80,7 +87,7 @@ namespace Host {
 			"PopupManager.m_GenericPopup", "PopupManager.m_StoryPopup", "LoginManager.m_MenuAccountError3",
 			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
 			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
-			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel",
+			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel", "IntroTutorialOverlay.skipButton", "IntroTutorialOverlay.overlayButton",
 			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission",
 		};
 
@@ -110,7 +117,8 @@ namespace Host {
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
 			{ "SubMenu_PvpTeamSelect.m_NewEnemyButton", "m_NewEnemyButtonFrame" }, { "SubMenu_PvpTeamSelect.m_NewEnemyCost", "m_NewEnemyButtonFrame" },
-			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "IntroTutorialOverlay.arrowGeneralTextBox", "arrowGeneral" }, { "IntroTutorialOverlay.arrowGeneralText", "arrowGeneralTextBox" },
+			{ "IntroTutorialOverlay.zoopUseAoeTextHead", "zoopUseAoe" }, { "IntroTutorialOverlay.zoopUseAoeTextBody", "zoopUseAoe" }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
@@ -124,7 +132,7 @@ namespace Host {
 
 		// Prefab name -> its components.
 		public static readonly Dictionary<string, Entry> Prefabs = new Dictionary<string, Entry> {
-			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialManager") },
+			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialOverlay", "IntroTutorialManager").Set("overlay", go => go.GetComponent<IntroTutorialOverlay>()).Wire("overlayButton", "ButtonOverlayPressed") },
 			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager") },
 			{ "ELog", new Entry("ELog", "ELog") },
 			{ "PopupCanvas", new Entry("PopupCanvas", "Canvas", "PopupManager") },
@@ -138,7 +146,7 @@ namespace Host {
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
 			{ "Menu_Options", new Entry("Menu_Options", "GameMenu") },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
-			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop") },
+			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Set("panelItems", Hub.Panel("Panel_ShopList")) },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },
 			{ "Menu_UserLevelPopup", new Entry("Menu_UserLevelPopup", "menu_UserLevelPopup") },
 			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp").Wire("fightButton", "StartMatchmaking").Wire("battleLogsButton", "ShowBattleLogs").Wire("leaderboardButton", "ShowLeaderboard").Wire("gauntletChestButton", "ButtonGauntletChest") },
@@ -158,13 +166,14 @@ namespace Host {
 			{ "Menu_IAPOffer", new Entry("Menu_IAPOffer", "GameMenu") },
 			{ "Menu_ShowRewards", new Entry("Menu_ShowRewards", "menu_ShowRewards") },
 			{ "Menu_ShopPackPreview", new Entry("Menu_ShopPackPreview", "menu_ShopPackPreview") },
-			{ "menu_SideQuests", new Entry("menu_SideQuests", "menu_SideQuests") },
+			{ "menu_SideQuests", new Entry("menu_SideQuests", "menu_SideQuests").With("questFramePrefab", "questFramePrefab") },
+			{ "questFramePrefab", new Entry("questFramePrefab", "SideQuestFrame").Wire("pickQuestButton", "PickQuestClicked").Wire("speedUpButton", "SpeedUpClicked").Wire("openChestButton", "OpenChestClicked") },
 			{ "Menu_OutOfPVEStamina", new Entry("Menu_OutOfPVEStamina", "menu_ShopOOR") },
 			{ "menu_PvpVersusMenu", new Entry("menu_PvpVersusMenu", "menu_PvpVersusMenu") },
 			{ "Menu_OutOfCoins", new Entry("Menu_OutOfCoins", "menu_ShopOOR") },
 			{ "Menu_OutOfCrowns", new Entry("Menu_OutOfCrowns", "menu_ShopOOR") },
 			{ "Menu_OutOfKitsuneChips", new Entry("Menu_OutOfKitsuneChips", "menu_ShopOOR") },
-			{ "Menu_RewardSequence", new Entry("Menu_RewardSequence", "RewardSequenceScreen") },
+			{ "Menu_RewardSequence", new Entry("Menu_RewardSequence", "RewardSequenceScreen").Wire("backgroundButton", "BackgroundButtonPressed") },
 			// list items the code loads by name
 			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour") },
 			{ "listItem_Skill", new Entry("listItem_Skill", "listItem_Skill") },
