@@ -60,6 +60,10 @@ namespace Host {
 			foreach (var e in Tables.Events) Placeholders.Events[e.Key] = e.Value;
 			foreach (var e in Tables.FieldPrefabs) Placeholders.FieldPrefabs[e.Key] = e.Value;
 			Placeholders.Roots.UnionWith(Tables.Roots);
+			foreach (var p in Tables.Parts) {
+				Entry part = p.Value;
+				Placeholders.Parts[p.Key] = go => { if (go.GetComponent(part.Components[0]) == null) AddComponents(go, part, "part " + p.Key); };
+			}
 			Engine.SceneBuilder = BuildScene;
 			Engine.PrefabBuilder = BuildPrefab;
 			// The game's own statics start over as a new process would have them, then as its
@@ -117,12 +121,16 @@ namespace Host {
 		static bool BuildScene(string name) {
 			ScenesLoaded.Add(name);
 			if (!Tables.Scenes.TryGetValue(name, out Entry[] entries)) return false;
+			var built = new Dictionary<string, GameObject>();
 			foreach (Entry e in entries) {
 				var go = new GameObject(e.Name);
 				go.SetActive(false);
 				if (!AddComponents(go, e, "scene " + name)) continue;
-				go.SetActive(true);
+				built[e.Name] = go;
+				go.SetActive(e.Active);
 			}
+			foreach (Entry e in entries)
+				if (e.ShowsRoot != null) built[e.Name].GetComponent<Button>().onClick.AddPersistentListener(built[e.ShowsRoot], "SetActive", true);
 			return true;
 		}
 
@@ -150,6 +158,13 @@ namespace Host {
 				Placeholders.Fill(c);
 				foreach (var w in e.Wiring) Wire(c, w.Key, w.Value, where);
 				any = true;
+			}
+			foreach (Entry child in e.Children) {
+				var cg = new GameObject(child.Name);
+				cg.SetActive(false);
+				cg.transform.SetParent(go.transform, false);
+				AddComponents(cg, child, where);
+				cg.SetActive(child.Active);
 			}
 			return any;
 		}

@@ -17,6 +17,14 @@ namespace Host {
 		// inspector data: field -> its value, made from the object being built
 		public Dictionary<string, Func<GameObject, object>> Values = new Dictionary<string, Func<GameObject, object>>();
 		public Entry Set(string field, Func<GameObject, object> value) { Values[field] = value; return this; }
+		// an object that starts inactive; objects under it (the inspector's children); a button that
+		// shows another root of the scene (the inspector's GameObject.SetActive(true) on its click)
+		public bool Active = true;
+		public Entry Inactive() { Active = false; return this; }
+		public List<Entry> Children = new List<Entry>();
+		public Entry Holds(params Entry[] children) { Children.AddRange(children); return this; }
+		public string ShowsRoot;
+		public Entry Shows(string root) { ShowsRoot = root; return this; }
 	}
 
 	public static class Tables {
@@ -28,7 +36,13 @@ namespace Host {
 			{ "LoginScene", new[] { new Entry("LoginManager", "LoginManager") } },
 			{ "Village", new[] { new Entry("VillageManager", "VillageManager"), new Entry("Tooltip", "RectTransform", "Tooltip"), new Entry("RewardTooltip", "RectTransform", "RewardTooltip"), new Entry("QuestCheckImage", "QuestCheckImage") } },
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
-			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("Main Camera", "Camera"), new Entry("token_pvp_mainmesh", "MeshRenderer") } },
+			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("Main Camera", "Camera", "GLAutoClear"), new Entry("token_pvp_mainmesh", "MeshRenderer"),
+				// the status effects help (opened by its button, closed by its own), the dev panel and input cheat
+				new Entry("StatusEffectsHelpPopup", "RectTransform", "CanvasGroup", "StatusEffectsHelpPopup", "AutoZoop").Inactive().Set("popup", go => DevScenes.Child<RectTransform>(go, "popup", 0).gameObject)
+					.Set("positiveGroup", go => DevScenes.Child<RectTransform>(go, "positiveGroup", 0).gameObject).Set("negativeGroup", go => DevScenes.Child<RectTransform>(go, "negativeGroup", 0).gameObject)
+					.Set("zoopTarget", go => go.GetComponent<StatusEffectsHelpPopup>().popup),
+				new Entry("StatusEffectsHelpButton", "RectTransform", "Image", "Button", "PlaySFXButton").Set("buttonType", _ => AudioManager.ButtonType.GENERIC).Shows("StatusEffectsHelpPopup"),
+				new Entry("DevPanel1", "DevPanel1").Wire("addUnitBtn", "addUnitBtnPressed"), new Entry("DevBattleInputCheat", "DevBattleInputCheat") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
@@ -39,10 +53,11 @@ namespace Host {
 			{ "DevStart", new[] { new Entry("DevStartManager", "DevStartManager").With("loadingManager", "LoadingManager"), new Entry("DevTutorialProgress", "DevTutorialProgress") } },
 			{ "AudioTest", new[] { new Entry("AudioTestManager", "AudioTestManager") } },
 			{ "BattleTextTester", new[] { new Entry("BattleTextTester", "BattleTextTester") } },
-			{ "CameraRailTester", new[] { new Entry("CameraRailTester", "Camera", "CameraRailTester"), DevScenes.Map } },
-			{ "MovementTester", new[] { new Entry("MovementTester", "MovementTester") } },
-			{ "StatusEffectTester", new[] { new Entry("StatusEffectTester", "StatusEffectTester").Set("m_Effects", DevScenes.StatusMaterials).Set("m_Tester", go => DevScenes.Child<MeshRenderer>(go, "Tester", 0).gameObject) } },
-			{ "TestActionScene", new[] { new Entry("TestActionSceneManager", "TestActionSceneManager") } },
+			{ "CameraRailTester", new[] { new Entry("CameraRailTester", "Camera", "CameraRailTester"), DevScenes.Map, new Entry("ScreenBoundingBox", "ScreenBoundingBox") } },
+			{ "MovementTester", new[] { new Entry("MovementTester", "MovementTester", "SnapToGround") } },
+			{ "StatusEffectTester", new[] { new Entry("StatusEffectTester", "StatusEffectTester", "Pulse").Set("m_Effects", DevScenes.StatusMaterials).Set("m_Tester", go => DevScenes.Child<MeshRenderer>(go, "Tester", 0).gameObject)
+				.Set("m_FadeTarget", go => new FadeBehaviour.FadeTarget(go.GetComponentInChildren<MeshRenderer>(true), 0, FadeBehaviour.DEFAULT_FADE_SHADER)) } },
+			{ "TestActionScene", new[] { new Entry("TestActionSceneManager", "TestActionSceneManager"), new Entry("ActionBasicAddon", "ActionBasicAddon", "Zinger") } },
 			{ "UIAnimatorTest", new[] { new Entry("UIAnimatorTest", "UIAnimatorTest").Set("m_AnimationHandlers", DevScenes.UIAnimations) } },
 			{ "AnimReplacementTester", new[] { new Entry("AnimReplacementTester", "AnimReplacementTester") } },
 			{ "IntroTest", new[] { new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio"), new Entry("IntroManager", "IntroManager"),
@@ -70,7 +85,7 @@ namespace Host {
 			{ "SideQuestFrame.slotHero", 6 },
 			{ "SideQuestListItem.slotData", 6 },
 			{ "menu_Shop.heroDealItems", 3 }, { "menu_Shop.categoryToggles", 4 }, { "menu_Shop.selectionImages", 4 }, { "menu_ShopBuyConfirmHeroes.imageRefRarity", 5 },
-			{ "ScaleBounce.m_TargetTransforms", 4 },
+			{ "ScaleBounce.m_TargetTransforms", 4 }, { "menu_Map.m_DifficultyButtons", 3 },
 			{ "subMenu_SummonResult.m_SkillBoxes", 3 }, { "listItem_Unit.m_RankIconImages", 4 }, { "listItem_Unit.m_GreyscaleMats", 2 },
 		};
 
@@ -81,7 +96,7 @@ namespace Host {
 			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
 			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
 			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel",
-			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission",
+			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
 		};
 
 		// The arena's sub-screens, animation events and buttons wherever their owner is made (the
@@ -100,6 +115,19 @@ namespace Host {
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
+			{ "RewardCurrency.m_FinishedEffectPrefab", "FX_CurrencyFinished" },
+		};
+
+		// Parts of the unwritten prefabs: the object in "Type.field", wherever its owner is made, also
+		// holds these components (with the entry's field values).
+		public static readonly Dictionary<string, Entry> Parts = new Dictionary<string, Entry> {
+			{ "VillageManager.m_ButtonArena", new Entry("m_ButtonArena", "PlayerLevelUnlock").Set("feature", _ => "pvp") },
+			{ "VillageManager.m_ButtonQuests", new Entry("m_ButtonQuests", "PlayerLevelUnlock").Set("feature", _ => "side quests") },
+			{ "MapDifficultyButton.button", new Entry("button", "PlaySFXButton").Set("buttonType", _ => AudioManager.ButtonType.TABSWITCH) },
+			{ "MapMissionPanel.m_UnlockFX", new Entry("m_UnlockFX", "SpawnFXBehaviour") },
+			{ "subMenu_SummonResult.m_RarityBanner", new Entry("m_RarityBanner", "RarityBanner").Set("m_BannerImage", go => go.GetComponent<UnityEngine.UI.Image>()) },
+			{ "submenu_ShopPotentialSummons.m_ListParent", new Entry("m_ListParent", "SummonSrollList") },
+			{ "StatusEffectsHelpPopup.lightRow", new Entry("lightRow", "StatusEffectsHelpItem") }, { "StatusEffectsHelpPopup.darkRow", new Entry("darkRow", "StatusEffectsHelpItem") },
 		};
 
 		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview).
@@ -110,7 +138,9 @@ namespace Host {
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
 			{ "SubMenu_PvpTeamSelect.m_NewEnemyButton", "m_NewEnemyButtonFrame" }, { "SubMenu_PvpTeamSelect.m_NewEnemyCost", "m_NewEnemyButtonFrame" },
-			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" },
+			{ "SkillToolTipBehaviour.skillNameText", "boxTransform" }, { "SkillToolTipBehaviour.skillDescriptionText", "boxTransform" }, { "SkillToolTipBehaviour.skillCooldownText", "boxTransform" },
+			{ "SkillToolTipBehaviour.iconCircle", "boxTransform" }, { "SkillToolTipBehaviour.icon", "boxTransform" }, { "StatusEffectsHelpPopup.lightRow", "positiveGroup" }, { "StatusEffectsHelpPopup.darkRow", "negativeGroup" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
@@ -125,9 +155,9 @@ namespace Host {
 		// Prefab name -> its components.
 		public static readonly Dictionary<string, Entry> Prefabs = new Dictionary<string, Entry> {
 			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialManager") },
-			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager") },
+			{ "LoadingManager", new Entry("LoadingManager", "LoadingManager", "UnityEngine.EventSystems.EventSystem", "DragCorrector") },
 			{ "ELog", new Entry("ELog", "ELog") },
-			{ "PopupCanvas", new Entry("PopupCanvas", "Canvas", "PopupManager") },
+			{ "PopupCanvas", new Entry("PopupCanvas", "Canvas", "PopupManager", "DumbScriptToFixADumbThing") },
 			{ "MasterAudio", new Entry("MasterAudio", "DarkTonic.MasterAudio.MasterAudio") },
 			{ "LanguageSourceMain", new Entry("LanguageSourceMain", "I2.Loc.LanguageSource") },
 			{ "MainMenu Canvas", new Entry("MainMenu Canvas", "Canvas", "MainMenuCanvasManager") },
@@ -138,10 +168,10 @@ namespace Host {
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
 			{ "Menu_Options", new Entry("Menu_Options", "GameMenu") },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
-			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop") },
+			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Holds(new Entry("Menu_ShopBuySuccess", "menu_ShopBuySuccess").Inactive()) },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },
 			{ "Menu_UserLevelPopup", new Entry("Menu_UserLevelPopup", "menu_UserLevelPopup") },
-			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp").Wire("fightButton", "StartMatchmaking").Wire("battleLogsButton", "ShowBattleLogs").Wire("leaderboardButton", "ShowLeaderboard").Wire("gauntletChestButton", "ButtonGauntletChest") },
+			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp", "FindMatchManager").Wire("fightButton", "StartMatchmaking").Wire("battleLogsButton", "ShowBattleLogs").Wire("leaderboardButton", "ShowLeaderboard").Wire("gauntletChestButton", "ButtonGauntletChest") },
 			{ "Menu_PvpMatchFound", new Entry("Menu_PvpMatchFound", "menu_PvpMatchFound") },
 			{ "Menu_PvpMatchFoundOLD", new Entry("Menu_PvpMatchFoundOLD", "GameMenu") },
 			{ "Menu_PvpBattleLogs", new Entry("Menu_PvpBattleLogs", "menu_PvpBattleLogs") },
@@ -166,11 +196,14 @@ namespace Host {
 			{ "Menu_OutOfKitsuneChips", new Entry("Menu_OutOfKitsuneChips", "menu_ShopOOR") },
 			{ "Menu_RewardSequence", new Entry("Menu_RewardSequence", "RewardSequenceScreen") },
 			// list items the code loads by name
-			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour") },
+			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour", "PetEquip") },
 			{ "listItem_Skill", new Entry("listItem_Skill", "listItem_Skill") },
 			{ "listItem_PvpBattleLog", new Entry("listItem_PvpBattleLog", "RectTransform", "listItem_PvpBattleLog") },
 			{ "listItem_PvpMainHorizontalReward", new Entry("listItem_PvpMainHorizontalReward", "listItem_PvpMainHorizontalReward") },
 			{ "listItem_PvpLeaderboardEnd", new Entry("listItem_PvpLeaderboardEnd", "listItem_PvpLeaderboardEnd") },
+			// effects the code loads by name or holds in a prefab field
+			{ "UI_PetUpgrade", new Entry("UI_PetUpgrade", "Spine.Unity.SkeletonGraphic") },
+			{ "FX_CurrencyFinished", new Entry("FX_CurrencyFinished", "PlaySFX").Set("audioEvent", _ => "ui_shop_newitems_crowns") },
 		};
 	}
 }

@@ -13,12 +13,17 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
 
 	public SkillSelectionButton[] mSkillButtons = new SkillSelectionButton[0];
 	public RectTransform mSelectionIndicator;
-	public GameObject mTooltip;
+	public SkillToolTipBehaviour mTooltip;
 	public bool tutorialSkillSelected;
 
 	List<Skill> m_Skills = new List<Skill>();
 
 	public List<Skill> skills { get { return m_Skills; } }
+
+	void Awake()
+	{
+		if (mTooltip != null) mTooltip.onTooltipTapped += dismissTooltip;
+	}
 
 	public void init(List<Skill> data)
 	{
@@ -32,15 +37,15 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
 		}
 	}
 
+	/// <summary>The tooltip under the panel hides with it.</summary>
 	public void hide()
 	{
-		dismissTooltip();
 		gameObject.SetActive(false);
 	}
 
 	public void dismissTooltip()
 	{
-		if (mTooltip != null) mTooltip.SetActive(false);
+		if (mTooltip != null && mTooltip.isActiveAndEnabled) mTooltip.FadeOut();
 	}
 
 	/// <summary>Button press (also callable directly as a tap on button index).</summary>
@@ -51,6 +56,8 @@ public class SkillSelectionPanelBehaviour : MonoBehaviour
 		tutorialSkillSelected = true;
 		if (mSelectionIndicator != null && index < mSkillButtons.Length && mSkillButtons[index] != null)
 			mSelectionIndicator.position = mSkillButtons[index].transform.position;
+		if (mTooltip != null && index < mSkillButtons.Length && mSkillButtons[index] != null)
+			mTooltip.ShowSkill(m_Skills[index], mSkillButtons[index].transform.localPosition.x);
 		if (onSkillSelected != null) onSkillSelected(index, true);
 	}
 }

@@ -54,6 +54,7 @@ public class menu_Map : GameMenu
 	public DB.SubMenu_QuickLoot m_QuickLoot;
 	public Button m_FightButton;
 	public Button m_QuickLootButton;
+	public MapDifficultyButton[] m_DifficultyButtons = new MapDifficultyButton[0];
 
 	int m_LocationIndex = -1;
 	int m_MissionIndex = -1;
@@ -68,6 +69,12 @@ public class menu_Map : GameMenu
 		// The quick loot panel works on this map; its Go button starts it.
 		m_QuickLoot.m_MenuMap = this;
 		m_QuickLoot.m_ButtonStart.onClick.AddListener(m_QuickLoot.ButtonGO);
+		// One button a difficulty; the selected one glows.
+		for (int i = 0; i < m_DifficultyButtons.Length; i++)
+		{
+			int difficulty = i;
+			m_DifficultyButtons[i].button.onClick.AddListener(() => SetDifficulty(difficulty));
+		}
 	}
 
 	/// <summary>One location per battle zone, its missions per difficulty in battle ID order.</summary>
@@ -119,6 +126,7 @@ public class menu_Map : GameMenu
 		if (index < 0 || index >= m_Locations.Length) return;
 		m_LocationIndex = index;
 		m_MissionIndex = -1;
+		for (int i = 0; i < m_DifficultyButtons.Length; i++) m_DifficultyButtons[i].glowImg.SetActive(i == s_SelectedDifficulty);
 		PlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, index);
 		if (m_MissionPicker != null) m_MissionPicker.SetUp(m_Locations[index], s_SelectedDifficulty, SetMission);
 		else if (CurrentMissions().Length > 0) SetMission(0);

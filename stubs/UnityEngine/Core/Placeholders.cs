@@ -29,6 +29,9 @@ namespace UnityEngine {
 		public static readonly HashSet<string> Roots = new HashSet<string>();
 		// Prefab fields that hold a prefab of the host's table (keyed "DeclaringType.field").
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string>();
+		// Parts of the unwritten prefabs (keyed "DeclaringType.field"): the host adds to the object in
+		// that field, however it was set, the components the prefab gave it.
+		public static readonly Dictionary<string, Action<GameObject>> Parts = new Dictionary<string, Action<GameObject>>();
 
 		static string Key(FieldInfo f) { return f.DeclaringType.Name + "." + f.Name; }
 
@@ -53,7 +56,12 @@ namespace UnityEngine {
 			if (s_Path.Count >= MaxDepth || c.gameObject == null) { FillPlain(c); return; }
 			s_Path.Add(c.GetType());
 			try {
-				foreach (FieldInfo f in InspectorFields(c.GetType())) FillField(c, c.gameObject, f, 0);
+				foreach (FieldInfo f in InspectorFields(c.GetType())) {
+					FillField(c, c.gameObject, f, 0);
+					object v = f.GetValue(c);
+					GameObject part = v is Component pc ? pc.gameObject : v as GameObject;
+					if (Alive(part) && Parts.TryGetValue(Key(f), out Action<GameObject> add)) add(part);
+				}
 			} finally { s_Path.RemoveAt(s_Path.Count - 1); }
 		}
 
@@ -120,7 +128,7 @@ namespace UnityEngine {
 				&& (t.Namespace == null || !(t.Namespace.StartsWith("System") || t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("Newtonsoft")));
 		}
 
-		// The owner's GameObject field of that name, made a child of the owner (inactive) if it is unset.
+		// The owner's GameObject (or component) field of that name, made a child of the owner (inactive) if it is unset.
 		static GameObject PanelOf(object owner, GameObject host, string field) {
 			FieldInfo pf = null;
 			for (Type t = owner.GetType(); pf == null && t != null; t = t.BaseType) pf = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
@@ -128,7 +136,7 @@ namespace UnityEngine {
 			if (pf.GetValue(owner) is Component pc && Alive(pc)) return pc.gameObject;
 			GameObject made = NewChild(host, field);
 			made.SetActive(false);
-			pf.SetValue(owner, made);
+			pf.SetValue(owner, pf.FieldType == typeof(GameObject) ? made : made.AddComponent(pf.FieldType));
 			return made;
 		}
 

@@ -147,6 +147,8 @@ namespace UnityEngine {
 			foreach (Component c in LiveTracked()) if (c is MonoBehaviour mb && mb.m_Coroutines.Count > 0) foreach (Coroutine co in mb.m_Coroutines.ToList()) co.Tick(false);
 			frameUpdate();
 			foreach (Component c in LiveTracked()) if (c.m_Started && Runs(c)) LifecycleCaller.Call(c, "LateUpdate");
+			// Each enabled camera renders: the scripts on its object hear OnPreRender first.
+			foreach (Component c in LiveTracked()) if (c is Camera cam && cam.enabled && Runs(c)) foreach (Component k in cam.gameObject.Live().ToList()) if (k.m_Started && Runs(k)) LifecycleCaller.Call(k, "OnPreRender");
 			foreach (Component c in LiveTracked()) if (c is MonoBehaviour mb && mb.m_Coroutines.Count > 0) foreach (Coroutine co in mb.m_Coroutines.ToList()) co.Tick(true);
 			foreach (var d in s_Destroys.Where(d => d.at <= Time.time).ToList()) { s_Destroys.Remove(d); DestroyNow(d.obj); }
 			if (s_PendingScene != null) {

@@ -19,17 +19,20 @@ namespace UnityEngine.Events {
 				return m_Calls;
 			}
 		}
-		// A persistent call: a method of an object, with no argument or the event's own; Instantiate
-		// clones it with its target pointed at the clone, and RemoveAllListeners leaves it.
-		[Serializable] public class PersistentCall { public Object target; public string method; }
+		// A persistent call: a method of an object, with no argument, the event's own, or a fixed one
+		// set in the inspector (e.g. GameObject.SetActive(true)); Instantiate clones it with its target
+		// pointed at the clone, and RemoveAllListeners leaves it.
+		[Serializable] public class PersistentCall { public Object target; public string method; public object argument; }
 		protected List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
 		// Not Unity's runtime API: the editor's wiring of a listener in the inspector.
-		public void AddPersistentListener(Object target, string method) { m_PersistentCalls.Add(new PersistentCall { target = target, method = method }); }
+		public void AddPersistentListener(Object target, string method, object argument = null) { m_PersistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument }); }
 
 		protected void InvokePersistent(params object[] args) {
+			object[] eventArgs = args;
 			foreach (PersistentCall p in m_PersistentCalls.ToList()) {
 				if (!Object.Alive(p.target)) continue;
+				args = p.argument != null ? new[] { p.argument } : eventArgs;
 				MethodInfo m = p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == p.method && x.GetParameters().Length == args.Length)
 					?? p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == p.method && x.GetParameters().Length == 0);
 				if (m == null) { Debug.LogError("UnityEvent: " + p.target.GetType().Name + " has no method " + p.method); continue; }
