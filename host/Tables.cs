@@ -38,7 +38,7 @@ namespace Host {
 			{ "PreBattleClear", new[] { new Entry("PreBattleClearManager", "PreBattleClearManager") } },
 			{ "Battle", new[] { new Entry("BattleUIManager", "BattleUIManager", "CanvasGroup").Wire("battleLostPanelButton", "ButtonBackToVillage"), new Entry("Main Camera", "Camera", "GLAutoClear"), new Entry("token_pvp_mainmesh", "MeshRenderer"),
 				// the status effects help (opened by its button, closed by its own), the dev panel and input cheat
-				new Entry("StatusEffectsHelpPopup", "RectTransform", "CanvasGroup", "StatusEffectsHelpPopup", "AutoZoop").Inactive().Set("popup", go => DevScenes.Child<RectTransform>(go, "popup", 0).gameObject)
+				new Entry("StatusEffectsHelpPopup", "RectTransform", "CanvasGroup", "StatusEffectsHelpPopup", "AutoZoop").Inactive().Set("popup", go => DevScenes.Child<ZoopAnimation>(go, "popup", 0).gameObject)
 					.Set("positiveGroup", go => DevScenes.Child<RectTransform>(go, "positiveGroup", 0).gameObject).Set("negativeGroup", go => DevScenes.Child<RectTransform>(go, "negativeGroup", 0).gameObject)
 					.Set("zoopTarget", go => go.GetComponent<StatusEffectsHelpPopup>().popup),
 				new Entry("StatusEffectsHelpButton", "RectTransform", "Image", "Button", "PlaySFXButton").Set("buttonType", _ => AudioManager.ButtonType.GENERIC).Shows("StatusEffectsHelpPopup"),
@@ -130,8 +130,8 @@ namespace Host {
 			{ "StatusEffectsHelpPopup.lightRow", new Entry("lightRow", "StatusEffectsHelpItem") }, { "StatusEffectsHelpPopup.darkRow", new Entry("darkRow", "StatusEffectsHelpItem") },
 		};
 
-		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview).
-		public static readonly string[] LeftUnset = { "menu_Shop.menuShopPackPreview" };
+		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview, playSmoke the smoke).
+		public static readonly string[] LeftUnset = { "menu_Shop.menuShopPackPreview", "PetEquip.smokeSkeletonGraphic" };
 
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.

@@ -26,7 +26,7 @@ public class PetEquip : MonoBehaviour {
                 p.transform.localScale = Vector3.one * 5f;
                 p.transform.localPosition = new Vector3(-15, 30f, 0);
                 p.transform.rotation = Quaternion.identity;
-                smokeSkeletonGraphic = p.GetComponentInChildren<SkeletonGraphic>();
+                smokeSkeletonGraphic = p.GetComponentInChildren<SkeletonGraphic>(true);
                 smokeSkeletonGraphic.AnimationState.SetAnimation(0, "Smoke", false);
                 smokeSkeletonGraphic.Update(0);
                 p.SetActive(true);
