@@ -138,9 +138,9 @@ namespace Host {
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
 			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
 			{ "SubMenu_PvpTeamSelect.m_NewEnemyButton", "m_NewEnemyButtonFrame" }, { "SubMenu_PvpTeamSelect.m_NewEnemyCost", "m_NewEnemyButtonFrame" },
-			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" },
+			{ "IntroTestManager.m_TestButtonSample", null }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
 			{ "SkillToolTipBehaviour.skillNameText", "boxTransform" }, { "SkillToolTipBehaviour.skillDescriptionText", "boxTransform" }, { "SkillToolTipBehaviour.skillCooldownText", "boxTransform" },
-			{ "SkillToolTipBehaviour.iconCircle", "boxTransform" }, { "SkillToolTipBehaviour.icon", "boxTransform" }, { "StatusEffectsHelpPopup.lightRow", "positiveGroup" }, { "StatusEffectsHelpPopup.darkRow", "negativeGroup" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
+			{ "SkillToolTipBehaviour.iconCircle", "boxTransform" }, { "SkillToolTipBehaviour.icon", "boxTransform" }, { "StatusEffectsHelpPopup.lightRow", "positiveGroup" }, { "StatusEffectsHelpPopup.darkRow", "negativeGroup" },
 			{ "GenericPopup.m_OkayButton", "m_OkayButtonParent" }, { "GenericPopup.m_OkayText", "m_OkayButtonParent" },
 			{ "GenericPopup.m_YesButton", "m_YesButtonParent" }, { "GenericPopup.m_YesText", "m_YesButtonParent" },
 			{ "GenericPopup.m_NoButton", "m_NoButtonParent" }, { "GenericPopup.m_NoText", "m_NoButtonParent" },
