@@ -17,15 +17,6 @@ public class BattleTests {
 
 	static string Hero(int panel) { return Picker + "/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (panel == 0 ? "" : "[" + panel + "]") + "/m_Button"; }
 
-	// What the server stand-in holds changes, then the game starts again and the player goes back to the hub.
-	static void Restart(GameWorld world, System.Action<GameServer.User> change) {
-		GameServer.User user = User();
-		change(user);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(user));
-		world.Boot();
-		world.Do("tap menu_ShopPackPreview.CloseMenu");
-	}
-
 	// Map, a mission of a location, Fight, the picked heroes, Start.
 	internal static string StartBattle(GameWorld world, int location, string mission, params int[] heroes) {
 		world.Do("tap VillageManager.ButtonMap");
@@ -46,7 +37,7 @@ public class BattleTests {
 	[Fact]
 	public void PickedTeamFightsForTheBattlesStaminaIsKeptAndHeroesAwayOnQuestsCantBePicked() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.sideQuests.Add(new GameServer.UserSideQuest { ID = 1, sideQuestID = 1, endTS = int.MaxValue, complete = 0, slot = 0, units = new[] { 1 } }));
+			world.Restart(u => u.sideQuests.Add(new GameServer.UserSideQuest { ID = 1, sideQuestID = 1, endTS = int.MaxValue, complete = 0, slot = 0, units = new[] { 1 } }));
 			world.Do("tap VillageManager.ButtonMap");
 			world.Do("press " + Map + "/m_FightButton");
 			world.Do("press " + Hero(CLERIC));
@@ -73,7 +64,7 @@ public class BattleTests {
 	[Fact]
 	public void ShortStaminaOpensTheOutOfStaminaMenuInsteadOfTheBattle() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.stamina[1] = new GameServer.Stamina { staminaType = 1, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+			world.Restart(u => u.stamina[1] = new GameServer.Stamina { staminaType = 1, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
 			string shown = StartBattle(world, 0, Mission, ROGUE);
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.Contains("(menu_ShopOOR)", shown);
@@ -127,7 +118,7 @@ public class BattleTests {
 	[Fact]
 	public void ALostBattleShowsTheLostPanelAndGrantsNothing() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.keys[20207] = 1);
+			world.Restart(u => u.keys[20207] = 1);
 			StartBattle(world, 3, Mission, MAGE);
 			world.Do("tap menu_BattleOptions.SetAutoBattle true");
 			WaitFor(world, "[button] BattleUIManager/battleLostPanel/battleLostPanelButton");
@@ -144,7 +135,7 @@ public class BattleTests {
 	[Fact]
 	public void QuickLootOfABeatenBattleSpendsItsStaminaAndGrantsItsDrop() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.keys[20101] = 1);
+			world.Restart(u => u.keys[20101] = 1);
 			world.Do("tap VillageManager.ButtonMap");
 			Assert.DoesNotContain(Map + "/m_QuickLootButton", world.Do("press " + Missions + Boss + "/m_SelectButton"));
 			world.Do("press " + Missions + Mission + "/m_SelectButton");
@@ -163,7 +154,7 @@ public class BattleTests {
 	[Fact]
 	public void AutoBattleSwitchedOnMidTurnFightsThroughTheBossWave() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.keys[20101] = 1);
+			world.Restart(u => u.keys[20101] = 1);
 			StartBattle(world, 0, Boss, ROGUE, MAGE, CLERIC);
 			Assert.Equal(BattleManager.BattleState.PLAYER_SKILL_SELECTION, BattleManager.GetCurrentState());
 			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");

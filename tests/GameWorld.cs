@@ -34,6 +34,16 @@ public sealed class GameWorld : IDisposable {
 
 	public string Do(string command) { return GameHost.Execute(command); }
 
+	// What the server stand-in holds for the player changes, then the game starts again and the player
+	// closes the pack preview a returning player meets.
+	public void Restart(Action<GameServer.User> change) {
+		GameServer.User user = GameHost.Server.GetUser(BlitzHelper.currentUser.ID);
+		change(user);
+		File.WriteAllText(Path.Combine(ServerDir, "user_" + user.userID + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(user));
+		Boot();
+		Do("tap menu_ShopPackPreview.CloseMenu");
+	}
+
 	public void Dispose() {
 		GameHost.Server?.Dispose();
 		try { Directory.Delete(UserDir, true); } catch (IOException) { }

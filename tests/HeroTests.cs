@@ -14,15 +14,6 @@ public class HeroTests {
 
 	static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
 
-	// The stored user changed on the server stand-in, then the game started again (a new login).
-	static void Restart(GameWorld world, Action<GameServer.User> change) {
-		GameServer.User user = Stored;
-		change(user);
-		File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
-		world.Boot();
-		world.Do("tap menu_ShopPackPreview.CloseMenu");
-	}
-
 	static string Summon(GameWorld world) {
 		world.Do("tap VillageManager.ButtonSummoner");
 		return world.Do("tap menu_HeroSummoner.KeyDropped");
@@ -38,7 +29,7 @@ public class HeroTests {
 	[Fact]
 	public void SummonWithAKeyLeavesANewHeroAndShowsItsCard() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.items[GoldenKey] = 1);
+			world.Restart(u => u.items[GoldenKey] = 1);
 			Character summoned = null;
 			menu_HeroSummoner.HeroesSummoned heard = c => summoned = c;
 			menu_HeroSummoner.onHeroesSummoned += heard;
@@ -59,7 +50,7 @@ public class HeroTests {
 	[Fact]
 	public void SummonOfAnOwnedClassAddsItsPieces() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => {
+			world.Restart(u => {
 				u.items[GoldenKey] = 1;
 				foreach (int c in GoldenGroup) u.units[u.units.Keys.Max() + 1] = new GameServer.Unit { unitID = u.units.Keys.Max() + 1, classID = c };
 			});
@@ -75,7 +66,7 @@ public class HeroTests {
 	[Fact]
 	public void PiecesOfAnOwnedHeroFillItsTokenBarInTheRewards() {
 		using (var world = new GameWorld()) {
-			Restart(world, u => u.units[9] = new GameServer.Unit { unitID = 9, classID = 25 });
+			world.Restart(u => u.units[9] = new GameServer.Unit { unitID = 9, classID = 25 });
 			UnityEngine.Purchasing.UnityPurchasing.TestOnlyPurchasesSucceed = true;
 			world.Do("tap VillageManager.ButtonShop");
 			world.Do("tap menu_Shop.ButtonTabClicked 4");
@@ -104,7 +95,7 @@ public class HeroTests {
 			Assert.Contains(Page + "m_ButtonRankup (not interactable)", OpenPage(world, 41));
 			world.Do("tap menu_HeroCollections.ButtonRankup");
 			Assert.Equal(1, Stored.units.Values.Single(u => u.classID == 41).rank);
-			Restart(world, u => u.items[5041] = 12);
+			world.Restart(u => u.items[5041] = 12);
 			string shown = OpenPage(world, 41);
 			Assert.Contains(Page + "txtRankupPieces: 12/10", shown);
 			shown = world.Do("press " + Page + "m_ButtonRankup");

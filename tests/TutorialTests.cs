@@ -36,15 +36,6 @@ public class TutorialTests {
 		Assert.NotEqual("Battle", GameHost.ActiveScene);
 	}
 
-	// The stored user changed on the server stand-in, then the game started again.
-	static void Restart(GameWorld world, System.Action<GameServer.User> change) {
-		GameServer.User user = Stored;
-		change(user);
-		File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
-		world.Boot();
-		world.Do("tap menu_ShopPackPreview.CloseMenu");
-	}
-
 	[Fact]
 	public void ANewPlayerIsWalkedThroughTheIntroToTheVillage() {
 		using (var world = new GameWorld(intro: true)) {
@@ -122,7 +113,7 @@ public class TutorialTests {
 	public void AtLevelTenTheArenaThenTheSideQuestTutorialsRunOnce() {
 		const string Quests = "VillageManager/m_MenuParent/menu_SideQuests(Clone)/", Frame = Quests + "progressGO/QuestFrameSpawn/questFramePrefab(Clone)/";
 		using (var world = new GameWorld()) {
-			Restart(world, u => { u.exp = 4500; u.units[4] = new GameServer.Unit { unitID = 4, classID = 183 }; });
+			world.Restart(u => { u.exp = 4500; u.units[4] = new GameServer.Unit { unitID = 4, classID = 183 }; });
 			world.Do("tap menu_UserLevelPopup.CloseMenu");
 			string shown = world.Do("show");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_ArenaUnlocked", shown);
