@@ -54,7 +54,7 @@ namespace Host {
 			WWW.Redirects["https://dev-assets.example/"] = Server.Url;
 			Placeholders.ArraySizes.Clear();
 			foreach (var a in Tables.ArraySizes) Placeholders.ArraySizes[a.Key] = a.Value;
-			Placeholders.SubScreens.UnionWith(Tables.SubScreens.Concat(Tables.PvpSubScreens));
+			Placeholders.SubScreens.UnionWith(Tables.SubScreens);
 			Placeholders.LeftUnset.UnionWith(Tables.LeftUnset);
 			foreach (var p in Tables.InPanel) Placeholders.InPanel[p.Key] = p.Value;
 			foreach (var e in Tables.Events) Placeholders.Events[e.Key] = e.Value;

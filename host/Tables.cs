@@ -104,14 +104,12 @@ namespace Host {
 			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
 			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel", "IntroTutorialOverlay.skipButton", "IntroTutorialOverlay.overlayButton",
 			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
-		};
-
-		// The arena's sub-screens, animation events and buttons wherever their owner is made (the
-		// inspector's wiring: "Type.field" -> a public method of Type), the result screen (a root of
-		// the battle scene of its own) and the list item prefabs.
-		public static readonly string[] PvpSubScreens = {
 			"menu_Pvp.mainWindow", "menu_Pvp.subMenuTournamentEnd", "menu_Pvp.submenuPvpTournyRewards", "menu_Pvp.toolTipTrophies", "menu_Pvp.toolTipTourny", "menu_Pvp.toolTipArenaChest",
 		};
+
+		// The arena's animation events and buttons wherever their owner is made (the inspector's
+		// wiring: "Type.field" -> a public method of Type), the result screen (a root of the battle
+		// scene of its own) and the list item prefabs.
 		public static readonly Dictionary<string, string> Events = new Dictionary<string, string> {
 			{ "menu_Pvp.gauntletChestAnimation", "InitializeRewardsSequenceEvent" },
 			{ "subMenu_TournamentEnd.collectRewardsButton", "ButtonCollectRewards" }, { "subMenu_TournamentEnd.chestAnimationSequence", "PlayRewardSequence" },

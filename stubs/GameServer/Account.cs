@@ -16,13 +16,6 @@ namespace GameServer {
 			return u.socialLinks.TryGetValue(platform ?? "", out string id) && id == platformID;
 		}
 
-		// The account level the user's exp reaches in AccountLevelDB (1 below every threshold).
-		int Level(User user) {
-			var rows = Table("AccountLevelDB") as JObject;
-			if (rows == null) return 1;
-			return rows.Properties().Where(p => (long)p.Value["exp"] <= user.exp).Select(p => (int)p.Value["level"]).Concat(new[] { 1 }).Max();
-		}
-
 		// Asked before login (user may be null): the user linked to the platform ID, with its credentials.
 		[Cmd("checkLinkedAccounts")]
 		string CheckLinkedAccounts(User user, JObject msg) {

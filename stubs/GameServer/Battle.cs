@@ -40,7 +40,7 @@ namespace GameServer {
 		}
 
 		float StaminaMax(User user, int type) {
-			JToken level = Table("AccountLevelDB").Children<JProperty>().Select(p => p.Value).Where(r => (long)r["exp"] <= user.exp).OrderBy(r => (int)r["level"]).LastOrDefault();
+			JToken level = LevelRow(user);
 			return level == null ? 0f : (float)level[type == PVE_STAMINA ? "maxStamPVE" : "maxStamQuickLoot"];
 		}
 
@@ -132,8 +132,7 @@ namespace GameServer {
 		// chance, the other two craftings always; a crafting gives one of its items, picked by weight.
 		void Loot(User user, JToken reward, JObject reply) {
 			int type = (int)reward["currencyType"], amount = s_Rng.Next((int)reward["minCurrency"], (int)reward["maxCurrency"] + 1);
-			user.currency.TryGetValue(type, out long have);
-			user.currency[type] = have + amount;
+			AddCurrency(user, type, amount);
 			reply["curAdded"] = new JArray(new JObject { ["amount"] = amount, ["currencyType"] = type });
 			reply["cur"] = JObject.FromObject(user.currency);
 			var items = new JArray();
@@ -144,8 +143,7 @@ namespace GameServer {
 				int pick = s_Rng.Next(rows.Sum(r => (int)r["weight"]));
 				JToken row = rows.First(r => (pick -= (int)r["weight"]) < 0);
 				int itemID = (int)row["itemID"], quantity = s_Rng.Next((int)row["min"], (int)row["max"] + 1);
-				user.items.TryGetValue(itemID, out int held);
-				user.items[itemID] = held + quantity;
+				user.items[itemID] = Count(user.items, itemID) + quantity;
 				items.Add(new JObject { ["itemID"] = itemID, ["quantity"] = quantity });
 			}
 			reply["itemsAdded"] = items;

@@ -206,9 +206,28 @@ namespace GameServer {
 			File.WriteAllText(Path.Combine(m_DataFolder, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user, Formatting.Indented));
 		}
 
+		readonly Dictionary<string, JToken> m_Tables = new Dictionary<string, JToken>();
+
+		// A table of data/AssetBundles/bindata, read once (null when there is none); callers only read it.
 		JToken Table(string name) {
-			string file = Path.Combine(m_GameData, "AssetBundles", "bindata", name + ".json");
-			return File.Exists(file) ? JToken.Parse(File.ReadAllText(file)) : null;
+			lock (m_Lock) {
+				if (!m_Tables.TryGetValue(name, out JToken table)) {
+					string file = Path.Combine(m_GameData, "AssetBundles", "bindata", name + ".json");
+					m_Tables[name] = table = File.Exists(file) ? JToken.Parse(File.ReadAllText(file)) : null;
+				}
+				return table;
+			}
+		}
+
+		// The AccountLevelDB row the user's exp reaches (null without the table).
+		JToken LevelRow(User user) {
+			return Table("AccountLevelDB")?.Children<JProperty>().Select(p => p.Value).Where(r => (long)r["exp"] <= user.exp).OrderBy(r => (int)r["level"]).LastOrDefault();
+		}
+
+		// The account level the user's exp reaches (1 below every threshold).
+		int Level(User user) {
+			JToken row = LevelRow(user);
+			return row == null ? 1 : (int)row["level"];
 		}
 
 		// A new user: credentials, the keys of NewUserKeyDB, and the starting currency and heroes of

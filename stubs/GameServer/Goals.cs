@@ -43,7 +43,7 @@ namespace GameServer {
 			if (user.dailyGoalsDay == day) return user.dailyGoals;
 			user.dailyGoalsDay = day;
 			user.dailyGoals.Clear();
-			int level = Table("AccountLevelDB").Children<JProperty>().Select(p => p.Value).Where(r => (long)r["exp"] <= user.exp).Max(r => (int)r["level"]);
+			int level = Level(user);
 			List<JToken> rows = Table("QuestDB_DailyQuests").Children<JProperty>().Select(p => p.Value)
 				.Where(q => (int)q["minLvl"] <= level && level <= (int)q["maxLvl"] && (int)q["weight"] > 0).ToList();
 			var random = new Random((int)(user.userID * 7919 + day));
@@ -98,8 +98,7 @@ namespace GameServer {
 					unitsAdded[unit.unitID] = unit;
 					continue;
 				}
-				user.items.TryGetValue(itemID, out int have);
-				user.items[itemID] = have + 1;
+				user.items[itemID] = Count(user.items, itemID) + 1;
 				itemsAdded.Add(new { itemID, quantity = 1 });
 			}
 		}

@@ -57,7 +57,7 @@ namespace GameServer {
 
 		// Tops the list up from the quests of the player's level that are neither listed nor under way.
 		string QuestsToPickFrom(User user) {
-			int level = Table("AccountLevelDB").Children<JProperty>().Select(p => p.Value).Where(r => user.exp >= (long)r["exp"]).Max(r => (int)r["level"]);
+			int level = Level(user);
 			var taken = new HashSet<int>(user.sideQuestsToPickFrom.Concat(user.sideQuests).Select(q => q.sideQuestID));
 			List<JToken> open = Table("SideQuestDB").Children<JProperty>().Select(p => p.Value)
 				.Where(q => !taken.Contains((int)q["ID"]) && level >= (int)q["minLvl"] && level <= (int)q["maxLvl"]).ToList();

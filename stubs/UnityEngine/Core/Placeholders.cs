@@ -78,14 +78,12 @@ namespace UnityEngine {
 			}
 			if (ft == typeof(GameObject)) {
 				if (SubScreens.Contains(Key(f)) || InPanel.Any(p => p.Value == f.Name && p.Key.StartsWith(f.DeclaringType.Name + "."))) PanelOf(owner, host, f.Name);
-				else if (InPanel.TryGetValue(Key(f), out string inPanel)) f.SetValue(owner, NewChild(inPanel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, inPanel), f.Name));
+				else if (InPanel.ContainsKey(Key(f))) f.SetValue(owner, NewChild(ParentOf(owner, host, f), f.Name));
 				else f.SetValue(owner, (FieldPrefabs.TryGetValue(Key(f), out string prefab) ? Engine.PrefabBuilder?.Invoke(prefab) : null) ?? BlankPrefab(f.Name));
 			} else if (typeof(Component).IsAssignableFrom(ft)) {
 				if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) return;
 				if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) { f.SetValue(owner, PrefabOf(f.Name, ft)); return; }
-				GameObject parent = host;
-				if (InPanel.TryGetValue(Key(f), out string panel)) parent = panel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, panel);
-				Component made = Child(parent, f.Name, ft);
+				Component made = Child(ParentOf(owner, host, f), f.Name, ft);
 				f.SetValue(owner, made);
 				if (Events.TryGetValue(Key(f), out string method) && owner is Object target) WireEvent(made, target, method);
 				if (Roots.Contains(Key(f))) made.transform.SetParent(null, false);
@@ -126,6 +124,13 @@ namespace UnityEngine {
 			return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t != typeof(string)
 				&& !t.IsArray && !t.IsGenericType && t.GetConstructor(Type.EmptyTypes) != null
 				&& (t.Namespace == null || !(t.Namespace.StartsWith("System") || t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("Newtonsoft")));
+		}
+
+		// Where a field's object stands: its panel when the host names one (the owner's field, or for
+		// null a panel of its own), else under the owner.
+		static GameObject ParentOf(object owner, GameObject host, FieldInfo f) {
+			if (!InPanel.TryGetValue(Key(f), out string panel)) return host;
+			return panel == null ? NewChild(host, f.Name + "Panel") : PanelOf(owner, host, panel);
 		}
 
 		// The owner's GameObject (or component) field of that name, made a child of the owner (inactive) if it is unset.
