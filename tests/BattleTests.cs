@@ -13,8 +13,6 @@ public class BattleTests {
 	// The picker lists the new player's heroes strongest first: the Rogue, the Mage, the Cleric.
 	internal const int ROGUE = 0, MAGE = 1, CLERIC = 2;
 
-	static GameServer.User User() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
-
 	static string Hero(int panel) { return Picker + "/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (panel == 0 ? "" : "[" + panel + "]") + "/m_Button"; }
 
 	// Map, a mission of a location, Fight, the picked heroes, Start.
@@ -48,12 +46,12 @@ public class BattleTests {
 			world.Do("press " + Picker + "/m_StartGameButton");
 			Assert.Equal("Battle", GameHost.ActiveScene);
 			Assert.Equal(new[] { 58, 41 }, BattleInitData.heroes.Select(h => h.classID).ToArray());
-			Assert.Equal(6, User().stamina[StaminaManager.STAMINA_TYPE].amountUsed);
+			Assert.Equal(6, GameWorld.Stored.stamina[StaminaManager.STAMINA_TYPE].amountUsed);
 			Assert.Equal(26f, Singleton<StaminaManager>.Instance.GetStamina());
 
 			world.Do("tap menu_BattleOptions.ButtonFlee");
 			Assert.Equal("Village", GameHost.ActiveScene);
-			Assert.Equal(0, User().exp);
+			Assert.Equal(0, GameWorld.Stored.exp);
 			world.Do("tap VillageManager.ButtonMap");
 			shown = world.Do("press " + Map + "/m_FightButton");
 			Assert.Contains(Picker + "/m_PlayerUnits/m_HeroPowerPanel/m_HeroPower: 932", shown);
@@ -69,7 +67,7 @@ public class BattleTests {
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.Contains("(menu_ShopOOR)", shown);
 			Assert.DoesNotContain("battleStart", GameHost.Server.Commands);
-			Assert.Equal(30, User().stamina[1].amountUsed);
+			Assert.Equal(30, GameWorld.Stored.stamina[1].amountUsed);
 		}
 	}
 
@@ -97,7 +95,7 @@ public class BattleTests {
 			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
 			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
 			string shown = WaitFor(world, Continue);
-			GameServer.User user = User();
+			GameServer.User user = GameWorld.Stored;
 			Assert.Equal(1, user.keys[20101]);
 			Assert.Equal(10, user.exp);
 			Assert.InRange(user.currency[2], 1050, 1100);
@@ -123,9 +121,9 @@ public class BattleTests {
 			world.Do("tap menu_BattleOptions.SetAutoBattle true");
 			WaitFor(world, "[button] BattleUIManager/battleLostPanel/battleLostPanelButton");
 			Assert.DoesNotContain("battleOver", GameHost.Server.Commands);
-			Assert.Equal(0, User().exp);
-			Assert.Equal(1000, User().currency[2]);
-			Assert.False(User().keys.ContainsKey(20303));
+			Assert.Equal(0, GameWorld.Stored.exp);
+			Assert.Equal(1000, GameWorld.Stored.currency[2]);
+			Assert.False(GameWorld.Stored.keys.ContainsKey(20303));
 			world.Do("press BattleUIManager/battleLostPanel/battleLostPanelButton");
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.False(BattleInitData.lastBattleWon);
@@ -142,7 +140,7 @@ public class BattleTests {
 			Assert.Contains(Map + "/m_QuickLoot/m_EnergyCost: 6", world.Do("press " + Map + "/m_QuickLootButton"));
 			string shown = world.Do("press " + Map + "/m_QuickLoot/m_ButtonStart");
 			Assert.Contains("(RewardSequenceScreen)", shown);
-			GameServer.User user = User();
+			GameServer.User user = GameWorld.Stored;
 			Assert.Equal(6, user.stamina[1].amountUsed);
 			Assert.Equal(1, user.stamina[2].amountUsed);
 			Assert.InRange(user.currency[2], 1050, 1100);
@@ -162,7 +160,7 @@ public class BattleTests {
 			WaitFor(world, Continue);
 			Assert.Equal(3, BattleManager.Instance().currentGroup);
 			Assert.True(BattleManager.Instance().GetEnemyTeam().Single().character.isBoss);
-			Assert.Equal(1, User().keys[20107]);
+			Assert.Equal(1, GameWorld.Stored.keys[20107]);
 		}
 	}
 
@@ -170,12 +168,12 @@ public class BattleTests {
 	public void AFailedBattleOverShowsAnErrorWhoseOkayLeavesTheBattle() {
 		using (var world = new GameWorld()) {
 			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
-			User().battleInProgress = 0;
+			GameWorld.Stored.battleInProgress = 0;
 			world.Do("tap menu_BattleOptions.SetAutoBattle true");
 			WaitFor(world, "Error Completing Battle");
 			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_OkayButtonParent/m_OkayButton");
 			Assert.Equal("Village", GameHost.ActiveScene);
-			Assert.False(User().keys.ContainsKey(20101));
+			Assert.False(GameWorld.Stored.keys.ContainsKey(20101));
 		}
 	}
 }

@@ -34,10 +34,13 @@ public sealed class GameWorld : IDisposable {
 
 	public string Do(string command) { return GameHost.Execute(command); }
 
+	// The player as the server stand-in stores it.
+	public static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
+
 	// What the server stand-in holds for the player changes, then the game starts again and the player
 	// closes the pack preview a returning player meets.
 	public void Restart(Action<GameServer.User> change) {
-		GameServer.User user = GameHost.Server.GetUser(BlitzHelper.currentUser.ID);
+		GameServer.User user = Stored;
 		change(user);
 		File.WriteAllText(Path.Combine(ServerDir, "user_" + user.userID + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(user));
 		Boot();

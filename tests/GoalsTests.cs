@@ -15,8 +15,6 @@ public class GoalsTests {
 		return Enumerable.Range(0, count).Select(i => Character.FromCharacter(GSCharacter.ByClassID(58), 0, 0)).ToList();
 	}
 
-	static GameServer.User Stored() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
-
 	static bool QuestDot() { return GameHost.FindPath("QuestCheckImage/imgNotification").activeSelf; }
 
 	[Fact]
@@ -27,8 +25,8 @@ public class GoalsTests {
 			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
 			BattleTests.WaitFor(world, BattleTests.Continue);
 			world.Do("press " + BattleTests.Continue);
-			Assert.Equal(0.2f, Stored().dailyGoals.Single(g => g.questID == 1).progress, 3);
-			Assert.Equal(0.02f, Stored().achievements["monster_slayer"], 3);
+			Assert.Equal(0.2f, GameWorld.Stored.dailyGoals.Single(g => g.questID == 1).progress, 3);
+			Assert.Equal(0.02f, GameWorld.Stored.achievements["monster_slayer"], 3);
 			string shown = world.Do("tap VillageManager.ButtonDailyQusts");
 			Assert.Contains("txtCount: 3", shown);
 			Assert.Contains("txtName: Monster Hunter", shown);
@@ -46,9 +44,9 @@ public class GoalsTests {
 			world.Do("wait 1");
 			QuestManager.Instance.BattleComplete(true, false, Defeated(2));
 			world.Do("wait 1");
-			Assert.Equal(1, Stored().items[201]);
+			Assert.Equal(1, GameWorld.Stored.items[201]);
 			Assert.Equal(1, BlitzHelper.currentUser.items[201]);
-			Assert.DoesNotContain(Stored().dailyGoals, g => g.questID == 1);
+			Assert.DoesNotContain(GameWorld.Stored.dailyGoals, g => g.questID == 1);
 			Assert.True(QuestDot());
 			world.Do("tap VillageManager.ButtonContextualBack");
 			Assert.Contains("listItem_DailyQuest(Clone)/txtProgress: 10/10", world.Do("tap VillageManager.ButtonDailyQusts"));
@@ -79,8 +77,8 @@ public class GoalsTests {
 			Assert.Contains("Menu_DailyRewards(Clone)/m_ListParent/listItem_DailyRewards(Clone)/txtName: basic vault key", shown);
 			Assert.Contains("listItem_DailyRewards(Clone)[6]/txtName: Knight", shown);
 			Assert.Contains("menus: (none)", world.Do("press VillageManager/m_MenuParent/Menu_DailyRewards(Clone)/m_ButtonClaim"));
-			Assert.Equal(1, Stored().items[201]);
-			Assert.Equal(1, Stored().dailyReward.dayClaimed);
+			Assert.Equal(1, GameWorld.Stored.items[201]);
+			Assert.Equal(1, GameWorld.Stored.dailyReward.dayClaimed);
 			world.Boot();
 			Assert.DoesNotContain("(menu_DailyRewards)", world.Do("show"));
 		}
@@ -101,7 +99,7 @@ public class GoalsTests {
 	[Fact]
 	public void StoredMailIsListed() {
 		using (var world = new GameWorld()) {
-			Stored().mail.Add(JObject.FromObject(new { ID = 1, title = "Welcome", message = "Thanks for playing!" }));
+			GameWorld.Stored.mail.Add(JObject.FromObject(new { ID = 1, title = "Welcome", message = "Thanks for playing!" }));
 			world.Do("scene Village");
 			world.Do("tap menu_ShopPackPreview.CloseMenu");
 			string shown = world.Do("tap VillageManager.ButtonMail");
@@ -128,9 +126,9 @@ public class GoalsTests {
 			int period = (int)(DateTime.Today.AddDays(2).AddHours(12) - DateTime.Now).TotalSeconds - 86400;
 			Singleton<PushNotificationManager>.Instance.ScheduleNotification(RichIOSNotificationType.Inactive01, 0, period);
 			world.Do("wait 1");
-			Assert.Equal("Your heroes are waiting for you!", (string)Stored().richNotifications.Values.Single()["text"]);
+			Assert.Equal("Your heroes are waiting for you!", (string)GameWorld.Stored.richNotifications.Values.Single()["text"]);
 			world.Boot();
-			Assert.Empty(Stored().richNotifications);
+			Assert.Empty(GameWorld.Stored.richNotifications);
 		}
 	}
 

@@ -12,8 +12,6 @@ public class HeroTests {
 	const int GoldenKey = 202;
 	static readonly int[] GoldenGroup = { 88, 155, 183, 193 };
 
-	static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
-
 	static string Summon(GameWorld world) {
 		world.Do("tap VillageManager.ButtonSummoner");
 		return world.Do("tap menu_HeroSummoner.KeyDropped");
@@ -35,12 +33,12 @@ public class HeroTests {
 			menu_HeroSummoner.onHeroesSummoned += heard;
 			try {
 				string shown = Summon(world);
-				GameServer.Unit unit = Stored.units.Values.Single(u => GoldenGroup.Contains(u.classID));
+				GameServer.Unit unit = GameWorld.Stored.units.Values.Single(u => GoldenGroup.Contains(u.classID));
 				GSCharacter hero = GSCharacter.ByClassID(unit.classID);
 				Assert.Contains(Result + "m_TxtName: " + hero.name.ToUpper(), shown);
 				Assert.Contains(Result + "m_Rarity2: " + hero.rarityName.ToUpper(), shown);
 				Assert.Contains(Result + "m_SkillBoxes/txtName: Strike", shown);
-				Assert.False(Stored.items.ContainsKey(GoldenKey));
+				Assert.False(GameWorld.Stored.items.ContainsKey(GoldenKey));
 				Assert.Equal(unit.unitID, summoned.unitID);
 				Assert.NotNull(BlitzHelper.currentUser.GetUnitByClassID(unit.classID));
 			} finally { menu_HeroSummoner.onHeroesSummoned -= heard; }
@@ -56,8 +54,8 @@ public class HeroTests {
 			});
 			Summon(world);
 			string shown = world.Do("wait 2");
-			Assert.Equal(7, Stored.units.Count);
-			var pieces = Stored.items.Single(i => GoldenGroup.Contains(i.Key - 5000));
+			Assert.Equal(7, GameWorld.Stored.units.Count);
+			var pieces = GameWorld.Stored.items.Single(i => GoldenGroup.Contains(i.Key - 5000));
 			Assert.InRange(pieces.Value, 15, 20);
 			Assert.Contains(Result + "txtHeroPieces: " + pieces.Value + " / 10", shown);
 		}
@@ -73,8 +71,8 @@ public class HeroTests {
 			world.Do("tap VillageManager/m_MenuParent/Menu_Shop(Clone)/purchasesList/m_Content/listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy");
 			world.Do("tap menu_ShopPackPreview.Button_Buy");
 			Assert.Contains("Menu_RewardSequence(Clone)/heroTokenFillMenu/progressText: 10 / 10", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
-			Assert.Equal(5 + 10, Stored.items[5025]);
-			Assert.Single(Stored.units.Values, u => u.classID == 25);
+			Assert.Equal(5 + 10, GameWorld.Stored.items[5025]);
+			Assert.Single(GameWorld.Stored.units.Values, u => u.classID == 25);
 		}
 	}
 
@@ -94,15 +92,15 @@ public class HeroTests {
 		using (var world = new GameWorld()) {
 			Assert.Contains(Page + "m_ButtonRankup (not interactable)", OpenPage(world, 41));
 			world.Do("tap menu_HeroCollections.ButtonRankup");
-			Assert.Equal(1, Stored.units.Values.Single(u => u.classID == 41).rank);
+			Assert.Equal(1, GameWorld.Stored.units.Values.Single(u => u.classID == 41).rank);
 			world.Restart(u => u.items[5041] = 12);
 			string shown = OpenPage(world, 41);
 			Assert.Contains(Page + "txtRankupPieces: 12/10", shown);
 			shown = world.Do("press " + Page + "m_ButtonRankup");
 			Assert.Contains(Page + "txtRank: 2", shown);
-			Assert.Equal(2, Stored.units.Values.Single(u => u.classID == 41).rank);
-			Assert.Equal(2, Stored.items[5041]);
-			Assert.Equal(900, Stored.currency[2]);
+			Assert.Equal(2, GameWorld.Stored.units.Values.Single(u => u.classID == 41).rank);
+			Assert.Equal(2, GameWorld.Stored.items[5041]);
+			Assert.Equal(900, GameWorld.Stored.currency[2]);
 		}
 	}
 
@@ -118,8 +116,8 @@ public class HeroTests {
 				string shown = world.Do("tap SkillInfoPopup.ButtonUpgrade");
 				Assert.Contains("m_SkillInfo/txtLevel: 2", shown);
 				Assert.Contains("m_SkillInfo/txtCost: 200", shown);
-				Assert.True(Stored.units.Values.Single(u => u.classID == 41).unitKeys.ContainsKey(1002));
-				Assert.Equal(900, Stored.currency[2]);
+				Assert.True(GameWorld.Stored.units.Values.Single(u => u.classID == 41).unitKeys.ContainsKey(1002));
+				Assert.Equal(900, GameWorld.Stored.currency[2]);
 				Assert.Equal(1, leveled);
 			} finally { SkillInfoPopup.onHeroSkillLeveled -= heard; }
 		}

@@ -7,8 +7,6 @@ public class ShopTests {
 	const string Shop = "VillageManager/m_MenuParent/Menu_Shop(Clone)/";
 	const string Rows = Shop + "purchasesList/m_Content/";
 
-	static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
-
 	static string OpenTab(GameWorld world, int tab) {
 		world.Do("tap VillageManager.ButtonShop");
 		return world.Do("tap menu_Shop.ButtonTabClicked " + tab);
@@ -24,8 +22,8 @@ public class ShopTests {
 			string shown = world.Do("tap menu_ShopBuyConfirm.ButtonOk");
 			Assert.Contains("txtCoins: 500", shown);
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: BASIC VAULT KEY", shown);
-			Assert.Equal(1, Stored.items[201]);
-			Assert.Equal(500, Stored.currency[2]);
+			Assert.Equal(1, GameWorld.Stored.items[201]);
+			Assert.Equal(500, GameWorld.Stored.currency[2]);
 		}
 	}
 
@@ -40,8 +38,8 @@ public class ShopTests {
 			shown = world.Do("tap menu_ShopOOR.ButtonGotoShop");
 			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
 			Assert.Contains(Rows + "listItem_Shop(Clone)[1]/txtName: BAG OF COINS", shown);
-			Assert.False(Stored.items.ContainsKey(202));
-			Assert.Equal(50, Stored.currency[1]);
+			Assert.False(GameWorld.Stored.items.ContainsKey(202));
+			Assert.Equal(50, GameWorld.Stored.currency[1]);
 		}
 	}
 
@@ -49,7 +47,7 @@ public class ShopTests {
 	public void DailyHeroIsSoldUpToItsDayLimitThenRefused() {
 		using (var world = new GameWorld()) {
 			world.Do("tap VillageManager.ButtonShop");
-			int slot = new[] { Stored.dailyShopHero.Value<int>("classID1"), Stored.dailyShopHero.Value<int>("classID2"), Stored.dailyShopHero.Value<int>("classID3") }.ToList().IndexOf(41);
+			int slot = new[] { GameWorld.Stored.dailyShopHero.Value<int>("classID1"), GameWorld.Stored.dailyShopHero.Value<int>("classID2"), GameWorld.Stored.dailyShopHero.Value<int>("classID3") }.ToList().IndexOf(41);
 			string deal = Shop + "heroDealItems" + (slot > 0 ? "[" + slot + "]" : "");
 			Assert.Contains(deal + "/txtName: Mage", world.Do("show"));
 			Assert.Contains("x1 </color>", world.Do("tap " + deal + "/Shop_HeroDealItem.ButtonSelected"));
@@ -57,10 +55,10 @@ public class ShopTests {
 			Assert.Contains("txtCoins: 800", shown);
 			Assert.Contains(deal + "/txtRankProgress: 1/10", shown);
 			Assert.Contains("menuConfrmHeroes/buttonBuy (not interactable)", shown);
-			Assert.Equal(1, Stored.items[5041]);
+			Assert.Equal(1, GameWorld.Stored.items[5041]);
 			world.Do("tap menu_ShopBuyConfirmHeroes.ButtonBuyConfirm");
-			Assert.Equal(1, Stored.items[5041]);
-			Assert.Equal(800, Stored.currency[2]);
+			Assert.Equal(1, GameWorld.Stored.items[5041]);
+			Assert.Equal(800, GameWorld.Stored.currency[2]);
 		}
 	}
 
@@ -72,8 +70,8 @@ public class ShopTests {
 			world.Do("tap menu_ShopPackPreview.Button_Buy");
 			Assert.Contains("InitiatePurchase com.game.knightpack PurchasingUnavailable", UnityPurchasing.Recorded);
 			Assert.DoesNotContain("validateIAP", GameHost.Server.Commands);
-			Assert.Equal(3, Stored.units.Count);
-			Assert.Equal(50, Stored.currency[1]);
+			Assert.Equal(3, GameWorld.Stored.units.Count);
+			Assert.Equal(50, GameWorld.Stored.currency[1]);
 		}
 	}
 
@@ -86,10 +84,10 @@ public class ShopTests {
 			string shown = world.Do("tap menu_ShopPackPreview.Button_Buy");
 			Assert.Contains("txtCrowns: 100", shown);
 			Assert.Contains("Menu_RewardSequence(Clone)", shown);
-			Assert.Contains(Stored.units.Values, u => u.classID == 25);
-			Assert.Equal(10, Stored.items[5025]);
+			Assert.Contains(GameWorld.Stored.units.Values, u => u.classID == 25);
+			Assert.Equal(10, GameWorld.Stored.items[5025]);
 			Assert.Contains(UnityPurchasing.Recorded, r => r.StartsWith("ConfirmPendingPurchase com.game.knightpack"));
-			Assert.Single(Stored.transactions);
+			Assert.Single(GameWorld.Stored.transactions);
 		}
 	}
 }

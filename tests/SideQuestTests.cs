@@ -9,8 +9,6 @@ public class SideQuestTests {
 	const string Frame = Menu + "progressGO/QuestFrameSpawn/questFramePrefab(Clone)/";
 	const string Team = Menu + "teamSelectGO/";
 
-	static GameServer.User ServerUser() { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); }
-
 	// Opens the list for the first slot and picks the quest of that name: its team select shows.
 	static string Pick(GameWorld world, string quest) {
 		world.Do("tap VillageManager.ButtonQuests");
@@ -32,12 +30,12 @@ public class SideQuestTests {
 			Assert.Contains("[button] " + Frame + "ready/openChestButton", world.Do("wait 900"));
 			shown = world.Do("tap SideQuestFrame.OpenChestClicked");
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: SILVER VAULT KEY", shown);
-			Assert.Equal(1, ServerUser().items[204]);
-			Assert.Equal(20L, ServerUser().exp);
+			Assert.Equal(1, GameWorld.Stored.items[204]);
+			Assert.Equal(20L, GameWorld.Stored.exp);
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: XP", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
 			shown = world.Do("tap RewardSequenceScreen.BackgroundButtonPressed");
 			Assert.Contains("[button] " + Frame + "empty/pickQuestButton", shown);
-			Assert.Empty(ServerUser().sideQuests);
+			Assert.Empty(GameWorld.Stored.sideQuests);
 			Assert.Equal(20L, BlitzHelper.currentUser.exp);
 		}
 	}
@@ -51,7 +49,7 @@ public class SideQuestTests {
 			string shown = world.Do("tap SideQuestFrame.SpeedUpClicked");
 			Assert.Contains("txtCrowns: 41", shown);
 			Assert.Contains("[button] " + Frame + "ready/openChestButton", shown);
-			Assert.Equal(41L, ServerUser().currency[1]);
+			Assert.Equal(41L, GameWorld.Stored.currency[1]);
 			Assert.DoesNotContain("completeSideQuest", GameHost.Server.Commands);
 		}
 	}
@@ -69,9 +67,9 @@ public class SideQuestTests {
 			Assert.Contains("[button] " + Frame + "failed/failedButton", world.Do("tap SideQuestFrame.SpeedUpClicked"));
 			shown = world.Do("tap SideQuestFrame.FailedClicked");
 			Assert.Contains(Menu + "questListGO/QuestListItemSpawn/QuestListItemPrefab(Clone)/questName", shown);
-			Assert.Empty(ServerUser().sideQuests);
-			Assert.Empty(ServerUser().items);
-			Assert.Equal(0L, ServerUser().exp);
+			Assert.Empty(GameWorld.Stored.sideQuests);
+			Assert.Empty(GameWorld.Stored.items);
+			Assert.Equal(0L, GameWorld.Stored.exp);
 		}
 	}
 
@@ -80,13 +78,13 @@ public class SideQuestTests {
 		using (var world = new GameWorld()) {
 			world.Do("tap VillageManager.ButtonQuests");
 			world.Do("tap SideQuestFrame.PickQuestClicked");
-			int[] before = ServerUser().sideQuestsToPickFrom.Select(q => q.ID).ToArray();
+			int[] before = GameWorld.Stored.sideQuestsToPickFrom.Select(q => q.ID).ToArray();
 			world.Do("press " + Menu + "questListGO/refreshQuestButton");
 			string shown = world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_YesButtonParent/m_YesButton");
 			Assert.Contains("questName: The Mage's Errand", shown);
 			Assert.DoesNotContain("questName: Knight's Vigil", shown);
 			Assert.Contains(Menu + "refreshTimeGO/refreshTimeText: 59TXT_SCRIPTS_Time_Minute", shown);
-			Assert.Empty(ServerUser().sideQuestsToPickFrom.Select(q => q.ID).Intersect(before));
+			Assert.Empty(GameWorld.Stored.sideQuestsToPickFrom.Select(q => q.ID).Intersect(before));
 			Assert.Contains("is not interactable", world.Do("press " + Menu + "questListGO/refreshQuestButton"));
 		}
 	}
@@ -94,7 +92,7 @@ public class SideQuestTests {
 	[Fact]
 	public void TheHeroChosenIsTheOneSentWhenTwoShareAClass() {
 		using (var world = new GameWorld()) {
-			GameServer.User user = ServerUser();
+			GameServer.User user = GameWorld.Stored;
 			user.units[4] = new GameServer.Unit { unitID = 4, classID = 86 };
 			File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
 			world.Boot();
@@ -103,7 +101,7 @@ public class SideQuestTests {
 			// Strongest first: the Rogue, the Mage, then the two Clerics (the later one first).
 			world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 2");
 			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
-			Assert.Equal(new[] { 4 }, ServerUser().sideQuests.Single().units);
+			Assert.Equal(new[] { 4 }, GameWorld.Stored.sideQuests.Single().units);
 		}
 	}
 }

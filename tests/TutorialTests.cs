@@ -9,8 +9,6 @@ public class TutorialTests {
 	const string Story = "PopupCanvas(Clone)/m_StoryPopup/m_ContinueScreenwideButton", Overlay = "IntroTutorialManager(Clone)/overlayButton";
 	const string Name = "VillageManager/m_MenuParent/Menu_AccountName(Clone)/";
 
-	static GameServer.User Stored { get { return GameHost.Server.GetUser(BlitzHelper.currentUser.ID); } }
-
 	// Reads the story through, tap by tap.
 	static string Read(GameWorld world) {
 		string shown = world.Do("show");
@@ -53,7 +51,7 @@ public class TutorialTests {
 			world.Do("type " + Name + "txtInputName Natalie");
 			shown = world.Do("press " + Name + "buttSave");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_BuyAKey", shown);
-			Assert.Equal("Natalie", Stored.username);
+			Assert.Equal("Natalie", GameWorld.Stored.username);
 			Read(world);
 			shown = world.Do("press VillageManager/Butt_Shop");
 			Assert.Contains("arrowGeneralText: TXT_TUTORIAL_BuySilverKey", shown);
@@ -66,7 +64,7 @@ public class TutorialTests {
 			world.Do("wait 5");
 			shown = world.Do("tap subMenu_SummonResult.CloseMenu");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_ToTheMap", shown);
-			Assert.False(Stored.items.ContainsKey(204));
+			Assert.False(GameWorld.Stored.items.ContainsKey(204));
 
 			Read(world);
 			world.Do("press VillageManager/Butt_World");
@@ -74,7 +72,7 @@ public class TutorialTests {
 			world.Do("wait 10");
 			Assert.Contains("m_MessageText: TXT_STORY_IntroDone", world.Do("show"));
 			Assert.Contains("[button] VillageManager/Butt_World\n", Read(world));
-			Assert.True(Stored.keys.ContainsKey(IntroTutorialManager.KEY_TUTORIAL_END_1));
+			Assert.True(GameWorld.Stored.keys.ContainsKey(IntroTutorialManager.KEY_TUTORIAL_END_1));
 			Assert.False(IntroTutorialManager.isTutorial);
 		}
 	}
@@ -91,7 +89,7 @@ public class TutorialTests {
 			Assert.Equal(3, IntroTutorialManager.GetIntroTutorialProgress());
 			Assert.Equal("Battle", GameHost.ActiveScene);
 			Assert.Equal(new[] { 183, 155 }, BattleInitData.heroes.Select(h => h.classID).ToArray());
-			Assert.Equal(5, Stored.units.Count);
+			Assert.Equal(5, GameWorld.Stored.units.Count);
 			Assert.DoesNotContain("m_TxtName", world.Do("show"));
 		}
 	}
@@ -131,16 +129,16 @@ public class TutorialTests {
 			// Natalia's panel, the one the tutorial leaves in the list (strongest first, the later of a tie first).
 			world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected " + BlitzHelper.currentUser.units.Values.OrderBy(u => u.displayPower).Reverse().ToList().FindIndex(u => u.classID == 183));
 			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
-			Assert.Equal(new[] { 4 }, Stored.sideQuests.Single().units);
+			Assert.Equal(new[] { 4 }, GameWorld.Stored.sideQuests.Single().units);
 			Read(world);
 			world.Do("press " + Frame + "inProgress/speedUpButton");
-			Assert.Equal(50, Stored.currency[1]);
+			Assert.Equal(50, GameWorld.Stored.currency[1]);
 			world.Do("press " + Frame + "ready/openChestButton");
 			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_SideQuestsMore", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
 			Assert.Contains("[button] VillageManager/Butt_World\n", Read(world));
-			Assert.Equal(1, Stored.items[201]);
-			Assert.All(new[] { 7204, 7213, 7214, 7215, 7216 }, key => Assert.True(Stored.keys.ContainsKey(key)));
+			Assert.Equal(1, GameWorld.Stored.items[201]);
+			Assert.All(new[] { 7204, 7213, 7214, 7215, 7216 }, key => Assert.True(GameWorld.Stored.keys.ContainsKey(key)));
 
 			world.Boot();
 			world.Do("tap menu_ShopPackPreview.CloseMenu");
@@ -165,7 +163,7 @@ public class TutorialTests {
 			Read(world);
 			world.Do("wait 5");
 			Assert.Equal(58f, Singleton<StaminaManager>.Instance.GetStamina());
-			Assert.True(Stored.keys.ContainsKey(7202));
+			Assert.True(GameWorld.Stored.keys.ContainsKey(7202));
 			flee();
 			Assert.DoesNotContain("m_StoryPopup", world.Do("show"));
 		}
