@@ -21,7 +21,7 @@ public class GoalsTests {
 	public void WonBattleMovesTheDailyGoalAndTheAchievementOnTheServerAndInTheGoalsMenu() {
 		using (var world = new GameWorld()) {
 			// The first road battle, two goblins, won with auto battle; then back to the village.
-			BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE, BattleTests.MAGE);
+			BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE, BattleTests.MAGE, BattleTests.CLERIC);
 			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
 			BattleTests.WaitFor(world, BattleTests.Continue);
 			world.Do("press " + BattleTests.Continue);
