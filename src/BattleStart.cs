@@ -59,8 +59,20 @@ public static class BattleStart
 	{
 		if (!BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.staminaPVE, DB.BattleDB.GetBattleStaminaCost(battleID), true))
 			return false;
+		if (SetUpBattle(battleID, Copies(heroes)))
+			BattleInitData.battleHasBeenBeatenBefore = DB.BattleDB.BattleIsBeaten(battleID);
+		BattleStartAuthentication(battleID, BattleInitData.heroes.Select(h => h.unitID).ToList(), () => SceneManager.LoadScene("PreBattleClear"), null);
+		return true;
+	}
+
+	/// <summary>
+	/// BattleInitData for a PvE battle: these heroes against the battle's enemy waves of BattleDB, with
+	/// its map, difficulty and names; false (no map or names) when BattleDB has no such battle.
+	/// </summary>
+	public static bool SetUpBattle(int battleID, Character[] heroes)
+	{
 		BattleInitData.Reset();
-		BattleInitData.heroes = Copies(heroes);
+		BattleInitData.heroes = heroes;
 		BattleInitData.enemies = new List<Character[]>();
 		Dictionary<int, List<Character>> waves = DB.BattleDB.GetBattleEnemies(battleID);
 		foreach (int group in waves.Keys.OrderBy(k => k))
@@ -68,19 +80,16 @@ public static class BattleStart
 			BattleInitData.enemies.Add(waves[group].ToArray());
 		}
 		DB.BattleDB.BattleDBItem battle;
-		if (DB.BattleDB.s_Battles != null && DB.BattleDB.s_Battles.TryGetValue(battleID, out battle))
+		if (!DB.BattleDB.GetAllBattles().TryGetValue(battleID, out battle))
+			return false;
+		BattleInitData.mapID = battle.mapID;
+		BattleInitData.difficulty = battle.difficulty;
+		BattleInitData.levelName = battle.localizedDisplayName;
+		DB.BattleDB.BattleZone zone;
+		if (DB.BattleDB.GetAllBattleZones().TryGetValue(battle.zoneID, out zone))
 		{
-			BattleInitData.mapID = battle.mapID;
-			BattleInitData.difficulty = battle.difficulty;
-			BattleInitData.levelName = battle.localizedDisplayName;
-			DB.BattleDB.BattleZone zone;
-			if (DB.BattleDB.s_BattleZones != null && DB.BattleDB.s_BattleZones.TryGetValue(battle.zoneID, out zone))
-			{
-				BattleInitData.areaName = zone.localizedName;
-			}
-			BattleInitData.battleHasBeenBeatenBefore = DB.BattleDB.BattleIsBeaten(battleID);
+			BattleInitData.areaName = zone.localizedName;
 		}
-		BattleStartAuthentication(battleID, BattleInitData.heroes.Select(h => h.unitID).ToList(), () => SceneManager.LoadScene("PreBattleClear"), null);
 		return true;
 	}
 

@@ -45,19 +45,10 @@ public class menu_BattleTester : GameMenu
 		int parsed;
 		if (battleIDInput != null && int.TryParse(battleIDInput.text, out parsed)) battleID = parsed;
 		List<Character> heroes = heroSlots.Where(s => s != null && s.character != null).Select(s => s.character).ToList();
-		DB.BattleDB.BattleDBItem battle;
-		if (heroes.Count == 0 || !DB.BattleDB.GetAllBattles().TryGetValue(battleID, out battle)) return;
-		BattleInitData.Reset();
+		if (heroes.Count == 0 || !DB.BattleDB.GetAllBattles().ContainsKey(battleID)) return;
+		BattleStart.SetUpBattle(battleID, heroes.ToArray());
 		BattleInitData.isBattleTest = true;
 		BattleInitData.SetBattleID(battleID);
-		BattleInitData.heroes = heroes.ToArray();
-		Dictionary<int, List<Character>> waves = DB.BattleDB.GetBattleEnemies(battleID);
-		BattleInitData.enemies = waves.Keys.OrderBy(k => k).Select(k => waves[k].ToArray()).ToList();
-		BattleInitData.mapID = battle.mapID;
-		BattleInitData.difficulty = battle.difficulty;
-		BattleInitData.levelName = battle.localizedDisplayName;
-		DB.BattleDB.BattleZone zone;
-		if (DB.BattleDB.GetAllBattleZones().TryGetValue(battle.zoneID, out zone)) BattleInitData.areaName = zone.localizedName;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("PreBattleClear");
 	}
 }
