@@ -60,6 +60,7 @@ namespace Host {
 			foreach (var e in Tables.Events) Placeholders.Events[e.Key] = e.Value;
 			foreach (var e in Tables.FieldPrefabs) Placeholders.FieldPrefabs[e.Key] = e.Value;
 			Placeholders.Roots.UnionWith(Tables.Roots);
+			foreach (var b in Tables.Buttons) Placeholders.Buttons[b.Key] = b.Value;
 			foreach (var p in Tables.Parts) {
 				Entry part = p.Value;
 				Placeholders.Parts[p.Key] = go => { if (go.GetComponent(part.Components[0]) == null) AddComponents(go, part, "part " + p.Key); };

@@ -118,6 +118,11 @@ namespace Host {
 			{ "RewardSequencePVP2.m_VictoryDespawnSequence", "SequenceEndEvent" }, { "RewardSequencePVP2.m_DefeatDespawnSequence", "SequenceEndEvent" },
 		};
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
+		// Buttons wired to handlers whose code names no field for them: component type -> its handlers
+		// ("Method" or "Method arg"), each a button under the component's object named for it.
+		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]> {
+			{ "menu_ShopPackPreview", new[] { "CloseMenu" } },
+		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
 			{ "RewardCurrency.m_FinishedEffectPrefab", "FX_CurrencyFinished" },

@@ -44,7 +44,7 @@ public sealed class GameWorld : IDisposable {
 		change(user);
 		File.WriteAllText(Path.Combine(ServerDir, "user_" + user.userID + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(user));
 		Boot();
-		Do("tap menu_ShopPackPreview.CloseMenu");
+		Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 	}
 
 	public void Dispose() {

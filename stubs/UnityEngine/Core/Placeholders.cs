@@ -23,8 +23,12 @@ namespace UnityEngine {
 		public static readonly HashSet<string> LeftUnset = new HashSet<string>();
 		// The inspector's wiring of a field's object to a public method of the field's owner (keyed
 		// "DeclaringType.field", wherever the owner is made): a button's click, or an animation
-		// sequence's event (one more entry of its event list).
+		// sequence's event (one more entry of its event list). "Method arg" passes a fixed argument; in
+		// an array's, "Method {k}" passes each entry's position counted from k.
 		public static readonly Dictionary<string, string> Events = new Dictionary<string, string>();
+		// Buttons the inspector wired to handlers of a component whose code names no field for them
+		// (keyed by the component's type name): a button under its object, named for the handler.
+		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]>();
 		// Fields whose object is a root of the scene of its own (a world-space canvas), not under its owner.
 		public static readonly HashSet<string> Roots = new HashSet<string>();
 		// Prefab fields that hold a prefab of the host's table (keyed "DeclaringType.field").
@@ -62,6 +66,9 @@ namespace UnityEngine {
 					GameObject part = v is Component pc ? pc.gameObject : v as GameObject;
 					if (Alive(part) && Parts.TryGetValue(Key(f), out Action<GameObject> add)) add(part);
 				}
+				if (Buttons.TryGetValue(c.GetType().Name, out string[] handlers))
+					foreach (string h in handlers)
+						if (c.transform.Find(h) == null) { GameObject b = NewChild(c.gameObject, h); b.AddComponent<UI.Image>(); WireEvent(b.AddComponent<UI.Button>(), c, h); }
 			} finally { s_Path.RemoveAt(s_Path.Count - 1); }
 		}
 
@@ -109,6 +116,11 @@ namespace UnityEngine {
 					else if (typeof(Component).IsAssignableFrom(et) && !et.IsAbstract && !s_Path.Contains(et)) grown.SetValue(Child(host, f.Name, et), i);
 				}
 				f.SetValue(owner, arr = grown);
+				if (Events.TryGetValue(Key(f), out string method) && owner is Object target) {
+					int brace = method.IndexOf('{'), from = brace < 0 ? 0 : int.Parse(method.Substring(brace + 1).TrimEnd('}'));
+					for (int i = 0; i < arr.Length; i++)
+						if (arr.GetValue(i) is Component made) WireEvent(made, target, brace < 0 ? method : method.Substring(0, brace) + (from + i));
+				}
 			}
 			if (!IsPlain(et) || depth >= 3) return;
 			for (int i = 0; i < arr.Length; i++) {
@@ -173,7 +185,9 @@ namespace UnityEngine {
 			return go.AddComponent(type);
 		}
 
-		static void WireEvent(Component made, Object target, string method) {
+		static void WireEvent(Component made, Object target, string call) {
+			string[] words = call.Split(' ');
+			string method = words[0];
 			object ev = made.GetType().GetProperty("onClick")?.GetValue(made);
 			if (ev == null) {
 				FieldInfo list = InspectorFields(made.GetType()).First(l => l.FieldType.IsArray && InspectorFields(l.FieldType.GetElementType()).Any(e => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(e.FieldType)));
@@ -184,7 +198,7 @@ namespace UnityEngine {
 				list.SetValue(made, grown);
 				ev = InspectorFields(entry.GetType()).Select(e => e.GetValue(entry)).OfType<UnityEngine.Events.UnityEventBase>().First();
 			}
-			((UnityEngine.Events.UnityEventBase)ev).AddPersistentListener(target, method);
+			((UnityEngine.Events.UnityEventBase)ev).AddPersistentListener(target, method, words.Length > 1 ? words[1] : null);
 		}
 
 		// Plain objects: collections empty, strings "", serializable classes new.

@@ -36,7 +36,10 @@ namespace UnityEngine.Events {
 				MethodInfo m = p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == p.method && x.GetParameters().Length == args.Length)
 					?? p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == p.method && x.GetParameters().Length == 0);
 				if (m == null) { Debug.LogError("UnityEvent: " + p.target.GetType().Name + " has no method " + p.method); continue; }
-				try { m.Invoke(p.target, m.GetParameters().Length == 0 ? null : args); } catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length == 1 && args[0] is string s && ps[0].ParameterType != typeof(string))
+					args = new[] { ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, s, true) : Convert.ChangeType(s, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
+				try { m.Invoke(p.target, ps.Length == 0 ? null : args); } catch (TargetInvocationException e) { throw e.InnerException ?? e; }
 			}
 		}
 		protected void AddCall(Delegate call) { if (call != null) Calls.Add(call); }
