@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -63,10 +64,11 @@ public class UITutorialStateHandler : MonoBehaviour
 		}
 	}
 
+	/// <summary>A button its level locks (PlayerLevelUnlock) stays locked.</summary>
 	public void SetInteractableState(bool enabled)
 	{
 		if (Target != null)
-			Target.interactable = enabled;
+			Target.interactable = enabled && GetComponents<PlayerLevelUnlock>().All(l => l.ShouldBeEnabled());
 	}
 
 	public void SetGlowing(bool glowing)

@@ -47,15 +47,28 @@ public class menu_HeroCollections : GameMenu
 			txtRank.text = c.rank.ToString();
 			txtLevel.text = c.level + "/" + c.maxLevel;
 			txtPower.text = Mathf.RoundToInt(c.displayPower).ToString();
-			// The rank-up takes the rank's recipe: the class's hero pieces and coins.
 			CraftingDB.cRequirement pieces = ClassDB.GetRankupItem(c.classID, c.rank);
 			txtRankupPieces.text = pieces == null ? string.Empty : ItemManager.GetItemCount(pieces.reqKey) + "/" + pieces.reqVal;
-			m_ButtonRankup.interactable = pieces != null && CraftingDB.GetCraftingRequirement(pieces.craftingID).All(r =>
-				r.craftingReqType == CraftingDB.ITEM_CRAFTING_REQUIREMENT_TYPE ? ItemManager.GetItemCount(r.reqKey) >= r.reqVal
-				: r.craftingReqType != CraftingDB.CURRENCY_CRAFTING_REQUIREMENT_TYPE || user.UserHasResources(r.reqKey, r.reqVal, false));
+			m_ButtonRankup.interactable = CanRankup(c);
 			m_Skills.Setup(c);
 		}
 		NotificationManager.UpdateUpgradeNotifications();
+	}
+
+	/// <summary>The rank-up takes the rank's recipe: the class's hero pieces and coins.</summary>
+	static bool CanRankup(Character c)
+	{
+		CraftingDB.cRequirement pieces = ClassDB.GetRankupItem(c.classID, c.rank);
+		return pieces != null && CraftingDB.GetCraftingRequirement(pieces.craftingID).All(r =>
+			r.craftingReqType == CraftingDB.ITEM_CRAFTING_REQUIREMENT_TYPE ? ItemManager.GetItemCount(r.reqKey) >= r.reqVal
+			: r.craftingReqType != CraftingDB.CURRENCY_CRAFTING_REQUIREMENT_TYPE || BlitzHelper.currentUser.UserHasResources(r.reqKey, r.reqVal, false));
+	}
+
+	/// <summary>Opened with no hero chosen (the rank-up tutorial's step): the hero that can rank up, where there is one.</summary>
+	void Start()
+	{
+		if (selectedUnitID == 0)
+			Setup(false, BlitzHelper.currentUser.units.Values.Where(CanRankup).Select(u => u.unitID).FirstOrDefault());
 	}
 
 	protected override void OnEnable()

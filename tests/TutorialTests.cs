@@ -168,4 +168,19 @@ public class TutorialTests {
 			Assert.DoesNotContain("m_StoryPopup", world.Do("show"));
 		}
 	}
+
+	[Fact]
+	public void TheRankUpTutorialRanksUpItsHeroAndLeavesTheLevelLocks() {
+		using (var world = new GameWorld()) {
+			world.Restart(u => u.items[5086] = 10);
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_Rankup", world.Do("show"));
+			Read(world);
+			world.Do("press VillageManager/Heroes");
+			Assert.Contains("Menu_HeroCollection(Clone)/txtRank: 2", world.Do("press VillageManager/m_MenuParent/Menu_HeroCollection(Clone)/m_ButtonRankup"));
+			Assert.Equal(2, GameWorld.Stored.units.Values.Single(u => u.classID == 86).rank);
+			string shown = world.Do("wait 10");
+			Assert.Contains("[button] VillageManager/Heroes\n", shown);
+			Assert.Contains("[button] VillageManager/m_ButtonArena (not interactable)", shown);
+		}
+	}
 }
