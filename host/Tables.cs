@@ -122,6 +122,7 @@ namespace Host {
 		// ("Method" or "Method arg"), each a button under the component's object named for it.
 		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]> {
 			{ "menu_ShopPackPreview", new[] { "CloseMenu" } },
+			{ "menu_HeroSummoner", new[] { "KeyDropped" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },

@@ -6,8 +6,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The summoning portal menu. Preloaded by the village and only hidden when closed. Shows how many
-/// summon keys (item category Key) the player holds; a key dropped on the portal is crafted into a
-/// hero by the server, the portal plays and the result card shows it; onHeroesSummoned reports it.
+/// summon keys (item category Key) the player holds and a row for each kind owned; the key taken up
+/// from its row and dropped on the portal is crafted into a hero by the server, the portal plays and
+/// the result card shows it; onHeroesSummoned reports it.
 /// </summary>
 public class menu_HeroSummoner : GameMenu
 {
@@ -17,6 +18,7 @@ public class menu_HeroSummoner : GameMenu
 	public subMenu_SummonResult m_SummonResult;
 	public SummonPortalBehaviour m_SummonPortal;
 	public Text txtKeyCount;
+	public Transform m_KeyParent;
 
 	public bool isDoingTutorialDrag = false;
 	public bool isTutorialCentuar = false;
@@ -24,6 +26,7 @@ public class menu_HeroSummoner : GameMenu
 	public int keyCount { get; private set; }
 
 	bool m_TutorialFirstKey;
+	GSSummonKey m_DraggedKey;
 
 	public void Initialize()
 	{
@@ -32,7 +35,10 @@ public class menu_HeroSummoner : GameMenu
 		ForceCheckKeys();
 	}
 
-	/// <summary>Recounts the summon keys the player owns.</summary>
+	/// <summary>
+	/// Recounts the summon keys the player owns; each kind owned has its row (its SummonKey's prefab
+	/// with its count) in the keys' sort order, and a press on it takes that key up.
+	/// </summary>
 	public void ForceCheckKeys()
 	{
 		int count = 0;
@@ -49,6 +55,14 @@ public class menu_HeroSummoner : GameMenu
 		keyCount = count;
 		if (txtKeyCount != null)
 			txtKeyCount.text = count.ToString();
+		foreach (Transform row in m_KeyParent)
+			Destroy(row.gameObject);
+		foreach (GSSummonKey key in GSSummonKey.data.Values.OrderBy(k => k.sortOrder).Where(k => ItemManager.GetItemCount(k.itemID) > 0))
+		{
+			GameObject row = Instantiate(Singleton<ABM>.Instance.loadAsset<GameObject>(key.prefabName), m_KeyParent, false);
+			row.GetComponentInChildren<Text>(true).text = ItemManager.GetItemCount(key.itemID).ToString();
+			row.GetComponent<Button>().onClick.AddListener(() => m_DraggedKey = key);
+		}
 	}
 
 	protected override void OnEnable()
@@ -85,15 +99,14 @@ public class menu_HeroSummoner : GameMenu
 	}
 
 	/// <summary>
-	/// A key was dropped on the portal: the owned summon key first in the keys' sort order is
-	/// crafted with its hero egg recipe; the server's hero (or its pieces) is then shown.
+	/// A key was dropped on the portal: the key taken up from its row is crafted with its hero egg
+	/// recipe (a hero of its summon group); the server's hero (or its pieces) is then shown.
 	/// </summary>
 	public void KeyDropped()
 	{
 		isDoingTutorialDrag = false;
-		LocalUser user = BlitzHelper.currentUser;
-		GSSummonKey key = GSSummonKey.data == null || user == null ? null
-			: GSSummonKey.data.Values.OrderBy(k => k.sortOrder).FirstOrDefault(k => ItemManager.GetItemCount(k.itemID) > 0);
+		GSSummonKey key = m_DraggedKey;
+		m_DraggedKey = null;
 		int craftingID = key != null ? DB.CraftingDB.GetCraftingIDFromEggItem(key.itemID) : 0;
 		if (craftingID == 0 || m_SummonPortal.m_isSummoning)
 			return;

@@ -9,12 +9,15 @@ public class HeroTests {
 	const string Result = "VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/m_SummonResult/";
 	const string Grid = "VillageManager/m_MenuParent/Menu_HeroGrid(Clone)/m_GridParent/";
 	const string Page = "VillageManager/m_MenuParent/Menu_HeroCollection(Clone)/";
-	const int GoldenKey = 202;
-	static readonly int[] GoldenGroup = { 88, 155, 183, 193 };
+	const string Summoner = "VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/";
+	const int BasicKey = 201, GoldenKey = 202;
+	static readonly int[] BasicGroup = { 25, 33, 86, 41, 58, 97 }, GoldenGroup = { 88, 155, 183, 193 };
 
-	static string Summon(GameWorld world) {
+	// The key's row taken up and dropped on the portal.
+	static string Summon(GameWorld world, string key = "Key_Golden") {
 		world.Do("tap VillageManager.ButtonSummoner");
-		return world.Do("tap menu_HeroSummoner.KeyDropped");
+		world.Do("press " + Summoner + "m_KeyParent/" + key + "(Clone)");
+		return world.Do("press " + Summoner + "KeyDropped");
 	}
 
 	// The page of the owned hero of the class, opened from the hero grid.
@@ -41,6 +44,28 @@ public class HeroTests {
 				Assert.False(GameWorld.Stored.items.ContainsKey(GoldenKey));
 				Assert.Equal(unit.unitID, summoned.unitID);
 				Assert.NotNull(BlitzHelper.currentUser.GetUnitByClassID(unit.classID));
+			} finally { menu_HeroSummoner.onHeroesSummoned -= heard; }
+		}
+	}
+
+	[Fact]
+	public void TheKeyDroppedIsTheOneSummonedFromItsGroup() {
+		using (var world = new GameWorld()) {
+			world.Restart(u => { u.items[BasicKey] = 1; u.items[GoldenKey] = 1; });
+			var summoned = new System.Collections.Generic.List<int>();
+			menu_HeroSummoner.HeroesSummoned heard = c => summoned.Add(c.classID);
+			menu_HeroSummoner.onHeroesSummoned += heard;
+			try {
+				string shown = world.Do("press VillageManager/Button_Summoner");
+				Assert.Contains(Summoner + "m_KeyParent/Key_Basic(Clone): 1", shown);
+				Assert.Contains(Summoner + "m_KeyParent/Key_Golden(Clone): 1", shown);
+				Summon(world, "Key_Golden");
+				Assert.False(GameWorld.Stored.items.ContainsKey(GoldenKey));
+				world.Do("tap subMenu_SummonResult.CloseMenu");
+				Summon(world, "Key_Basic");
+				Assert.False(GameWorld.Stored.items.ContainsKey(BasicKey));
+				Assert.Contains(summoned[0], GoldenGroup);
+				Assert.Contains(summoned[1], BasicGroup);
 			} finally { menu_HeroSummoner.onHeroesSummoned -= heard; }
 		}
 	}

@@ -60,7 +60,8 @@ public class TutorialTests {
 			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			world.Do("tap menu_Shop.CloseMenu");
 			world.Do("press VillageManager/Button_Summoner");
-			world.Do("tap menu_HeroSummoner.KeyDropped");
+			world.Do("press VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/m_KeyParent/Key_Silver(Clone)");
+			world.Do("press VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/KeyDropped");
 			world.Do("wait 5");
 			shown = world.Do("tap subMenu_SummonResult.CloseMenu");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_ToTheMap", shown);
