@@ -170,12 +170,15 @@ namespace Host {
 			return any;
 		}
 
-		// An inspector wiring: the event of the object in a field of the component calls a method of it.
+		// An inspector wiring: the event of the object in a field of the component (or in a field of
+		// that field's object: "field.inner") calls a method of it.
 		static void Wire(Component c, string fieldEvent, string method, string where) {
 			string[] parts = fieldEvent.Split('.');
 			FieldInfo field = c.GetType().GetField(parts[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (field == null) return;	// another component of the entry holds it
 			object holder = field.GetValue(c);
+			FieldInfo inner = parts.Length > 1 ? holder?.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
+			if (inner != null) { holder = inner.GetValue(holder); parts = new[] { parts[0] }; }
 			object ev = holder?.GetType().GetProperty(parts.Length > 1 ? parts[1] : "onClick")?.GetValue(holder);
 			if (ev is UnityEngine.Events.UnityEventBase unityEvent) unityEvent.AddPersistentListener(c, method);
 			else Debug.LogWarning("[Host] " + where + ": no event " + fieldEvent + " on " + c.GetType().Name);

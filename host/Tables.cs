@@ -116,12 +116,22 @@ namespace Host {
 			{ "SubMenu_PvpTeamSelect.m_StartGameButton", "StartBattle" }, { "SubMenu_PvpTeamSelect.m_NewEnemyButton", "ButtonNewOpponent" },
 			{ "RewardSequencePVP2.m_VictorySpawnSequence", "UpdateValuesEvent" }, { "RewardSequencePVP2.m_DefeatSpawnSequence", "UpdateValuesEvent" },
 			{ "RewardSequencePVP2.m_VictoryDespawnSequence", "SequenceEndEvent" }, { "RewardSequencePVP2.m_DefeatDespawnSequence", "SequenceEndEvent" },
+			{ "menu_Shop.categoryToggles", "ButtonTabClicked {1}" }, { "menu_ShopBuyConfirm.m_ButtonBuy", "ButtonOk" }, { "menu_ShopBuyConfirm.m_ButtonClose1", "CloseMenu" },
+			{ "menu_ShopBuyConfirm.m_ButtonClose2", "CloseMenu" }, { "menu_ShopBuyConfirmHeroes.buttonBuy", "ButtonBuyConfirm" }, { "menu_ShopPackPreview.m_ButtBuy", "Button_Buy" },
+			{ "subMenu_SummonResult.m_CloseButton", "CloseMenu" }, { "subMenu_SummonResult.m_BackgroupCloseButon", "CloseMenu" }, { "SkillInfoPopup.m_Button", "ButtonUpgrade" },
 		};
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
 		// Buttons wired to handlers whose code names no field for them: component type -> its handlers
 		// ("Method" or "Method arg"), each a button under the component's object named for it.
 		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]> {
 			{ "menu_ShopPackPreview", new[] { "CloseMenu" } },
+			{ "VillageManager", new[] { "ButtonOptions", "ButtonOptions02", "ButtonMail", "ButtonChangeAccountName", "ButtonShopCurrencies 1", "ButtonShopCurrencies 2", "ButtonContextualBack", "ButtonAwakening" } },
+			{ "listItem_Shop", new[] { "Button_buy" } }, { "Shop_HeroDealItem", new[] { "ButtonSelected" } }, { "subMenu_ShopPacksScroller", new[] { "ButtonNext", "ButtonPrevious" } },
+			{ "menu_ShopBuyFailed", new[] { "ButtonRetryPurchase", "ButtonContactSupport" } }, { "submenu_ShopPotentialSummons", new[] { "ButtonClose" } },
+			{ "subMenu_SummonResult", new[] { "Button_OpenSkills" } }, { "SkillInfoPopup", new[] { "ButtonClose" } }, { "listItem_TrackerBadge", new[] { "ButtonPressed" } },
+			{ "menu_Map", new[] { "CloseMenu" } }, { "menu_HeroGrid", new[] { "CloseMenu" } }, { "menu_HeroCollections", new[] { "ButtonClose" } }, { "menu_HeroSummoner", new[] { "ButtonBack" } },
+			{ "menu_Shop", new[] { "CloseMenu" } }, { "menu_DailyGoals", new[] { "ButtonClose" } }, { "menu_DailyRewards", new[] { "ButtonClose" } }, { "menu_Mail", new[] { "ButtonClose" } },
+			{ "GameMenu", new[] { "CloseMenu" } }, { "menu_UserLevelPopup", new[] { "ButtonClose" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
@@ -179,7 +189,7 @@ namespace Host {
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
 			{ "Menu_Options", new Entry("Menu_Options", "GameMenu") },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
-			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Set("panelItems", Hub.Panel("Panel_ShopList")).Holds(new Entry("Menu_ShopBuySuccess", "menu_ShopBuySuccess").Inactive()) },
+			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Wire("menuConfirmBuy.m_ButtKeyInfo", "ButtonKeyInfo").Set("panelItems", Hub.Panel("Panel_ShopList")).Holds(new Entry("Menu_ShopBuySuccess", "menu_ShopBuySuccess").Inactive()) },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },
 			{ "Menu_UserLevelPopup", new Entry("Menu_UserLevelPopup", "menu_UserLevelPopup") },
 			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp", "FindMatchManager").Wire("fightButton", "StartMatchmaking").Wire("battleLogsButton", "ShowBattleLogs").Wire("leaderboardButton", "ShowLeaderboard").Wire("gauntletChestButton", "ButtonGauntletChest") },
