@@ -16,6 +16,12 @@ namespace Host {
 			};
 		}
 
+		// A toggle of the options menu named for the AudioManager method its change calls (the prefab's
+		// inspector wiring to the kept AudioManager), on as the prefab saves it.
+		internal static Entry AudioToggle(string method) {
+			return new Entry(method, "Image", "Toggle").Set("m_IsOn", go => { go.GetComponent<Toggle>().onValueChanged.AddPersistentListener(AudioManager.Instance, method); return true; });
+		}
+
 		internal static Func<GameObject, object> Panel(string name) {
 			return owner => {
 				var go = new GameObject(name, typeof(RectTransform));

@@ -25,7 +25,7 @@ public class AccountTests {
 	public void TypedNameFollowsTheRulesThenSaveRenamesAndATakenNameIsRefused() {
 		using (var world = new GameWorld()) {
 			string before = Stored(world);
-			world.Do("tap VillageManager.ButtonChangeAccountName");
+			world.Do("press VillageManager/ButtonChangeAccountName");
 			Refused(world, "Ann", "TXT_SCRIPTS_AccountName_NameTooShort");
 			Refused(world, "Annabelle Lee X", "TXT_SCRIPTS_AccountName_NameTooLong");
 			Refused(world, "Ann#Lee", "TXT_SCRIPTS_AccountName_NameHasInvalid");
@@ -41,7 +41,7 @@ public class AccountTests {
 			PlayerPrefs.DeleteAll();
 			world.Boot();
 			before = Stored(world);
-			world.Do("tap VillageManager.ButtonChangeAccountName");
+			world.Do("press VillageManager/ButtonChangeAccountName");
 			world.Do("type " + Field + " hero anna");
 			shown = world.Do("press " + Save);
 			Assert.Contains(Popup + "m_TitleText: TXT_SCRIPTS_AccountName_InvalidName", shown);
@@ -101,7 +101,7 @@ public class AccountTests {
 			Entry options = Tables.Prefabs["Menu_Options"];
 			Tables.Prefabs["Menu_Options"] = new Entry("Menu_Options", "Canvas");
 			try {
-				Assert.Contains(Popup + "m_TitleText: Fatal Error", world.Do("tap VillageManager.ButtonOptions"));
+				Assert.Contains(Popup + "m_TitleText: Fatal Error", world.Do("press VillageManager/ButtonOptions"));
 			} finally {
 				Tables.Prefabs["Menu_Options"] = options;
 			}

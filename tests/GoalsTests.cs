@@ -27,7 +27,7 @@ public class GoalsTests {
 			world.Do("press " + BattleTests.Continue);
 			Assert.Equal(0.2f, GameWorld.Stored.dailyGoals.Single(g => g.questID == 1).progress, 3);
 			Assert.Equal(0.02f, GameWorld.Stored.achievements["monster_slayer"], 3);
-			string shown = world.Do("tap VillageManager.ButtonDailyQusts");
+			string shown = world.Do("press VillageManager/m_ButtonGoals");
 			Assert.Contains("txtCount: 3", shown);
 			Assert.Contains("txtName: Monster Hunter", shown);
 			Assert.Contains("txtProgress: 2/10", shown);
@@ -38,7 +38,7 @@ public class GoalsTests {
 	public void FinishedGoalIsRewardedOnceAndClaimedFromTheMenuWhileTheDotFollowsNewAndFinishedGoals() {
 		using (var world = new GameWorld()) {
 			Assert.True(QuestDot());
-			world.Do("tap VillageManager.ButtonDailyQusts");
+			world.Do("press VillageManager/m_ButtonGoals");
 			Assert.False(QuestDot());
 			QuestManager.Instance.BattleComplete(true, false, Defeated(12));
 			world.Do("wait 1");
@@ -48,8 +48,8 @@ public class GoalsTests {
 			Assert.Equal(1, BlitzHelper.currentUser.items[201]);
 			Assert.DoesNotContain(GameWorld.Stored.dailyGoals, g => g.questID == 1);
 			Assert.True(QuestDot());
-			world.Do("tap VillageManager.ButtonContextualBack");
-			Assert.Contains("listItem_DailyQuest(Clone)/txtProgress: 10/10", world.Do("tap VillageManager.ButtonDailyQusts"));
+			world.Do("press VillageManager/ButtonContextualBack");
+			Assert.Contains("listItem_DailyQuest(Clone)/txtProgress: 10/10", world.Do("press VillageManager/m_ButtonGoals"));
 			string shown = world.Do("press " + Goals + "listItem_DailyQuest(Clone)/buttClaim");
 			Assert.Contains("txtCount: 2", shown);
 			Assert.DoesNotContain("Monster Hunter", shown);
@@ -61,7 +61,7 @@ public class GoalsTests {
 	public void GoalsMenuFetchesTheDaysGoalsWhenItsOwnHaveExpired() {
 		using (var world = new GameWorld()) {
 			foreach (ActiveQuest quest in BlitzHelper.currentUser.activeQuests) quest.expireTs = 0;
-			Assert.Contains("txtCount: 3", world.Do("tap VillageManager.ButtonDailyQusts"));
+			Assert.Contains("txtCount: 3", world.Do("press VillageManager/m_ButtonGoals"));
 			Assert.Contains("getDailyQuests", GameHost.Server.Commands);
 			Assert.All(BlitzHelper.currentUser.activeQuests, q => Assert.True(DBTimeHelper.SecondsUntilTimestamp(q.expireTs) > 0));
 		}
@@ -92,7 +92,7 @@ public class GoalsTests {
 			Assert.Contains("m_TrackingBadgeParent/listItem_TrackerBadge(Clone)/m_BarText: Ends in ", shown);
 			world.Boot();
 			Assert.DoesNotContain("(menu_EventChallenge)", world.Do("show"));
-			Assert.Contains("txtTitle: Trials of the Moon", world.Do("tap listItem_TrackerBadge.ButtonPressed"));
+			Assert.Contains("txtTitle: Trials of the Moon", world.Do("press VillageManager/m_TrackingBadgeList/m_TrackingBadgeParent/listItem_TrackerBadge(Clone)/ButtonPressed"));
 		}
 	}
 
@@ -101,8 +101,8 @@ public class GoalsTests {
 		using (var world = new GameWorld()) {
 			GameWorld.Stored.mail.Add(JObject.FromObject(new { ID = 1, title = "Welcome", message = "Thanks for playing!" }));
 			world.Do("scene Village");
-			world.Do("tap menu_ShopPackPreview.CloseMenu");
-			string shown = world.Do("tap VillageManager.ButtonMail");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
+			string shown = world.Do("press VillageManager/ButtonMail");
 			Assert.Contains("Menu_Mail(Clone)/txtCount: 1", shown);
 			Assert.Contains("Menu_Mail(Clone)/m_ListParent/txtMailTemplate(Clone): Welcome: Thanks for playing!", shown);
 		}
@@ -135,8 +135,8 @@ public class GoalsTests {
 	[Fact]
 	public void OptionsVolumeIsSavedAndHeardBySoundStandIn() {
 		using (var world = new GameWorld()) {
-			world.Do("tap VillageManager.ButtonOptions");
-			world.Do("tap AudioManager.SetSFXVolume 0");
+			world.Do("press VillageManager/ButtonOptions");
+			world.Do("press VillageManager/m_MenuParent/Menu_Options(Clone)/SetSFXEnabled");
 			float volume;
 			Assert.True(MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume));
 			Assert.Equal(AudioManager.VOLUMES[0], volume);

@@ -13,13 +13,13 @@ public class HeroTests {
 	static readonly int[] GoldenGroup = { 88, 155, 183, 193 };
 
 	static string Summon(GameWorld world) {
-		world.Do("tap VillageManager.ButtonSummoner");
+		world.Do("press VillageManager/Button_Summoner");
 		return world.Do("tap menu_HeroSummoner.KeyDropped");
 	}
 
 	// The page of the owned hero of the class, opened from the hero grid.
 	static string OpenPage(GameWorld world, int classID) {
-		world.Do("tap VillageManager.ButtonHeroCollection");
+		world.Do("press VillageManager/Heroes");
 		int row = BlitzHelper.currentUser.units.Values.OrderByDescending(u => u.displayPower).ToList().FindIndex(u => u.classID == classID);
 		return world.Do("press " + Grid + "listItem_Unit(Clone)" + (row > 0 ? "[" + row + "]" : ""));
 	}
@@ -41,6 +41,7 @@ public class HeroTests {
 				Assert.False(GameWorld.Stored.items.ContainsKey(GoldenKey));
 				Assert.Equal(unit.unitID, summoned.unitID);
 				Assert.NotNull(BlitzHelper.currentUser.GetUnitByClassID(unit.classID));
+				Assert.DoesNotContain("(subMenu_SummonResult)", world.Do("press " + Result + "m_CloseButton"));
 			} finally { menu_HeroSummoner.onHeroesSummoned -= heard; }
 		}
 	}
@@ -66,11 +67,11 @@ public class HeroTests {
 		using (var world = new GameWorld()) {
 			world.Restart(u => u.units[9] = new GameServer.Unit { unitID = 9, classID = 25 });
 			UnityEngine.Purchasing.UnityPurchasing.TestOnlyPurchasesSucceed = true;
-			world.Do("tap VillageManager.ButtonShop");
-			world.Do("tap menu_Shop.ButtonTabClicked 4");
-			world.Do("tap VillageManager/m_MenuParent/Menu_Shop(Clone)/purchasesList/m_Content/listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy");
-			world.Do("tap menu_ShopPackPreview.Button_Buy");
-			Assert.Contains("Menu_RewardSequence(Clone)/heroTokenFillMenu/progressText: 10 / 10", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
+			world.Do("press VillageManager/Butt_Shop");
+			world.Do("press VillageManager/m_MenuParent/Menu_Shop(Clone)/categoryToggles[3]");
+			world.Do("press VillageManager/m_MenuParent/Menu_Shop(Clone)/purchasesList/m_Content/listItem_ShopPack(Clone)[1]/Button_buy");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/m_ButtBuy");
+			Assert.Contains("Menu_RewardSequence(Clone)/heroTokenFillMenu/progressText: 10 / 10", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
 			Assert.Equal(5 + 10, GameWorld.Stored.items[5025]);
 			Assert.Single(GameWorld.Stored.units.Values, u => u.classID == 25);
 		}
@@ -79,7 +80,7 @@ public class HeroTests {
 	[Fact]
 	public void HeroGridListsEveryOwnedHero() {
 		using (var world = new GameWorld()) {
-			string shown = world.Do("tap VillageManager.ButtonHeroCollection");
+			string shown = world.Do("press VillageManager/Heroes");
 			Assert.Equal(3, shown.Split('\n').Count(l => l.StartsWith(Grid) && l.Contains("/m_UnitInfoText: TXT_UI_GENERIC_LEVEL 1")));
 			Assert.Equal(BlitzHelper.currentUser.units.Keys.OrderBy(k => k),
 				GameHost.Find<menu_HeroGrid>().GetComponentsInChildren<listItem_Unit>().Select(i => i.GetUnitInfo().unitID).OrderBy(k => k));
@@ -113,7 +114,7 @@ public class HeroTests {
 			try {
 				OpenPage(world, 41);
 				Assert.Contains("m_SkillInfo/txtLevel: 1", world.Do("press " + Page + "m_Skills/listItem_Skill(Clone)/m_Button"));
-				string shown = world.Do("tap SkillInfoPopup.ButtonUpgrade");
+				string shown = world.Do("press " + Page + "m_Skills/m_SkillInfo/m_Button");
 				Assert.Contains("m_SkillInfo/txtLevel: 2", shown);
 				Assert.Contains("m_SkillInfo/txtCost: 200", shown);
 				Assert.True(GameWorld.Stored.units.Values.Single(u => u.classID == 41).unitKeys.ContainsKey(1002));

@@ -8,8 +8,8 @@ public class ShopTests {
 	const string Rows = Shop + "purchasesList/m_Content/";
 
 	static string OpenTab(GameWorld world, int tab) {
-		world.Do("tap VillageManager.ButtonShop");
-		return world.Do("tap menu_Shop.ButtonTabClicked " + tab);
+		world.Do("press VillageManager/Butt_Shop");
+		return world.Do("press " + Shop + "categoryToggles" + (tab > 1 ? "[" + (tab - 1) + "]" : ""));
 	}
 
 	[Fact]
@@ -18,8 +18,8 @@ public class ShopTests {
 			string keys = OpenTab(world, 2);
 			Assert.Contains(Rows + "listItem_Shop(Clone)/txtName: BASIC SUMMON KEY", keys);
 			Assert.Contains(Rows + "listItem_Shop(Clone)/txtCost: 500", keys);
-			Assert.Contains("menuConfirmBuy/m_TxtCost: 500", world.Do("tap " + Rows + "listItem_Shop(Clone)/listItem_Shop.Button_buy"));
-			string shown = world.Do("tap menu_ShopBuyConfirm.ButtonOk");
+			Assert.Contains("menuConfirmBuy/m_TxtCost: 500", world.Do("press " + Rows + "listItem_Shop(Clone)/Button_buy"));
+			string shown = world.Do("press " + Shop + "menuConfirmBuy/m_ButtonBuy");
 			Assert.Contains("txtCoins: 500", shown);
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: BASIC VAULT KEY", shown);
 			Assert.Equal(1, GameWorld.Stored.items[201]);
@@ -31,7 +31,7 @@ public class ShopTests {
 	public void UnaffordableCrownBuyOpensTheNotEnoughPopupWhoseButtonGoesToCurrencies() {
 		using (var world = new GameWorld()) {
 			OpenTab(world, 2);
-			string shown = world.Do("tap " + Rows + "listItem_Shop(Clone)[2]/listItem_Shop.Button_buy");
+			string shown = world.Do("press " + Rows + "listItem_Shop(Clone)[2]/Button_buy");
 			Assert.Contains("Menu_OutOfCrowns(Clone)/txtHeader: TXT_SCRIPTS_SHOP_NOTENOUGH CROWNS", shown);
 			Assert.Contains("Menu_OutOfCrowns(Clone)/TxtButtonLHeader: TXT_SCRIPTS_Shop_Buys 50 Crowns!", shown);
 			Assert.DoesNotContain("menuConfirmBuy", shown);
@@ -46,17 +46,17 @@ public class ShopTests {
 	[Fact]
 	public void DailyHeroIsSoldUpToItsDayLimitThenRefused() {
 		using (var world = new GameWorld()) {
-			world.Do("tap VillageManager.ButtonShop");
+			world.Do("press VillageManager/Butt_Shop");
 			int slot = new[] { GameWorld.Stored.dailyShopHero.Value<int>("classID1"), GameWorld.Stored.dailyShopHero.Value<int>("classID2"), GameWorld.Stored.dailyShopHero.Value<int>("classID3") }.ToList().IndexOf(41);
 			string deal = Shop + "heroDealItems" + (slot > 0 ? "[" + slot + "]" : "");
 			Assert.Contains(deal + "/txtName: Mage", world.Do("show"));
-			Assert.Contains("x1 </color>", world.Do("tap " + deal + "/Shop_HeroDealItem.ButtonSelected"));
-			string shown = world.Do("tap menu_ShopBuyConfirmHeroes.ButtonBuyConfirm");
+			Assert.Contains("x1 </color>", world.Do("press " + deal + "/ButtonSelected"));
+			string shown = world.Do("press " + Shop + "menuConfrmHeroes/buttonBuy");
 			Assert.Contains("txtCoins: 800", shown);
 			Assert.Contains(deal + "/txtRankProgress: 1/10", shown);
 			Assert.Contains("menuConfrmHeroes/buttonBuy (not interactable)", shown);
 			Assert.Equal(1, GameWorld.Stored.items[5041]);
-			world.Do("tap menu_ShopBuyConfirmHeroes.ButtonBuyConfirm");
+			Assert.Contains("is not interactable", world.Do("press " + Shop + "menuConfrmHeroes/buttonBuy"));
 			Assert.Equal(1, GameWorld.Stored.items[5041]);
 			Assert.Equal(800, GameWorld.Stored.currency[2]);
 		}
@@ -66,8 +66,8 @@ public class ShopTests {
 	public void RealMoneyPackShowsItsPriceAndEndsUnpaidWithNothingGranted() {
 		using (var world = new GameWorld()) {
 			Assert.Contains(Rows + "listItem_ShopPack(Clone)[1]/txtCost: $0.99", OpenTab(world, 4));
-			Assert.Contains("Menu_ShopPackPreview(Clone)/m_TxtCost: $0.99", world.Do("tap " + Rows + "listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy"));
-			world.Do("tap menu_ShopPackPreview.Button_Buy");
+			Assert.Contains("Menu_ShopPackPreview(Clone)/m_TxtCost: $0.99", world.Do("press " + Rows + "listItem_ShopPack(Clone)[1]/Button_buy"));
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/m_ButtBuy");
 			Assert.Contains("InitiatePurchase com.game.knightpack PurchasingUnavailable", UnityPurchasing.Recorded);
 			Assert.DoesNotContain("validateIAP", GameHost.Server.Commands);
 			Assert.Equal(3, GameWorld.Stored.units.Count);
@@ -80,8 +80,8 @@ public class ShopTests {
 		using (var world = new GameWorld()) {
 			UnityPurchasing.TestOnlyPurchasesSucceed = true;
 			OpenTab(world, 4);
-			world.Do("tap " + Rows + "listItem_ShopPack(Clone)[1]/listItem_Shop.Button_buy");
-			string shown = world.Do("tap menu_ShopPackPreview.Button_Buy");
+			world.Do("press " + Rows + "listItem_ShopPack(Clone)[1]/Button_buy");
+			string shown = world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/m_ButtBuy");
 			Assert.Contains("txtCrowns: 100", shown);
 			Assert.Contains("Menu_RewardSequence(Clone)", shown);
 			Assert.Contains(GameWorld.Stored.units.Values, u => u.classID == 25);

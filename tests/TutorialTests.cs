@@ -112,7 +112,7 @@ public class TutorialTests {
 		const string Quests = "VillageManager/m_MenuParent/menu_SideQuests(Clone)/", Frame = Quests + "progressGO/QuestFrameSpawn/questFramePrefab(Clone)/";
 		using (var world = new GameWorld()) {
 			world.Restart(u => { u.exp = 4500; u.units[4] = new GameServer.Unit { unitID = 4, classID = 183 }; });
-			world.Do("tap menu_UserLevelPopup.CloseMenu");
+			world.Do("press VillageManager/m_PopupParent/Menu_UserLevelPopup(Clone)/ButtonClose");
 			string shown = world.Do("show");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_ArenaUnlocked", shown);
 			Assert.Contains("[button] VillageManager/Butt_World (not interactable)", shown);

@@ -22,21 +22,21 @@ public class VillageTests {
 		using (var world = new GameWorld()) {
 			world.Boot();
 			Assert.Contains("Menu_ShopPackPreview(Clone)/m_TxtItemName: NEW BUYER PACK A", world.Do("show"));
-			Assert.Contains("menus: (none)", world.Do("tap menu_ShopPackPreview.CloseMenu"));
-			Assert.Contains("(menu_Map)", world.Do("tap VillageManager.ButtonMap"));
+			Assert.Contains("menus: (none)", world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu"));
+			Assert.Contains("(menu_Map)", world.Do("press VillageManager/Butt_World"));
 		}
 	}
 
 	[Fact]
 	public void VillageButtonsOpenTheirMenusAndBackClosesThem() {
 		using (var world = new GameWorld()) {
-			string shown = world.Do("tap VillageManager.ButtonChangeAccountName");
+			string shown = world.Do("press VillageManager/ButtonChangeAccountName");
 			Assert.Contains("Menu_AccountName(Clone) (menu_AccountName)", shown);
 			Assert.Contains("Menu_AccountName(Clone)/txtInputName/m_TextComponent: " + BlitzHelper.currentUser.GetUsername(), shown);
-			Assert.Contains("menus: (none)", world.Do("tap VillageManager.ButtonContextualBack"));
-			foreach (var button in new[] { ("ButtonOptions", "Menu_Options(Clone)"), ("ButtonMap", "(menu_Map)"), ("ButtonShop", "(menu_Shop)"), ("ButtonQuests", "(menu_SideQuests)") }) {
-				Assert.Contains(button.Item2, world.Do("tap VillageManager." + button.Item1));
-				Assert.Contains("menus: (none)", world.Do("tap VillageManager.ButtonContextualBack"));
+			Assert.Contains("menus: (none)", world.Do("press VillageManager/ButtonContextualBack"));
+			foreach (var button in new[] { ("press VillageManager/ButtonOptions", "Menu_Options(Clone)"), ("press VillageManager/Butt_World", "(menu_Map)"), ("press VillageManager/Butt_Shop", "(menu_Shop)"), ("tap VillageManager.ButtonQuests", "(menu_SideQuests)") }) {
+				Assert.Contains(button.Item2, world.Do(button.Item1));
+				Assert.Contains("menus: (none)", world.Do("press VillageManager/ButtonContextualBack"));
 			}
 		}
 	}
