@@ -116,13 +116,22 @@ namespace Host {
 			{ "SubMenu_PvpTeamSelect.m_StartGameButton", "StartBattle" }, { "SubMenu_PvpTeamSelect.m_NewEnemyButton", "ButtonNewOpponent" },
 			{ "RewardSequencePVP2.m_VictorySpawnSequence", "UpdateValuesEvent" }, { "RewardSequencePVP2.m_DefeatSpawnSequence", "UpdateValuesEvent" },
 			{ "RewardSequencePVP2.m_VictoryDespawnSequence", "SequenceEndEvent" }, { "RewardSequencePVP2.m_DefeatDespawnSequence", "SequenceEndEvent" },
+			{ "menu_Shop.categoryToggles", "ButtonTabClicked {1}" }, { "menu_ShopBuyConfirm.m_ButtonBuy", "ButtonOk" }, { "menu_ShopBuyConfirm.m_ButtonClose1", "CloseMenu" },
+			{ "menu_ShopBuyConfirm.m_ButtonClose2", "CloseMenu" }, { "menu_ShopBuyConfirmHeroes.buttonBuy", "ButtonBuyConfirm" }, { "menu_ShopPackPreview.m_ButtBuy", "Button_Buy" },
+			{ "subMenu_SummonResult.m_CloseButton", "CloseMenu" }, { "subMenu_SummonResult.m_BackgroupCloseButon", "CloseMenu" }, { "SkillInfoPopup.m_Button", "ButtonUpgrade" },
 		};
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
 		// Buttons wired to handlers whose code names no field for them: component type -> its handlers
 		// ("Method" or "Method arg"), each a button under the component's object named for it.
 		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]> {
 			{ "menu_ShopPackPreview", new[] { "CloseMenu" } },
-			{ "menu_HeroSummoner", new[] { "KeyDropped" } },
+			{ "VillageManager", new[] { "ButtonOptions", "ButtonOptions02", "ButtonMail", "ButtonChangeAccountName", "ButtonShopCurrencies 1", "ButtonShopCurrencies 2", "ButtonContextualBack", "ButtonAwakening" } },
+			{ "listItem_Shop", new[] { "Button_buy" } }, { "Shop_HeroDealItem", new[] { "ButtonSelected" } }, { "subMenu_ShopPacksScroller", new[] { "ButtonNext", "ButtonPrevious" } },
+			{ "menu_ShopBuyFailed", new[] { "ButtonRetryPurchase", "ButtonContactSupport", "CloseMenu" } }, { "submenu_ShopPotentialSummons", new[] { "ButtonClose" } },
+			{ "subMenu_SummonResult", new[] { "Button_OpenSkills" } }, { "SkillInfoPopup", new[] { "ButtonClose" } }, { "listItem_TrackerBadge", new[] { "ButtonPressed" } },
+			{ "menu_Map", new[] { "CloseMenu" } }, { "menu_HeroGrid", new[] { "CloseMenu" } }, { "menu_HeroCollections", new[] { "ButtonClose" } }, { "menu_HeroSummoner", new[] { "ButtonBack", "KeyDropped" } },
+			{ "menu_Shop", new[] { "CloseMenu" } }, { "menu_DailyGoals", new[] { "ButtonClose" } }, { "menu_DailyRewards", new[] { "ButtonClose" } }, { "menu_Mail", new[] { "ButtonClose" } },
+			{ "GameMenu", new[] { "CloseMenu" } }, { "menu_ShopBuyConfirmHeroes", new[] { "CloseMenu" } }, { "menu_UserLevelPopup", new[] { "ButtonClose" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
@@ -178,9 +187,9 @@ namespace Host {
 			{ "Menu_HeroSummoner", new Entry("Menu_HeroSummoner", "menu_HeroSummoner") },
 			{ "Menu_HeroCollection", new Entry("Menu_HeroCollection", "menu_HeroCollections").Wire("m_ButtonRankup", "ButtonRankup") },
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
-			{ "Menu_Options", new Entry("Menu_Options", "GameMenu") },
+			{ "Menu_Options", new Entry("Menu_Options", "GameMenu").Holds(Hub.AudioToggle("SetMusicEnabled"), Hub.AudioToggle("SetSFXEnabled")) },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
-			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Set("panelItems", Hub.Panel("Panel_ShopList")).Holds(new Entry("Menu_ShopBuySuccess", "menu_ShopBuySuccess").Inactive()) },
+			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Wire("menuConfirmBuy.m_ButtKeyInfo", "ButtonKeyInfo").Set("panelItems", Hub.Panel("Panel_ShopList")).Holds(new Entry("Menu_ShopBuySuccess", "menu_ShopBuySuccess").Inactive()) },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },
 			{ "Menu_UserLevelPopup", new Entry("Menu_UserLevelPopup", "menu_UserLevelPopup") },
 			{ "Menu_Pvp", new Entry("Menu_Pvp", "menu_Pvp", "FindMatchManager").Wire("fightButton", "StartMatchmaking").Wire("battleLogsButton", "ShowBattleLogs").Wire("leaderboardButton", "ShowLeaderboard").Wire("gauntletChestButton", "ButtonGauntletChest") },
@@ -193,7 +202,7 @@ namespace Host {
 			{ "Menu_Map", new Entry("Menu_Map", "menu_Map").Wire("m_FightButton", "ButtonFight").Wire("m_QuickLootButton", "ButtonQuickLoot") },
 			{ "Menu_Mail", new Entry("Menu_Mail", "menu_Mail") },
 			{ "Menu_DailyQuests", new Entry("Menu_DailyQuests", "menu_DailyGoals") },
-			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("txtInputName.onValueChanged", "InputChanged").Wire("txtInputName.onEndEdit", "InputDone").Wire("buttSave", "ButtonSave") },
+			{ "Menu_AccountName", new Entry("Menu_AccountName", "menu_AccountName").Wire("buttClose", "CloseMenu").Wire("txtInputName.onValueChanged", "InputChanged").Wire("txtInputName.onEndEdit", "InputDone").Wire("buttSave", "ButtonSave") },
 			{ "Menu_EventChallenge", new Entry("Menu_EventChallenge", "menu_EventChallenge") },
 			{ "Menu_DailyRewards", new Entry("Menu_DailyRewards", "menu_DailyRewards").Wire("m_ButtonClaim", "ButtonClaim") },
 			{ "Menu_ReceiveRewards", new Entry("Menu_ReceiveRewards", "GameMenu") },
