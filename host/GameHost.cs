@@ -131,8 +131,14 @@ namespace Host {
 				go.SetActive(e.Active);
 			}
 			foreach (Entry e in entries)
-				if (e.ShowsRoot != null) built[e.Name].GetComponent<Button>().onClick.AddPersistentListener(built[e.ShowsRoot], "SetActive", true);
+				if (e.ShowsRoot != null) built[e.Name].GetComponent<Button>().onClick.AddPersistentListener(Shown(built, e.ShowsRoot), "SetActive", true);
 			return true;
+		}
+
+		// The root named, or the object at a path under it ("ROOT/PATH").
+		static GameObject Shown(Dictionary<string, GameObject> built, string root) {
+			string[] path = root.Split(new[] { '/' }, 2);
+			return path.Length == 1 ? built[path[0]] : built[path[0]].transform.Find(path[1]).gameObject;
 		}
 
 		internal static GameObject BuildPrefab(string name) {
@@ -260,6 +266,11 @@ namespace Host {
 				if (s is Toggle tg) state = (tg.isOn ? " on" : " off") + state;
 				sb.AppendLine("[" + kind + "] " + PathOf(s.transform) + state);
 			}
+			// What a finger presses though it isn't a Selectable: rows, and the battle's characters (click PATH).
+			foreach (Core.UI.ButtonBehaviour b in UnityEngine.Object.FindObjectsOfType<Core.UI.ButtonBehaviour>())
+				if (b.isActiveAndEnabled && b.GetComponent<Button>() == null) sb.AppendLine("[button] " + PathOf(b.transform) + (b.interactable ? "" : " (not interactable)"));
+			foreach (BattleCharacter c in UnityEngine.Object.FindObjectsOfType<BattleCharacter>())
+				if (c.isActiveAndEnabled && c.character != null) sb.AppendLine("[character] " + PathOf(c.transform) + " hp " + Mathf.RoundToInt(c.character.hp) + "/" + Mathf.RoundToInt(c.character.maxHP));
 			return sb.ToString();
 		}
 

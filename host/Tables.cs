@@ -18,7 +18,7 @@ namespace Host {
 		public Dictionary<string, Func<GameObject, object>> Values = new Dictionary<string, Func<GameObject, object>>();
 		public Entry Set(string field, Func<GameObject, object> value) { Values[field] = value; return this; }
 		// an object that starts inactive; objects under it (the inspector's children); a button that
-		// shows another root of the scene (the inspector's GameObject.SetActive(true) on its click)
+		// shows another root of the scene, or an object under it "ROOT/PATH" (the inspector's GameObject.SetActive(true) on its click)
 		public bool Active = true;
 		public Entry Inactive() { Active = false; return this; }
 		public List<Entry> Children = new List<Entry>();
@@ -49,7 +49,8 @@ namespace Host {
 					.Set("positiveGroup", go => DevScenes.Child<RectTransform>(go, "positiveGroup", 0).gameObject).Set("negativeGroup", go => DevScenes.Child<RectTransform>(go, "negativeGroup", 0).gameObject)
 					.Set("zoopTarget", go => go.GetComponent<StatusEffectsHelpPopup>().popup),
 				new Entry("StatusEffectsHelpButton", "RectTransform", "Image", "Button", "PlaySFXButton").Set("buttonType", _ => AudioManager.ButtonType.GENERIC).Shows("StatusEffectsHelpPopup"),
-				new Entry("DevPanel1", "DevPanel1").Wire("addUnitBtn", "addUnitBtnPressed"), new Entry("DevBattleInputCheat", "DevBattleInputCheat") } },
+				new Entry("DevPanel1", "DevPanel1").Wire("addUnitBtn", "addUnitBtnPressed"), new Entry("DevBattleInputCheat", "DevBattleInputCheat"),
+				new Entry("BattleOptionsButton", "RectTransform", "Image", "Button").Shows("BattleUIManager/battleOptionsMenu") } },
 			{ "PostBattleClear", new[] { new Entry("PostBattleClearManager", "PostBattleClearManager") } },
 			{ "BattleTester", new[] { new Entry("BattleTesterSceneManager", "BattleTesterSceneManager").With("loadingManagerPrefab", "LoadingManager") } },
 			{ "CustomSettings", new[] { new Entry("SettingsSceneManager", "SettingsSceneManager") } },
@@ -105,6 +106,7 @@ namespace Host {
 			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel", "IntroTutorialOverlay.skipButton", "IntroTutorialOverlay.overlayButton",
 			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
 			"menu_Pvp.mainWindow", "menu_Pvp.subMenuTournamentEnd", "menu_Pvp.submenuPvpTournyRewards", "menu_Pvp.toolTipTrophies", "menu_Pvp.toolTipTourny", "menu_Pvp.toolTipArenaChest",
+			"BattleUIManager.battleOptionsMenu", "TeamPanel.closeSkillInfoPopup", "RewardSequencePVP2.m_OkayButton", "SubMenu_QuickLoot.m_TapToClose",
 		};
 
 		// The arena's animation events and buttons wherever their owner is made (the inspector's
@@ -116,12 +118,22 @@ namespace Host {
 			{ "SubMenu_PvpTeamSelect.m_StartGameButton", "StartBattle" }, { "SubMenu_PvpTeamSelect.m_NewEnemyButton", "ButtonNewOpponent" },
 			{ "RewardSequencePVP2.m_VictorySpawnSequence", "UpdateValuesEvent" }, { "RewardSequencePVP2.m_DefeatSpawnSequence", "UpdateValuesEvent" },
 			{ "RewardSequencePVP2.m_VictoryDespawnSequence", "SequenceEndEvent" }, { "RewardSequencePVP2.m_DefeatDespawnSequence", "SequenceEndEvent" },
+			{ "RewardSequencePVP2.m_OkayButton", "ButtonOkay" }, { "submenu_sideQuestTeamSelect.m_StartGameButton", "FightButtonClicked" }, { "menu_BattleTester.heroSlots", "SelectHero {0}" },
+			{ "TeamPanel.closeSkillInfoPopup", "ButtonHideMoreInfo" }, { "SubMenu_QuickLoot.m_TapToClose", "ButtonTapToClose" }, { "BattleUIManager.tapoutsideDetector", "TappedOutside" },
 		};
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
 		// Buttons wired to handlers whose code names no field for them: component type -> its handlers
 		// ("Method" or "Method arg"), each a button under the component's object named for it.
 		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]> {
 			{ "menu_ShopPackPreview", new[] { "CloseMenu" } },
+			{ "submenu_sideQuestTeamSelect", new[] { "ButtonAutoTeam", "RewardInfoClicked" } }, { "SideQuestListItem", new[] { "RewardChestClicked" } },
+			{ "menu_Pvp", new[] { "CloseMenu", "ButtonOpenToolTipTrophy", "ButtonOpenToolTipTournament", "ButtonOpenToolTipArenaChest", "ShowTournamentRewards" } },
+			{ "ToolTipAnimated", new[] { "CloseMenu" } }, { "subMenu_PvpTournamentRewards", new[] { "ButtonClose" } }, { "subMenu_TournamentEnd", new[] { "ButtonClose" } },
+			{ "menu_PvpLeaderboard", new[] { "CloseMenu" } }, { "menu_PvpBattleLogs", new[] { "CloseMenu" } }, { "menu_PvpBattleStats", new[] { "CloseMenu" } }, { "menu_PvpVersusMenu", new[] { "CloseMenu" } },
+			{ "menu_BattleOptions", new[] { "ToggleAutoBattle", "ButtonFlee", "CloseMenu" } }, { "TeamPanel", new[] { "ButtonShowMoreInfo" } },
+			{ "DevStartManager", new[] { "startGame", "testBattlePressed", "BattleTesterButton", "ButtonForceQuality 0", "ButtonForceQuality 1", "ButtonForceQuality 2", "ButtonFrameRateCounter" } },
+			{ "menu_BattleTester", new[] { "ButtonFight" } }, { "SpeedSim", new[] { "RunSim" } }, { "SpeedSim2", new[] { "RunSim" } },
+			{ "SettingsSceneManager", new[] { "startGame", "testBattlePressed" } }, { "StartSceneManager", new[] { "startBattlePressed" } }, { "MainMenuCanvasManager", new[] { "ButtonFindMatch", "ButtonQuit" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
@@ -146,7 +158,7 @@ namespace Host {
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
-			{ "BattleUIManager.progressText", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
+			{ "BattleUIManager.progressText", null }, { "BattleUIManager.tapoutsideDetector", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
 			{ "SubMenu_PvpTeamSelect.m_NewEnemyButton", "m_NewEnemyButtonFrame" }, { "SubMenu_PvpTeamSelect.m_NewEnemyCost", "m_NewEnemyButtonFrame" },
 			{ "IntroTestManager.m_TestButtonSample", null }, { "IntroTutorialOverlay.arrowGeneralTextBox", "arrowGeneral" }, { "IntroTutorialOverlay.arrowGeneralText", "arrowGeneralTextBox" },
 			{ "IntroTutorialOverlay.zoopUseAoeTextHead", "zoopUseAoe" }, { "IntroTutorialOverlay.zoopUseAoeTextBody", "zoopUseAoe" }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
@@ -199,8 +211,8 @@ namespace Host {
 			{ "Menu_IAPOffer", new Entry("Menu_IAPOffer", "GameMenu") },
 			{ "Menu_ShowRewards", new Entry("Menu_ShowRewards", "menu_ShowRewards") },
 			{ "Menu_ShopPackPreview", new Entry("Menu_ShopPackPreview", "menu_ShopPackPreview") },
-			{ "menu_SideQuests", new Entry("menu_SideQuests", "menu_SideQuests").With("questFramePrefab", "questFramePrefab") },
-			{ "questFramePrefab", new Entry("questFramePrefab", "SideQuestFrame").Wire("pickQuestButton", "PickQuestClicked").Wire("speedUpButton", "SpeedUpClicked").Wire("openChestButton", "OpenChestClicked") },
+			{ "menu_SideQuests", new Entry("menu_SideQuests", "menu_SideQuests").With("questFramePrefab", "questFramePrefab").Wire("backButton", "ClickBackButton") },
+			{ "questFramePrefab", new Entry("questFramePrefab", "SideQuestFrame").Wire("pickQuestButton", "PickQuestClicked").Wire("speedUpButton", "SpeedUpClicked").Wire("openChestButton", "OpenChestClicked").Wire("failedButton", "FailedClicked").Wire("rewardChestButton", "RewardChestClicked") },
 			{ "Menu_OutOfPVEStamina", new Entry("Menu_OutOfPVEStamina", "menu_ShopOOR") },
 			{ "menu_PvpVersusMenu", new Entry("menu_PvpVersusMenu", "menu_PvpVersusMenu") },
 			{ "Menu_OutOfCoins", new Entry("Menu_OutOfCoins", "menu_ShopOOR") },

@@ -247,6 +247,7 @@ namespace DB
 		/// </summary>
 		void OnDisable()
 		{
+			foreach (Transform child in m_ScrollingPanelParent.transform) Destroy(child.gameObject);
 			m_ScrollingPanelParent.transform.DetachChildren();
 			m_HeroPieces.Clear();
 			m_MenuMap.m_LocationCarousel.Unlock();
@@ -428,7 +429,8 @@ namespace DB
 			m_TapToClose.SetActive (false);
 			m_QuickLootPopUp.SetActive(true);
 			// Old panels must be detached before Setup adds new ones, otherwise the list shows
-			// each drop twice.
+			// each drop twice; detached, they are destroyed.
+			foreach (Transform child in m_ScrollingPanelParent.transform) Destroy(child.gameObject);
 			m_ScrollingPanelParent.transform.DetachChildren();
 			m_HeroPieces.Clear();
 			Setup();

@@ -87,6 +87,7 @@ namespace UnityEngine {
 				if (SubScreens.Contains(Key(f)) || InPanel.Any(p => p.Value == f.Name && p.Key.StartsWith(f.DeclaringType.Name + "."))) PanelOf(owner, host, f.Name);
 				else if (InPanel.ContainsKey(Key(f))) f.SetValue(owner, NewChild(ParentOf(owner, host, f), f.Name));
 				else f.SetValue(owner, (FieldPrefabs.TryGetValue(Key(f), out string prefab) ? Engine.PrefabBuilder?.Invoke(prefab) : null) ?? BlankPrefab(f.Name));
+				if (Events.TryGetValue(Key(f), out string call) && owner is Object target) WireEvent(((GameObject)f.GetValue(owner)).transform, target, call);
 			} else if (typeof(Component).IsAssignableFrom(ft)) {
 				if (ft.IsAbstract || ft.IsInterface || s_Path.Contains(ft)) return;
 				if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) { f.SetValue(owner, PrefabOf(f.Name, ft)); return; }
@@ -163,7 +164,7 @@ namespace UnityEngine {
 			Engine.MakeAsset(() => {
 				var g = new GameObject(name);
 				g.m_IsPlaceholder = true;
-				if (typeof(RectTransform).IsAssignableFrom(type) || typeof(UI.Graphic).IsAssignableFrom(type) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(type)) World.SwapToRect(g);
+				if (IsUI(type)) World.SwapToRect(g);
 				made = typeof(Transform).IsAssignableFrom(type) ? g.transform : g.AddComponent(type);
 				return g;
 			});
@@ -180,17 +181,26 @@ namespace UnityEngine {
 
 		static Component Child(GameObject owner, string name, Type type) {
 			GameObject go = NewChild(owner, name);
-			if (typeof(RectTransform).IsAssignableFrom(type) && !(go.transform is RectTransform)) World.SwapToRect(go);
+			if (IsUI(type) && !(go.transform is RectTransform)) World.SwapToRect(go);
 			if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
 			return go.AddComponent(type);
 		}
 
+		// A UI object: a RectTransform, a UI component, or a component holding UI parts in its fields.
+		static bool IsUI(Type t, bool parts = true) {
+			if (t.IsArray) t = t.GetElementType();
+			return typeof(RectTransform).IsAssignableFrom(t) || typeof(UI.Graphic).IsAssignableFrom(t) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(t)
+				|| parts && InspectorFields(t).Any(f => IsUI(f.FieldType, false));
+		}
+
+		// A component that has no event of its own is wired through the Button of its object.
 		static void WireEvent(Component made, Object target, string call) {
 			string[] words = call.Split(' ');
 			string method = words[0];
 			object ev = made.GetType().GetProperty("onClick")?.GetValue(made);
+			FieldInfo list = ev != null ? null : InspectorFields(made.GetType()).FirstOrDefault(l => l.FieldType.IsArray && InspectorFields(l.FieldType.GetElementType()).Any(e => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(e.FieldType)));
+			if (ev == null && list == null) ev = (made.GetComponent<UI.Button>() ?? made.gameObject.AddComponent<UI.Button>()).onClick;
 			if (ev == null) {
-				FieldInfo list = InspectorFields(made.GetType()).First(l => l.FieldType.IsArray && InspectorFields(l.FieldType.GetElementType()).Any(e => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(e.FieldType)));
 				Array entries = (Array)list.GetValue(made), grown = Array.CreateInstance(list.FieldType.GetElementType(), entries.Length + 1);
 				Array.Copy(entries, grown, entries.Length);
 				object entry = Activator.CreateInstance(grown.GetType().GetElementType());
