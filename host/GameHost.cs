@@ -268,9 +268,9 @@ namespace Host {
 			}
 			// What a finger presses though it isn't a Selectable: rows, and the battle's characters (click PATH).
 			foreach (Core.UI.ButtonBehaviour b in UnityEngine.Object.FindObjectsOfType<Core.UI.ButtonBehaviour>())
-				if (b.isActiveAndEnabled && b.GetComponent<Button>() == null) sb.AppendLine("[button] " + PathOf(b.transform) + (b.interactable ? "" : " (not interactable)"));
+				if (b.isActiveAndEnabled && b.GetComponents<Selectable>().Length == 0) sb.AppendLine("[button] " + PathOf(b.transform) + (b.interactable ? "" : " (not interactable)"));
 			foreach (BattleCharacter c in UnityEngine.Object.FindObjectsOfType<BattleCharacter>())
-				if (c.isActiveAndEnabled && c.character != null) sb.AppendLine("[character] " + PathOf(c.transform) + " hp " + Mathf.RoundToInt(c.character.hp) + "/" + Mathf.RoundToInt(c.character.maxHP));
+				if (c.isActiveAndEnabled && !c.isDead) sb.AppendLine("[character] " + PathOf(c.transform) + " hp " + Mathf.RoundToInt(c.character.hp) + "/" + Mathf.RoundToInt(c.character.maxHP));
 			return sb.ToString();
 		}
 
