@@ -25,6 +25,12 @@ public class BattleTests {
 		return world.Do("press " + Picker + "/m_StartGameButton");
 	}
 
+	// The battle options, opened from their button, then one of theirs (the auto battle toggle, the flee).
+	internal static string Options(GameWorld world, string button) {
+		world.Do("press BattleOptionsButton");
+		return world.Do("press BattleUIManager/battleOptionsMenu/" + button);
+	}
+
 	internal static string WaitFor(GameWorld world, string text) {
 		string shown = world.Do("show");
 		for (int i = 0; i < 20 && !shown.Contains(text); i++) shown = world.Do("wait 15");
@@ -49,7 +55,7 @@ public class BattleTests {
 			Assert.Equal(6, GameWorld.Stored.stamina[StaminaManager.STAMINA_TYPE].amountUsed);
 			Assert.Equal(26f, Singleton<StaminaManager>.Instance.GetStamina());
 
-			world.Do("tap menu_BattleOptions.ButtonFlee");
+			Options(world, "ButtonFlee");
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.Equal(0, GameWorld.Stored.exp);
 			world.Do("tap VillageManager.ButtonMap");
@@ -93,7 +99,7 @@ public class BattleTests {
 	public void AWonBattleGrantsItsRewardsShowsThemAndTheMapUnlocksTheNext() {
 		using (var world = new GameWorld()) {
 			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
-			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			Options(world, "m_AutoBattleToggle");
 			string shown = WaitFor(world, Continue);
 			GameServer.User user = GameWorld.Stored;
 			Assert.Equal(1, user.keys[20101]);
@@ -118,7 +124,7 @@ public class BattleTests {
 		using (var world = new GameWorld()) {
 			world.Restart(u => u.keys[20207] = 1);
 			StartBattle(world, 3, Mission, MAGE);
-			world.Do("tap menu_BattleOptions.SetAutoBattle true");
+			Options(world, "m_AutoBattleToggle");
 			WaitFor(world, "[button] BattleUIManager/battleLostPanel/battleLostPanelButton");
 			Assert.DoesNotContain("battleOver", GameHost.Server.Commands);
 			Assert.Equal(0, GameWorld.Stored.exp);
@@ -146,6 +152,10 @@ public class BattleTests {
 			Assert.InRange(user.currency[2], 1050, 1100);
 			Assert.True(user.items[5025] > 0);
 			Assert.Contains("txtQuickLoot: 4", shown);
+			// Closed, the list is filled again, the old panels gone.
+			for (int i = 0; i < 3 && shown.Contains("(RewardSequenceScreen)"); i++) shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
+			Assert.Contains(Map + "/m_QuickLoot/m_ScrollingPanelParentPanel/m_ScrollingPanelParent/m_GenericItemPanel(Clone)/txtQuantity", shown);
+			Assert.DoesNotContain("\nm_GenericItemPanel(Clone)", shown);
 		}
 	}
 
@@ -155,7 +165,7 @@ public class BattleTests {
 			world.Restart(u => u.keys[20101] = 1);
 			StartBattle(world, 0, Boss, ROGUE, MAGE, CLERIC);
 			Assert.Equal(BattleManager.BattleState.PLAYER_SKILL_SELECTION, BattleManager.GetCurrentState());
-			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			Options(world, "m_AutoBattleToggle");
 			Assert.True(menu_BattleOptions.IsAutoBattle());
 			WaitFor(world, Continue);
 			Assert.Equal(3, BattleManager.Instance().currentGroup);
@@ -169,7 +179,7 @@ public class BattleTests {
 		using (var world = new GameWorld()) {
 			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
 			GameWorld.Stored.battleInProgress = 0;
-			world.Do("tap menu_BattleOptions.SetAutoBattle true");
+			Options(world, "m_AutoBattleToggle");
 			WaitFor(world, "Error Completing Battle");
 			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_OkayButtonParent/m_OkayButton");
 			Assert.Equal("Village", GameHost.ActiveScene);

@@ -8,9 +8,9 @@ public class DevSceneTests {
 	[Fact]
 	public void LauncherTestBattleOpensTheSettingsSceneOnceAndItsStartReachesTheVillage() {
 		using (var world = new GameWorld("DevStart")) {
-			world.Do("tap DevStartManager.testBattlePressed");
+			world.Do("press DevStartManager/testBattlePressed");
 			Assert.Equal("CustomSettings", GameHost.ActiveScene);
-			world.Do("tap SettingsSceneManager.startGame");
+			world.Do("press SettingsSceneManager/startGame");
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.Equal(1, GameHost.ScenesLoaded.Count(s => s == "CustomSettings"));
 		}
@@ -20,13 +20,13 @@ public class DevSceneTests {
 	public void BattleTesterEditsAHeroAndFightsATestBattleWithoutAUserThenReturns() {
 		using (var world = new GameWorld("BattleTester")) {
 			const string Info = "BattleTesterSceneManager/battleTester/heroInfo/";
-			string shown = world.Do("tap BattleTesterSceneManager/battleTester/menu_BattleTester.SelectHero 1");
+			string shown = world.Do("press BattleTesterSceneManager/battleTester/heroSlots[1]");
 			Assert.Contains(Info + "title: Archer", shown);
 			string hp = shown.Split('\n').Single(l => l.StartsWith(Info + "hp/value: "));
 			Assert.DoesNotContain(hp, world.Do("type " + Info + "level/input 30"));
 			Assert.Contains("heroSlots[1]/powerText: 5000", world.Do("type " + Info + "powerOverride/input 5000"));
 
-			world.Do("tap menu_BattleTester.ButtonFight");
+			world.Do("press BattleTesterSceneManager/battleTester/ButtonFight");
 			Assert.Equal("Battle", GameHost.ActiveScene);
 			Assert.True(BattleInitData.isBattleTest);
 			Assert.Equal(new[] { 1, 30, 1, 1 }, BattleInitData.heroes.Select(h => h.level));
@@ -34,7 +34,7 @@ public class DevSceneTests {
 			Assert.Null(BlitzHelper.currentUser);
 
 			// Auto battle fights it to its end, which returns to the tester.
-			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			BattleTests.Options(world, "m_AutoBattleToggle");
 			for (int i = 0; i < 20 && GameHost.ActiveScene == "Battle"; i++) world.Do("wait 30");
 			Assert.Equal("BattleTester", GameHost.ActiveScene);
 			Assert.Contains("PostBattleClear", GameHost.ScenesLoaded);
@@ -48,7 +48,7 @@ public class DevSceneTests {
 			var logs = new List<string>();
 			Application.LogCallback log = (text, trace, type) => logs.Add(text);
 			Application.logMessageReceived += log;
-			try { world.Do("tap SpeedSim.RunSim"); } finally { Application.logMessageReceived -= log; }
+			try { world.Do("press SpeedSim/RunSim"); } finally { Application.logMessageReceived -= log; }
 			string result = logs.Single(l => l.StartsWith("RESULT"));
 			Assert.Contains("ROUND 1: Rogue Mage Knight Archer", result);
 			Assert.Contains("ROUND 3: Rogue Mage Knight Archer", result);

@@ -22,7 +22,7 @@ public class GoalsTests {
 		using (var world = new GameWorld()) {
 			// The first road battle, two goblins, won with auto battle; then back to the village.
 			BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE, BattleTests.MAGE, BattleTests.CLERIC);
-			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			BattleTests.Options(world, "m_AutoBattleToggle");
 			BattleTests.WaitFor(world, BattleTests.Continue);
 			world.Do("press " + BattleTests.Continue);
 			Assert.Equal(0.2f, GameWorld.Stored.dailyGoals.Single(g => g.questID == 1).progress, 3);

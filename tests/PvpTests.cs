@@ -33,7 +33,7 @@ public class PvpTests {
 			Store(world, other);
 		}
 		world.Boot();
-		world.Do("tap menu_ShopPackPreview.CloseMenu");
+		world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 		return world.Do("tap VillageManager.ButtonPvp");
 	}
 
@@ -56,7 +56,7 @@ public class PvpTests {
 			Assert.Contains(Team + "m_OpponentName: Rival", world.Do("press " + Arena + "fightButton"));
 			world.Do("press " + Hero(ROGUE));
 			world.Do("press " + Hero(MAGE));
-			world.Do("press " + Team + "m_StartGameButton");
+			Assert.Contains("[character] BattleUIManager/bm/Enemy_0_58 hp 1000/1000", world.Do("press " + Team + "m_StartGameButton"));
 			Assert.Equal(new[] { 3, 2 }, User().pvpDefenders);
 			string shown = "";
 			for (int i = 0; i < 40 && !shown.Contains(Result + "m_PlayerTrophyChangeText"); i++) shown = world.Do("click BattleUIManager/bm/Enemy_0_58");
@@ -66,13 +66,13 @@ public class PvpTests {
 			Assert.Contains(Result + "m_TokenFillMenu/txtProgress: 1/1", shown);
 			Assert.Equal((30, 1, 20), (User().numTrophies, User().pvpDailyWins, User(2).numTrophies));
 
-			shown = world.Do("tap RewardSequencePVP2.ButtonOkay");
+			shown = world.Do("press " + Result + "m_OkayButton");
 			Assert.Contains(Arena + "trophyCountText: 30", shown);
 			Assert.Contains(Arena + "progressBarText: 0/2", shown);
 			Assert.Equal(1100, User().currency[2]);
 			shown = world.Do("press " + Arena + "gauntletChestButton");
 			Assert.Contains("Menu_RewardSequence(Clone)/rewardCardItem/zoopText: x100", shown);
-			Assert.DoesNotContain("gauntletChestButton", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
+			Assert.DoesNotContain("gauntletChestButton", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
 		}
 	}
 
@@ -83,7 +83,7 @@ public class PvpTests {
 			foreach (GameServer.Unit unit in user.units.Values) unit.exp = 30000;
 			Store(world, user);
 			world.Boot();
-			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 			Assert.Contains(Arena + "placementMatchMenu/progressText: 0/3", world.Do("tap VillageManager.ButtonPvp"));
 			string shown = world.Do("press " + Arena + "fightButton");
 			Assert.DoesNotContain("m_NewEnemyButton", shown);
@@ -91,10 +91,10 @@ public class PvpTests {
 			world.Do("press " + Hero(1));
 			world.Do("press " + Team + "m_StartGameButton");
 			Assert.Equal(new[] { 58, 183, 33 }, BattleInitData.enemies[0].Select(e => e.classID).ToArray());
-			world.Do("tap menu_BattleOptions.SetAutoBattle true");
+			BattleTests.Options(world, "m_AutoBattleToggle");
 			for (int i = 0; i < 20 && !shown.Contains(Result + "m_PlayerTrophyChangeText"); i++) shown = world.Do("wait 15");
 			Assert.Contains(Result + "m_PlayerTrophyChangeText: +30", shown);
-			Assert.Contains(Arena + "placementMatchMenu/progressText: 1/3", world.Do("tap RewardSequencePVP2.ButtonOkay"));
+			Assert.Contains(Arena + "placementMatchMenu/progressText: 1/3", world.Do("press " + Result + "m_OkayButton"));
 			Assert.Equal(1, User().keys[11]);
 		}
 	}
@@ -104,11 +104,11 @@ public class PvpTests {
 		using (var world = new GameWorld()) {
 			OpenArena(world, 100, 1000, ("Rival", 120, new[] { 1, 2 }));
 			Fight(world, CLERIC);
-			world.Do("tap menu_BattleOptions.ButtonFlee");
+			BattleTests.Options(world, "ButtonFlee");
 			Assert.Contains(Result + "m_PlayerTrophyChangeText: -20", world.Do("show"));
 			Assert.Equal((80, 0, 150), (User().numTrophies, User().pvpDailyWins, User(2).numTrophies));
 
-			Assert.Contains(Arena + "trophyCountText: 80", world.Do("tap RewardSequencePVP2.ButtonOkay"));
+			Assert.Contains(Arena + "trophyCountText: 80", world.Do("press " + Result + "m_OkayButton"));
 			const string Log = "VillageManager/m_MenuParent/Menu_PvpBattleLogs(Clone)/scrollBox/m_Content/listItem_PvpBattleLog(Clone)/";
 			string shown = world.Do("press " + Arena + "battleLogsButton");
 			Assert.Contains(Log + "usernameText: Rival", shown);
@@ -166,7 +166,7 @@ public class PvpTests {
 			user.pvpBrawl["end"] = 1000;
 			Store(world, user);
 			world.Boot();
-			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 			string shown = world.Do("tap VillageManager.ButtonPvp");
 			Assert.Contains(Arena + "subMenuTournamentEnd/rankNumberText: 1", shown);
 			Assert.Contains(Arena + "subMenuTournamentEnd/scrollBox/m_Content/listItem_PvpLeaderboardEnd(Clone)[1]/usernameText: Rival", shown);
@@ -174,10 +174,10 @@ public class PvpTests {
 
 			shown = world.Do("press " + Arena + "subMenuTournamentEnd/collectRewardsButton");
 			Assert.Contains("Menu_RewardSequence(Clone)/rewardCardItem/zoopText: x10", shown);
-			for (int i = 0; i < 5 && shown.Contains("(RewardSequenceScreen)"); i++) shown = world.Do("tap RewardSequenceScreen.BackgroundButtonPressed");
+			for (int i = 0; i < 5 && shown.Contains("(RewardSequenceScreen)"); i++) shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.DoesNotContain("subMenuTournamentEnd", shown);
 			world.Boot();
-			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 			Assert.DoesNotContain("subMenuTournamentEnd", world.Do("tap VillageManager.ButtonPvp"));
 			Assert.Equal(80L, User().currency[1]);
 		}

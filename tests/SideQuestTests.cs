@@ -9,10 +9,12 @@ public class SideQuestTests {
 	const string Frame = Menu + "progressGO/QuestFrameSpawn/questFramePrefab(Clone)/";
 	const string Team = Menu + "teamSelectGO/";
 
+	static string Hero(int panel) { return Team + "m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (panel == 0 ? "" : "[" + panel + "]") + "/m_Button"; }
+
 	// Opens the list for the first slot and picks the quest of that name: its team select shows.
 	static string Pick(GameWorld world, string quest) {
 		world.Do("tap VillageManager.ButtonQuests");
-		string shown = world.Do("tap SideQuestFrame.PickQuestClicked");
+		string shown = world.Do("press " + Frame + "empty/pickQuestButton");
 		string item = shown.Split('\n').First(l => l.EndsWith("/questName: " + quest)).Split(new[] { "/questName" }, System.StringSplitOptions.None)[0];
 		return world.Do("press " + item + "/button");
 	}
@@ -21,19 +23,19 @@ public class SideQuestTests {
 	public void QuestSentWithATeamEndsAfterItsDurationAndItsChestGivesTheReward() {
 		using (var world = new GameWorld()) {
 			Assert.Contains(Team + "m_QuestTitleText: The Lost Caravan", Pick(world, "The Lost Caravan"));
-			string shown = world.Do("tap submenu_sideQuestTeamSelect.ButtonAutoTeam");
+			string shown = world.Do("press " + Team + "ButtonAutoTeam");
 			Assert.Contains(Team + "m_PowerText: 932", shown);
 			Assert.Contains(Team + "m_SuccessRateText: 100%", shown);
-			shown = world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			shown = world.Do("press " + Team + "m_StartGameButton");
 			Assert.Contains(Frame + "inProgress/questTitleText: The Lost Caravan", shown);
-			Assert.Contains("listItem_PvpMainHorizontalReward(Clone)[1]/quantityText: x20", world.Do("tap SideQuestFrame.RewardChestClicked"));
+			Assert.Contains("listItem_PvpMainHorizontalReward(Clone)[1]/quantityText: x20", world.Do("press " + Frame + "inProgress/rewardChestButton"));
 			Assert.Contains("[button] " + Frame + "ready/openChestButton", world.Do("wait 900"));
-			shown = world.Do("tap SideQuestFrame.OpenChestClicked");
+			shown = world.Do("press " + Frame + "ready/openChestButton");
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: SILVER VAULT KEY", shown);
 			Assert.Equal(1, GameWorld.Stored.items[204]);
 			Assert.Equal(20L, GameWorld.Stored.exp);
-			Assert.Contains("Menu_RewardSequence(Clone)/titleText: XP", world.Do("tap RewardSequenceScreen.BackgroundButtonPressed"));
-			shown = world.Do("tap RewardSequenceScreen.BackgroundButtonPressed");
+			Assert.Contains("Menu_RewardSequence(Clone)/titleText: XP", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
+			shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.Contains("[button] " + Frame + "empty/pickQuestButton", shown);
 			Assert.Empty(GameWorld.Stored.sideQuests);
 			Assert.Equal(20L, BlitzHelper.currentUser.exp);
@@ -44,9 +46,9 @@ public class SideQuestTests {
 	public void SpeedUpChargesCrownsByTheTimeLeftAndEndsTheQuestAtOnce() {
 		using (var world = new GameWorld()) {
 			Pick(world, "The Lost Caravan");
-			world.Do("tap submenu_sideQuestTeamSelect.ButtonAutoTeam");
-			Assert.Contains(Frame + "inProgress/speedUpCostText: 9", world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked"));
-			string shown = world.Do("tap SideQuestFrame.SpeedUpClicked");
+			world.Do("press " + Team + "ButtonAutoTeam");
+			Assert.Contains(Frame + "inProgress/speedUpCostText: 9", world.Do("press " + Team + "m_StartGameButton"));
+			string shown = world.Do("press " + Frame + "inProgress/speedUpButton");
 			Assert.Contains("txtCrowns: 41", shown);
 			Assert.Contains("[button] " + Frame + "ready/openChestButton", shown);
 			Assert.Equal(41L, GameWorld.Stored.currency[1]);
@@ -59,13 +61,14 @@ public class SideQuestTests {
 		using (var world = new GameWorld()) {
 			Pick(world, "Shadows in the Fen");
 			// The first slot asks for a Dark hero: the Cleric is refused, the Rogue alone has 62%.
-			Assert.DoesNotContain(Team + "m_PlayerUnits/m_HeroPowerPanel", world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 2"));
-			string shown = world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 0");
+			Assert.DoesNotContain(Team + "m_PlayerUnits/m_HeroPowerPanel", world.Do("press " + Hero(2)));
+			string shown = world.Do("press " + Hero(0));
 			Assert.Contains(Team + "m_SuccessRateText: 62%", shown);
 			Assert.Contains("[button] " + Team + "m_StartGameButton", shown);
-			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
-			Assert.Contains("[button] " + Frame + "failed/failedButton", world.Do("tap SideQuestFrame.SpeedUpClicked"));
-			shown = world.Do("tap SideQuestFrame.FailedClicked");
+			Assert.Contains("[button] " + Hero(1), shown);
+			world.Do("press " + Team + "m_StartGameButton");
+			Assert.Contains("[button] " + Frame + "failed/failedButton", world.Do("press " + Frame + "inProgress/speedUpButton"));
+			shown = world.Do("press " + Frame + "failed/failedButton");
 			Assert.Contains(Menu + "questListGO/QuestListItemSpawn/QuestListItemPrefab(Clone)/questName", shown);
 			Assert.Empty(GameWorld.Stored.sideQuests);
 			Assert.Empty(GameWorld.Stored.items);
@@ -77,7 +80,7 @@ public class SideQuestTests {
 	public void RefreshGivesANewListThenWaitsForItsInterval() {
 		using (var world = new GameWorld()) {
 			world.Do("tap VillageManager.ButtonQuests");
-			world.Do("tap SideQuestFrame.PickQuestClicked");
+			world.Do("press " + Frame + "empty/pickQuestButton");
 			int[] before = GameWorld.Stored.sideQuestsToPickFrom.Select(q => q.ID).ToArray();
 			world.Do("press " + Menu + "questListGO/refreshQuestButton");
 			string shown = world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_YesButtonParent/m_YesButton");
@@ -96,11 +99,11 @@ public class SideQuestTests {
 			user.units[4] = new GameServer.Unit { unitID = 4, classID = 86 };
 			File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
 			world.Boot();
-			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 			Pick(world, "The Lost Caravan");
 			// Strongest first: the Rogue, the Mage, then the two Clerics (the later one first).
-			world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected 2");
-			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			world.Do("press " + Hero(2));
+			world.Do("press " + Team + "m_StartGameButton");
 			Assert.Equal(new[] { 4 }, GameWorld.Stored.sideQuests.Single().units);
 		}
 	}

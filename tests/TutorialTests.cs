@@ -101,7 +101,7 @@ public class TutorialTests {
 			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_YesButtonParent/m_YesButton");
 			world.Do("type DevTutorialProgress/m_DevPanel/m_DevProgressInputField 4");
 			Assert.Contains("[toggle] DevStartManager/newUserToggle off", world.Do("show"));
-			world.Do("tap DevStartManager.startGame");
+			world.Do("press DevStartManager/startGame");
 			Assert.Contains("(menu_AccountName)", world.Do("click"));
 			Assert.Equal(4, IntroTutorialManager.GetIntroTutorialProgress());
 		}
@@ -127,8 +127,9 @@ public class TutorialTests {
 			Assert.Contains("QuestListItemPrefab(Clone)/questName: Natalia's Patrol", world.Do("show"));
 			world.Do("press " + Quests + "questListGO/QuestListItemSpawn/QuestListItemPrefab(Clone)/button");
 			// Natalia's panel, the one the tutorial leaves in the list (strongest first, the later of a tie first).
-			world.Do("tap submenu_sideQuestTeamSelect.ButtonUnitSelected " + BlitzHelper.currentUser.units.Values.OrderBy(u => u.displayPower).Reverse().ToList().FindIndex(u => u.classID == 183));
-			world.Do("tap submenu_sideQuestTeamSelect.FightButtonClicked");
+			int natalia = BlitzHelper.currentUser.units.Values.OrderBy(u => u.displayPower).Reverse().ToList().FindIndex(u => u.classID == 183);
+			world.Do("press " + Quests + "teamSelectGO/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (natalia == 0 ? "" : "[" + natalia + "]") + "/m_Button");
+			world.Do("press " + Quests + "teamSelectGO/m_StartGameButton");
 			Assert.Equal(new[] { 4 }, GameWorld.Stored.sideQuests.Single().units);
 			Read(world);
 			world.Do("press " + Frame + "inProgress/speedUpButton");
@@ -141,7 +142,7 @@ public class TutorialTests {
 			Assert.All(new[] { 7204, 7213, 7214, 7215, 7216 }, key => Assert.True(GameWorld.Stored.keys.ContainsKey(key)));
 
 			world.Boot();
-			world.Do("tap menu_ShopPackPreview.CloseMenu");
+			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 			Assert.DoesNotContain("m_StoryPopup", world.Do("wait 5"));
 		}
 	}
@@ -155,7 +156,7 @@ public class TutorialTests {
 				world.Do("press " + Map + "/m_FightButton");
 				world.Do("press " + Map + "/m_HeroPicker/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)/m_Button");
 				world.Do("press " + Map + "/m_HeroPicker/m_StartGameButton");
-				world.Do("tap menu_BattleOptions.ButtonFlee");
+				BattleTests.Options(world, "ButtonFlee");
 			};
 			flee();
 			Assert.Equal(26f, Singleton<StaminaManager>.Instance.GetStamina());
