@@ -22,8 +22,9 @@ namespace UnityEngine {
 		// Fields the code fills itself (it loads the object when the field is null): left null.
 		public static readonly HashSet<string> LeftUnset = new HashSet<string>();
 		// The inspector's wiring of a field's object to a public method of the field's owner (keyed
-		// "DeclaringType.field", wherever the owner is made): a button's click, or an animation
-		// sequence's event (one more entry of its event list). "Method arg" passes a fixed argument; in
+		// "DeclaringType.field", wherever the owner is made): a button's click (an object with no
+		// event of its own, e.g. a bare GameObject, is given a Button), or an animation sequence's
+		// event (one more entry of its event list). "Method arg" passes a fixed argument; in
 		// an array's, "Method {k}" passes each entry's position counted from k.
 		public static readonly Dictionary<string, string> Events = new Dictionary<string, string>();
 		// Buttons the inspector wired to handlers of a component whose code names no field for them
