@@ -122,6 +122,7 @@ namespace Host {
 		// ("Method" or "Method arg"), each a button under the component's object named for it.
 		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]> {
 			{ "menu_ShopPackPreview", new[] { "CloseMenu" } },
+			{ "menu_ShopOOR", new[] { "ButtonGotoShop", "CloseMenu" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
@@ -163,6 +164,11 @@ namespace Host {
 			{ "SideQuestFrame.pickQuestButton", "empty" }, { "SideQuestFrame.levelUnlockText", "locked" },
 		};
 
+		// A not-enough popup; its left button (buttLeft, an object its code shows and hides) buys the missing amount.
+		static Entry OutOf(string name) {
+			return new Entry(name, "menu_ShopOOR").Set("buttLeft", go => { var b = ((GameObject)Hub.Panel("buttLeft")(go)).AddComponent<UnityEngine.UI.Button>(); b.onClick.AddPersistentListener(go.GetComponent<menu_ShopOOR>(), "ButtonBuyMissing"); return b.gameObject; });
+		}
+
 		// Prefab name -> its components.
 		public static readonly Dictionary<string, Entry> Prefabs = new Dictionary<string, Entry> {
 			{ "IntroTutorialManager", new Entry("IntroTutorialManager", "IntroTutorialOverlay", "IntroTutorialManager").Set("overlay", go => go.GetComponent<IntroTutorialOverlay>()).Wire("overlayButton", "ButtonOverlayPressed") },
@@ -201,11 +207,11 @@ namespace Host {
 			{ "Menu_ShopPackPreview", new Entry("Menu_ShopPackPreview", "menu_ShopPackPreview") },
 			{ "menu_SideQuests", new Entry("menu_SideQuests", "menu_SideQuests").With("questFramePrefab", "questFramePrefab") },
 			{ "questFramePrefab", new Entry("questFramePrefab", "SideQuestFrame").Wire("pickQuestButton", "PickQuestClicked").Wire("speedUpButton", "SpeedUpClicked").Wire("openChestButton", "OpenChestClicked") },
-			{ "Menu_OutOfPVEStamina", new Entry("Menu_OutOfPVEStamina", "menu_ShopOOR") },
+			{ "Menu_OutOfPVEStamina", OutOf("Menu_OutOfPVEStamina") },
 			{ "menu_PvpVersusMenu", new Entry("menu_PvpVersusMenu", "menu_PvpVersusMenu") },
-			{ "Menu_OutOfCoins", new Entry("Menu_OutOfCoins", "menu_ShopOOR") },
-			{ "Menu_OutOfCrowns", new Entry("Menu_OutOfCrowns", "menu_ShopOOR") },
-			{ "Menu_OutOfKitsuneChips", new Entry("Menu_OutOfKitsuneChips", "menu_ShopOOR") },
+			{ "Menu_OutOfCoins", OutOf("Menu_OutOfCoins") },
+			{ "Menu_OutOfCrowns", OutOf("Menu_OutOfCrowns") },
+			{ "Menu_OutOfKitsuneChips", OutOf("Menu_OutOfKitsuneChips") },
 			{ "Menu_RewardSequence", new Entry("Menu_RewardSequence", "RewardSequenceScreen").Wire("backgroundButton", "BackgroundButtonPressed") },
 			// list items the code loads by name
 			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour", "PetEquip") },

@@ -161,18 +161,22 @@ public class LocalUser
 	/// </summary>
 	public bool UserHasResources(UserResoureType type, int amount, bool popupOnFalse = true)
 	{
-		float have;
-		switch (type) {
-			case UserResoureType.coins: have = CurrencyManager.getCurrency(CurrencyManager.SOFT_CURRENCY_TYPE); break;
-			case UserResoureType.gold: have = CurrencyManager.getCurrency(CurrencyManager.HARD_CURRENCY_TYPE); break;
-			case UserResoureType.kitsune: have = Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina(); break;
-			case UserResoureType.staminaPVE: have = Singleton<StaminaManager>.Instance.GetStamina(); break;
-			default: return true;
-		}
-		bool ok = have >= amount;
+		bool ok = ResourceHeld(type) >= amount;
 		if (!ok && popupOnFalse)
 			OpenOutOfResourcesMenu(type, amount);
 		return ok;
+	}
+
+	/// <summary>How much of a resource the player holds; none counts as enough of anything.</summary>
+	public static float ResourceHeld(UserResoureType type)
+	{
+		switch (type) {
+			case UserResoureType.coins: return CurrencyManager.getCurrency(CurrencyManager.SOFT_CURRENCY_TYPE);
+			case UserResoureType.gold: return CurrencyManager.getCurrency(CurrencyManager.HARD_CURRENCY_TYPE);
+			case UserResoureType.kitsune: return Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina();
+			case UserResoureType.staminaPVE: return Singleton<StaminaManager>.Instance.GetStamina();
+			default: return float.MaxValue;
+		}
 	}
 
 	/// <summary>The same by currency id: 1 crowns (gold), 2 coins.</summary>
@@ -190,21 +194,19 @@ public class LocalUser
 		VillageManager village = VillageManager.Instance;
 		if (village == null)
 			return;
-		switch (type) {
-			case UserResoureType.coins: village.OpenMenuAsync<menu_ShopOOR>(VillageManager.MenuType.Menu_OutOfCoins, m => SetupOutOfResources(m, CurrencyManager.SOFT_CURRENCY_TYPE, amount)); break;
-			case UserResoureType.gold: village.OpenMenuAsync<menu_ShopOOR>(VillageManager.MenuType.Menu_OutOfCrowns, m => SetupOutOfResources(m, CurrencyManager.HARD_CURRENCY_TYPE, amount)); break;
-			case UserResoureType.kitsune: village.OpenMenuAsync(VillageManager.MenuType.Menu_OutOfKitsuneChips); break;
-			case UserResoureType.staminaPVE: village.OpenMenuAsync(VillageManager.MenuType.Menu_OutOfPVEStamina); break;
-		}
+		VillageManager.MenuType[] menus = { VillageManager.MenuType.Menu_None, VillageManager.MenuType.Menu_OutOfCoins, VillageManager.MenuType.Menu_OutOfCrowns, VillageManager.MenuType.Menu_OutOfKitsuneChips, VillageManager.MenuType.Menu_OutOfPVEStamina };
+		village.OpenMenuAsync<menu_ShopOOR>(menus[(int)type], m => SetupOutOfResources(m, type, amount));
 	}
 
-	/// <summary>The popup names the shortfall for the open shop's row that costs this amount.</summary>
-	static void SetupOutOfResources(menu_ShopOOR menu, int currencyType, int amount)
+	/// <summary>The popup names the shortfall, with the open shop's row that costs this amount when there is one.</summary>
+	static void SetupOutOfResources(menu_ShopOOR menu, UserResoureType type, int amount)
 	{
 		menu_Shop shop = VillageManager.Instance.GetMenu<menu_Shop>(VillageManager.MenuType.Menu_Shop);
-		KeyValuePair<int, int> cost = new KeyValuePair<int, int>(currencyType, amount);
+		KeyValuePair<int, int> cost = new KeyValuePair<int, int>(type == UserResoureType.coins ? CurrencyManager.SOFT_CURRENCY_TYPE : type == UserResoureType.gold ? CurrencyManager.HARD_CURRENCY_TYPE : 0, amount);
 		listItem_Shop row = shop == null ? null : shop.GetComponentsInChildren<listItem_Shop>().FirstOrDefault(i => StoreDB.GetStoreItemCost(i.m_StoreObj.craftingID).Equals(cost));
 		if (row != null)
 			menu.Setup(row, shop);
+		else
+			menu.Setup(type, amount);
 	}
 }

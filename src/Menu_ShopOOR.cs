@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Not-enough-currency popup naming the shortfall for the item the player picked and offering the
-/// currency shop.
+/// Not-enough popup (coins, crowns, kitsune chips or energy) naming the shortfall for what the player
+/// picked and offering the currency shop at that resource.
 /// </summary>
 public class menu_ShopOOR : GameMenu
 {
@@ -29,6 +29,7 @@ public class menu_ShopOOR : GameMenu
 
     private menu_Shop shopParent;
     private DB.StoreDB.StoreObj leftButtonStoreItem;
+    private LocalUser.UserResoureType shortType;
 
     public menu_ShopOOR()
     {
@@ -36,37 +37,36 @@ public class menu_ShopOOR : GameMenu
 
     public void Setup(listItem_Shop selectedItem, menu_Shop myParent)
     {
-        ZoopAnimation.StartZoop(gameObject);
         // Cost key is the currency ID (1 crowns, 2 coins) and value is the price.
         var cost = DB.StoreDB.GetStoreItemCost(selectedItem.m_StoreObj.craftingID);
         shopParent = myParent;
+        Setup(cost.Key == 2 ? LocalUser.UserResoureType.coins : LocalUser.UserResoureType.gold, cost.Value, selectedItem.m_StoreObj.image);
+    }
+
+    /// <summary>Names the shortfall of a price in coins, crowns, kitsune chips or energy; the image is the item's avatar.</summary>
+    public void Setup(LocalUser.UserResoureType type, int price, string image = null)
+    {
+        ZoopAnimation.StartZoop(gameObject);
+        shortType = type;
         buttLeft.gameObject.SetActive(true);
 
         // Build message
-        int amount = 0;
-        // Shortfall = price minus current balance, e.g. price 500 with 320 held gives 180. Stays 0
-        // for any other currency key.
-        if (cost.Key == 1)
-            amount = cost.Value - (int)CurrencyManager.getCurrency(CurrencyManager.HARD_CURRENCY_TYPE);
-
-        if (cost.Key == 2)
-            amount = cost.Value - (int)CurrencyManager.getCurrency(CurrencyManager.SOFT_CURRENCY_TYPE);
-
-        // Any key other than 2 is labelled as crowns.
-        string currencyStr = (cost.Key == 2 ? "Coins" : "Crowns");
+        // Shortfall = price minus current balance, e.g. price 500 with 320 held gives 180.
+        int amount = price - (int)LocalUser.ResourceHeld(type);
+        string currencyStr = new[] { "", "Coins", "Crowns", "Kitsune Chips", "Energy" }[(int)type];
 
         txtHeader.text = ScriptLocalization.TXT_SCRIPTS_Shop_NotEnough.ToUpper() + " " + currencyStr.ToUpper();
         TxtButtonLHeader.text = ScriptLocalization.TXT_SCRIPTS_Shop_Buys + " " + amount + " " + currencyStr + "!";
         TxtButtonRHeader.text = ScriptLocalization.TXT_SCRIPTS_Shop_GoToShop + " " + currencyStr;
         TxtButtonR.text = currencyStr;
 
-        LocUtil.LocalizeAndAssignText(txtDesc, "TXT_SCRIPTS_Shop_Description", cost.Value, currencyStr, amount, currencyStr);
+        LocUtil.LocalizeAndAssignText(txtDesc, "TXT_SCRIPTS_Shop_Description", price, currencyStr, amount, currencyStr);
 
         gameObject.SetActive(true);
 
-        if (selectedItem.m_StoreObj.image != null)
+        if (image != null)
         {
-            itemAvatar.SetSprite(ResourcePaths.PATH_SHOP_ITEM_AVATARS + selectedItem.m_StoreObj.image);
+            itemAvatar.SetSprite(ResourcePaths.PATH_SHOP_ITEM_AVATARS + image);
         }
 
         // This is basically a "last chance" nag screen at this point, regardless of the cost of the item selected.
@@ -91,7 +91,7 @@ public class menu_ShopOOR : GameMenu
 
     public void ButtonGotoShop()
     {
-        shopParent.SetMenuState(menu_Shop.StoreCategory.currencies, false, LocalUser.UserResoureType.none);
+        VillageManager.Instance.ButtonShopCurrencies(shortType);
         CloseMenu();
     }
 

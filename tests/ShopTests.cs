@@ -37,8 +37,24 @@ public class ShopTests {
 			Assert.DoesNotContain("menuConfirmBuy", shown);
 			shown = world.Do("tap menu_ShopOOR.ButtonGotoShop");
 			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
-			Assert.Contains(Rows + "listItem_Shop(Clone)[1]/txtName: BAG OF COINS", shown);
+			Assert.Contains(Rows + "listItem_Shop(Clone)[2]/txtName: BAG OF COINS", shown);
 			Assert.False(GameWorld.Stored.items.ContainsKey(202));
+			Assert.Equal(50, GameWorld.Stored.currency[1]);
+		}
+	}
+
+	[Fact]
+	public void ABattleShortOfStaminaNamesTheShortfallAndItsGoToShopOpensTheCurrenciesAtTheEnergyRefill() {
+		using (var world = new GameWorld()) {
+			const string Popup = "VillageManager/m_OverlayParent/Menu_OutOfPVEStamina(Clone)/";
+			world.Restart(u => u.stamina[1] = new GameServer.Stamina { staminaType = 1, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+			string shown = BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE);
+			Assert.Contains(Popup + "txtHeader: TXT_SCRIPTS_SHOP_NOTENOUGH ENERGY", shown);
+			Assert.Contains(Popup + "TxtButtonLHeader: TXT_SCRIPTS_Shop_Buys 4 Energy!", shown);
+			shown = world.Do("press " + Popup + "ButtonGotoShop");
+			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
+			Assert.Contains(Rows + "listItem_Shop(Clone)/txtName: ENERGY REFILL", shown);
+			Assert.Equal(30, GameWorld.Stored.stamina[1].amountUsed);
 			Assert.Equal(50, GameWorld.Stored.currency[1]);
 		}
 	}
