@@ -106,7 +106,7 @@ namespace Host {
 			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel", "IntroTutorialOverlay.skipButton", "IntroTutorialOverlay.overlayButton",
 			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
 			"menu_Pvp.mainWindow", "menu_Pvp.subMenuTournamentEnd", "menu_Pvp.submenuPvpTournyRewards", "menu_Pvp.toolTipTrophies", "menu_Pvp.toolTipTourny", "menu_Pvp.toolTipArenaChest",
-			"BattleUIManager.battleOptionsMenu", "TeamPanel.closeSkillInfoPopup", "RewardSequencePVP2.m_OkayButton", "SubMenu_QuickLoot.m_TapToClose",
+			"BattleUIManager.battleOptionsMenu", "TeamPanel.closeSkillInfoPopup", "RewardSequencePVP2.m_OkayButton", "SubMenu_QuickLoot.m_TapToClose", "menu_ShopOOR.buttLeft",
 		};
 
 		// The arena's animation events and buttons wherever their owner is made (the inspector's
@@ -122,7 +122,7 @@ namespace Host {
 			{ "menu_ShopBuyConfirm.m_ButtonClose2", "CloseMenu" }, { "menu_ShopBuyConfirmHeroes.buttonBuy", "ButtonBuyConfirm" }, { "menu_ShopPackPreview.m_ButtBuy", "Button_Buy" },
 			{ "subMenu_SummonResult.m_CloseButton", "CloseMenu" }, { "subMenu_SummonResult.m_BackgroupCloseButon", "CloseMenu" }, { "SkillInfoPopup.m_Button", "ButtonUpgrade" },
 			{ "RewardSequencePVP2.m_OkayButton", "ButtonOkay" }, { "submenu_sideQuestTeamSelect.m_StartGameButton", "FightButtonClicked" }, { "menu_BattleTester.heroSlots", "SelectHero {0}" },
-			{ "TeamPanel.closeSkillInfoPopup", "ButtonHideMoreInfo" }, { "SubMenu_QuickLoot.m_TapToClose", "ButtonTapToClose" }, { "BattleUIManager.tapoutsideDetector", "TappedOutside" },
+			{ "TeamPanel.closeSkillInfoPopup", "ButtonHideMoreInfo" }, { "SubMenu_QuickLoot.m_TapToClose", "ButtonTapToClose" }, { "BattleUIManager.tapoutsideDetector", "TappedOutside" }, { "menu_ShopOOR.buttLeft", "ButtonBuyMissing" },
 		};
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
 		// Buttons wired to handlers whose code names no field for them: component type -> its handlers
@@ -144,6 +144,7 @@ namespace Host {
 			{ "DevStartManager", new[] { "startGame", "testBattlePressed", "BattleTesterButton", "ButtonForceQuality 0", "ButtonForceQuality 1", "ButtonForceQuality 2", "ButtonFrameRateCounter" } },
 			{ "menu_BattleTester", new[] { "ButtonFight" } }, { "SpeedSim", new[] { "RunSim" } }, { "SpeedSim2", new[] { "RunSim" } },
 			{ "SettingsSceneManager", new[] { "startGame", "testBattlePressed" } }, { "StartSceneManager", new[] { "startBattlePressed" } }, { "MainMenuCanvasManager", new[] { "ButtonFindMatch", "ButtonQuit" } },
+			{ "menu_ShopOOR", new[] { "ButtonGotoShop", "CloseMenu" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
