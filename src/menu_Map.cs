@@ -38,12 +38,20 @@ public class menu_Map : GameMenu
 		public Difficulty[] m_Difficulties = new Difficulty[0];
 	}
 
-	/// <summary>The location strip; locked while a sub menu (quick loot) is busy with it.</summary>
+	/// <summary>The location strip: its previous/next move to the neighbouring location, except while a sub menu (quick loot) has it locked.</summary>
 	public class LocationCarousel : MonoBehaviour
 	{
 		public bool isLocked { get; private set; }
 		public void Lock() { isLocked = true; }
 		public void Unlock() { isLocked = false; }
+		public void ButtonPrevious() { Move(-1); }
+		public void ButtonNext() { Move(1); }
+
+		void Move(int step)
+		{
+			menu_Map map = GetComponentInParent<menu_Map>();
+			if (!isLocked) map.SetLocation(map.locationIndex + step);
+		}
 	}
 
 	public MapLocation[] m_Locations = new MapLocation[0];

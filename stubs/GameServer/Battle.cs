@@ -1,7 +1,8 @@
 // Stand-in for the game's server, battles: battleStart spends a battle's stamina (BattleDB), battleOver
-// grants a won battle's rewards (exp for the user and its heroes, currency, drops, the win key and
-// friendship exp), quickLoot grants a beaten battle's currency and drops for its stamina and quick-loot
-// stamina. Stamina regenerates one point a regen interval up to the level's maximum (AccountLevelDB).
+// grants a won battle's rewards (exp for the user and its heroes, currency, drops, the win key,
+// friendship exp and a challenge event battle's reward once), quickLoot grants a beaten battle's
+// currency and drops for its stamina and quick-loot stamina. Stamina regenerates one point a regen
+// interval up to the level's maximum (AccountLevelDB).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -99,6 +100,7 @@ namespace GameServer {
 				user.exp += (int)reward["userExp"];
 				reply["userExpAdded"] = new JArray((int)reward["userExp"]);
 				Loot(user, reward, reply);
+				CollectEventBattleRewards(user, (int)battle["ID"], (JArray)reply["itemsAdded"]);
 				int winKey = (int)battle["winKey"];
 				if (winKey > 0 && !HasKey(user, winKey)) {
 					user.keys[winKey] = 1;

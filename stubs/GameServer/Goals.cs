@@ -31,6 +31,7 @@ namespace GameServer {
 		public DailyRewardState dailyReward;
 		public List<JObject> mail = new List<JObject>();
 		public Dictionary<string, JObject> richNotifications = new Dictionary<string, JObject>();
+		public List<string> challengeEventBattlesRewardsCollected = new List<string>();
 	}
 
 	public partial class Server {
@@ -127,13 +128,24 @@ namespace GameServer {
 			return Ok(new { resetTimers = new[] { new { ID = DAILY_REWARD, lastResetTS = last } }, itemsAdded, unitsAdded, dailyRewardJson = JsonConvert.SerializeObject(state) });
 		}
 
+		// A won challenge event battle gives its reward item once, marked collected.
+		void CollectEventBattleRewards(User user, int battleID, JArray itemsAdded) {
+			var added = new List<object>();
+			foreach (JToken row in Table("ChallengeEventBattle")?.Children<JProperty>().Select(p => p.Value) ?? Enumerable.Empty<JToken>()) {
+				if ((int)row["battleID"] != battleID || user.challengeEventBattlesRewardsCollected.Contains((string)row["id"])) continue;
+				user.challengeEventBattlesRewardsCollected.Add((string)row["id"]);
+				GiveRewardItems(user, new[] { (int)row["rewardItemID"] }, added, new Dictionary<int, Unit>());
+			}
+			foreach (object item in added) itemsAdded.Add(JObject.FromObject(item));
+		}
+
 		[Cmd("getMail")]
 		string GetMail(User user, JObject msg) {
 			return Ok(new { mail = user.mail });
 		}
 
 		// The login's eventData: the enabled schedules (a personal one starts its hours after the
-		// user's creation) with the challenge events and their battles.
+		// user's creation) with the challenge events, their battles and those whose reward is collected.
 		object EventData(User user) {
 			var schedule = new JObject();
 			foreach (JProperty p in Table("Schedule")?.Children<JProperty>() ?? Enumerable.Empty<JProperty>()) {
@@ -146,7 +158,7 @@ namespace GameServer {
 				}
 				schedule[p.Name] = s;
 			}
-			return new { schedule, challengeEvents = Table("ChallengeEvent"), challengeEventBattles = Table("ChallengeEventBattle") };
+			return new { schedule, challengeEvents = Table("ChallengeEvent"), challengeEventBattles = Table("ChallengeEventBattle"), user.challengeEventBattlesRewardsCollected };
 		}
 
 		// A rich push notification is kept until its time or until cancelled.

@@ -31,6 +31,8 @@ namespace GameServer {
 
 	public partial class Server {
 		const int SIDE_QUESTS_TO_PICK = 3;
+		// The done keys of the side quest tutorial's parts (IntroTutorialManager's SIDEQUEST_PART1START..PART2END).
+		static readonly int[] SIDE_QUEST_TUTORIAL_KEYS = { 7213, 7214, 7215, 7216, 7217, 7218 };
 
 		float Property(string id) { return (float)Table("Properties")[id]["value"]; }
 
@@ -55,12 +57,15 @@ namespace GameServer {
 			return QuestsToPickFrom(user);
 		}
 
-		// Tops the list up from the quests of the player's level that are neither listed nor under way.
+		// Tops the list up from the quests of the player's level that are neither listed nor under way;
+		// the tutorial's quest (type 4) only while the side quest tutorial's done keys are not all held.
 		string QuestsToPickFrom(User user) {
 			int level = Level(user);
+			bool tutorialDone = SIDE_QUEST_TUTORIAL_KEYS.All(k => HasKey(user, k));
+			user.sideQuestsToPickFrom.RemoveAll(q => tutorialDone && (int)SideQuest(q)["type"] == 4);
 			var taken = new HashSet<int>(user.sideQuestsToPickFrom.Concat(user.sideQuests).Select(q => q.sideQuestID));
 			List<JToken> open = Table("SideQuestDB").Children<JProperty>().Select(p => p.Value)
-				.Where(q => !taken.Contains((int)q["ID"]) && level >= (int)q["minLvl"] && level <= (int)q["maxLvl"]).ToList();
+				.Where(q => !taken.Contains((int)q["ID"]) && level >= (int)q["minLvl"] && level <= (int)q["maxLvl"] && !(tutorialDone && (int)q["type"] == 4)).ToList();
 			Random random = RollFor(user, user.lastUserSideQuestID);
 			while (user.sideQuestsToPickFrom.Count < SIDE_QUESTS_TO_PICK && open.Count > 0) {
 				int roll = random.Next(open.Sum(q => (int)q["weight"])), i = 0;
