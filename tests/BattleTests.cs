@@ -165,6 +165,45 @@ public class BattleTests {
 	}
 
 	[Fact]
+	public void AfterReaverCleaverTheNextZoneLeadsToSkein() {
+		using (var world = new GameWorld()) {
+			world.Restart(u => { u.keys[20101] = 1; u.keys[20107] = 1; });
+			world.Do("press VillageManager/Butt_World");
+			Assert.Contains("m_LocationName: Zone 11", world.Do("press " + Map + "/m_LocationCarousel/ButtonNext"));
+			world.Do("press " + Map + "/m_DifficultyButtons[1]/button");
+			world.Do("press " + Missions + Mission + "/m_SelectButton");
+			world.Do("press " + Map + "/m_FightButton");
+			world.Do("press " + Hero(ROGUE));
+			world.Do("press " + Picker + "/m_StartGameButton");
+			Assert.Equal("Battle", GameHost.ActiveScene);
+			Assert.Equal(115, GameWorld.Stored.battleInProgress);
+		}
+	}
+
+	[Fact]
+	public void AnEventBattleIsFoughtFromTheEventMenuAndItsRewardShowsCollectedAtTheNextStart() {
+		const string Event = "VillageManager/m_MenuParent/Menu_EventChallenge(Clone)", Row = Event + "/m_ListParent/m_BattleTemplate(Clone)";
+		using (var world = new GameWorld()) {
+			string shown = world.Do("show");
+			Assert.Contains(Row + "/txtName: Moon Trial 1", shown);
+			Assert.Contains(Row + "[1]/txtState: Reward: golden vault key", shown);
+			world.Do("press " + Row + "/buttFight");
+			foreach (int hero in new[] { ROGUE, MAGE, CLERIC }) world.Do("press " + Hero(hero).Replace(Picker, Event + "/m_HeroPicker"));
+			world.Do("press " + Event + "/m_HeroPicker/m_StartGameButton");
+			Assert.Equal(9101, GameWorld.Stored.battleInProgress);
+			world.Do("press BattleUIManager/battleOptionsMenu/m_AutoBattleToggle");
+			WaitFor(world, Continue);
+			Assert.Contains("(menu_EventChallenge)", world.Do("press " + Continue));
+			Assert.Equal(new[] { "moon_1" }, GameWorld.Stored.challengeEventBattlesRewardsCollected);
+			Assert.Equal(1, GameWorld.Stored.items[204]);
+			world.Restart(u => { });
+			shown = world.Do("tap listItem_TrackerBadge.ButtonPressed");
+			Assert.Contains(Row + "/txtState: Collected: silver vault key", shown);
+			Assert.Contains(Row + "[1]/txtState: Reward: golden vault key", shown);
+		}
+	}
+
+	[Fact]
 	public void AFailedBattleOverShowsAnErrorWhoseOkayLeavesTheBattle() {
 		using (var world = new GameWorld()) {
 			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
