@@ -104,7 +104,7 @@ namespace Host {
 			"menu_Shop.menuConfirmBuy", "menu_Shop.menuBuyFail", "menu_Shop.menuOOR", "menu_Shop.menuConfrmHeroes", "menu_Shop.potentialSummonsMenu",
 			"menu_HeroSummoner.m_SummonResult", "subMenu_HeroSkills.m_SkillInfo",
 			"IntroManager.m_BattleHUD", "DevTutorialProgress.m_DevPanel", "IntroTutorialOverlay.skipButton", "IntroTutorialOverlay.overlayButton",
-			"menu_Map.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
+			"menu_Map.m_HeroPicker", "menu_EventChallenge.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
 			"menu_Pvp.mainWindow", "menu_Pvp.subMenuTournamentEnd", "menu_Pvp.submenuPvpTournyRewards", "menu_Pvp.toolTipTrophies", "menu_Pvp.toolTipTourny", "menu_Pvp.toolTipArenaChest",
 			"BattleUIManager.battleOptionsMenu", "TeamPanel.closeSkillInfoPopup", "RewardSequencePVP2.m_OkayButton", "SubMenu_QuickLoot.m_TapToClose", "menu_ShopOOR.buttLeft",
 		};
@@ -144,7 +144,8 @@ namespace Host {
 			{ "DevStartManager", new[] { "startGame", "testBattlePressed", "BattleTesterButton", "ButtonForceQuality 0", "ButtonForceQuality 1", "ButtonForceQuality 2", "ButtonFrameRateCounter" } },
 			{ "menu_BattleTester", new[] { "ButtonFight" } }, { "SpeedSim", new[] { "RunSim" } }, { "SpeedSim2", new[] { "RunSim" } },
 			{ "SettingsSceneManager", new[] { "startGame", "testBattlePressed" } }, { "StartSceneManager", new[] { "startBattlePressed" } }, { "MainMenuCanvasManager", new[] { "ButtonFindMatch", "ButtonQuit" } },
-			{ "menu_ShopOOR", new[] { "ButtonGotoShop", "CloseMenu" } },
+			{ "menu_ShopOOR", new[] { "ButtonGotoShop", "CloseMenu" } }, { "DevTutorialProgress", new[] { "OpenDevPanel" } },
+			{ "LocationCarousel", new[] { "ButtonPrevious", "ButtonNext" } }, { "menu_EventChallenge", new[] { "ButtonClose" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },

@@ -17,8 +17,8 @@ public class BattleTests {
 
 	// Map, a mission of a location, Fight, the picked heroes, Start.
 	internal static string StartBattle(GameWorld world, int location, string mission, params int[] heroes) {
-		world.Do("tap VillageManager.ButtonMap");
-		world.Do("tap menu_Map.SetLocation " + location);
+		world.Do("press VillageManager/Butt_World");
+		for (int i = 0; i < location; i++) world.Do("press " + Map + "/m_LocationCarousel/ButtonNext");
 		world.Do("press " + Missions + mission + "/m_SelectButton");
 		world.Do("press " + Map + "/m_FightButton");
 		foreach (int hero in heroes) world.Do("press " + Hero(hero));
@@ -42,7 +42,7 @@ public class BattleTests {
 	public void PickedTeamFightsForTheBattlesStaminaIsKeptAndHeroesAwayOnQuestsCantBePicked() {
 		using (var world = new GameWorld()) {
 			world.Restart(u => u.sideQuests.Add(new GameServer.UserSideQuest { ID = 1, sideQuestID = 1, endTS = int.MaxValue, complete = 0, slot = 0, units = new[] { 1 } }));
-			world.Do("tap VillageManager.ButtonMap");
+			world.Do("press VillageManager/Butt_World");
 			world.Do("press " + Map + "/m_FightButton");
 			world.Do("press " + Hero(CLERIC));
 			string shown = world.Do("press " + Hero(ROGUE));
@@ -58,7 +58,8 @@ public class BattleTests {
 			Options(world, "ButtonFlee");
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.Equal(0, GameWorld.Stored.exp);
-			world.Do("tap VillageManager.ButtonMap");
+			TutorialTests.Read(world);
+			world.Do("press VillageManager/Butt_World");
 			shown = world.Do("press " + Map + "/m_FightButton");
 			Assert.Contains(Picker + "/m_PlayerUnits/m_HeroPowerPanel/m_HeroPower: 932", shown);
 			Assert.Contains(Picker + "/m_PlayerUnits[1]/m_HeroPowerPanel/m_HeroPower: 864", shown);
@@ -140,7 +141,7 @@ public class BattleTests {
 	public void QuickLootOfABeatenBattleSpendsItsStaminaAndGrantsItsDrop() {
 		using (var world = new GameWorld()) {
 			world.Restart(u => u.keys[20101] = 1);
-			world.Do("tap VillageManager.ButtonMap");
+			world.Do("press VillageManager/Butt_World");
 			Assert.DoesNotContain(Map + "/m_QuickLootButton", world.Do("press " + Missions + Boss + "/m_SelectButton"));
 			world.Do("press " + Missions + Mission + "/m_SelectButton");
 			Assert.Contains(Map + "/m_QuickLoot/m_EnergyCost: 6", world.Do("press " + Map + "/m_QuickLootButton"));
@@ -171,6 +172,45 @@ public class BattleTests {
 			Assert.Equal(3, BattleManager.Instance().currentGroup);
 			Assert.True(BattleManager.Instance().GetEnemyTeam().Single().character.isBoss);
 			Assert.Equal(1, GameWorld.Stored.keys[20107]);
+		}
+	}
+
+	[Fact]
+	public void AfterReaverCleaverTheNextZoneLeadsToSkein() {
+		using (var world = new GameWorld()) {
+			world.Restart(u => { u.keys[20101] = 1; u.keys[20107] = 1; });
+			world.Do("press VillageManager/Butt_World");
+			Assert.Contains("m_LocationName: Zone 11", world.Do("press " + Map + "/m_LocationCarousel/ButtonNext"));
+			world.Do("press " + Map + "/m_DifficultyButtons[1]/button");
+			world.Do("press " + Missions + Mission + "/m_SelectButton");
+			world.Do("press " + Map + "/m_FightButton");
+			world.Do("press " + Hero(ROGUE));
+			world.Do("press " + Picker + "/m_StartGameButton");
+			Assert.Equal("Battle", GameHost.ActiveScene);
+			Assert.Equal(115, GameWorld.Stored.battleInProgress);
+		}
+	}
+
+	[Fact]
+	public void AnEventBattleIsFoughtFromTheEventMenuAndItsRewardShowsCollectedAtTheNextStart() {
+		const string Event = "VillageManager/m_MenuParent/Menu_EventChallenge(Clone)", Row = Event + "/m_ListParent/m_BattleTemplate(Clone)";
+		using (var world = new GameWorld()) {
+			string shown = world.Do("show");
+			Assert.Contains(Row + "/txtName: Moon Trial 1", shown);
+			Assert.Contains(Row + "[1]/txtState: Reward: golden vault key", shown);
+			world.Do("press " + Row + "/buttFight");
+			foreach (int hero in new[] { ROGUE, MAGE, CLERIC }) world.Do("press " + Hero(hero).Replace(Picker, Event + "/m_HeroPicker"));
+			world.Do("press " + Event + "/m_HeroPicker/m_StartGameButton");
+			Assert.Equal(9101, GameWorld.Stored.battleInProgress);
+			Options(world, "m_AutoBattleToggle");
+			WaitFor(world, Continue);
+			Assert.Contains("(menu_EventChallenge)", world.Do("press " + Continue));
+			Assert.Equal(new[] { "moon_1" }, GameWorld.Stored.challengeEventBattlesRewardsCollected);
+			Assert.Equal(1, GameWorld.Stored.items[204]);
+			world.Restart(u => { });
+			shown = world.Do("press VillageManager/m_TrackingBadgeList/m_TrackingBadgeParent/listItem_TrackerBadge(Clone)/ButtonPressed");
+			Assert.Contains(Row + "/txtState: Collected: silver vault key", shown);
+			Assert.Contains(Row + "[1]/txtState: Reward: golden vault key", shown);
 		}
 	}
 

@@ -62,7 +62,7 @@ public class HeroTests {
 				Assert.Contains(Summoner + "m_KeyParent/Key_Golden(Clone): 1", shown);
 				Summon(world, "Key_Golden");
 				Assert.False(GameWorld.Stored.items.ContainsKey(GoldenKey));
-				world.Do("tap subMenu_SummonResult.CloseMenu");
+				world.Do("press " + Result + "m_CloseButton");
 				Summon(world, "Key_Basic");
 				Assert.False(GameWorld.Stored.items.ContainsKey(BasicKey));
 				Assert.Contains(summoned[0], GoldenGroup);
@@ -117,7 +117,7 @@ public class HeroTests {
 	public void RankUpTakesItsMaterialsAndIsRefusedWithoutThem() {
 		using (var world = new GameWorld()) {
 			Assert.Contains(Page + "m_ButtonRankup (not interactable)", OpenPage(world, 41));
-			world.Do("tap menu_HeroCollections.ButtonRankup");
+			world.Do("press " + Page + "m_ButtonRankup");
 			Assert.Equal(1, GameWorld.Stored.units.Values.Single(u => u.classID == 41).rank);
 			world.Restart(u => u.items[5041] = 12);
 			string shown = OpenPage(world, 41);

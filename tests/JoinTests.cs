@@ -11,7 +11,7 @@ public class JoinTests {
 		using (var world = new GameWorld()) {
 			BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE);
 			Assert.Contains(Tooltip + ": VENOM BLADE", world.Do("press BattleUIManager/skillSelectionPanel/mSkillButtons[1]/mButton"));
-			Assert.DoesNotContain(Tooltip, world.Do("tap BattleUIManager.TappedOutside"));
+			Assert.DoesNotContain(Tooltip, world.Do("press BattleUIManager/tapoutsideDetectorPanel/tapoutsideDetector"));
 
 			Assert.Contains("[button] StatusEffectsHelpPopup/closeButton", world.Do("press StatusEffectsHelpButton"));
 			Assert.True(GameHost.Find<StatusEffectsHelpPopup>().GetComponentsInChildren<StatusEffectsHelpItem>().Length == 2);
@@ -23,7 +23,7 @@ public class JoinTests {
 	[Fact]
 	public void APetsEquipSmokePlaysOverTheHeroAndIsRemoved() {
 		using (var world = new GameWorld()) {
-			world.Do("tap VillageManager.ButtonHeroCollection");
+			world.Do("press VillageManager/Heroes");
 			world.Do("tap PetEquip.playSmoke");
 			PetEquip hero = UnityEngine.Object.FindObjectsOfType<PetEquip>().Single(p => p.smokeSkeletonGraphic != null);
 			Assert.Equal("Smoke", hero.smokeSkeletonGraphic.AnimationState.GetCurrent(0).Animation.Name);

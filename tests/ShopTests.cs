@@ -35,7 +35,7 @@ public class ShopTests {
 			Assert.Contains("Menu_OutOfCrowns(Clone)/txtHeader: TXT_SCRIPTS_SHOP_NOTENOUGH CROWNS", shown);
 			Assert.Contains("Menu_OutOfCrowns(Clone)/TxtButtonLHeader: TXT_SCRIPTS_Shop_Buys 50 Crowns!", shown);
 			Assert.DoesNotContain("menuConfirmBuy", shown);
-			shown = world.Do("tap menu_ShopOOR.ButtonGotoShop");
+			shown = world.Do("press VillageManager/m_OverlayParent/Menu_OutOfCrowns(Clone)/ButtonGotoShop");
 			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
 			Assert.Contains(Rows + "listItem_Shop(Clone)[2]/txtName: BAG OF COINS", shown);
 			Assert.False(GameWorld.Stored.items.ContainsKey(202));

@@ -10,7 +10,7 @@ public class TutorialTests {
 	const string Name = "VillageManager/m_MenuParent/Menu_AccountName(Clone)/";
 
 	// Reads the story through, tap by tap.
-	static string Read(GameWorld world) {
+	internal static string Read(GameWorld world) {
 		string shown = world.Do("show");
 		for (int i = 0; i < 10 && shown.Contains("[button] " + Story); i++) shown = world.Do("press " + Story);
 		return shown;
@@ -55,15 +55,15 @@ public class TutorialTests {
 			Read(world);
 			shown = world.Do("press VillageManager/Butt_Shop");
 			Assert.Contains("arrowGeneralText: TXT_TUTORIAL_BuySilverKey", shown);
-			world.Do("tap VillageManager/m_MenuParent/Menu_Shop(Clone)/purchasesList/m_Content/listItem_Shop(Clone)[1]/listItem_Shop.Button_buy");
-			world.Do("tap menu_ShopBuyConfirm.ButtonOk");
+			world.Do("press VillageManager/m_MenuParent/Menu_Shop(Clone)/purchasesList/m_Content/listItem_Shop(Clone)[1]/Button_buy");
+			world.Do("press VillageManager/m_MenuParent/Menu_Shop(Clone)/menuConfirmBuy/m_ButtonBuy");
 			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
-			world.Do("tap menu_Shop.CloseMenu");
+			world.Do("press VillageManager/m_MenuParent/Menu_Shop(Clone)/CloseMenu");
 			world.Do("press VillageManager/Button_Summoner");
 			world.Do("press VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/m_KeyParent/Key_Silver(Clone)");
 			world.Do("press VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/KeyDropped");
 			world.Do("wait 5");
-			shown = world.Do("tap subMenu_SummonResult.CloseMenu");
+			shown = world.Do("press VillageManager/m_MenuParent/Menu_HeroSummoner(Clone)/m_SummonResult/m_CloseButton");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_ToTheMap", shown);
 			Assert.False(GameWorld.Stored.items.ContainsKey(204));
 
@@ -98,7 +98,7 @@ public class TutorialTests {
 	[Fact]
 	public void TheDevPanelsProgressIsWhereTheIntroStarts() {
 		using (var world = new GameWorld("DevStart", intro: true)) {
-			world.Do("tap DevTutorialProgress.OpenDevPanel");
+			world.Do("press DevTutorialProgress/OpenDevPanel");
 			world.Do("press PopupCanvas(Clone)/m_GenericPopup/m_YesButtonParent/m_YesButton");
 			world.Do("type DevTutorialProgress/m_DevPanel/m_DevProgressInputField 4");
 			Assert.Contains("[toggle] DevStartManager/newUserToggle off", world.Do("show"));
@@ -153,7 +153,7 @@ public class TutorialTests {
 		const string Map = "VillageManager/m_MenuParent/Menu_Map(Clone)";
 		using (var world = new GameWorld()) {
 			System.Action flee = () => {
-				world.Do("tap VillageManager.ButtonMap");
+				world.Do("press VillageManager/Butt_World");
 				world.Do("press " + Map + "/m_FightButton");
 				world.Do("press " + Map + "/m_HeroPicker/m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)/m_Button");
 				world.Do("press " + Map + "/m_HeroPicker/m_StartGameButton");
