@@ -47,6 +47,14 @@ public sealed class GameWorld : IDisposable {
 		Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 	}
 
+	// The player has just reached this level (its AccountLevelDB exp; the level-ups before it claimed)
+	// and played the conditional tutorials of side quests (level 3) and the arena (level 5).
+	public static void Reach(GameServer.User user, int level) {
+		user.exp = DB.AccountLevelDB.GetAccountLevelData(level).exp;
+		for (int below = 2; below < level; below++) user.keys[DB.AccountLevelDB.GetAccountLevelData(below).keyID] = 1;
+		foreach (int key in new[] { 7204, 7205, 7206, 7212, 7213, 7214, 7215, 7216, 7217, 7218, 7219 }) user.keys[key] = 1;
+	}
+
 	public void Dispose() {
 		GameHost.Server?.Dispose();
 		try { Directory.Delete(UserDir, true); } catch (IOException) { }

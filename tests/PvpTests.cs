@@ -15,11 +15,20 @@ public class PvpTests {
 
 	static string Hero(int panel) { return Team + "m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (panel == 0 ? "" : "[" + panel + "]") + "/m_Button"; }
 
+	// The game starts again; the player closes the pack preview and any level-up popup and opens the arena.
+	static string Enter(GameWorld world) {
+		world.Boot();
+		world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
+		world.Do("press VillageManager/m_PopupParent/Menu_UserLevelPopup(Clone)/ButtonClose");
+		return world.Do("press VillageManager/m_ButtonArena");
+	}
+
 	// The player has played the placement matches and holds these trophies; each other player (users
 	// 2, 3...) has the new player's heroes, its trophies and these of its units as defenders. Then the
 	// game starts again and the player opens the arena.
 	static string OpenArena(GameWorld world, int trophies, int coins, params (string name, int trophies, int[] defenders)[] others) {
 		GameServer.User user = User();
+		GameWorld.Reach(user, 5);
 		foreach (int key in DB.PvpDB.s_PlacementMatchkeys) user.keys[key] = 1;
 		user.numTrophies = trophies;
 		user.currency[2] = coins;
@@ -32,9 +41,7 @@ public class PvpTests {
 			other.pvpDefenders = others[i].defenders;
 			Store(world, other);
 		}
-		world.Boot();
-		world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
-		return world.Do("tap VillageManager.ButtonPvp");
+		return Enter(world);
 	}
 
 	static void Store(GameWorld world, GameServer.User user) {
@@ -81,10 +88,9 @@ public class PvpTests {
 		using (var world = new GameWorld()) {
 			GameServer.User user = User();
 			foreach (GameServer.Unit unit in user.units.Values) unit.exp = 30000;
+			GameWorld.Reach(user, 5);
 			Store(world, user);
-			world.Boot();
-			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
-			Assert.Contains(Arena + "placementMatchMenu/progressText: 0/3", world.Do("tap VillageManager.ButtonPvp"));
+			Assert.Contains(Arena + "placementMatchMenu/progressText: 0/3", Enter(world));
 			string shown = world.Do("press " + Arena + "fightButton");
 			Assert.DoesNotContain("m_NewEnemyButton", shown);
 			world.Do("press " + Hero(0));
@@ -140,16 +146,16 @@ public class PvpTests {
 	public void TheTeamSelectLeavesOutHeroesAwayOnQuestsAndARefreshCostsCoinsUnlessTheyAreShort() {
 		using (var world = new GameWorld()) {
 			User().sideQuests.Add(new GameServer.UserSideQuest { ID = 1, sideQuestID = 1, endTS = int.MaxValue, complete = 0, slot = 0, units = new[] { 3 } });
-			OpenArena(world, 100, 15, ("Rival", 120, new[] { 1 }), ("Other", 60, new[] { 2 }));
+			OpenArena(world, 100, 415, ("Rival", 120, new[] { 1 }), ("Other", 60, new[] { 2 }));
 			world.Do("press " + Arena + "fightButton");
 			string shown = world.Do("press " + Hero(ROGUE));
 			Assert.Contains(Team + "m_PlayerPowerTotal: 0", shown);
 			Assert.Contains(Team + "m_OpponentName: Rival", shown);
-			Assert.Contains(Team + "m_NewEnemyButtonFrame/m_NewEnemyCost: 10", shown);
+			Assert.Contains(Team + "m_NewEnemyButtonFrame/m_NewEnemyCost: 410", shown);
 
 			shown = world.Do("press " + Team + "m_NewEnemyButtonFrame/m_NewEnemyButton");
 			Assert.Contains(Team + "m_OpponentName: Other", shown);
-			Assert.Contains(Team + "m_NewEnemyButtonFrame/m_NewEnemyCost: 11", shown);
+			Assert.Contains(Team + "m_NewEnemyButtonFrame/m_NewEnemyCost: 451", shown);
 			Assert.Equal(5, User().currency[2]);
 			shown = world.Do("press " + Team + "m_NewEnemyButtonFrame/m_NewEnemyButton");
 			Assert.Contains("(menu_ShopOOR)", shown);
@@ -165,9 +171,7 @@ public class PvpTests {
 			GameServer.User user = User();
 			user.pvpBrawl["end"] = 1000;
 			Store(world, user);
-			world.Boot();
-			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
-			string shown = world.Do("tap VillageManager.ButtonPvp");
+			string shown = Enter(world);
 			Assert.Contains(Arena + "subMenuTournamentEnd/rankNumberText: 1", shown);
 			Assert.Contains(Arena + "subMenuTournamentEnd/scrollBox/m_Content/listItem_PvpLeaderboardEnd(Clone)[1]/usernameText: Rival", shown);
 			Assert.Equal((80L, 1), (User().currency[1], User().items[202]));
@@ -176,9 +180,7 @@ public class PvpTests {
 			Assert.Contains("Menu_RewardSequence(Clone)/rewardCardItem/zoopText: x10", shown);
 			for (int i = 0; i < 5 && shown.Contains("(RewardSequenceScreen)"); i++) shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.DoesNotContain("subMenuTournamentEnd", shown);
-			world.Boot();
-			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
-			Assert.DoesNotContain("subMenuTournamentEnd", world.Do("tap VillageManager.ButtonPvp"));
+			Assert.DoesNotContain("subMenuTournamentEnd", Enter(world));
 			Assert.Equal(80L, User().currency[1]);
 		}
 	}

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using Host;
 using Xunit;
 
@@ -11,9 +9,16 @@ public class SideQuestTests {
 
 	static string Hero(int panel) { return Team + "m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)" + (panel == 0 ? "" : "[" + panel + "]") + "/m_Button"; }
 
-	// Opens the list for the first slot and picks the quest of that name: its team select shows.
+	// The player reaches the side quests' level (3), starts again and closes the level-up popup.
+	public static void Reach(GameWorld world) {
+		world.Restart(u => GameWorld.Reach(u, 3));
+		world.Do("press VillageManager/m_PopupParent/Menu_UserLevelPopup(Clone)/ButtonClose");
+	}
+
+	// Opens side quests, the list for the first slot and picks the quest of that name: its team select shows.
 	static string Pick(GameWorld world, string quest) {
-		world.Do("tap VillageManager.ButtonQuests");
+		Reach(world);
+		world.Do("press VillageManager/m_ButtonQuests");
 		string shown = world.Do("press " + Frame + "empty/pickQuestButton");
 		string item = shown.Split('\n').First(l => l.EndsWith("/questName: " + quest)).Split(new[] { "/questName" }, System.StringSplitOptions.None)[0];
 		return world.Do("press " + item + "/button");
@@ -33,12 +38,12 @@ public class SideQuestTests {
 			shown = world.Do("press " + Frame + "ready/openChestButton");
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: SILVER VAULT KEY", shown);
 			Assert.Equal(1, GameWorld.Stored.items[204]);
-			Assert.Equal(20L, GameWorld.Stored.exp);
+			Assert.Equal(300 + 20L, GameWorld.Stored.exp);
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: XP", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
 			shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.Contains("[button] " + Frame + "empty/pickQuestButton", shown);
 			Assert.Empty(GameWorld.Stored.sideQuests);
-			Assert.Equal(20L, BlitzHelper.currentUser.exp);
+			Assert.Equal(300 + 20L, BlitzHelper.currentUser.exp);
 		}
 	}
 
@@ -59,6 +64,8 @@ public class SideQuestTests {
 	[Fact]
 	public void TeamMustMeetTheRequirementAndATooWeakOneFailsAndItsFrameClears() {
 		using (var world = new GameWorld()) {
+			// The free summon was just taken: the restart at level 3 gives no daily summon key.
+			GameWorld.Stored.resetTimers[GameServer.Server.FREE_SUMMON] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			Pick(world, "Shadows in the Fen");
 			// The first slot asks for a Dark hero: the Cleric is refused, the Rogue alone has 62%.
 			Assert.DoesNotContain(Team + "m_PlayerUnits/m_HeroPowerPanel", world.Do("press " + Hero(2)));
@@ -72,14 +79,15 @@ public class SideQuestTests {
 			Assert.Contains(Menu + "questListGO/QuestListItemSpawn/QuestListItemPrefab(Clone)/questName", shown);
 			Assert.Empty(GameWorld.Stored.sideQuests);
 			Assert.Empty(GameWorld.Stored.items);
-			Assert.Equal(0L, GameWorld.Stored.exp);
+			Assert.Equal(300L, GameWorld.Stored.exp);
 		}
 	}
 
 	[Fact]
 	public void RefreshGivesANewListThenWaitsForItsInterval() {
 		using (var world = new GameWorld()) {
-			world.Do("tap VillageManager.ButtonQuests");
+			Reach(world);
+			world.Do("press VillageManager/m_ButtonQuests");
 			world.Do("press " + Frame + "empty/pickQuestButton");
 			int[] before = GameWorld.Stored.sideQuestsToPickFrom.Select(q => q.ID).ToArray();
 			world.Do("press " + Menu + "questListGO/refreshQuestButton");
@@ -95,11 +103,9 @@ public class SideQuestTests {
 	[Fact]
 	public void TheHeroChosenIsTheOneSentWhenTwoShareAClass() {
 		using (var world = new GameWorld()) {
+			// A second Cleric, stored by Pick's restart.
 			GameServer.User user = GameWorld.Stored;
 			user.units[4] = new GameServer.Unit { unitID = 4, classID = 86 };
-			File.WriteAllText(Path.Combine(world.ServerDir, "user_" + user.userID + ".json"), JsonConvert.SerializeObject(user));
-			world.Boot();
-			world.Do("press VillageManager/m_PopupParent/Menu_ShopPackPreview(Clone)/CloseMenu");
 			Pick(world, "The Lost Caravan");
 			// Strongest first: the Rogue, the Mage, then the two Clerics (the later one first).
 			world.Do("press " + Hero(2));

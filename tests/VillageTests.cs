@@ -30,11 +30,12 @@ public class VillageTests {
 	[Fact]
 	public void VillageButtonsOpenTheirMenusAndBackClosesThem() {
 		using (var world = new GameWorld()) {
+			SideQuestTests.Reach(world);
 			string shown = world.Do("press VillageManager/ButtonChangeAccountName");
 			Assert.Contains("Menu_AccountName(Clone) (menu_AccountName)", shown);
 			Assert.Contains("Menu_AccountName(Clone)/txtInputName/m_TextComponent: " + BlitzHelper.currentUser.GetUsername(), shown);
 			Assert.Contains("menus: (none)", world.Do("press VillageManager/ButtonContextualBack"));
-			foreach (var button in new[] { ("press VillageManager/ButtonOptions", "Menu_Options(Clone)"), ("press VillageManager/Butt_World", "(menu_Map)"), ("press VillageManager/Butt_Shop", "(menu_Shop)"), ("tap VillageManager.ButtonQuests", "(menu_SideQuests)") }) {
+			foreach (var button in new[] { ("press VillageManager/ButtonOptions", "Menu_Options(Clone)"), ("press VillageManager/Butt_World", "(menu_Map)"), ("press VillageManager/Butt_Shop", "(menu_Shop)"), ("press VillageManager/m_ButtonQuests", "(menu_SideQuests)") }) {
 				Assert.Contains(button.Item2, world.Do(button.Item1));
 				Assert.Contains("menus: (none)", world.Do("press VillageManager/ButtonContextualBack"));
 			}
