@@ -122,7 +122,7 @@ namespace Host {
 			{ "menu_ShopBuyConfirm.m_ButtonClose2", "CloseMenu" }, { "menu_ShopBuyConfirmHeroes.buttonBuy", "ButtonBuyConfirm" }, { "menu_ShopPackPreview.m_ButtBuy", "Button_Buy" },
 			{ "subMenu_SummonResult.m_CloseButton", "CloseMenu" }, { "subMenu_SummonResult.m_BackgroupCloseButon", "CloseMenu" }, { "SkillInfoPopup.m_Button", "ButtonUpgrade" },
 			{ "RewardSequencePVP2.m_OkayButton", "ButtonOkay" }, { "submenu_sideQuestTeamSelect.m_StartGameButton", "FightButtonClicked" }, { "menu_BattleTester.heroSlots", "SelectHero {0}" },
-			{ "TeamPanel.closeSkillInfoPopup", "ButtonHideMoreInfo" }, { "SubMenu_QuickLoot.m_TapToClose", "ButtonTapToClose" }, { "BattleUIManager.tapoutsideDetector", "TappedOutside" }, { "menu_ShopOOR.buttLeft", "ButtonBuyMissing" },
+			{ "TeamPanel.closeSkillInfoPopup", "ButtonHideMoreInfo" }, { "SubMenu_QuickLoot.m_TapToClose", "ButtonTapToClose" }, { "BattleUIManager.tapoutsideDetector", "TappedOutside" }, { "menu_ShopOOR.buttLeft", "ButtonBuyMissing" }, { "RewardSequenceScreen.skipButton", "SkipButtonPressed" },
 		};
 		public static readonly string[] Roots = { "BattleUIManager.rewardSequencePVP" };
 		// Buttons wired to handlers whose code names no field for them: component type -> its handlers
@@ -170,7 +170,7 @@ namespace Host {
 		// Fields whose object sits in a panel, as the code's transform.parent and SetActive calls
 		// expect: the owner's GameObject field that names the panel, or null for a panel of its own.
 		public static readonly Dictionary<string, string> InPanel = new Dictionary<string, string> {
-			{ "BattleUIManager.progressText", null }, { "BattleUIManager.tapoutsideDetector", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
+			{ "BattleUIManager.progressText", null }, { "BattleUIManager.tapoutsideDetector", null }, { "RewardSequenceScreen.skipButton", null }, { "MapHeroPanel.m_HeroPower", null }, { "RewardSequencePVP.txtEnemyRank", null },
 			{ "SubMenu_PvpTeamSelect.m_NewEnemyButton", "m_NewEnemyButtonFrame" }, { "SubMenu_PvpTeamSelect.m_NewEnemyCost", "m_NewEnemyButtonFrame" },
 			{ "IntroTestManager.m_TestButtonSample", null }, { "IntroTutorialOverlay.arrowGeneralTextBox", "arrowGeneral" }, { "IntroTutorialOverlay.arrowGeneralText", "arrowGeneralTextBox" },
 			{ "IntroTutorialOverlay.zoopUseAoeTextHead", "zoopUseAoe" }, { "IntroTutorialOverlay.zoopUseAoeTextBody", "zoopUseAoe" }, { "DevTutorialProgress.m_DevProgressInputField", "m_DevPanel" }, { "BattleUIManager.battleLostPanelButton", "battleLostPanel" }, { "SubMenu_QuickLoot.m_ScrollingPanelParent", null },
