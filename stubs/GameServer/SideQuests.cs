@@ -62,10 +62,11 @@ namespace GameServer {
 		string QuestsToPickFrom(User user) {
 			int level = Level(user);
 			bool tutorialDone = SIDE_QUEST_TUTORIAL_KEYS.All(k => HasKey(user, k));
-			user.sideQuestsToPickFrom.RemoveAll(q => tutorialDone && (int)SideQuest(q)["type"] == 4);
+			Func<JToken, bool> pastTutorialQuest = q => tutorialDone && (int)q["type"] == 4;
+			user.sideQuestsToPickFrom.RemoveAll(q => pastTutorialQuest(SideQuest(q)));
 			var taken = new HashSet<int>(user.sideQuestsToPickFrom.Concat(user.sideQuests).Select(q => q.sideQuestID));
 			List<JToken> open = Table("SideQuestDB").Children<JProperty>().Select(p => p.Value)
-				.Where(q => !taken.Contains((int)q["ID"]) && level >= (int)q["minLvl"] && level <= (int)q["maxLvl"] && !(tutorialDone && (int)q["type"] == 4)).ToList();
+				.Where(q => !taken.Contains((int)q["ID"]) && level >= (int)q["minLvl"] && level <= (int)q["maxLvl"] && !pastTutorialQuest(q)).ToList();
 			Random random = RollFor(user, user.lastUserSideQuestID);
 			while (user.sideQuestsToPickFrom.Count < SIDE_QUESTS_TO_PICK && open.Count > 0) {
 				int roll = random.Next(open.Sum(q => (int)q["weight"])), i = 0;
