@@ -160,6 +160,29 @@ public class BattleTests {
 		}
 	}
 
+	// The server stand-in's rolls all at their lowest: every chance comes up.
+	class LowRolls : System.Random { protected override double Sample() { return 0; } }
+
+	[Fact]
+	public void QuickLootGrantsTheAreaRowsItRollsAPetStaysWithThePlayerAndItsTutorialPlaysOnce() {
+		using (var world = new GameWorld()) {
+			world.Restart(u => u.keys[20101] = 1);
+			GameHost.Server.Rng = new LowRolls();
+			world.Do("press VillageManager/Butt_World");
+			world.Do("press " + Missions + Mission + "/m_SelectButton");
+			world.Do("press " + Map + "/m_QuickLootButton");
+			world.Do("press " + Map + "/m_QuickLoot/m_ButtonStart");
+			Assert.Equal(4, BlitzHelper.currentUser.pets.Count);
+			Assert.All(new[] { 1301, 1302, 1303, 1304, 1305, 202, 204, 201, 72001 }, id => Assert.Equal(1, GameWorld.Stored.items[id]));
+			world.Restart(u => { });
+			Assert.Equal(new[] { "pet_epic", "pet_very_rare", "pet_rare", "pet_common" }, BlitzHelper.currentUser.pets.Values.Select(p => p.id));
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_FirstPet", world.Do("show"));
+			TutorialTests.Read(world);
+			world.Restart(u => { });
+			Assert.DoesNotContain("m_StoryPopup", world.Do("show"));
+		}
+	}
+
 	[Fact]
 	public void AutoBattleSwitchedOnMidTurnFightsThroughTheBossWave() {
 		using (var world = new GameWorld()) {

@@ -266,7 +266,7 @@ namespace GameServer {
 			PvpDay(user);
 			Save(user);
 			var userData = new {
-				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency,
+				user.userID, user.username, user.exp, user.keys, user.units, user.items, user.currency, user.pets,
 				user.numTrophies, user.pvpDailyWins, user.pvpChestResetTS, user.creationTimestamp, user.friends,
 				ABGroups = new[] { user.abTest == "B" ? 1 : 0 },
 				activeQuests = TodaysGoals(user),

@@ -13,7 +13,7 @@ namespace GameServer {
 	}
 
 	public partial class Server {
-		const int CRAFT = 1, PACK = 2, HERO = 3, CURRENCY = 10, ENERGY = 18;
+		const int CRAFT = 1, PACK = 2, HERO = 3, CURRENCY = 10, PET = 12, ENERGY = 18;
 		const int REQ_ITEM = 1, REQ_KEY = 2, REQ_CURRENCY = 3;
 		static readonly Random s_Random = new Random();
 
