@@ -172,6 +172,7 @@ public class subMenu_HeroPicker : MonoBehaviour
 		m_SelectedUnits[slot] = m_SelectedUnits[slot] == unitID ? INVALID_ID : unitID;
 		Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_assign");
 		UpdateTeam();
+		if (IntroTutorialManager.Instance != null) IntroTutorialManager.Instance.ForceConditionalTutorialCheck(IntroTutorialManager.ConditionalTutType.SLOT4UNLOCK);
 	}
 
 	public void ButtonClearSlot(int slot)

@@ -106,6 +106,27 @@ public class PvpTests {
 	}
 
 	[Fact]
+	public void TheArenaFirstWinTutorialLeadsFromFightToStartAndEndsAfterTheMatch() {
+		using (var world = new GameWorld()) {
+			GameServer.User user = User();
+			foreach (GameServer.Unit unit in user.units.Values) unit.exp = 30000;
+			GameWorld.Reach(user, 5);
+			user.keys.Remove(7212);
+			user.keys[11] = 1;
+			Store(world, user);
+			Assert.Contains("arrowGeneralText: TXT_TUTORIAL_TapFight", Enter(world));
+			world.Do("press " + Arena + "fightButton");
+			world.Do("press " + Team + "m_StartGameButton");
+			BattleTests.Options(world, "m_AutoBattleToggle");
+			BattleTests.WaitFor(world, "m_MessageText: TXT_TUTORIAL_ArenaWinMore");
+			TutorialTests.Read(world);
+			Assert.Contains("[button] VillageManager/Butt_World\n", world.Do("press " + Result + "m_OkayButton"));
+			Assert.True(User().keys.ContainsKey(7212));
+			Assert.DoesNotContain("arrowGeneralText", Enter(world));
+		}
+	}
+
+	[Fact]
 	public void AFledMatchIsALossThatLowersTrophiesAndIsLoggedWithItsStats() {
 		using (var world = new GameWorld()) {
 			OpenArena(world, 100, 1000, ("Rival", 120, new[] { 1, 2 }));

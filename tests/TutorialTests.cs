@@ -185,4 +185,19 @@ public class TutorialTests {
 			Assert.Contains("[button] VillageManager/m_ButtonArena (not interactable)", shown);
 		}
 	}
+
+	[Fact]
+	public void AtTheFourthSlotsLevelAHeroPickedOnTheMapPlaysTheSlotUnlock() {
+		const string Picker = "VillageManager/m_MenuParent/Menu_Map(Clone)/m_HeroPicker/";
+		using (var world = new GameWorld()) {
+			world.Restart(u => GameWorld.Reach(u, 10));
+			world.Do("press VillageManager/m_PopupParent/Menu_UserLevelPopup(Clone)/ButtonClose");
+			world.Do("press VillageManager/Butt_World");
+			world.Do("press VillageManager/m_MenuParent/Menu_Map(Clone)/m_FightButton");
+			string shown = world.Do("press " + Picker + "m_ScrollRect/m_Content/m_UnitPanelPrefab(Clone)/m_Button");
+			Assert.True(GameWorld.Stored.keys.ContainsKey(7210));
+			Assert.Contains("[button] " + Picker + "m_PlayerUnits[3]/m_Button", shown);
+			Assert.Contains("[button] VillageManager/Butt_World\n", shown);
+		}
+	}
 }
