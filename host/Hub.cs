@@ -22,6 +22,12 @@ namespace Host {
 			return new Entry(method, "Image", "Toggle").Set("m_IsOn", go => { go.GetComponent<Toggle>().onValueChanged.AddPersistentListener(AudioManager.Instance, method); return true; });
 		}
 
+		// A placeholder under the name its prefab gives it (a name the code finds it by).
+		internal static Component Named(Component part, string name) {
+			part.name = name;
+			return part;
+		}
+
 		internal static Func<GameObject, object> Panel(string name) {
 			return owner => {
 				var go = new GameObject(name, typeof(RectTransform));

@@ -107,6 +107,7 @@ namespace Host {
 			"menu_Map.m_HeroPicker", "menu_EventChallenge.m_HeroPicker", "menu_Map.m_QuickLoot", "MapMissionPicker.m_SelectedMission", "MapMissionPanel.m_UnlockFX",
 			"menu_Pvp.mainWindow", "menu_Pvp.subMenuTournamentEnd", "menu_Pvp.submenuPvpTournyRewards", "menu_Pvp.toolTipTrophies", "menu_Pvp.toolTipTourny", "menu_Pvp.toolTipArenaChest",
 			"BattleUIManager.battleOptionsMenu", "TeamPanel.closeSkillInfoPopup", "RewardSequencePVP2.m_OkayButton", "SubMenu_QuickLoot.m_TapToClose", "menu_ShopOOR.buttLeft",
+			"subMenu_HeroPicker.m_OpponentPropertiesPanel", "OpponentPropertiesPanel.m_PropertyToolTip",
 		};
 
 		// The arena's animation events and buttons wherever their owner is made (the inspector's
@@ -145,7 +146,7 @@ namespace Host {
 			{ "menu_BattleTester", new[] { "ButtonFight" } }, { "SpeedSim", new[] { "RunSim" } }, { "SpeedSim2", new[] { "RunSim" } },
 			{ "SettingsSceneManager", new[] { "startGame", "testBattlePressed" } }, { "StartSceneManager", new[] { "startBattlePressed" } }, { "MainMenuCanvasManager", new[] { "ButtonFindMatch", "ButtonQuit" } },
 			{ "menu_ShopOOR", new[] { "ButtonGotoShop", "CloseMenu" } }, { "DevTutorialProgress", new[] { "OpenDevPanel" } },
-			{ "LocationCarousel", new[] { "ButtonPrevious", "ButtonNext" } }, { "menu_EventChallenge", new[] { "ButtonClose" } },
+			{ "LocationCarousel", new[] { "ButtonPrevious", "ButtonNext" } }, { "menu_EventChallenge", new[] { "ButtonClose" } }, { "OpponentPropertiesPanel", new[] { "ButtonProperties" } },
 		};
 		public static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string> {
 			{ "menu_PvpLeaderboard.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" }, { "subMenu_TournamentEnd.leaderboardUserPrefab", "listItem_PvpLeaderboardEnd" },
@@ -161,6 +162,8 @@ namespace Host {
 			{ "MapMissionPanel.m_UnlockFX", new Entry("m_UnlockFX", "SpawnFXBehaviour") },
 			{ "subMenu_SummonResult.m_RarityBanner", new Entry("m_RarityBanner", "RarityBanner").Set("m_BannerImage", go => go.GetComponent<UnityEngine.UI.Image>()) },
 			{ "submenu_ShopPotentialSummons.m_ListParent", new Entry("m_ListParent", "SummonSrollList") },
+			// the hero picker's opponent properties panel; its tooltip under the name the pre-Caernholme tutorial finds it by
+			{ "subMenu_HeroPicker.m_OpponentPropertiesPanel", new Entry("m_OpponentPropertiesPanel", "OpponentPropertiesPanel").Set("m_PropertyToolTip", go => Hub.Named(go.GetComponent<OpponentPropertiesPanel>().m_PropertyToolTip, "PropertyToolTip")) },
 			{ "StatusEffectsHelpPopup.lightRow", new Entry("lightRow", "StatusEffectsHelpItem") }, { "StatusEffectsHelpPopup.darkRow", new Entry("darkRow", "StatusEffectsHelpItem") },
 		};
 
@@ -184,7 +187,7 @@ namespace Host {
 			{ "SideQuestFrame.questTitleText", "inProgress" }, { "SideQuestFrame.timeLeftText", "inProgress" }, { "SideQuestFrame.speedUpButton", "inProgress" },
 			{ "SideQuestFrame.speedUpCostText", "inProgress" }, { "SideQuestFrame.progressBarButton", "inProgress" }, { "SideQuestFrame.rewardChestButton", "inProgress" },
 			{ "SideQuestFrame.failedButton", "failed" }, { "SideQuestFrame.openChestButton", "ready" }, { "SideQuestFrame.chestImage", "ready" },
-			{ "SideQuestFrame.pickQuestButton", "empty" }, { "SideQuestFrame.levelUnlockText", "locked" },
+			{ "SideQuestFrame.pickQuestButton", "empty" }, { "SideQuestFrame.levelUnlockText", "locked" }, { "OpponentPropertiesPanel.m_PropertiesText", "m_PropertyToolTip" },
 		};
 
 		// Prefab name -> its components.
@@ -233,7 +236,7 @@ namespace Host {
 			{ "Menu_RewardSequence", new Entry("Menu_RewardSequence", "RewardSequenceScreen").Wire("backgroundButton", "BackgroundButtonPressed") },
 			// list items the code loads by name
 			{ "listItem_Unit", new Entry("listItem_Unit", "listItem_Unit", "Core.UI.ButtonBehaviour", "PetEquip") },
-			{ "listItem_Skill", new Entry("listItem_Skill", "listItem_Skill") },
+			{ "listItem_Skill", new Entry("listItem_Skill", "RectTransform", "listItem_Skill") },
 			{ "listItem_PvpBattleLog", new Entry("listItem_PvpBattleLog", "RectTransform", "listItem_PvpBattleLog") },
 			{ "listItem_PvpMainHorizontalReward", new Entry("listItem_PvpMainHorizontalReward", "listItem_PvpMainHorizontalReward") },
 			{ "listItem_PvpLeaderboardEnd", new Entry("listItem_PvpLeaderboardEnd", "listItem_PvpLeaderboardEnd") },

@@ -185,4 +185,45 @@ public class TutorialTests {
 			Assert.Contains("[button] VillageManager/m_ButtonArena (not interactable)", shown);
 		}
 	}
+
+	[Fact]
+	public void TheSkillGemTutorialUpgradesASkillOnce() {
+		const string Skills = "VillageManager/m_MenuParent/Menu_HeroCollection(Clone)/m_Skills/";
+		using (var world = new GameWorld()) {
+			world.Restart(u => u.items[341] = 5);
+			Assert.Contains("m_MessageText: TXT_TUTORIAL_SkillGems", world.Do("show"));
+			Read(world);
+			world.Do("press VillageManager/Heroes");
+			Assert.Contains("arrowGeneralText: TXT_TUTORIAL_TapSkill", world.Do("press VillageManager/m_MenuParent/Menu_HeroGrid(Clone)/m_GridParent/listItem_Unit(Clone)"));
+			world.Do("press " + Skills + "listItem_Skill(Clone)/m_Button");
+			world.Do("press " + Skills + "m_SkillInfo/m_Button");
+			Assert.Contains("[button] VillageManager/Heroes\n", world.Do("wait 5"));
+			Assert.True(GameWorld.Stored.keys.ContainsKey(7207));
+			world.Restart(u => { });
+			Assert.DoesNotContain("m_StoryPopup", world.Do("wait 5"));
+		}
+	}
+
+	[Fact]
+	public void ThePreCaernholmeTutorialShowsTheMissionsEnemyPropertiesOnce() {
+		const string Panel = BattleTests.Picker + "/m_OpponentPropertiesPanel/";
+		using (var world = new GameWorld()) {
+			world.Restart(u => { u.keys[20101] = 1; u.keys[20107] = 1; });
+			System.Func<string> pick = () => {
+				world.Do("press VillageManager/Butt_World");
+				world.Do("press " + BattleTests.Map + "/m_LocationCarousel/ButtonNext");
+				world.Do("press " + BattleTests.Map + "/m_LocationCarousel/ButtonNext");
+				world.Do("press " + BattleTests.Missions + BattleTests.Mission + "/m_SelectButton");
+				return world.Do("press " + BattleTests.Map + "/m_FightButton");
+			};
+			Assert.Contains("[button] " + Overlay, pick());
+			Assert.Contains("arrowGeneralText: TUTORIAL_PROPERTIES_CHECKOUTPROPERTIES", world.Do("press " + Overlay));
+			world.Do("press " + Panel + "ButtonProperties");
+			Assert.Contains("[button] VillageManager/Butt_World\n", world.Do("wait 1"));
+			Assert.True(GameWorld.Stored.keys.ContainsKey(7208));
+			world.Restart(u => { });
+			Assert.DoesNotContain(Overlay, pick());
+			Assert.Contains(Panel + "PropertyToolTip/m_PropertiesText: Gaea", world.Do("press " + Panel + "ButtonProperties"));
+		}
+	}
 }
