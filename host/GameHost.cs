@@ -194,17 +194,24 @@ namespace Host {
 		public static void Wait(float seconds) { RunFrames(Mathf.CeilToInt(seconds / Engine.FrameStep)); }
 
 		// Runs frames until nothing has changed for IdleSeconds (no scene load, no object made or destroyed,
-		// no coroutine started or ended), at most MaxRunSeconds of simulated time.
+		// no coroutine started or ended), at most MaxRunSeconds of simulated time; a battle that plays
+		// itself (auto battle on, the battle started and not over) is ready for the player's hand at
+		// once, and plays on while the player waits.
 		public static void RunUntilIdle() {
 			int quiet = 0, frames = 0;
 			int idleFrames = Mathf.CeilToInt(IdleSeconds / Engine.FrameStep), maxFrames = Mathf.CeilToInt(MaxRunSeconds / Engine.FrameStep);
 			long last = Engine.ChangeCount;
-			while (frames++ < maxFrames && quiet < idleFrames) {
+			while (frames++ < maxFrames && quiet < idleFrames && !BattlePlaysItself()) {
 				Engine.Step();
 				long now = Engine.ChangeCount;
 				if (now == last && Engine.PendingScene == null) quiet++; else quiet = 0;
 				last = now;
 			}
+		}
+
+		static bool BattlePlaysItself() {
+			BattleManager.BattleState state = BattleManager.GetCurrentState();
+			return BattleManager.Instance() != null && state != BattleManager.BattleState.INIT && state != BattleManager.BattleState.BATTLE_OVER && menu_BattleOptions.IsAutoBattle();
 		}
 
 		public static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }

@@ -31,11 +31,12 @@ public class BattleTests {
 		return world.Do("press BattleUIManager/battleOptionsMenu/" + button);
 	}
 
+	// The battle plays on until the text shows, then the screen settles (the result's count, its Continue).
 	internal static string WaitFor(GameWorld world, string text) {
 		string shown = world.Do("show");
 		for (int i = 0; i < 20 && !shown.Contains(text); i++) shown = world.Do("wait 15");
 		Assert.Contains(text, shown);
-		return shown;
+		return world.Do("wait 5");
 	}
 
 	[Fact]
@@ -63,6 +64,27 @@ public class BattleTests {
 			shown = world.Do("press " + Map + "/m_FightButton");
 			Assert.Contains(Picker + "/m_PlayerUnits/m_HeroPowerPanel/m_HeroPower: 932", shown);
 			Assert.Contains(Picker + "/m_PlayerUnits[1]/m_HeroPowerPanel/m_HeroPower: 864", shown);
+		}
+	}
+
+	[Fact]
+	public void AnAutoBattleGivesThePlayerTheHandWhileItPlaysSoItCanBeFledOrTurnedOff() {
+		using (var world = new GameWorld()) {
+			StartBattle(world, 0, Mission, ROGUE, MAGE, CLERIC);
+			Options(world, "m_AutoBattleToggle");
+			Options(world, "ButtonFlee");
+			Assert.Equal("Village", GameHost.ActiveScene);
+			Assert.Equal((0, 1000, false), (GameWorld.Stored.exp, GameWorld.Stored.currency[2], GameWorld.Stored.keys.ContainsKey(20101)));
+			Assert.DoesNotContain("battleOver", GameHost.Server.Commands);
+
+			TutorialTests.Read(world);
+			string shown = StartBattle(world, 0, Mission);
+			Assert.NotEqual(BattleManager.BattleState.BATTLE_OVER, BattleManager.GetCurrentState());
+			Assert.Contains("[button] BattleOptionsButton", shown);
+			Assert.Contains("[character] BattleUIManager/bm/Enemy_1_58 hp 1000/1000", shown);
+			shown = Options(world, "m_AutoBattleToggle");
+			Assert.Equal(BattleManager.BattleState.PLAYER_SKILL_SELECTION, BattleManager.GetCurrentState());
+			Assert.Contains("[button] BattleUIManager/skillSelectionPanel/mSkillButtons[1]/mButton", shown);
 		}
 	}
 

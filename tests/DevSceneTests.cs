@@ -35,7 +35,7 @@ public class DevSceneTests {
 
 			// Auto battle fights it to its end, which returns to the tester.
 			BattleTests.Options(world, "m_AutoBattleToggle");
-			for (int i = 0; i < 20 && GameHost.ActiveScene == "Battle"; i++) world.Do("wait 30");
+			for (int i = 0; i < 20 && GameHost.ActiveScene != "BattleTester"; i++) world.Do("wait 30");
 			Assert.Equal("BattleTester", GameHost.ActiveScene);
 			Assert.Contains("PostBattleClear", GameHost.ScenesLoaded);
 			Assert.Empty(GameHost.Server.Commands);
