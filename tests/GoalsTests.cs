@@ -96,6 +96,15 @@ public class GoalsTests {
 		}
 	}
 
+	// The player's account is stamped with the server's clock, however long the start takes on the wall clock.
+	[Fact]
+	public void ANewPlayersFirstVillageShowsTheEventHoweverSlowTheStart() {
+		using (var world = new GameWorld("UIAnimatorTest")) {
+			System.Threading.Thread.Sleep(7000);
+			Assert.Contains("listItem_TrackerBadge(Clone)/m_BarText: Ends in ", world.Do("scene real_start_scene"));
+		}
+	}
+
 	[Fact]
 	public void StoredMailIsListed() {
 		using (var world = new GameWorld()) {

@@ -236,7 +236,7 @@ namespace GameServer {
 			var user = new User {
 				userID = m_Users.Count == 0 ? 1 : m_Users.Keys.Max() + 1,
 				pass = Guid.NewGuid().ToString("N"),
-				creationTimestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds()
+				creationTimestamp = NowSeconds()
 			};
 			user.username = "Player" + user.userID;
 			JToken keys = Table("NewUserKeyDB");
