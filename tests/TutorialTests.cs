@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Host;
 using Newtonsoft.Json;
+using UnityEngine;
 using Xunit;
 
 // The intro tutorial and the conditional tutorials as a new player meets them.
@@ -69,8 +70,13 @@ public class TutorialTests {
 
 			Read(world);
 			world.Do("press VillageManager/Butt_World");
+			var thrown = new System.Collections.Generic.List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) thrown.Add(text); };
+			Application.logMessageReceived += log;
 			Fight(world);
 			world.Do("wait 10");
+			Application.logMessageReceived -= log;
+			Assert.Empty(thrown);
 			Assert.Contains("m_MessageText: TXT_STORY_IntroDone", world.Do("show"));
 			Assert.Contains("[button] VillageManager/Butt_World\n", Read(world));
 			Assert.True(GameWorld.Stored.keys.ContainsKey(IntroTutorialManager.KEY_TUTORIAL_END_1));
