@@ -17,9 +17,9 @@ namespace Host {
 		}
 
 		// A toggle of the options menu named for the AudioManager method its change calls (the prefab's
-		// inspector wiring to the kept AudioManager), on as the prefab saves it.
-		internal static Entry AudioToggle(string method) {
-			return new Entry(method, "Image", "Toggle").Set("m_IsOn", go => { go.GetComponent<Toggle>().onValueChanged.AddPersistentListener(AudioManager.Instance, method); return true; });
+		// inspector wiring to the kept AudioManager), on as AudioManager reads the saved setting (isOn).
+		internal static Entry AudioToggle(string method, Func<bool> isOn) {
+			return new Entry(method, "Image", "Toggle").Set("m_IsOn", go => { go.GetComponent<Toggle>().onValueChanged.AddPersistentListener(AudioManager.Instance, method); return isOn(); });
 		}
 
 		internal static Func<GameObject, object> Panel(string name) {

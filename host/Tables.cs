@@ -201,7 +201,7 @@ namespace Host {
 			{ "Menu_HeroSummoner", new Entry("Menu_HeroSummoner", "menu_HeroSummoner") },
 			{ "Menu_HeroCollection", new Entry("Menu_HeroCollection", "menu_HeroCollections").Wire("m_ButtonRankup", "ButtonRankup") },
 			{ "Menu_HeroVault", new Entry("Menu_HeroVault", "GameMenu") },
-			{ "Menu_Options", new Entry("Menu_Options", "GameMenu").Holds(Hub.AudioToggle("SetMusicEnabled"), Hub.AudioToggle("SetSFXEnabled")) },
+			{ "Menu_Options", new Entry("Menu_Options", "GameMenu").Holds(Hub.AudioToggle("SetMusicEnabled", () => AudioManager.Instance.IsMusicEnabled()), Hub.AudioToggle("SetSFXEnabled", () => AudioManager.Instance.IsSFXEnabled())) },
 			{ "Menu_Options02", new Entry("Menu_Options02", "GameMenu") },
 			{ "Menu_Shop", new Entry("Menu_Shop", "menu_Shop").Wire("menuConfirmBuy.m_ButtKeyInfo", "ButtonKeyInfo").Set("panelItems", Hub.Panel("Panel_ShopList")).Holds(new Entry("Menu_ShopBuySuccess", "menu_ShopBuySuccess").Inactive()) },
 			{ "Menu_Mine", new Entry("Menu_Mine", "GameMenu") },

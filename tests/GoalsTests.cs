@@ -149,10 +149,15 @@ public class GoalsTests {
 			float volume;
 			Assert.True(MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume));
 			Assert.Equal(AudioManager.VOLUMES[0], volume);
-			world.Boot();
+			world.Restart(u => { });
 			MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume);
 			Assert.Equal(AudioManager.VOLUMES[0], volume);
 			MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("MusicVolume", out volume);
+			Assert.Equal(AudioManager.VOLUMES[1], volume);
+			// The reopened options show the saved setting, so one press turns the sound back on.
+			Assert.Contains("Menu_Options(Clone)/SetSFXEnabled off", world.Do("press VillageManager/ButtonOptions"));
+			world.Do("press VillageManager/m_MenuParent/Menu_Options(Clone)/SetSFXEnabled");
+			MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume);
 			Assert.Equal(AudioManager.VOLUMES[1], volume);
 		}
 	}
