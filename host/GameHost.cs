@@ -142,7 +142,7 @@ namespace Host {
 		}
 
 		internal static GameObject BuildPrefab(string name) {
-			if (s_Prefabs.TryGetValue(name, out GameObject cached) && cached) return cached;
+			if (!Tables.Rebuilt.Contains(name) && s_Prefabs.TryGetValue(name, out GameObject cached) && cached) return cached;
 			if (!Tables.Prefabs.TryGetValue(name, out Entry e)) return null;
 			GameObject go = Engine.MakeAsset(() => { var g = new GameObject(e.Name); AddComponents(g, e, "prefab " + name); return g; });
 			s_Prefabs[name] = go;

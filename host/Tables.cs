@@ -167,6 +167,9 @@ namespace Host {
 			{ "StatusEffectsHelpPopup.lightRow", new Entry("lightRow", "StatusEffectsHelpItem") }, { "StatusEffectsHelpPopup.darkRow", new Entry("darkRow", "StatusEffectsHelpItem") },
 		};
 
+		// Prefabs built anew at each load, as their values read the game's state (the options' toggles, the saved sound settings).
+		public static readonly string[] Rebuilt = { "Menu_Options" };
+
 		// Fields the code loads itself when they are null (menu_Shop.Setup opens the pack preview, playSmoke the smoke).
 		public static readonly string[] LeftUnset = { "menu_Shop.menuShopPackPreview", "PetEquip.smokeSkeletonGraphic" };
 

@@ -149,6 +149,8 @@ public class GoalsTests {
 			float volume;
 			Assert.True(MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume));
 			Assert.Equal(AudioManager.VOLUMES[0], volume);
+			world.Do("press VillageManager/m_MenuParent/Menu_Options(Clone)/CloseMenu");
+			Assert.Contains("Menu_Options(Clone)/SetSFXEnabled off", world.Do("press VillageManager/ButtonOptions"));
 			world.Restart(u => { });
 			MasterAudio.GroupBuses[0].mixerChannel.audioMixer.GetFloat("SfxVolume", out volume);
 			Assert.Equal(AudioManager.VOLUMES[0], volume);
