@@ -40,7 +40,7 @@ namespace GameServer {
 
 	public partial class Server {
 		public const int PVE_STAMINA = 1, QUICK_LOOT_STAMINA = 2;
-		// The battles' random source (a test may set it).
+		// The random source of the battles' and the shop's rolls (a test may set it).
 		public Random Rng = new Random();
 
 		JToken Battle(int battleID) {

@@ -53,9 +53,9 @@ namespace GameServer {
 			JToken characters = Table("Character");
 			List<JToken> rows = Table("SummonGroup").Children<JProperty>().Select(p => p.Value).Where(g => (string)g["summonGroupID"] == (string)key["summonGroupID"]).ToList();
 			List<double> weights = rows.Select(g => (double)g["chanceWeight"] * (double)key[s_RarityChances[(int)characters[(string)g["characterID"]]["rarity"] - 1]]).ToList();
-			double roll = s_Random.NextDouble() * weights.Sum();
+			double roll = Rng.NextDouble() * weights.Sum();
 			JToken row = rows.Where((g, i) => (roll -= weights[i]) < 0).FirstOrDefault() ?? rows.Last();
-			GrantHero(user, (int)characters[(string)row["characterID"]]["classID"], s_Random.Next((int)row["heroPiecesMin"], (int)row["heroPiecesMax"] + 1), changes);
+			GrantHero(user, (int)characters[(string)row["characterID"]]["classID"], Rng.Next((int)row["heroPiecesMin"], (int)row["heroPiecesMax"] + 1), changes);
 		}
 
 		// Pieces for an owned hero: the minimum of the summon group of the key the item's attributes name.

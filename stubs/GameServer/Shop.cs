@@ -15,7 +15,6 @@ namespace GameServer {
 	public partial class Server {
 		const int CRAFT = 1, PACK = 2, HERO = 3, CURRENCY = 10, PET = 12, ENERGY = 18;
 		const int REQ_ITEM = 1, REQ_KEY = 2, REQ_CURRENCY = 3;
-		static readonly Random s_Random = new Random();
 
 		// What a request changed, in the reply's fields.
 		class Changes {
@@ -84,10 +83,10 @@ namespace GameServer {
 			List<JToken> rows = Table("CraftingDB")["craftingItem"].Where(r => (int)r["craftingID"] == craftingID).ToList();
 			int total = rows.Sum(r => (int)r["weight"]);
 			if (total > 0) {
-				int roll = s_Random.Next(total);
+				int roll = Rng.Next(total);
 				rows = new List<JToken> { rows.First(r => (roll -= (int)r["weight"]) < 0) };
 			}
-			foreach (JToken r in rows) GrantItem(user, (int)r["itemID"], s_Random.Next((int)r["min"], (int)r["max"] + 1), changes);
+			foreach (JToken r in rows) GrantItem(user, (int)r["itemID"], Rng.Next((int)r["min"], (int)r["max"] + 1), changes);
 		}
 
 		static List<JToken> Attributes(JToken attributes, int itemID) {
@@ -103,7 +102,7 @@ namespace GameServer {
 			for (int n = 0; n < quantity; n++) {
 				switch ((int)item["category"]) {
 					case CRAFT: GrantRecipe(user, (int)item["val0"], changes); break;
-					case PACK: foreach (JToken a in attrs) GrantItem(user, (int)a["val1"], s_Random.Next((int)a["val2"], (int)a["val3"] + 1), changes); break;
+					case PACK: foreach (JToken a in attrs) GrantItem(user, (int)a["val1"], Rng.Next((int)a["val2"], (int)a["val3"] + 1), changes); break;
 					case HERO: GrantHero(user, (int)attrs[0]["val1"], PiecesFor(attrs), changes); break;
 					case CURRENCY:
 						AddCurrency(user, (int)attrs[0]["val1"], (int)attrs[0]["val2"]);
@@ -138,7 +137,7 @@ namespace GameServer {
 			var hero = new JObject { ["resetTS"] = (DateTimeOffset.UtcNow.Date.AddDays(1) - DateTime.UnixEpoch).TotalSeconds };
 			for (int slot = 1; slot <= 3; slot++) {
 				var weights = pool.Select(c => rates.Where(r => (int)r["rarity"] == (int)ByClass(characters, c)["rarity"]).Select(r => (double)r["rate"]).FirstOrDefault()).ToList();
-				double roll = s_Random.NextDouble() * weights.Sum();
+				double roll = Rng.NextDouble() * weights.Sum();
 				int pick = pool.Count == 0 ? -1 : Enumerable.Range(0, pool.Count).FirstOrDefault(i => (roll -= weights[i]) < 0 || i == pool.Count - 1);
 				hero["classID" + slot] = pick < 0 ? 0 : pool[pick];
 				hero["boughtQ" + slot] = 0;
