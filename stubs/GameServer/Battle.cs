@@ -160,9 +160,10 @@ namespace GameServer {
 			}
 			var rows = new List<(int, double)>();
 			string[] rarities = { "Common", "Rare", "Very Rare", "Epic" }, gems = { "dark", "gaea", "mirror", "elemental", "wyld" }, keys = { "golden", "silver", "basic" };
+			int[] keyIDs = { 202, 204, 201 };
 			for (int r = 4; r >= 1; r--) rows.Add(((int)Value("pets", "item id start") * 10 + r, Value("pets", rarities[r - 1])));
 			foreach (string gem in gems) rows.Add(((int)Value("gems", gem + " itemID"), Value("gems", gem)));
-			for (int k = 0; k < keys.Length; k++) rows.Add((new[] { 202, 204, 201 }[k], Value("keys", keys[k])));
+			for (int k = 0; k < keys.Length; k++) rows.Add((keyIDs[k], Value("keys", keys[k])));
 			rows.Add(((int)Value("potions", "all itemID"), Value("potions", "all")));
 			return rows;
 		}
