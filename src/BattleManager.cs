@@ -230,10 +230,12 @@ public class BattleManager : MonoBehaviour
 				ui.showBottomBar();
 				int first = actor.activeSkills.FindIndex(Usable);
 				if (first >= 0) ui.tutorialSkillSelect(first);
-				// In a tutorial battle the heroes' turns play themselves while the tutorial blocks the player's picks.
+				// In a tutorial battle the heroes' turns play themselves while the tutorial blocks the taps on characters.
 				while (m_ChosenTarget == null && !menu_BattleOptions.IsAutoBattle() && !(isTutorialBattle && IntroTutorialManager.blockCharacterSelection)) yield return null;
 				skill = actor.selectedSkill;
 				target = m_ChosenTarget;
+				// Taps on characters blocked by the tutorial leave the selected skill to a target of its own.
+				if (target == null && Usable(skill) && isTutorialBattle && IntroTutorialManager.blockCharacterSelection) target = RandomTarget(actor, skill);
 			}
 			if (target == null)
 			{
