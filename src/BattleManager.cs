@@ -61,6 +61,8 @@ public class BattleManager : MonoBehaviour
 	public bool isHeroesTurn;
 	public bool delayStart;
 	public bool isTutorialBattle;
+	// The tutorial blocks the taps on characters in its battle.
+	bool TapsBlocked { get { return isTutorialBattle && IntroTutorialManager.blockCharacterSelection; } }
 
 	readonly List<BattleCharacter> m_DefeatedEnemies = new List<BattleCharacter>();
 	BattleCharacter m_ChosenTarget;
@@ -231,11 +233,11 @@ public class BattleManager : MonoBehaviour
 				int first = actor.activeSkills.FindIndex(Usable);
 				if (first >= 0) ui.tutorialSkillSelect(first);
 				// In a tutorial battle the heroes' turns play themselves while the tutorial blocks the taps on characters.
-				while (m_ChosenTarget == null && !menu_BattleOptions.IsAutoBattle() && !(isTutorialBattle && IntroTutorialManager.blockCharacterSelection)) yield return null;
+				while (m_ChosenTarget == null && !menu_BattleOptions.IsAutoBattle() && !TapsBlocked) yield return null;
 				skill = actor.selectedSkill;
 				target = m_ChosenTarget;
 				// Taps on characters blocked by the tutorial leave the selected skill to a target of its own.
-				if (target == null && Usable(skill) && isTutorialBattle && IntroTutorialManager.blockCharacterSelection) target = RandomTarget(actor, skill);
+				if (target == null && Usable(skill) && TapsBlocked) target = RandomTarget(actor, skill);
 			}
 			if (target == null)
 			{
