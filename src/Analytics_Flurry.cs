@@ -60,8 +60,8 @@ public class Analytics_Flurry : Singleton<Analytics_Flurry>
 		}
 
 		// Only the first eight entries are sent, in enumeration order, so data entries come before
-		// attributes and metrics. A null value would throw on ToString.
-		sendEvent8Max(eventName, combinedData.Take(8).ToDictionary(x => x.Key, x => x.Value.ToString()));
+		// attributes and metrics. A null value is sent as an empty string.
+		sendEvent8Max(eventName, combinedData.Take(8).ToDictionary(x => x.Key, x => x.Value == null ? string.Empty : x.Value.ToString()));
     }
 
 	/// <summary>
