@@ -413,7 +413,7 @@ public class BattleUIManager : MonoBehaviour
 				ServerManager.Instance.SendMSG_battleOver(friendshipObjs.ToArray(), (ServerObjects.ServerObj_Response resp) => {
 					BattleOverData.AddItemsFromResponse(resp);
 
-					if (resp.curAdded != null) {
+					if (resp != null && resp.curAdded != null) {
 						BattleOverData.currencyGained = resp.curAdded;
 					}
 
@@ -584,7 +584,7 @@ public class BattleUIManager : MonoBehaviour
 				// count restarts.
 				if (corruptions[i].stacksRequired <= i + 1 - lastStacksRequired) {
 					damage += corruptions[i].amount;
-					lastStacksRequired = i;
+					lastStacksRequired = i + 1;
 				}
 			}
 			damage = handler.AddPotentialDamage(damage);
