@@ -88,7 +88,7 @@ public class ChallengeEvent : GSChallengeEvent, Schedulable
         get
         {
             //Cache the result if we haven't moved into a new schedule phase
-            if (_relevantEvent == null || _relevantEvent.schedule.state != _relevantEventState)
+            if (_relevantEvent == null || _relevantEvent.schedule.state != _relevantEventState || ChallengeEvent.currentEvent != null)
             {
                 ChallengeEvent past = ChallengeEvent.pastEvent;
                 ChallengeEvent current = ChallengeEvent.currentEvent;
