@@ -93,6 +93,7 @@ namespace DB
                     if (users[x].ID == userID)
                     {
                         users[x].trophyDelta+=tChange;
+                        _rankings = null;
                         return;
                     }
                 }
@@ -105,7 +106,7 @@ namespace DB
                 get
                 {
                     // Rankings are computed once and cached. Later calls to AlterUserTrophyDelta
-                    // do not update this cache, so it holds the deltas from the first read.
+                    // clear this cache, so the next read uses the current deltas.
                     if (_rankings == null)
                     {
                         _rankings = Rankings();
@@ -480,11 +481,15 @@ namespace DB
 
         /// <summary>
         /// Returns the index of the first reward across all tiers that needs more wins than
-        /// totalWins. Returns 0 when none does, the same value as the first index. Unlike the other
-        /// lookups, this one never calls Init first.
+        /// totalWins. Returns 0 when none does, the same value as the first index. Like the other
+        /// lookups, this one calls Init first when no data is loaded.
         /// </summary>
         public static int ChestTierForWins(int totalWins)
         {
+            if (s_Pvpdata == null)
+            {
+                Init();
+            }
             int chestTier = 0;
             for(int i =0; i < s_Pvpdata.pvpWinRewards.Length; i++)
             {
