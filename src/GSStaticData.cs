@@ -136,7 +136,7 @@ public class GSStaticData<T> where T: IStaticData {
 
     // Goes through a JSON round trip so loosely typed sheet cells bind to T's fields; returns the
     // JSON so it can be uploaded.
-    _data = JsonConvert.DeserializeObject<Dictionary<string, T>>(json);
+    Fill(JsonConvert.DeserializeObject<Dictionary<string, T>>(json));
     return json;
   }
 
