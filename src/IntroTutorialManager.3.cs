@@ -392,9 +392,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 				// The drag wait also ends early if the summoner's object vanishes or the user no
 				// longer holds one of item 201. Either way the step returns without hiding the key
 				// action.
-				while (summoner.isDoingTutorialDrag && summoner != null)
+				while (summoner != null && summoner.isDoingTutorialDrag)
 				{
-					if (FindObjectOfType<menu_HeroSummoner>().gameObject == null)
+					if (FindObjectOfType<menu_HeroSummoner>() == null)
 					{
 						yield break;
 					}
