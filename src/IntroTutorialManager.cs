@@ -261,9 +261,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 			return false;
 		}
 		// A unit key already present marks the tutorial done on the server and skips it.
-		// GetUnitByClassID is dereferenced without a null check here, unlike in
+		// GetUnitByClassID is checked for null here, as in
 		// RankupTutorialConditionsMet.
-		if (BlitzHelper.currentUser.GetUnitByClassID(86).unitKeys.ContainsKey(101)) {
+		if (BlitzHelper.currentUser.GetUnitByClassID(86) != null && BlitzHelper.currentUser.GetUnitByClassID(86).unitKeys.ContainsKey(101)) {
 			ServerManager.Instance.SendMSG_addKey(conditonalTutDoneKeys[ConditionalTutType.SKILL_GEM], false);
 			return false;
 		}
