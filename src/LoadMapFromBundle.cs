@@ -18,9 +18,8 @@ public class LoadMapFromBundle : MonoBehaviour
             return null;
         }
 
-        // Loads synchronously from a file URL; a missing file returns null instead.
-        WWW bundle = new WWW("file://" + fullPath);
-        AssetBundle ab = bundle.assetBundle;
+        // Loads synchronously from the file; a missing file returns null instead.
+        AssetBundle ab = AssetBundle.LoadFromFile(fullPath);
         return ab.LoadAsset<GameObject>(prefabName);
     }
 

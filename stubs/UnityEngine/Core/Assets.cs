@@ -117,6 +117,7 @@ namespace UnityEngine {
 		}
 		public static AssetBundle LoadFromFile(string path) {
 			if (Directory.Exists(path)) return FromFolder(path);
+			if (File.Exists(path)) return FromFile(path);
 			return FromFolder(Path.Combine(Engine.DataPath, "AssetBundles", Path.GetFileName(path)));
 		}
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path) {
