@@ -147,7 +147,7 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 				int seconds = 9999;
 				if (DBTimeHelper.initialized)
 				{
-					if (BlitzHelper.currentUser.activeQuests != null && BlitzHelper.currentUser.activeQuests.Length > 0)
+					if (BlitzHelper.currentUser != null && BlitzHelper.currentUser.activeQuests != null && BlitzHelper.currentUser.activeQuests.Length > 0)
 					{
 						foreach (ActiveQuest aq in BlitzHelper.currentUser.activeQuests)
 						{
@@ -176,7 +176,7 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 				{
 					bool qd = false;
 
-					for (int i = 0; i < BlitzHelper.currentUser.activeQuests.Length; i++)
+					for (int i = 0; BlitzHelper.currentUser.activeQuests != null && i < BlitzHelper.currentUser.activeQuests.Length; i++)
 					{
 						// Progress of 1 or more counts as complete but unclaimed.
 						if (BlitzHelper.currentUser.activeQuests[i].progress >= 1f)
