@@ -139,6 +139,7 @@ public class menu_ShowRewards : GameMenu
             {
                 m_TextQuantity.text = LocUtil.Localize(null, "TXT_SCRIPTS_ShowRewards_Hero", ch.classInfo.localizedName.ToUpper());
                 m_HeroPieceObject.gameObject.SetActive(true);
+                m_HeroPieceIcon.gameObject.SetActive(true);
                 // Character folder is the id padded to two digits, e.g. id 7 gives folder 07 and
                 // file 7 plus the avatar suffix.
                 m_HeroPieceIcon.SetSprite(ResourcePaths.PATH_CHARACTERS + string.Format("{0:D2}", ch.id) + "/" + ch.id + ResourcePaths.S_IMAGE_CLASS_AVATAR_SUFFIX);
