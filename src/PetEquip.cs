@@ -14,6 +14,7 @@ public class PetEquip : MonoBehaviour {
         removedSmoke = false;
         loadingSmoke = true;
         Singleton<ABM>.Instance.GetPrefabAsync("UI_PetUpgrade", (prefab) => {
+            loadingSmoke = false;
             // A removeSmoke call made while the prefab is still loading sets removedSmoke, so the
             // late callback skips creating the smoke.
             if(prefab != null && !removedSmoke) {
