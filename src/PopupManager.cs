@@ -103,7 +103,10 @@ public class PopupManager : MonoBehaviour
 	public void NewStoryPopup(StoryDB.BattleStory story, bool closeManually = false)
 	{
 		m_StoryPopup.Close();
-		m_StoryPopup.Setup(story, closeManually);
+		if (story.storyEntry.Length > 0)
+			m_StoryPopup.Setup(story, closeManually);
+		else
+			Debug.LogError(String.Format("PopupManager.NewStoryPopup: Story with ID {0} has no story entries.", story.ID));
 	}
 
 	public void NewStoryPopup(StoryDB.BattleStory story, UnityAction completeCall)
