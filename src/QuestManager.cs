@@ -501,26 +501,28 @@ public class QuestManager {
     public void ItemsUpdated(Dictionary<int, int> newItems, string source) 	{
         Debug.LogWarning("testing items updated: ");
         if(newItems!=null) {
+            Dictionary<ActiveQuest, int> progressesToUpdate = new Dictionary<ActiveQuest, int>();  // the delta of progress we want updated...
             foreach (int itemID in newItems.Keys) {
                 // Only decreases of CookingINIT items count. Each such item adds 1, whatever the
-                // amount, and sends its own request. Example: two ingredients used up makes two
-                // calls of +1 each.
+                // amount, and all of them go in one request. Example: two ingredients used up
+                // makes one call of +2.
                 if(DB.ItemDB.GetItem(itemID).category==(int)ServerObjects.ItemCategory.CookingINIT && newItems[itemID] < 0) {	// only negative changes count...
                     
                     List<ActiveQuest> activeQuests = GetActiveAchievementsAndQuests();
-                    Dictionary<ActiveQuest, int> progressesToUpdate = new Dictionary<ActiveQuest, int>();  // the delta of progress we want updated...
                         
                     foreach (ActiveQuest activeQuest in activeQuests) {
                         DB.QuestDB.QuestDaily questDailyData = DB.QuestDB.GetDataForActiveQuest(activeQuest);
                         if(questDailyData==null) {
                         } else if(questDailyData.goalType==(int)DB.QuestDB.GoalType.CookingIngredient ) {
-                            progressesToUpdate[activeQuest] = 1;   // this is a decrease in item qty...
+                            int delta;
+                            progressesToUpdate.TryGetValue(activeQuest, out delta);
+                            progressesToUpdate[activeQuest] = delta + 1;   // this is a decrease in item qty...
                         }
                     }
 
-                    ProgressActiveQuests(progressesToUpdate);
                 }
             }			
+            ProgressActiveQuests(progressesToUpdate);
         }
     }
     
