@@ -205,6 +205,7 @@ public class RewardSequenceScreen : GameMenu
         // rewards are only built for the summary.
         while (!MousePressed)
            yield return null;
+        MousePressed = false;
     }
 
     IEnumerator DoFinalSequence()
@@ -333,7 +334,7 @@ public class RewardSequenceScreen : GameMenu
 
             foreach (KeyValuePair<int, unitDataObj> kvp in response.unitsAdded)
             {
-                GSCharacter c = GSCharacter.ByClassID(kvp.Value.classID);
+                GSCharacter c = kvp.Value != null ? GSCharacter.ByClassID(kvp.Value.classID) : null;
 
                 if (c != null)
                 {
@@ -396,7 +397,7 @@ public class RewardSequenceScreen : GameMenu
         {
             foreach (currAddedObj currencies in response.curAdded)
             {
-				if (currencies.amount > 0)
+				if (currencies != null && currencies.amount > 0)
 				{
 					SetTextDescriptions(string.Empty, I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_Resources.ToUpper(), string.Empty, new Color(1f, 0.92f, 0.44f, 1f), true);
                     SetCurrencyData(rewardCardItem, currencies);

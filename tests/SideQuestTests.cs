@@ -40,6 +40,8 @@ public class SideQuestTests {
 			Assert.Equal(1, GameWorld.Stored.items[204]);
 			Assert.Equal(300 + 20L, GameWorld.Stored.exp);
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: XP", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
+			// Each card waits for its own tap: the XP card's tap leads to the summary, not past it.
+			Assert.Contains("[button] Menu_RewardSequence(Clone)/backgroundButton", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
 			shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.Contains("[button] " + Frame + "empty/pickQuestButton", shown);
 			Assert.Empty(GameWorld.Stored.sideQuests);

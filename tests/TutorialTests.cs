@@ -143,6 +143,7 @@ public class TutorialTests {
 			Assert.Equal(50, GameWorld.Stored.currency[1]);
 			world.Do("press " + Frame + "ready/openChestButton");
 			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
+			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.Contains("m_MessageText: TXT_TUTORIAL_SideQuestsMore", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
 			Assert.Contains("[button] VillageManager/Butt_World\n", Read(world));
 			Assert.Equal(1, GameWorld.Stored.items[201]);
