@@ -40,7 +40,7 @@ public class RewardTooltip : MonoBehaviour
     currentRewards.Clear();
     foreach (DB.CraftingDB.QuantityChanceItem qcItem in qcItems)
     {
-      float averageQuantity = (qcItem.maxQuantity + qcItem.maxQuantity) / 2f;
+      float averageQuantity = (qcItem.minQuantity + qcItem.maxQuantity) / 2f;
       int quantity = Mathf.RoundToInt(averageQuantity);
       rewardItems.Add(new RewardTTItem(qcItem.item, quantity));
     }
