@@ -85,6 +85,7 @@ public class SkillToolTipBehaviour : MonoBehaviour {
         }
         skillDescriptionText.text = description;
 
+        skillCooldownText.gameObject.SetActive(true);
         if (effect.isPermanent) {
             LocUtil.LocalizeAndAssignText(skillCooldownText, "TXT_SCRIPTS_Skills_Passive", new object[] { effect.duration });
         } else {
