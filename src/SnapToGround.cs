@@ -30,7 +30,7 @@ public class SnapToGround : MonoBehaviour
 		snapToGround();
 		
 		// if the rotation should be snapped...
-		if (snapRotation)
+		if (snapRotation && !matchGroundRotation)
 			snapTransformRotation();
 	}
 	
@@ -56,8 +56,8 @@ public class SnapToGround : MonoBehaviour
 		if (Physics.Raycast(r, out hit, Mathf.Infinity, mask.value)) {
 			// snap position and ssssometimes rotation to point of collision
 			t.position = new Vector3(parent.position.x, hit.point.y, parent.position.z);
-			// LookRotation points the forward axis along the ground normal.
-			if (matchGroundRotation) t.rotation = Quaternion.LookRotation(hit.normal);
+			// FromToRotation aligns the up axis with the ground normal.
+			if (snapRotation && matchGroundRotation) t.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
 			return;
 		}
 	}

@@ -121,15 +121,17 @@ namespace UnityEngine
 			if (r.sqrMagnitude < 1e-12f)
 			{
 				// Up is parallel to forward: turn the forward axis straight onto the direction.
-				return FromTo(Vector3.forward, f);
+				return FromToRotation(Vector3.forward, f);
 			}
 			r = r.normalized;
 			Vector3 u = Vector3.Cross(f, r);
 			return FromBasis(r, u, f);
 		}
 
-		static Quaternion FromTo(Vector3 from, Vector3 to)
+		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
 		{
+			from = from.normalized;
+			to = to.normalized;
 			float d = Vector3.Dot(from, to);
 			if (d < -0.999999f)
 			{
