@@ -147,6 +147,7 @@ public class SpriteSwapper : MonoBehaviour {
 	{
 		// Clearing the name keeps OnEnable from reloading a by-name sprite over this one.
 		currentSprite = null;
+		spriteSwapped = true;
 		if(myImg == null)
 		{
 			myImg = gameObject.GetComponent<Image>();
