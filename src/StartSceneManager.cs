@@ -321,10 +321,12 @@ public class StartSceneManager : MonoBehaviour
 		foreach(string manager in managers)
 		{
 			// Streaming bundles are read from a local folder and never fire the size or prefab
-			// callbacks, so the wait below would never end in that mode.
+			// callbacks, so they are counted as complete right away.
 			if(useStreamingAssetBundles)
 			{
 				AssetBundleManager.getInstance(manager).SetSourceAssetBundleDirectory("file://" + Application.dataPath + "/AssetBundles/" + manager + "/Windows/");
+				sizesComplete++;
+				prefabsComplete++;
 			}
 			else
 			{
@@ -415,7 +417,7 @@ public class StartSceneManager : MonoBehaviour
 		int startingAssetBundleDownloadsInProgress = ABM.Instance.getNumDownloadsInProgress();
 		while(ABM.Instance.areDownloadsInProgress())
 		{
-			ABM.Instance.unloadAllAssetBundlesExcept(new List<string>() { "menus;bindata;", "menus;languagesource", "menus;audiosource" }, false);
+			ABM.Instance.unloadAllAssetBundlesExcept(new List<string>() { "menus;bindata", "menus;languagesource", "menus;audiosource" }, false);
 
 			int currentDownloads = ABM.Instance.getNumDownloadsInProgress();
 			// The fraction of the starting downloads now finished, for example 4 at the start and

@@ -114,7 +114,7 @@ namespace AssetBundles
 		/// <summary>Unloads this manager's bundles whose "group;bundle" key is not in the list.</summary>
 		public void UnloadAllExcept(List<string> keep, bool unloadAllObjects)
 		{
-			HashSet<string> kept = new HashSet<string>(keep.Select(k => k.TrimEnd(';')));
+			HashSet<string> kept = new HashSet<string>(keep);
 			foreach (string key in m_LoadedAssetBundles.Keys.ToList()) {
 				if (kept.Contains(key))
 					continue;
