@@ -260,10 +260,11 @@ public class StoryPopup : MonoBehaviour
         
                 m_Orientations[i].m_RootGameObject.SetActive(true);
             }
-            else if (m_Orientations[i].m_RootGameObject.activeSelf && m_Orientations[i].m_Avatar != null)
+            else if (m_Orientations[i].m_RootGameObject.activeSelf)
             {
                 m_Orientations[i].m_RootGameObject.SetActive(false);
-                m_Orientations[i].m_Avatar.UnloadSprite();
+                if (m_Orientations[i].m_Avatar != null)
+                    m_Orientations[i].m_Avatar.UnloadSprite();
             }
         }
     }
@@ -318,6 +319,7 @@ public class StoryPopup : MonoBehaviour
             if (currentEntry.order == 1)
             {
                 m_Background.myImg.color = new Color(1f, 1f, 1f, 0f);
+                m_IsFading = true;
                 m_Background.myImg.DOColor(new Color(1f, 1f, 1f, 1f), 3.5f).OnComplete(() =>
                 {
                     m_IsFading = false;
