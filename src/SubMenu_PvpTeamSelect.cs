@@ -188,6 +188,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
                 m_OpponentName.text = ScriptLocalization.TXT_SCRIPTS_Generic_UnknownUser;
             }
 
+            m_OppoenentLevel.text = cachedOppData[0].level.ToString();
             m_OpponentTrophyCount.text = cachedOppData[0].numTrophies.ToString();
             m_OpponentPowerTotal.text = totalPower.ToString();
             m_NewEnemyCost.text = Mathf.RoundToInt(cost).ToString();
@@ -244,6 +245,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
             // The count and the power total are rebuilt from every slot still filled, not adjusted
             // by the removed unit alone.
             int totalPower = 0;
+            m_SelectedUnitCount = 0;
             //loop and update power display
             for (int i = 0; i < m_SelectedUnits.Length; i++)
             {
@@ -265,6 +267,8 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
         // The slot is marked empty before the character is looked up and the window refreshed.
         // This way UpdateUnitWindowState draws it as an empty window.
         this.m_LoadingKeys[selectionIndex] = INVALID_ID;
+        if (m_SelectedUnits[selectionIndex] != INVALID_ID)
+            m_SelectedUnitCount--;
         m_SelectedUnits[selectionIndex] = INVALID_ID;
         Character candidate = BlitzHelper.currentUser.units[unitId];
 
@@ -578,6 +582,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
         this.m_SelectedUnits[selectionIndex] = unitId;
         //Sum power
         int totalPower = 0;
+        m_SelectedUnitCount = 0;
         for (int i = 0; i < m_SelectedUnits.Length; i++)
         {
             if (m_SelectedUnits[i] != INVALID_ID)
@@ -691,6 +696,7 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
                 continue;
             this.LoadUnit(mapHeroIndex, j, unitID);
         }
+        m_SelectedUnitCount = 0;
        // This pass draws the placeholders for empty slots and sums the power of the filled ones.
        for (int i = 0; i < m_SelectedUnits.Length; i++) 
         {
