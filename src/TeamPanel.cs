@@ -106,8 +106,9 @@ public class TeamPanel : MonoBehaviour {
 		// Nested ifs: a null remembered character skips both branches and only closes the popup.
 		if (rememberedBattleCharacter != null)
 		if (rememberedBattleCharacter != this.battleCharacter) {
+			BattleCharacter characterToSelect = rememberedBattleCharacter;
 			ZoopAnimation.StartZoop (mainPanel, false, delegate() {
-				Select(rememberedBattleCharacter);
+				Select(characterToSelect);
 				rememberedBattleCharacter = null;
 			}
 			);
