@@ -59,11 +59,11 @@ public class TimeStringConverter{
 			}
 		}
 		else if (aFormat == timeFormat.hourMinSec_Dashes){ //hour:min:sec
-			if (tempTimeSpan.Hours > 0){
-				if (tempTimeSpan.Hours < 10){
+			if ((int)tempTimeSpan.TotalHours > 0){
+				if ((int)tempTimeSpan.TotalHours < 10){
 					outString = outString + "0";
 				}
-				outString = outString + tempTimeSpan.Hours + ":";  //hours
+				outString = outString + (int)tempTimeSpan.TotalHours + ":";  //hours
 			}else{
 				outString = outString + "00" + ":";  //hours
 			}
