@@ -29,10 +29,12 @@ public class VillageModelAssetHandler : MonoBehaviour
             if (modelPrefab == null)
             {
                 Debug.LogError("The village bundle doesn't have the " + villageModelAssetName + " prefab in it.");
+                done = true;
+                return;
             }
 
-            // A null prefab is only logged, so Instantiate and the name assignment below still run
-            // on it.
+            // A null prefab ends the load early, so Instantiate and the name assignment below only run
+            // on a loaded prefab.
             m_VillageModel = Instantiate(modelPrefab);
             m_VillageModel.name = "VillageModel";
 
