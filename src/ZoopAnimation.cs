@@ -59,6 +59,16 @@ public class ZoopAnimation : MonoBehaviour
 		}
 		zoopAnimation.m_OnComplete = onComplete;
 		zoopAnimation.ZoopEvent(active);
+		if (!zoopAnimation.IsZooping())
+		{
+			// Already idle in the requested state, so no zoop will run the callback later.
+			System.Action callback = zoopAnimation.m_OnComplete;
+			zoopAnimation.m_OnComplete = null;
+			if (callback != null)
+			{
+				callback();
+			}
+		}
 	}
 
 	public static bool CheckForZoop(GameObject gameObject)
