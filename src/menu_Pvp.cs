@@ -270,9 +270,9 @@ public class menu_Pvp : GameMenu
 	{
 		nextRefresh = DBTimeHelper.GetCurrentDBTimestamp() + refreshInterval;
 
-		if (brawl != null && brawl.tier > 0 && brawl.users != null)
+		if (brawl != null && brawl.tier > 0 && brawl.users != null && brawl.UserByID(BlitzHelper.currentUser.ID) != null)
 		{
-			// user is used without a null check here; FillMiniLeaderboard later logs when it is
+			// user is checked in the condition above; FillMiniLeaderboard also logs when it is
 			// null.
 			BrawlUser user = brawl.UserByID(BlitzHelper.currentUser.ID);
 
@@ -419,10 +419,13 @@ public class menu_Pvp : GameMenu
 	}
 
 	/// <summary>
-	/// Reads brawl.tier without a null check, so it expects a non-null brawl.
+	/// Does nothing for a null brawl.
 	/// </summary>
 	private void FillMiniLeaderboard(Brawl brawl, bool animated)
 	{
+		if (brawl == null)
+			return;
+
 		LeagueHeaderData data = new LeagueHeaderData();
 		data.brawl = brawl;
 		leagueHeader.Setup(data);
@@ -466,9 +469,11 @@ public class menu_Pvp : GameMenu
 		// versus menu, so it opens once both are ready.
 		ServerObj_Response opponentsResponse = null;
 		bool haveSideQuests = false;
+		bool haveOpponents = false;
 		ServerManager.Instance.SendMSG_pvpGetOpponents(resp =>
 		{
 			opponentsResponse = resp;
+			haveOpponents = true;
 			if (haveSideQuests)
 				ShowVersusMenu(resp);
 		});
@@ -476,7 +481,7 @@ public class menu_Pvp : GameMenu
 		SideQuestManager.Instance.GetSideQuests(resp =>
 		{
 			haveSideQuests = true;
-			if (opponentsResponse != null)
+			if (haveOpponents)
 				ShowVersusMenu(opponentsResponse);
 		});
 	}
