@@ -78,6 +78,8 @@ public class menu_SideQuests : GameMenu
 
     private float refreshSecondsRemaining;
 
+    private bool printingTime;
+
     private bool firstTimeLoad = false;
 
     public CanvasGroup questListCanvasGroup;
@@ -198,7 +200,14 @@ public class menu_SideQuests : GameMenu
                 else
                 {
                     Debug.Log("Speed up request failed!");
+                    Singleton<LoadingManager>.Instance.HideSmallLoad();
+                    Singleton<LoadingManager>.Instance.DisableInputBlocker();
                 }
+            }
+            else
+            {
+                Singleton<LoadingManager>.Instance.HideSmallLoad();
+                Singleton<LoadingManager>.Instance.DisableInputBlocker();
             }
         });
 
@@ -249,12 +258,21 @@ public class menu_SideQuests : GameMenu
                             },SideQuestDB.GetSideQuestById(userSideQuest.sideQuestID));
                         });
                     }
+                    else
+                    {
+                        Singleton<LoadingManager>.Instance.DisableInputBlocker();
+                    }
                     
                 }
                 else
                 {
                     Debug.Log("Unsuccessfyl in collecting a quest");
+                    Singleton<LoadingManager>.Instance.DisableInputBlocker();
                 }
+            }
+            else
+            {
+                Singleton<LoadingManager>.Instance.DisableInputBlocker();
             }
         });
     }
@@ -423,7 +441,7 @@ public class menu_SideQuests : GameMenu
         Singleton<SideQuestManager>.Instance.GetSideQuestsToPickFrom((userSideQuests) =>
         {
             LoadSideQuests(userSideQuests);
-            StartCoroutine(PrintTime());
+            StartPrintTime();
             Singleton<LoadingManager>.Instance.DisableInputBlocker();
         }, true,true);
     }
@@ -433,7 +451,7 @@ public class menu_SideQuests : GameMenu
         // The countdown only runs while the manager reports a positive refresh value.
         if(Singleton<SideQuestManager>.Instance.refreshSecondsRemaining>0)
         {
-            StartCoroutine(PrintTime());
+            StartPrintTime();
         }
 
         // A null list keeps the current items on screen. Old items are destroyed only once a
@@ -517,6 +535,7 @@ public class menu_SideQuests : GameMenu
             else
             {
                 Debug.Log("Something went wrong :(");
+                ClickedQuestListButton(false);
             }
             // The top bar is restored and team select is closed on both success and failure.
             VillageManager.Instance.SetTopVisible(true, false, true, false, false, false, false, false);
@@ -701,8 +720,17 @@ public class menu_SideQuests : GameMenu
     }
 
 
+    private void StartPrintTime()
+    {
+        if (!printingTime)
+        {
+            StartCoroutine(PrintTime());
+        }
+    }
+
     IEnumerator PrintTime()
     {
+        printingTime = true;
         questRefreshText.gameObject.SetActive(false);
         refreshTimeGO.SetActive(true);
         //Set the refresh Button greyed out and inactive
@@ -736,6 +764,7 @@ public class menu_SideQuests : GameMenu
         refreshTimeGO.SetActive(false);
         refreshQuestButton.enabled = true;
         buttonImage.color = previous;
+        printingTime = false;
         yield break;
     }
 }
