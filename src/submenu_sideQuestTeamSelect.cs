@@ -86,9 +86,8 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             this.m_SelectedUnits[slotIndex] = submenu_sideQuestTeamSelect.INVALID_ID;
             this.m_SelectedUnitCount--;
             m_Init = false;
-            // The panel to restore is matched by class ID, not unit ID, so with several heroes of
-            // one class the first panel in the list is the one shown again.
-            var firstMapHeroPanel = m_HeroPanels.FirstOrDefault(x => x.m_ClassID == m_PlayerUnits[slotIndex].m_ClassID);
+            // The panel to restore is the one of the hero that filled this slot.
+            var firstMapHeroPanel = m_HeroPanels[index];
             if (firstMapHeroPanel) {
                 firstMapHeroPanel.SetSelected(false);
                 firstMapHeroPanel.gameObject.SetActive(true);
@@ -98,11 +97,10 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             m_ScrollRect.horizontalNormalizedPosition = 0;
 
             int sCurrentPower = 0;
+            m_SelectedUnitCount = 0;
             for(int i = 0; i < m_SelectedUnits.Length; i++) {
                 if (m_SelectedUnits[i] != INVALID_ID) {
-                    // m_SelectedUnitCount was decremented above and is now counted up again for
-                    // every filled slot. The count therefore includes the slots that were already
-                    // filled.
+                    // m_SelectedUnitCount is counted again from zero over every filled slot.
                     var heroPower = Mathf.RoundToInt(BlitzHelper.currentUser.units[m_SelectedUnits[i]].displayPower);
                     sCurrentPower += heroPower;
                     m_SelectedUnitCount++;
@@ -349,10 +347,10 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
     }
 
     private void LoadUnit(int unitIndex, int selectionIndex, int unitId) {
-        // Power and m_SelectedUnitCount are counted again over all slots, and the count adds to
-        // its old value instead of starting from zero.
+        // Power and m_SelectedUnitCount are counted again from zero over all slots.
         this.m_SelectedUnits[selectionIndex] = unitId;
         var currentPower = 0;
+        m_SelectedUnitCount = 0;
         // Slots whose unit ID is not among the user's units are skipped for both the power total
         // and the visuals.
         for (int i = 0; i < this.m_SelectedUnits.Length; i++) {
@@ -416,6 +414,7 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
         storyInfoButton.SetCustomTooltip("<color=#55FFEAFF>" + sideQuest.localizedName + "</color>", sideQuest.localizedDescription + " <color=#FFFF80FF>" + I2.Loc.ScriptLocalization.TXT_SCRIPTS_SideQuests_HeroesOnQuestsCantBeUsed + "</color>");
 
         // update story text
+        m_StoryText.text = sideQuest.localizedDescription;
         Canvas.ForceUpdateCanvases();
         m_StoryText.text = StoryTextForString(sideQuest.localizedDescription);
         m_QuestTitleText.text = sideQuest.localizedName;
@@ -485,7 +484,7 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
 
 
                 var SideQuest = cachedSideQuests.FirstOrDefault(x => {
-                    return x != null && x.units.Contains(hero);
+                    return x != null && x.units != null && x.complete == 0 && x.units.Contains(hero);
                 });
 
                 if (SideQuest != null) {
@@ -503,8 +502,8 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
 
         for (int i = 0; i < m_PlayerUnits.Length; i++) {
             // Every slot with a class matching some owned panel is filled with the first such
-            // hero. Slots are then locked when their class ID is above 0.
-            int m_heroPanelIndex = Array.FindIndex(m_HeroPanels, x => x.m_ClassID == m_PlayerUnits[i].m_ClassID);
+            // hero not yet in a slot. Slots are then locked when their class ID is above 0.
+            int m_heroPanelIndex = Array.FindIndex(m_HeroPanels, x => x.m_ClassID == m_PlayerUnits[i].m_ClassID && Array.IndexOf(m_SelectedUnits, x.GetUnitID()) == -1);
 
             if (m_heroPanelIndex != -1) {
                 ButtonUnitSelected(m_heroPanelIndex);
@@ -540,10 +539,11 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
         }
 
         bool noStacking = true;
-        // Only the first empty slot within heroCount is tried. If the hero does not meet that
-        // slot's requirement, nothing is placed and the method returns.
+        // Each empty slot within heroCount is tried in order, and the hero goes into the first
+        // one whose requirement it meets.
         for (int j = 0; j < this.m_SelectedUnits.Length && j < this.m_HeroObjects.Length && j < sideQuest.heroCount; j++) {
             if (this.m_SelectedUnits[j] == submenu_sideQuestTeamSelect.INVALID_ID) {
+                noStacking = true;
                 if (m_PlayerUnits[j].requirement != null) {
                     int classID = m_PlayerUnits[j].m_ClassID;
                     if (m_PlayerUnits[j].requirement.type == "affinity") {
@@ -562,8 +562,8 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
                     Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_drop");
                     Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_assign");
                     UpdateUnitScrollRect();
+                    return;
                 }
-                return;
             }
         }
     }
@@ -577,8 +577,8 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
 
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
-        // Number of free slots, meaning those without a requirement. It assumes reqs is not null.
-        var heroAmount = sideQuest.heroCount - sideQuest.reqs.Count;
+        // Number of free slots, meaning those without a requirement. A null reqs counts as none.
+        var heroAmount = sideQuest.heroCount - (sideQuest.reqs?.Count ?? 0);
 
         var heroesInSideQuests = Singleton<SideQuestManager>.Instance.GetCachedUserSideQuests()?.SelectMany(x => {
             return x != null && x.units != null && x.complete == 0 ? x.units : new int[0];
@@ -596,7 +596,7 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
 
 
         // add units required by quest
-        foreach (var character in sideQuest.reqs) {
+        foreach (var character in sideQuest.reqs ?? Enumerable.Empty<SideQuestDB.SideQuestRequirements>()) {
             Character heroPanel = null;
             switch (character.type) {
                 case "classID":

@@ -19,7 +19,11 @@ public class SideQuestTests {
 	static string Pick(GameWorld world, string quest) {
 		Reach(world);
 		world.Do("press VillageManager/m_ButtonQuests");
-		string shown = world.Do("press " + Frame + "empty/pickQuestButton");
+		return Choose(world, world.Do("press " + Frame + "empty/pickQuestButton"), quest);
+	}
+
+	// Presses the item of the quest of that name in the list that shown lists.
+	static string Choose(GameWorld world, string shown, string quest) {
 		string item = shown.Split('\n').First(l => l.EndsWith("/questName: " + quest)).Split(new[] { "/questName" }, System.StringSplitOptions.None)[0];
 		return world.Do("press " + item + "/button");
 	}
@@ -69,9 +73,13 @@ public class SideQuestTests {
 			// The free summon was just taken: the restart at level 3 gives no daily summon key.
 			GameWorld.Stored.resetTimers[GameServer.Server.FREE_SUMMON] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			Pick(world, "Shadows in the Fen");
-			// The first slot asks for a Dark hero: the Cleric is refused, the Rogue alone has 62%.
-			Assert.DoesNotContain(Team + "m_PlayerUnits/m_HeroPowerPanel", world.Do("press " + Hero(2)));
-			string shown = world.Do("press " + Hero(0));
+			// The first slot asks for a Dark hero: the Cleric goes to the free second slot instead.
+			string shown = world.Do("press " + Hero(2));
+			Assert.Contains(Team + "m_PlayerUnits[1]/m_HeroPowerPanel", shown);
+			Assert.DoesNotContain(Team + "m_PlayerUnits/m_HeroPowerPanel", shown);
+			// Back in the list, the quest picked again starts empty: the Rogue alone has 62%.
+			Choose(world, world.Do("press " + Menu + "backButton"), "Shadows in the Fen");
+			shown = world.Do("press " + Hero(0));
 			Assert.Contains(Team + "m_SuccessRateText: 62%", shown);
 			Assert.Contains("[button] " + Team + "m_StartGameButton", shown);
 			Assert.Contains("[button] " + Hero(1), shown);
