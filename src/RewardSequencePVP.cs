@@ -110,11 +110,10 @@ public partial class RewardSequencePVP : MonoBehaviour
         if (BattleUIManager.Instance().tapoutsideDetector != null)
             BattleUIManager.Instance().tapoutsideDetector.SetActive(false);
 
-        if (brawl != null)
+        if (brawl != null && brawl.UserByID(BlitzHelper.currentUser.ID) != null)
         {
             int lastHighscoreRank = PlayerPrefs.GetInt("lastTournyRank", 0);
-            // UserByID is dereferenced directly here, so the current user must be in the brawl.
-            // The opponent lookup below is checked for null instead.
+            // The current user is checked in the condition above, the opponent lookup below.
             int currentHighscoreRank = brawl.UserByID(BlitzHelper.currentUser.ID).rank;
 
             //display our enemy's rank in the brawl (if he is in one, if not, then remove the ui for it)
