@@ -145,28 +145,28 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
             }
             // Only the first opponent in the list is displayed and fought. Any others are only
             // kept in BattleInitData.
-            foreach (pvpUnitObj islaCular in cachedOppData[0].units.Values)
+            foreach (pvpUnitObj oppUnit in cachedOppData[0].units.Values)
             {
                 // Empty unit entries and entries with an unknown class are skipped rather than
                 // shown as blank panels.
-                if (islaCular == null || islaCular.classID == INVALID_ID)
+                if (oppUnit == null || oppUnit.classID == INVALID_ID)
                     continue;
 
-                GSCharacter classIDBasedCharacter = GSCharacter.ByClassID(islaCular.classID);
+                GSCharacter classIDBasedCharacter = GSCharacter.ByClassID(oppUnit.classID);
                 if (classIDBasedCharacter == null)
                     continue;
 
-                int exp = islaCular.exp;
-                Character islaGochica = Character.FromCharacter(classIDBasedCharacter, exp, islaCular.unitID);
-                islaGochica.rank = islaCular.rank;
+                int exp = oppUnit.exp;
+                Character enemyCharacter = Character.FromCharacter(classIDBasedCharacter, exp, oppUnit.unitID);
+                enemyCharacter.rank = oppUnit.rank;
                 // Opponent units get the configured power multiplier, so the power shown is the
                 // scaled value, not the raw one.
-                islaGochica.multiplier = GSProperties.ByIdAsFloat("pvp opponent power multiplier");
+                enemyCharacter.multiplier = GSProperties.ByIdAsFloat("pvp opponent power multiplier");
 
-                if (islaCular.unitKeys != null)
-                    islaGochica.unitKeys = islaCular.unitKeys;
+                if (oppUnit.unitKeys != null)
+                    enemyCharacter.unitKeys = oppUnit.unitKeys;
 
-                enemyUnits.Add(islaGochica);
+                enemyUnits.Add(enemyCharacter);
             }
             // This assumes m_EnemyUnits has at least as many panels as the opponent has valid
             // units. Panels beyond that count stay hidden from the reset loop above.
@@ -739,24 +739,24 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
         }
         int totalPower = 0;
         // As in the refresh handler, only the first opponent is shown, and it must exist.
-        foreach (pvpUnitObj islaCular in cachedOppData[0].units.Values)
+        foreach (pvpUnitObj oppUnit in cachedOppData[0].units.Values)
         {
-            if (islaCular == null || islaCular.classID == INVALID_ID)
+            if (oppUnit == null || oppUnit.classID == INVALID_ID)
                 continue;
 
-            GSCharacter classIDBasedCharacter = GSCharacter.ByClassID(islaCular.classID);
+            GSCharacter classIDBasedCharacter = GSCharacter.ByClassID(oppUnit.classID);
             if (classIDBasedCharacter == null)
                 continue;
 
-            int exp = islaCular.exp;
-            Character islaGochica = Character.FromCharacter(classIDBasedCharacter, exp, islaCular.unitID);
-            islaGochica.rank = islaCular.rank;
-            islaGochica.multiplier = GSProperties.ByIdAsFloat("pvp opponent power multiplier");
+            int exp = oppUnit.exp;
+            Character enemyCharacter = Character.FromCharacter(classIDBasedCharacter, exp, oppUnit.unitID);
+            enemyCharacter.rank = oppUnit.rank;
+            enemyCharacter.multiplier = GSProperties.ByIdAsFloat("pvp opponent power multiplier");
 
-            if (islaCular.unitKeys != null)
-                islaGochica.unitKeys = islaCular.unitKeys;
+            if (oppUnit.unitKeys != null)
+                enemyCharacter.unitKeys = oppUnit.unitKeys;
 
-            enemyUnits.Add(islaGochica);
+            enemyUnits.Add(enemyCharacter);
         }
         for (int idx = 0; idx < enemyUnits.Count; idx++)
         {
