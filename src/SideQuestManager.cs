@@ -56,9 +56,9 @@ public class SideQuestManager : Singleton<SideQuestManager> {
 	long cacheExpireTimeToPickFrom;
 
 	/// <summary>
-	/// The seconds remaining. If zero or lower, means refresh is active
+	/// The DB timestamp from which the quest list can be refreshed again.
 	/// </summary>
-	public long refreshSecondsRemaining;
+	public long refreshTimestamp;
 
     #endregion
 
@@ -152,7 +152,7 @@ public class SideQuestManager : Singleton<SideQuestManager> {
 		updatingToPickFrom = false;
 
 		// handle refresh timer
-		refreshSecondsRemaining = resp.sideQuestLastRefresh+GSProperties.ByIdAsInt("side quests refresh interval seconds");
+		refreshTimestamp = resp.sideQuestLastRefresh+GSProperties.ByIdAsInt("side quests refresh interval seconds");
 		
 		if (onCompleteToPickFrom != null) {
 			onCompleteToPickFrom(userSideQuestsToPickFrom);

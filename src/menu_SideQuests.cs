@@ -448,8 +448,8 @@ public class menu_SideQuests : GameMenu
 
     public void LoadSideQuests(List<ServerObjects.UserSideQuest> userSideQuests)
     {
-        // The countdown only runs while the manager reports a positive refresh value.
-        if(Singleton<SideQuestManager>.Instance.refreshSecondsRemaining>0)
+        // The countdown only runs once the manager holds a refresh timestamp.
+        if(Singleton<SideQuestManager>.Instance.refreshTimestamp>0)
         {
             StartPrintTime();
         }
@@ -739,14 +739,13 @@ public class menu_SideQuests : GameMenu
         buttonImage.color = ColorConstants.buttonGrey;
         refreshQuestButton.enabled = false;
 
-        // The manager's refreshSecondsRemaining is used as a refresh timestamp: the seconds left
-        // are that value minus the current DB time. For example, 1000 − 940 leaves a 60 second
-        // countdown.
-        refreshSecondsRemaining = Singleton<SideQuestManager>.Instance.refreshSecondsRemaining - DBTimeHelper.GetCurrentDBTimestamp();
+        // The seconds left are the manager's refreshTimestamp minus the current DB time. For
+        // example, 1000 − 940 leaves a 60 second countdown.
+        refreshSecondsRemaining = Singleton<SideQuestManager>.Instance.refreshTimestamp - DBTimeHelper.GetCurrentDBTimestamp();
         float previousSeconds = 0;
         while (refreshSecondsRemaining > 0)
         {
-            refreshSecondsRemaining = Singleton<SideQuestManager>.Instance.refreshSecondsRemaining-DBTimeHelper.GetCurrentDBTimestamp();
+            refreshSecondsRemaining = Singleton<SideQuestManager>.Instance.refreshTimestamp-DBTimeHelper.GetCurrentDBTimestamp();
 
                 // The label is rebuilt only when the rounded-up whole second changes, not on every
                 // frame.
