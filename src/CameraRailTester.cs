@@ -141,13 +141,13 @@ public class CameraRailTester : MonoBehaviour
 		}
 
 		// The position blends from the segment's first waypoint to its last.
-		int nextIndex = 0;
-		int previousIndex = m_RailManager.m_PlayerRail.GetActiveSegment(segmentIndex).mWaypoints.Length - 1;
+		int firstIndex = 0;
+		int lastIndex = m_RailManager.m_PlayerRail.GetActiveSegment(segmentIndex).mWaypoints.Length - 1;
 
-		Waypoint nextWaypoint = m_RailManager.m_PlayerRail.GetActiveSegment(segmentIndex).mWaypoints[nextIndex];
-		Waypoint previousWaypoint = m_RailManager.m_PlayerRail.GetActiveSegment(segmentIndex).mWaypoints[previousIndex];
+		Waypoint firstWaypoint = m_RailManager.m_PlayerRail.GetActiveSegment(segmentIndex).mWaypoints[firstIndex];
+		Waypoint lastWaypoint = m_RailManager.m_PlayerRail.GetActiveSegment(segmentIndex).mWaypoints[lastIndex];
 
-		if (nextWaypoint == null || previousWaypoint == null)
+		if (firstWaypoint == null || lastWaypoint == null)
 		{
 			return;
 		}
@@ -159,8 +159,8 @@ public class CameraRailTester : MonoBehaviour
 			Vector3 position,
 					lookAt;
 			m_CameraOrientationSettings.GetCameraOrientation(m_CurrentMapID, true, out position, out lookAt);
-			Vector3 convertedPosition = previousWaypoint.transform.localToWorldMatrix.MultiplyPoint(position);
-			Vector3 convertedLookAt = previousWaypoint.transform.localToWorldMatrix.MultiplyPoint(lookAt);
+			Vector3 convertedPosition = lastWaypoint.transform.localToWorldMatrix.MultiplyPoint(position);
+			Vector3 convertedLookAt = lastWaypoint.transform.localToWorldMatrix.MultiplyPoint(lookAt);
 
 			transform.position = convertedPosition;
 			transform.rotation = Quaternion.LookRotation((convertedLookAt - transform.position).normalized);
@@ -177,10 +177,10 @@ public class CameraRailTester : MonoBehaviour
 		lookAt_1 = lookAt_0;
 
 		//Use the waypoint to find the current segment, apply player orientation
-		Vector3 toCameraPosition_0 = nextWaypoint.transform.localToWorldMatrix.MultiplyPoint(position_0),
-				toCameraPosition_1 = previousWaypoint.transform.localToWorldMatrix.MultiplyPoint(position_1),
-				lookAtPlayer_0 = nextWaypoint.transform.localToWorldMatrix.MultiplyPoint(lookAt_0),
-				lookAtPlayer_1 = previousWaypoint.transform.localToWorldMatrix.MultiplyPoint(lookAt_1);
+		Vector3 toCameraPosition_0 = firstWaypoint.transform.localToWorldMatrix.MultiplyPoint(position_0),
+				toCameraPosition_1 = lastWaypoint.transform.localToWorldMatrix.MultiplyPoint(position_1),
+				lookAtPlayer_0 = firstWaypoint.transform.localToWorldMatrix.MultiplyPoint(lookAt_0),
+				lookAtPlayer_1 = lastWaypoint.transform.localToWorldMatrix.MultiplyPoint(lookAt_1);
 
 		transform.position = Vector3.Lerp(toCameraPosition_0, 
 		                                            toCameraPosition_1, 

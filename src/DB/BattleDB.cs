@@ -241,9 +241,9 @@ namespace DB
 					
 					// The unit's level is turned into total experience for the class rarity before
 					// building the character.
-					int level = GSLevelExperience.total(unit.level, toAdd.rarity);
+					int exp = GSLevelExperience.total(unit.level, toAdd.rarity);
 					
-					Character c = Character.FromCharacter(toAdd, level, unit.ID, null, -1, unit.isBoss);
+					Character c = Character.FromCharacter(toAdd, exp, unit.ID, null, -1, unit.isBoss);
 					c.rank = unit.rank;
 					c.multiplier = unit.statMultiplier;
 					c.powerOverride = unit.power;
