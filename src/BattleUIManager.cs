@@ -359,12 +359,12 @@ public class BattleUIManager : MonoBehaviour
                     // fetch brawl data and setup reward screen using brawl and response data
                     Singleton<BrawlManager>.Instance.GetBrawl((Brawl brawl) => {
 
-                        UITintable tinatable = this.GetComponent<UITintable>();
-                        if (tinatable == null) {
-							tinatable = this.gameObject.AddComponent<UITintable>();
+                        UITintable tintable = this.GetComponent<UITintable>();
+                        if (tintable == null) {
+							tintable = this.gameObject.AddComponent<UITintable>();
                         }
-						tinatable.StartFadeOut(0.65f, () => {
-							tinatable.gameObject.SetActive(false);
+						tintable.StartFadeOut(0.65f, () => {
+							tintable.gameObject.SetActive(false);
 						});
                         rewardSequencePVP.PlaySequence(resp, brawl,playerWin);
                     }, true);
@@ -663,7 +663,7 @@ public class BattleUIManager : MonoBehaviour
 		return rect.Overlaps(otherRect);
     }
 
-	private bool Overlaps(int index, int count, Rect rect, Rect[] rects)
+	private bool OverlapsNone(int index, int count, Rect rect, Rect[] rects)
 	{
 		for (int i = 0; i < count; ++i) {
 			if (i == index) continue;
@@ -976,15 +976,15 @@ public class BattleUIManager : MonoBehaviour
 
 	public void DevResetCooldowns()
 	{
-		foreach (var heroSet in bm.characterManager.heroes.Values)
+		foreach (var hero in bm.characterManager.heroes.Values)
 		{
-			foreach (var skil in heroSet.activeSkills) 
+			foreach (var skill in hero.activeSkills) 
 			{
-				skil.currentCooldown = 0;
+				skill.currentCooldown = 0;
 			}
 		}
 		var turnManager = bm.characterTurnManager;
-		var activeHeroSet = turnManager.activeCharacter;
-		initSkillMenu(activeHeroSet.activeSkills, activeHeroSet.character);
+		var activeCharacter = turnManager.activeCharacter;
+		initSkillMenu(activeCharacter.activeSkills, activeCharacter.character);
 	}
 }
