@@ -2,8 +2,8 @@ using System.Linq;
 using Host;
 using Xunit;
 
-// First-commit components joined where their code belongs, as a player meets them.
-public class JoinTests {
+// The battle's skill tooltip and status effects help, and a pet's equip smoke, as a player meets them.
+public class BattleHelpAndPetSmokeTests {
 	const string Tooltip = "BattleUIManager/skillSelectionPanel/mTooltip/boxTransform/skillNameText";
 
 	[Fact]
