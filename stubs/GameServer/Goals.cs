@@ -40,7 +40,7 @@ namespace GameServer {
 		// The goals of the (UTC) day: on a new day, up to GOALS_A_DAY rows of QuestDB_DailyQuests for
 		// the user's level, drawn by weight; a goal leaves the list once finished and rewarded.
 		List<DailyGoal> TodaysGoals(User user) {
-			long day = NowMs() / 1000 / 86400;
+			long day = NowMs() / 1000 / DAY_SECONDS;
 			if (user.dailyGoalsDay == day) return user.dailyGoals;
 			user.dailyGoalsDay = day;
 			user.dailyGoals.Clear();
@@ -52,7 +52,7 @@ namespace GameServer {
 				int pick = random.Next(rows.Sum(q => (int)q["weight"]));
 				JToken row = rows.First(q => (pick -= (int)q["weight"]) < 0);
 				rows.Remove(row);
-				user.dailyGoals.Add(new DailyGoal { ID = ++user.lastGoalID, questID = (int)row["ID"], expireTs = (int)((day + 1) * 86400) });
+				user.dailyGoals.Add(new DailyGoal { ID = ++user.lastGoalID, questID = (int)row["ID"], expireTs = (int)((day + 1) * DAY_SECONDS) });
 			}
 			Save(user);
 			return user.dailyGoals;
