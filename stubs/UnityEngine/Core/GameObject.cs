@@ -50,8 +50,7 @@ namespace UnityEngine {
 		public void SetActive(bool value) {
 			if (m_ActiveSelf == value) return;
 			if (!value) {
-				bool was = activeInHierarchy;
-				if (was) DeactivateTree();
+				if (activeInHierarchy) DeactivateTree();
 				m_ActiveSelf = false;
 			} else {
 				m_ActiveSelf = true;

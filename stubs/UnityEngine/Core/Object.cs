@@ -37,8 +37,7 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) {
-			Object o = Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
-			return o;
+			return Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
 		}
 		public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
 		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
