@@ -74,7 +74,7 @@ public class BattleTests {
 			Options(world, "m_AutoBattleToggle");
 			Options(world, "ButtonFlee");
 			Assert.Equal("Village", GameHost.ActiveScene);
-			Assert.Equal((0, 1000, false), (GameWorld.Stored.exp, GameWorld.Stored.currency[2], GameWorld.Stored.keys.ContainsKey(20101)));
+			Assert.Equal((0, 1000, false), (GameWorld.Stored.exp, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE], GameWorld.Stored.keys.ContainsKey(20101)));
 			Assert.DoesNotContain("battleOver", GameHost.Server.Commands);
 
 			TutorialTests.Read(world);
@@ -91,12 +91,12 @@ public class BattleTests {
 	[Fact]
 	public void ShortStaminaOpensTheOutOfStaminaMenuInsteadOfTheBattle() {
 		using (var world = new GameWorld()) {
-			world.Restart(u => u.stamina[1] = new GameServer.Stamina { staminaType = 1, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+			world.Restart(u => u.stamina[StaminaManager.STAMINA_TYPE] = new GameServer.Stamina { staminaType = StaminaManager.STAMINA_TYPE, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
 			string shown = StartBattle(world, 0, Mission, ROGUE);
 			Assert.Equal("Village", GameHost.ActiveScene);
 			Assert.Contains("(menu_ShopOOR)", shown);
 			Assert.DoesNotContain("battleStart", GameHost.Server.Commands);
-			Assert.Equal(30, GameWorld.Stored.stamina[1].amountUsed);
+			Assert.Equal(30, GameWorld.Stored.stamina[StaminaManager.STAMINA_TYPE].amountUsed);
 		}
 	}
 
@@ -127,12 +127,12 @@ public class BattleTests {
 			GameServer.User user = GameWorld.Stored;
 			Assert.Equal(1, user.keys[20101]);
 			Assert.Equal(10, user.exp);
-			Assert.InRange(user.currency[2], 1050, 1100);
+			Assert.InRange(user.currency[CurrencyManager.SOFT_CURRENCY_TYPE], 1050, 1100);
 			Assert.All(user.units.Values, u => Assert.InRange(u.exp, 10, 20));
 			Assert.Single(user.items);
 			Assert.Contains("rewardSequencePVE/m_ExpText: +10", shown);
-			Assert.Contains("rewardSequencePVE/m_CurrencyText: " + (user.currency[2] - 1000), shown);
-			Assert.Contains("rewardSequencePVE/m_Currency/m_BaseCurrency: " + user.currency[2], shown);
+			Assert.Contains("rewardSequencePVE/m_CurrencyText: " + (user.currency[CurrencyManager.SOFT_CURRENCY_TYPE] - 1000), shown);
+			Assert.Contains("rewardSequencePVE/m_Currency/m_BaseCurrency: " + user.currency[CurrencyManager.SOFT_CURRENCY_TYPE], shown);
 			Assert.Contains("rewardSequencePVE/m_HeroXPBars[2]/m_XPText", shown);
 
 			shown = world.Do("press " + Continue);
@@ -151,7 +151,7 @@ public class BattleTests {
 			WaitFor(world, "[button] BattleUIManager/battleLostPanel/battleLostPanelButton");
 			Assert.DoesNotContain("battleOver", GameHost.Server.Commands);
 			Assert.Equal(0, GameWorld.Stored.exp);
-			Assert.Equal(1000, GameWorld.Stored.currency[2]);
+			Assert.Equal(1000, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 			Assert.False(GameWorld.Stored.keys.ContainsKey(20303));
 			world.Do("press BattleUIManager/battleLostPanel/battleLostPanelButton");
 			Assert.Equal("Village", GameHost.ActiveScene);
@@ -170,9 +170,9 @@ public class BattleTests {
 			string shown = world.Do("press " + Map + "/m_QuickLoot/m_ButtonStart");
 			Assert.Contains("(RewardSequenceScreen)", shown);
 			GameServer.User user = GameWorld.Stored;
-			Assert.Equal(6, user.stamina[1].amountUsed);
-			Assert.Equal(1, user.stamina[2].amountUsed);
-			Assert.InRange(user.currency[2], 1050, 1100);
+			Assert.Equal(6, user.stamina[StaminaManager.STAMINA_TYPE].amountUsed);
+			Assert.Equal(1, user.stamina[QuickLootStaminaManager.STAMINA_TYPE].amountUsed);
+			Assert.InRange(user.currency[CurrencyManager.SOFT_CURRENCY_TYPE], 1050, 1100);
 			Assert.True(user.items[5025] > 0);
 			Assert.Contains("txtQuickLoot: 4", shown);
 			// Closed, the list is filled again, the old panels gone.
@@ -232,7 +232,7 @@ public class BattleTests {
 			world.Do("press " + Hero(ROGUE));
 			world.Do("press " + Picker + "/m_StartGameButton");
 			Assert.Equal("Battle", GameHost.ActiveScene);
-			Assert.Equal(115, GameWorld.Stored.battleInProgress);
+			Assert.Equal(DB.BattleDB.HARD_BATTLE_ID_SKEIN_1, GameWorld.Stored.battleInProgress);
 		}
 	}
 

@@ -126,7 +126,7 @@ public class HeroTests {
 			Assert.Contains(Page + "txtRank: 2", shown);
 			Assert.Equal(2, GameWorld.Stored.units.Values.Single(u => u.classID == 41).rank);
 			Assert.Equal(2, GameWorld.Stored.items[5041]);
-			Assert.Equal(900, GameWorld.Stored.currency[2]);
+			Assert.Equal(900, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 		}
 	}
 
@@ -143,7 +143,7 @@ public class HeroTests {
 				Assert.Contains("m_SkillInfo/txtLevel: 2", shown);
 				Assert.Contains("m_SkillInfo/txtCost: 200", shown);
 				Assert.True(GameWorld.Stored.units.Values.Single(u => u.classID == 41).unitKeys.ContainsKey(1002));
-				Assert.Equal(900, GameWorld.Stored.currency[2]);
+				Assert.Equal(900, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 				Assert.Equal(1, leveled);
 			} finally { SkillInfoPopup.onHeroSkillLeveled -= heard; }
 		}

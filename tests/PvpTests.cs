@@ -31,7 +31,7 @@ public class PvpTests {
 		GameWorld.Reach(user, 5);
 		foreach (int key in DB.PvpDB.s_PlacementMatchkeys) user.keys[key] = 1;
 		user.numTrophies = trophies;
-		user.currency[2] = coins;
+		user.currency[CurrencyManager.SOFT_CURRENCY_TYPE] = coins;
 		Store(world, user);
 		for (int i = 0; i < others.Length; i++) {
 			GameServer.User other = JsonConvert.DeserializeObject<GameServer.User>(JsonConvert.SerializeObject(user));
@@ -76,7 +76,7 @@ public class PvpTests {
 			shown = world.Do("press " + Result + "m_OkayButton");
 			Assert.Contains(Arena + "trophyCountText: 30", shown);
 			Assert.Contains(Arena + "progressBarText: 0/2", shown);
-			Assert.Equal(1100, User().currency[2]);
+			Assert.Equal(1100, User().currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 			shown = world.Do("press " + Arena + "gauntletChestButton");
 			Assert.Contains("Menu_RewardSequence(Clone)/rewardCardItem/zoopText: x100", shown);
 			Assert.DoesNotContain("gauntletChestButton", world.Do("press Menu_RewardSequence(Clone)/backgroundButton"));
@@ -177,11 +177,11 @@ public class PvpTests {
 			shown = world.Do("press " + Team + "m_NewEnemyButtonFrame/m_NewEnemyButton");
 			Assert.Contains(Team + "m_OpponentName: Other", shown);
 			Assert.Contains(Team + "m_NewEnemyButtonFrame/m_NewEnemyCost: 451", shown);
-			Assert.Equal(5, User().currency[2]);
+			Assert.Equal(5, User().currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 			shown = world.Do("press " + Team + "m_NewEnemyButtonFrame/m_NewEnemyButton");
 			Assert.Contains("(menu_ShopOOR)", shown);
 			Assert.Equal(1, GameHost.Server.Commands.Count(c => c == "pvpRefreshOpponents"));
-			Assert.Equal(5, User().currency[2]);
+			Assert.Equal(5, User().currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 		}
 	}
 
@@ -195,14 +195,14 @@ public class PvpTests {
 			string shown = Enter(world);
 			Assert.Contains(Arena + "subMenuTournamentEnd/rankNumberText: 1", shown);
 			Assert.Contains(Arena + "subMenuTournamentEnd/scrollBox/m_Content/listItem_PvpLeaderboardEnd(Clone)[1]/usernameText: Rival", shown);
-			Assert.Equal((80L, 1), (User().currency[1], User().items[202]));
+			Assert.Equal((80L, 1), (User().currency[CurrencyManager.HARD_CURRENCY_TYPE], User().items[202]));
 
 			shown = world.Do("press " + Arena + "subMenuTournamentEnd/collectRewardsButton");
 			Assert.Contains("Menu_RewardSequence(Clone)/rewardCardItem/zoopText: x10", shown);
 			for (int i = 0; i < 5 && shown.Contains("(RewardSequenceScreen)"); i++) shown = world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			Assert.DoesNotContain("subMenuTournamentEnd", shown);
 			Assert.DoesNotContain("subMenuTournamentEnd", Enter(world));
-			Assert.Equal(80L, User().currency[1]);
+			Assert.Equal(80L, User().currency[CurrencyManager.HARD_CURRENCY_TYPE]);
 		}
 	}
 }

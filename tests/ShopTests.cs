@@ -23,7 +23,7 @@ public class ShopTests {
 			Assert.Contains("txtCoins: 500", shown);
 			Assert.Contains("Menu_RewardSequence(Clone)/titleText: BASIC VAULT KEY", shown);
 			Assert.Equal(1, GameWorld.Stored.items[201]);
-			Assert.Equal(500, GameWorld.Stored.currency[2]);
+			Assert.Equal(500, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 		}
 	}
 
@@ -39,7 +39,7 @@ public class ShopTests {
 			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
 			Assert.Contains(Rows + "listItem_Shop(Clone)[2]/txtName: BAG OF COINS", shown);
 			Assert.False(GameWorld.Stored.items.ContainsKey(202));
-			Assert.Equal(50, GameWorld.Stored.currency[1]);
+			Assert.Equal(50, GameWorld.Stored.currency[CurrencyManager.HARD_CURRENCY_TYPE]);
 		}
 	}
 
@@ -47,15 +47,15 @@ public class ShopTests {
 	public void ABattleShortOfStaminaNamesTheShortfallAndItsGoToShopOpensTheCurrenciesAtTheEnergyRefill() {
 		using (var world = new GameWorld()) {
 			const string Popup = "VillageManager/m_OverlayParent/Menu_OutOfPVEStamina(Clone)/";
-			world.Restart(u => u.stamina[1] = new GameServer.Stamina { staminaType = 1, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+			world.Restart(u => u.stamina[StaminaManager.STAMINA_TYPE] = new GameServer.Stamina { staminaType = StaminaManager.STAMINA_TYPE, amountUsed = 30, elapsedTime = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
 			string shown = BattleTests.StartBattle(world, 0, BattleTests.Mission, BattleTests.ROGUE);
 			Assert.Contains(Popup + "txtHeader: TXT_SCRIPTS_SHOP_NOTENOUGH ENERGY", shown);
 			Assert.Contains(Popup + "TxtButtonLHeader: TXT_SCRIPTS_Shop_Buys 4 Energy!", shown);
 			shown = world.Do("press " + Popup + "ButtonGotoShop");
 			Assert.Contains("menus: Menu_Shop(Clone) (menu_Shop)\n", shown);
 			Assert.Contains(Rows + "listItem_Shop(Clone)/txtName: ENERGY REFILL", shown);
-			Assert.Equal(30, GameWorld.Stored.stamina[1].amountUsed);
-			Assert.Equal(50, GameWorld.Stored.currency[1]);
+			Assert.Equal(30, GameWorld.Stored.stamina[StaminaManager.STAMINA_TYPE].amountUsed);
+			Assert.Equal(50, GameWorld.Stored.currency[CurrencyManager.HARD_CURRENCY_TYPE]);
 		}
 	}
 
@@ -74,7 +74,7 @@ public class ShopTests {
 			Assert.Equal(1, GameWorld.Stored.items[5041]);
 			Assert.Contains("is not interactable", world.Do("press " + Shop + "menuConfrmHeroes/buttonBuy"));
 			Assert.Equal(1, GameWorld.Stored.items[5041]);
-			Assert.Equal(800, GameWorld.Stored.currency[2]);
+			Assert.Equal(800, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 		}
 	}
 
@@ -87,7 +87,7 @@ public class ShopTests {
 			Assert.Contains("InitiatePurchase com.game.knightpack PurchasingUnavailable", UnityPurchasing.Recorded);
 			Assert.DoesNotContain("validateIAP", GameHost.Server.Commands);
 			Assert.Equal(3, GameWorld.Stored.units.Count);
-			Assert.Equal(50, GameWorld.Stored.currency[1]);
+			Assert.Equal(50, GameWorld.Stored.currency[CurrencyManager.HARD_CURRENCY_TYPE]);
 		}
 	}
 

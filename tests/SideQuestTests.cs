@@ -62,7 +62,7 @@ public class SideQuestTests {
 			string shown = world.Do("press " + Frame + "inProgress/speedUpButton");
 			Assert.Contains("txtCrowns: 41", shown);
 			Assert.Contains("[button] " + Frame + "ready/openChestButton", shown);
-			Assert.Equal(41L, GameWorld.Stored.currency[1]);
+			Assert.Equal(41L, GameWorld.Stored.currency[CurrencyManager.HARD_CURRENCY_TYPE]);
 			Assert.DoesNotContain("completeSideQuest", GameHost.Server.Commands);
 		}
 	}

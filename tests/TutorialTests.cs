@@ -140,7 +140,7 @@ public class TutorialTests {
 			Assert.Equal(new[] { 4 }, GameWorld.Stored.sideQuests.Single().units);
 			Read(world);
 			world.Do("press " + Frame + "inProgress/speedUpButton");
-			Assert.Equal(50, GameWorld.Stored.currency[1]);
+			Assert.Equal(50, GameWorld.Stored.currency[CurrencyManager.HARD_CURRENCY_TYPE]);
 			world.Do("press " + Frame + "ready/openChestButton");
 			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
 			world.Do("press Menu_RewardSequence(Clone)/backgroundButton");
