@@ -218,8 +218,8 @@ public class BattleUIManager : MonoBehaviour
 		BattleOverData.Clear();
 
 		// Persistant Saving for pvp & other enter battle call
-		if (PlayerPrefs.HasKey ("BattleStartAuthenticationSaved")) {
-			PlayerPrefs.DeleteKey ("BattleStartAuthenticationSaved");
+		if (PlayerPrefs.HasKey (BattleStart.SAVED_KEY)) {
+			PlayerPrefs.DeleteKey (BattleStart.SAVED_KEY);
 		}
 
         if (BattleInitData.pvpID == 0 && playerWin == false)

@@ -40,7 +40,7 @@ public class DevTutorialProgress : MonoBehaviour
 
             // Non-numeric text makes int.Parse throw; negative numbers are clamped to 0.
             int val = Mathf.Max(0, int.Parse(value));
-            PlayerPrefs.SetInt("TUTORIAL_PROGRESS_KEY", val);
+            PlayerPrefs.SetInt(IntroTutorialManager.TUTORIAL_PROGRESS_KEY, val);
             m_DevProgressInputField.text = val.ToString();
             Debug.Log("Set Tutorial Progress");
         });

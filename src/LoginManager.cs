@@ -313,7 +313,7 @@ public class LoginManager : MonoBehaviour {
             GSStaticData<GSExpEvent>.Fill(login.eventData != null && login.eventData.expEvents != null ? login.eventData.expEvents : new Dictionary<string, GSExpEvent>());
 
             // Temporary sanity check for tutorial progression (if server sends back zero or is unresponsive):
-            int tutorialProgressChecker = PlayerPrefs.GetInt("TUTORIAL_PROGRESS_KEY", 0);
+            int tutorialProgressChecker = PlayerPrefs.GetInt(IntroTutorialManager.TUTORIAL_PROGRESS_KEY, 0);
             if(tutorialProgressChecker > 0) {
                 for(int i = 1; i <= tutorialProgressChecker; i++) {
                     // Assumes checkpointKeys has at least tutorialProgressChecker + 1 entries; a

@@ -16,7 +16,7 @@ public static class TutorialProgressManager {
 		}
 		// Saved progress counts checkpoints from 1, as LoginManager reads it back.
 		if (IntroTutorialManager.checkpointKeys.Count > 0) {
-			PlayerPrefs.SetInt("TUTORIAL_PROGRESS_KEY", IntroTutorialManager.checkpointKeys.Keys.Max());
+			PlayerPrefs.SetInt(IntroTutorialManager.TUTORIAL_PROGRESS_KEY, IntroTutorialManager.checkpointKeys.Keys.Max());
 		}
 	}
 }

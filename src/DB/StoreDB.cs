@@ -324,7 +324,7 @@ namespace DB
             if (cost != null) {
                 foreach (var key in cost) {
                     // only 1 for now, we wont exit if we find more type 3 reqs just yet
-                    if (key.craftingReqType == 3) {
+                    if (key.craftingReqType == CraftingDB.CURRENCY_CRAFTING_REQUIREMENT_TYPE) {
                         return new KeyValuePair<int, int> (key.reqKey, key.reqVal);
                     }
                 }

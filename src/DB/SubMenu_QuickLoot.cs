@@ -172,9 +172,9 @@ namespace DB
 
 			foreach (CraftingDB.QuantityChanceItem kvp in allRewards)
 			{
-				// Entries with zero chance are never shown. Category 11 is a hero piece and gets a
+				// Entries with zero chance are never shown. A hero piece gets a
 				// reset timer; the other branches build the same generic panel.
-				if (ItemDB.GetItem(kvp.item.ID).category == 11 && kvp.chance > 0.0f)
+				if (ItemDB.GetItem(kvp.item.ID).category == (int)ItemCategory.HeroPiece && kvp.chance > 0.0f)
 				{
 					bool resetTime = false;
 					int timestamp = BattleDB.GetBattlePieceResetTime(m_MenuMap.GetBattleID());
@@ -203,7 +203,7 @@ namespace DB
 					m_HeroPieces.Add(tempObject);
 
 				}
-				else if (ItemDB.GetItem(kvp.item.ID).category == 12 && kvp.chance > 0.0f)
+				else if (ItemDB.GetItem(kvp.item.ID).category == (int)ItemCategory.Pet && kvp.chance > 0.0f)
 				{
 					GameObject tempObject = GameObject.Instantiate(m_GenericItemPanel);
 					tempObject.gameObject.transform.SetParent(m_ScrollingPanelParent.transform, false);
@@ -211,7 +211,7 @@ namespace DB
 					tempObject.GetComponent<listItem_GenericItem>().Setup(kvp.item, kvp.minQuantity, kvp.maxQuantity, false, true);
 
 				}
-				else if (ItemDB.GetItem(kvp.item.ID).category == 13 && kvp.chance > 0.0f)
+				else if (ItemDB.GetItem(kvp.item.ID).category == (int)ItemCategory.GuildPermissions && kvp.chance > 0.0f)
 				{
 					GameObject tempObject = GameObject.Instantiate(m_GenericItemPanel);
 					tempObject.gameObject.transform.SetParent(m_ScrollingPanelParent.transform, false);
