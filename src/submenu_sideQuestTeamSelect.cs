@@ -25,7 +25,7 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
 
     private MapHeroPanel[] m_HeroPanels = new MapHeroPanel[0];
     private GameObject[] m_HeroObjects = new GameObject[MAX_SELECTABLE_UNITS]; // Currently instantiated unit objects.
-    public int[] m_SelectedUnits = new int[MAX_SELECTABLE_UNITS]; // These are unit indices, NOT unit IDs.
+    public int[] m_SelectedUnits = new int[MAX_SELECTABLE_UNITS]; // Unit IDs per slot, INVALID_ID when empty.
     private bool m_Init;
     private int m_SelectedUnitCount;
     private bool m_InTouch;
@@ -87,26 +87,26 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             this.m_SelectedUnitCount--;
             m_Init = false;
             // The panel to restore is the one of the hero that filled this slot.
-            var firstMapHeroPanel = m_HeroPanels[index];
-            if (firstMapHeroPanel) {
-                firstMapHeroPanel.SetSelected(false);
-                firstMapHeroPanel.gameObject.SetActive(true);
+            var clearedHeroPanel = m_HeroPanels[index];
+            if (clearedHeroPanel) {
+                clearedHeroPanel.SetSelected(false);
+                clearedHeroPanel.gameObject.SetActive(true);
             }
             this.UpdateCount();
 
             m_ScrollRect.horizontalNormalizedPosition = 0;
 
-            int sCurrentPower = 0;
+            int currentPower = 0;
             m_SelectedUnitCount = 0;
             for(int i = 0; i < m_SelectedUnits.Length; i++) {
                 if (m_SelectedUnits[i] != INVALID_ID) {
                     // m_SelectedUnitCount is counted again from zero over every filled slot.
                     var heroPower = Mathf.RoundToInt(BlitzHelper.currentUser.units[m_SelectedUnits[i]].displayPower);
-                    sCurrentPower += heroPower;
+                    currentPower += heroPower;
                     m_SelectedUnitCount++;
                 }
             }
-            m_PowerText.text = sCurrentPower.ToString();
+            m_PowerText.text = currentPower.ToString();
 
 
 
@@ -114,10 +114,10 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             // Capped at 100, not floored. Example: 450 power against a requirement of 600 gives
             // 0.75 and shows "75%". The gradient gets the same uncapped ratio, so teams above the
             // requirement evaluate past 1.
-            float successRate = Mathf.Min(100, (sCurrentPower / powerRequirement) * 100);
+            float successRate = Mathf.Min(100, (currentPower / powerRequirement) * 100);
             int rate = (int)successRate;
             m_SuccessRateText.text = rate.ToString() + "%";
-            m_SuccessRateText.color = successGradient.Evaluate(sCurrentPower / powerRequirement);
+            m_SuccessRateText.color = successGradient.Evaluate(currentPower / powerRequirement);
         }
     }
 
@@ -130,8 +130,8 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
         Character currentUnit = BlitzHelper.currentUser.units[unitId];
         List<AssetBundles.AssetBundleLoadAssetOperationFull> assetBundleLoadAssetOperationList = AssetBundles.AssetBundleManager.getInstance("characters").GetAssetsInProgress(currentUnit.resourceName);
 
-        foreach (AssetBundles.AssetBundleLoadAssetOperationFull bundleLoadAssetOperationList in assetBundleLoadAssetOperationList) {
-            bundleLoadAssetOperationList.Abort();
+        foreach (AssetBundles.AssetBundleLoadAssetOperationFull operation in assetBundleLoadAssetOperationList) {
+            operation.Abort();
         }
 
 
@@ -147,9 +147,9 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
         // The list can shrink or grow as panels are hidden and shown, so the scroll position is
         // clamped back into 0..1.
         m_ScrollRect.horizontalNormalizedPosition = Mathf.Clamp01(m_ScrollRect.horizontalNormalizedPosition);
-        foreach (var m_heroPanel in m_HeroPanels) {
+        foreach (var heroPanel in m_HeroPanels) {
             // Every list panel is disabled once MAX_UNITS slots are filled.
-            m_heroPanel.SetDisabled(m_SelectedUnitCount >= submenu_sideQuestTeamSelect.MAX_UNITS);
+            heroPanel.SetDisabled(m_SelectedUnitCount >= submenu_sideQuestTeamSelect.MAX_UNITS);
         }
         // Start needs at least MIN_UNITS heroes and the quest's required characters to be present.
         var active = m_SelectedUnitCount >= submenu_sideQuestTeamSelect.MIN_UNITS;
@@ -477,19 +477,19 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             var indexOnSideQuest = heroesActiveInSideQuests.FindIndex(x=>x == availableHeroes[i].unitID);
             if(indexOnSideQuest > -1) {
                 Debug.Log("Away in quest!!!");
-                var hero = heroesActiveInSideQuests[indexOnSideQuest];
+                var unitID = heroesActiveInSideQuests[indexOnSideQuest];
                 // String concatenation binds tighter than ==, so this compares a string to null
                 // and always logs "we found it".
-                Debug.Log("Found hero ? " + hero == null ? "it's null" : "we found it");
+                Debug.Log("Found hero ? " + unitID == null ? "it's null" : "we found it");
 
 
-                var SideQuest = cachedSideQuests.FirstOrDefault(x => {
-                    return x != null && x.units != null && x.complete == 0 && x.units.Contains(hero);
+                var awayQuest = cachedSideQuests.FirstOrDefault(x => {
+                    return x != null && x.units != null && x.complete == 0 && x.units.Contains(unitID);
                 });
 
-                if (SideQuest != null) {
+                if (awayQuest != null) {
                     Debug.Log("Got heroSideQuest");
-                    instance.AwayOnQuest(SideQuest);
+                    instance.AwayOnQuest(awayQuest);
                 } else {
                     Debug.Log("Couldn't find userSideQuest where the hero is WTF");
                 }
@@ -503,10 +503,10 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
         for (int i = 0; i < m_PlayerUnits.Length; i++) {
             // Every slot with a class matching some owned panel is filled with the first such
             // hero not yet in a slot. Slots are then locked when their class ID is above 0.
-            int m_heroPanelIndex = Array.FindIndex(m_HeroPanels, x => x.m_ClassID == m_PlayerUnits[i].m_ClassID && Array.IndexOf(m_SelectedUnits, x.GetUnitID()) == -1);
+            int heroPanelIndex = Array.FindIndex(m_HeroPanels, x => x.m_ClassID == m_PlayerUnits[i].m_ClassID && Array.IndexOf(m_SelectedUnits, x.GetUnitID()) == -1);
 
-            if (m_heroPanelIndex != -1) {
-                ButtonUnitSelected(m_heroPanelIndex);
+            if (heroPanelIndex != -1) {
+                ButtonUnitSelected(heroPanelIndex);
             }
 
         }
@@ -538,26 +538,26 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             }
         }
 
-        bool noStacking = true;
+        bool meetsRequirement = true;
         // Each empty slot within heroCount is tried in order, and the hero goes into the first
         // one whose requirement it meets.
         for (int j = 0; j < this.m_SelectedUnits.Length && j < this.m_HeroObjects.Length && j < sideQuest.heroCount; j++) {
             if (this.m_SelectedUnits[j] == submenu_sideQuestTeamSelect.INVALID_ID) {
-                noStacking = true;
+                meetsRequirement = true;
                 if (m_PlayerUnits[j].requirement != null) {
                     int classID = m_PlayerUnits[j].m_ClassID;
                     if (m_PlayerUnits[j].requirement.type == "affinity") {
                         Character tempChar = null;
                         BlitzHelper.currentUser.units.TryGetValue(unitId, out tempChar);
                         if (tempChar != null && tempChar.affinity != m_PlayerUnits[j].requirement.valueAsString) {
-                            noStacking = false;
+                            meetsRequirement = false;
                         }
 
                     } else if (classID != 0 && m_HeroPanels[unitIndex].m_ClassID != classID) {
-                        noStacking = false;
+                        meetsRequirement = false;
                     }
                 }
-                if (noStacking) {
+                if (meetsRequirement) {
                     this.LoadUnit(unitIndex, j, unitId);
                     Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_drop");
                     Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_assign");
@@ -596,30 +596,30 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
 
 
         // add units required by quest
-        foreach (var character in sideQuest.reqs ?? Enumerable.Empty<SideQuestDB.SideQuestRequirements>()) {
-            Character heroPanel = null;
-            switch (character.type) {
+        foreach (var req in sideQuest.reqs ?? Enumerable.Empty<SideQuestDB.SideQuestRequirements>()) {
+            Character hero = null;
+            switch (req.type) {
                 case "classID":
-                    var classID = character.valueAsInt;
+                    var classID = req.valueAsInt;
                     if (classID > 0) {
-                        heroPanel = heroes.FirstOrDefault(x => x.classID == classID);
+                        hero = heroes.FirstOrDefault(x => x.classID == classID);
                     } else {
-                        Debug.LogError("Invalid side quest classID requirement: " + character.valueAsString);
+                        Debug.LogError("Invalid side quest classID requirement: " + req.valueAsString);
                     }
 
                     break;
                 case "affinity":
-                    var temp = character.valueAsString;
-                    heroPanel = heroes.FirstOrDefault(x => x.affinity == temp);
+                    var affinity = req.valueAsString;
+                    hero = heroes.FirstOrDefault(x => x.affinity == affinity);
                     break;
                 default:
-                    Debug.LogError("Unsupported side quest hero requirement type: " + character.type);
+                    Debug.LogError("Unsupported side quest hero requirement type: " + req.type);
                     break;
             }
 
-            if (heroPanel != null) {
-                finalUnits.Add(heroPanel);
-                heroes.Remove(heroPanel);
+            if (hero != null) {
+                finalUnits.Add(hero);
+                heroes.Remove(hero);
             } else {
                 Debug.Log("Character is null and couldn't add to team");
             }
@@ -635,8 +635,8 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             var currentPower = finalUnits.Sum(x => x.displayPower);
             // Filling stops once the team's power passes the quest's power by at least 1. Example:
             // power 300 with 290 already chosen keeps adding heroes.
-            var remainingPower = currentPower - sideQuest.power;
-            if (remainingPower >= 1) {
+            var surplusPower = currentPower - sideQuest.power;
+            if (surplusPower >= 1) {
                 break;
             }
 
@@ -718,14 +718,14 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
     /// slot is filled.
     /// </summary>
     public List<int> GetHeroIDsForQuest() {
-        List<int> hereIDs = new List<int>();
+        List<int> heroIDs = new List<int>();
         foreach (var player in m_PlayerUnits) {
             if (player.gameObject.activeSelf && (player.GetUnitID() != 0)) {
-                hereIDs.Add(player.GetUnitID());
+                heroIDs.Add(player.GetUnitID());
             }
         }
-        if (hereIDs.Count > 0) {
-            return hereIDs;
+        if (heroIDs.Count > 0) {
+            return heroIDs;
         }
 
         print("ERROR: No Ids for SideQuest!");
