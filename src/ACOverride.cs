@@ -114,7 +114,7 @@ public abstract class ACOverride : MonoBehaviour {
         if (delay > Core.Util.SUPER_LOW_PRECISION_EPSILON)
             yield return new WaitForSeconds(delay);
 
-        ActionBasicAddon createdAddon = (ActionBasicAddon)GameObject.Instantiate(addon, targetPos.position, targetPos.rotation);
+        ActionBasicAddon createdAddon = GameObject.Instantiate(addon, targetPos.position, targetPos.rotation);
         if (attachTo != null && createdAddon != null)
         {
             createdAddon.transform.parent = attachTo;

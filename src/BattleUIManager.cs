@@ -121,7 +121,7 @@ public class BattleUIManager : MonoBehaviour
 				else
 					PvpEnemyName.text = ScriptLocalization.TXT_SCRIPTS_Generic_UnknownUser;
 
-				PvpEnemyTrophies.text = Core.Util.FormatNumber(BattleInitData.pvpOpponentData.numTrophies).ToString();
+				PvpEnemyTrophies.text = Core.Util.FormatNumber(BattleInitData.pvpOpponentData.numTrophies);
 			}
 			else
 			{

@@ -31,7 +31,7 @@ public class CharTurnManager
 			round++;
 			// Faster first; heroes before enemies on a tie, then by slot.
 			m_Queue.AddRange(all.Where(x => !x.isDead)
-				.OrderByDescending(x => (float)x.character.speed)
+				.OrderByDescending(x => x.character.speed)
 				.ThenByDescending(x => x.isHeroTeam)
 				.ThenBy(x => x.teamIndex));
 		}

@@ -46,7 +46,7 @@ public class DMCharacterUIHandler : MonoBehaviour
 	public float AddPotentialDamage(float damage)
 	{
 		if (m_BattleCharacter == null) return 0f;
-		float left = Mathf.Max(0f, (float)m_BattleCharacter.character.hp - m_PotentialDamage);
+		float left = Mathf.Max(0f, m_BattleCharacter.character.hp - m_PotentialDamage);
 		float added = Mathf.Clamp(damage, 0f, left);
 		m_PotentialDamage += added;
 		Refresh();
@@ -57,7 +57,7 @@ public class DMCharacterUIHandler : MonoBehaviour
 	public float AddPotentialHeal(float heal)
 	{
 		if (m_BattleCharacter == null) return 0f;
-		float missing = Mathf.Max(0f, (float)m_BattleCharacter.character.maxHP - (float)m_BattleCharacter.character.hp - m_PotentialHeal);
+		float missing = Mathf.Max(0f, m_BattleCharacter.character.maxHP - m_BattleCharacter.character.hp - m_PotentialHeal);
 		float added = Mathf.Clamp(heal, 0f, missing);
 		m_PotentialHeal += added;
 		Refresh();
@@ -94,8 +94,8 @@ public class DMCharacterUIHandler : MonoBehaviour
 	void Refresh()
 	{
 		if (m_BattleCharacter == null) return;
-		float max = Mathf.Max(1f, (float)m_BattleCharacter.character.maxHP);
-		float hp = (float)m_BattleCharacter.character.hp;
+		float max = Mathf.Max(1f, m_BattleCharacter.character.maxHP);
+		float hp = m_BattleCharacter.character.hp;
 		if (m_HealthFill != null) m_HealthFill.fillAmount = (hp - m_PotentialDamage) / max;
 		if (m_PotentialDamageFill != null) m_PotentialDamageFill.fillAmount = hp / max;
 		if (m_PotentialHealFill != null) m_PotentialHealFill.fillAmount = (hp + m_PotentialHeal) / max;

@@ -166,7 +166,7 @@ public class DevStartManager : MonoBehaviour {
 		LoadingManager loadingMan = FindObjectOfType<LoadingManager>();
 		if(loadingMan == null)
 		{
-			GameObject loadMan = (GameObject)Instantiate(loadingManager);
+			GameObject loadMan = Instantiate(loadingManager);
 			DontDestroyOnLoad(loadMan);
 		}
 		
@@ -184,7 +184,7 @@ public class DevStartManager : MonoBehaviour {
 		LoadingManager loadingMan = FindObjectOfType<LoadingManager>();
 		if(loadingMan == null)
 		{
-			GameObject loadMan = (GameObject)Instantiate(loadingManager);
+			GameObject loadMan = Instantiate(loadingManager);
 			DontDestroyOnLoad(loadMan);
 		}
 		

@@ -83,8 +83,8 @@ public class IntroTestManager : MonoBehaviour
 		GameObject mapPrefab = TestEnvironment.LoadPrefab(m_TestIntros[index].m_MapBundlePath, m_TestIntros[index].m_MapPrefabName);
 		if (mapPrefab == null) return;
         
-        m_Map = ((GameObject)Instantiate(mapPrefab)).GetComponent<RailManager>();
-        m_Boss = ((GameObject)Instantiate(m_TestIntros[index].m_BossPrefab));
+        m_Map = Instantiate(mapPrefab).GetComponent<RailManager>();
+        m_Boss = Instantiate(m_TestIntros[index].m_BossPrefab);
 		m_Boss.GetComponent<BattleChar>().flip();
 		IntroManager.Get().m_Boss = m_Boss;
 

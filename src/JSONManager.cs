@@ -79,7 +79,7 @@ public class JSONManager : Singleton<JSONManager>
         int localVersion = -1;
         if (localVersions.ContainsKey(filename))
         {
-            localVersion = (int)localVersions[filename];
+            localVersion = localVersions[filename];
         }
         
         if (localVersions.ContainsKey(filename))
@@ -90,12 +90,12 @@ public class JSONManager : Singleton<JSONManager>
             }   
             else
             {
-                loadJSONFile(filename, false, (int)remoteVersions[filename]);
+                loadJSONFile(filename, false, remoteVersions[filename]);
             }
         }
         else
         {
-            loadJSONFile(filename, false, (int)remoteVersions[filename]);
+            loadJSONFile(filename, false, remoteVersions[filename]);
         }
     }
     

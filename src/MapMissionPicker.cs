@@ -94,12 +94,12 @@ public class MapMissionPicker : MonoBehaviour
             {   // boss
                 // Boss panels have their own height, and it is added up here so the content size
                 // matches the mixed list.
-                m_MissionPanels[i] = (MapMissionPanel)Instantiate(m_MissionPanelBossPrefab);
+                m_MissionPanels[i] = Instantiate(m_MissionPanelBossPrefab);
                 contentHeight += missionPanelBossHeight;
             }
             else
             {   // normal mission
-                m_MissionPanels[i] = (MapMissionPanel)Instantiate(m_MissionPanelPrefab);
+                m_MissionPanels[i] = Instantiate(m_MissionPanelPrefab);
                 contentHeight += missionPanelHeight;
             }
 

@@ -27,7 +27,7 @@ public class Pet : GSPet {
 		// Curve runs from 0 at level 1 to scale at level 60: a power curve scaled by (scale -
 		// offset*59) plus a linear offset*(level-1), so at level 60 the terms sum to exactly
 		// scale.
-		return (Mathf.Pow((float)(level-1) / (float)(MAX_PET_LEVEL-1), rarityExponent) * (rarityScale - (rarityOffset * (float)(MAX_PET_LEVEL-1))) + rarityOffset * (float)(level-1));
+		return (Mathf.Pow((float)(level-1) / (float)(MAX_PET_LEVEL-1), rarityExponent) * (rarityScale - (rarityOffset * (MAX_PET_LEVEL-1))) + rarityOffset * (level-1));
 	}
 
 	[JsonIgnore]

@@ -69,7 +69,7 @@ public class PvpTokenFillMenu : MonoBehaviour {
         // animates up to the current value.
         txtProgress.text = string.Format("{0}/{1}", winTierValues.Key - 1, winTierValues.Value);
 
-        fillVal = (float)(winTierValues.Key - 1f) / (float)winTierValues.Value;
+        fillVal = (winTierValues.Key - 1f) / winTierValues.Value;
         progressBar.fillAmount = fillVal;
 
         //if we have no chest to give, just show all chests claimed

@@ -240,7 +240,7 @@ public partial class RewardSequencePVP : MonoBehaviour
 
     IEnumerator SequenceDropBox()
     {
-        m_RewardChestInstance = Instantiate(m_BoxPrefab) as GameObject;
+        m_RewardChestInstance = Instantiate(m_BoxPrefab);
         Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_battlechest_appear");
         // The box is placed where the current enemy controller stands, rotated to face the camera.
         m_RewardChestInstance.transform.position = mManager.map.GetCurrentEnemyControllerOrientation().GetPosition();
@@ -253,7 +253,7 @@ public partial class RewardSequencePVP : MonoBehaviour
 
     IEnumerator SequenceDropChest()
     {
-		m_RewardChestInstance = Instantiate (m_ChestPrefab) as GameObject;
+		m_RewardChestInstance = Instantiate (m_ChestPrefab);
         Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_battlechest_appear");
         m_RewardChestInstance.transform.position = mManager.map.GetCurrentEnemyControllerOrientation().GetPosition();
         m_RewardChestInstance.transform.rotation = Quaternion.LookRotation(-Camera.main.transform.forward, Vector3.up);

@@ -122,7 +122,7 @@ public class RewardSequenceScreen : GameMenu
 
         // The aspect buckets are checked from widest to narrowest, so each one is a lower bound.
         // Any ratio below 1.2 keeps the default text layout and the current currentAspect.
-        aspectRatio = (float)Screen.width / (float)Screen.height;
+        aspectRatio = (float)Screen.width / Screen.height;
 
         if (aspectRatio >= 1.7f) {
             AdjustTextSizes();
@@ -517,7 +517,7 @@ public class RewardSequenceScreen : GameMenu
     {
         // Summary cards are spawned inactive under the spawn point. They are not shown anywhere in
         // this file.
-        GameObject rewardItemGO = Instantiate(rewardCardItemPrefab, RewardCardItemSpawnPos) as GameObject;
+        GameObject rewardItemGO = Instantiate(rewardCardItemPrefab, RewardCardItemSpawnPos);
         rewardItemGO.transform.localScale = Vector3.one;
         rewardItemGO.transform.localPosition = new Vector3(0,160,0);
 

@@ -71,7 +71,7 @@ public class RewardXPBar : MonoBehaviour
     m_LevelUpXP = GSLevelExperience.toNext(m_CurrentLevel, m_Character.rarity);
     // Fill is the fraction of the current level already earned, e.g. 150 into a level needing 300
     // gives 0.5.
-    float startFill = (float)(m_StartingTotalXP - m_CurrentLevelTotalXP) / (float)m_LevelUpXP;
+    float startFill = (float)(m_StartingTotalXP - m_CurrentLevelTotalXP) / m_LevelUpXP;
     m_XPBar.fillAmount = startFill;
     m_GainedXPBar.fillAmount = 0f;
     if (m_Animating && (object)m_Character == (object)character)
@@ -96,7 +96,7 @@ public class RewardXPBar : MonoBehaviour
     }
     // Uses the raw timer ratio, not the animation curve, so the position kept here matches Update
     // only while the curve is linear.
-    float currentXP = Mathf.Lerp((float)m_StartingTotalXP, (float)m_FinalTotalXP, m_Timer / m_AnimationDuration);
+    float currentXP = Mathf.Lerp(m_StartingTotalXP, m_FinalTotalXP, m_Timer / m_AnimationDuration);
     float additionalDuration = ADDITIONAL_DURATION_PER_LEVEL * CalculateLevelDifference(m_FinalTotalXP, m_FinalTotalXP + addAmount, m_Character.rarity);
     m_GainedXP += addAmount;
     m_FinalTotalXP += addAmount;
@@ -104,7 +104,7 @@ public class RewardXPBar : MonoBehaviour
     // Rescales the timer so the bar keeps its current XP under the longer span, which the
     // following log line checks.
     m_Timer = (currentXP - m_StartingTotalXP) / (m_FinalTotalXP - m_StartingTotalXP) * m_AnimationDuration;
-    Debug.Log("RewardXPBar.AddToAnimation: Added xp " + addAmount + " additional duration: " + additionalDuration + " sanity check: " + currentXP + " == " + Mathf.Lerp((float)m_StartingTotalXP, (float)m_FinalTotalXP, m_Timer / m_AnimationDuration), null);
+    Debug.Log("RewardXPBar.AddToAnimation: Added xp " + addAmount + " additional duration: " + additionalDuration + " sanity check: " + currentXP + " == " + Mathf.Lerp(m_StartingTotalXP, m_FinalTotalXP, m_Timer / m_AnimationDuration), null);
   }
   /// <summary>
   /// Returns levels crossed as a fractional count: the starting level's filled fraction, plus the
@@ -186,7 +186,7 @@ public class RewardXPBar : MonoBehaviour
       return;
     }
     m_Timer += Time.deltaTime;
-    float currentXP = Mathf.Lerp((float)m_StartingTotalXP, (float)m_FinalTotalXP, m_AnimationCurve.Evaluate(m_Timer / m_AnimationDuration));
+    float currentXP = Mathf.Lerp(m_StartingTotalXP, m_FinalTotalXP, m_AnimationCurve.Evaluate(m_Timer / m_AnimationDuration));
     // Only one level-up per frame; a large jump crosses remaining levels over following frames.
     // Epsilon keeps float rounding from stopping just short of the threshold.
     if (currentXP - m_CurrentLevelTotalXP + Core.Util.EPSILON >= m_LevelUpXP)

@@ -365,7 +365,7 @@ public class SideQuestListItem : MonoBehaviour {
         var powerSum = parties.Sum(x => x.displayPower);
         // Ratio of party power to quest power, scaled by a server property; power 800 against 1000
         // at modifier 1 gives 0.8, which is Easy.
-        float chance = (float)powerSum / (float)currentSideQuest.power * GSProperties.ByIdAsFloat("side quests difficulty modifier");
+        float chance = powerSum / currentSideQuest.power * GSProperties.ByIdAsFloat("side quests difficulty modifier");
 
         // At or below 0.4 is Hard, above 0.4 up to 0.7 Medium, above 0.7 Easy.
         if (chance <= .4f)

@@ -9,7 +9,7 @@ public class SpawnFXBehaviour : MonoBehaviour {
 	private float m_Time = -1f;
 
 	public void PlayFX() {		
-		GameObject fx = (GameObject)Instantiate(m_FXPrefab);
+		GameObject fx = Instantiate(m_FXPrefab);
 		fx.transform.position = transform.position + m_Offset;
 		
 		float fxLifetime = GameUtil.CalculateEffectLifetime(fx);

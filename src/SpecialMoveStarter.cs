@@ -47,7 +47,7 @@ public class SpecialMoveStarter
 				return null;
 			}
 
-			GameObject newController = (GameObject)GameObject.Instantiate(controllerRef);
+			GameObject newController = GameObject.Instantiate(controllerRef);
 			AdditionalAttackOverride AAO = newController.GetComponent<AdditionalAttackOverride>();
 			if (AAO == null)
 			{

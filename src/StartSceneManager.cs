@@ -89,7 +89,7 @@ public class StartSceneManager : MonoBehaviour
 		if ((Screen.width*Screen.height) > width*height) {
 			// Attempt to maintain aspect.
 			// Don't use Screen.aspect, as on some platforms (iOS) it will report the default res aspect.
-			float aspect = (float)Screen.width/(float)Screen.height;
+			float aspect = (float)Screen.width/Screen.height;
 			
 			// Keeps the native aspect by growing one side of the 16:9 target. Example: 2400x1080
 			// at the 1280x720 target has aspect 2.22, which is 1.25 times 16:9, so the width
@@ -422,7 +422,7 @@ public class StartSceneManager : MonoBehaviour
 			int currentDownloads = ABM.Instance.getNumDownloadsInProgress();
 			// The fraction of the starting downloads now finished, for example 4 at the start and
 			// 1 left gives 0.75. It is computed but not used.
-			float pct = (((float)startingAssetBundleDownloadsInProgress * 1f) - ((float)currentDownloads * 1f)) / ((float)startingAssetBundleDownloadsInProgress * 1f);
+			float pct = ((float)startingAssetBundleDownloadsInProgress - currentDownloads) / startingAssetBundleDownloadsInProgress;
 			
 			yield return null;
 		}

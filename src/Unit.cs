@@ -38,7 +38,7 @@ public class Unit
     public static int GetExpTillNextLevel(int curentLevel, int classID)
     {
         string property = "experience rarity " + GSCharacter.ByClassID(classID).rarity + " fraction";
-        float aValue =((float) curentLevel/59.0f )*GSProperties.ByIdAsFloat(property);
+        float aValue =(curentLevel/59.0f )*GSProperties.ByIdAsFloat(property);
         float xp = Mathf.Pow(aValue, GSProperties.ByIdAsFloat("experience exponent")) * GSProperties.ByIdAsFloat("experience scale");
         return Mathf.Clamp(Mathf.RoundToInt(xp), 0, int.MaxValue);
     }

@@ -380,7 +380,7 @@ public class VillageManager : MonoBehaviour
         // Deactivating the prefab first makes the clone start inactive; the menu only shows when
         // OpenMenu is called on it.
         menuPrefab.SetActive(false);
-        GameObject menu = Instantiate(menuPrefab) as GameObject;
+        GameObject menu = Instantiate(menuPrefab);
 
 		// Popups and overlays go under their own parents so they draw over normal menus;
 		// world-space menus are left without a parent.
@@ -538,7 +538,7 @@ public class VillageManager : MonoBehaviour
             });
         });
         
-		float aspect = (float)Screen.width / (float)Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
         Matrix4x4 newProjectionMatrix = villageCamera.projectionMatrix;
         // Fixes the horizontal scale and derives the vertical one from the aspect ratio, keeping
         // the horizontal view constant. For 16:9 (aspect 1.78), m11 is about 6.02 and the field of

@@ -126,7 +126,7 @@ public class listItem_Skill : MonoBehaviour
 			m_GemProgressText.text = string.Format("{0}/{1}", num, m_GemQuantityRequirement);
 			// If the requirement quantity is 0 this divides by zero; for example 3 owned of 5
 			// needed fills the mask to 0.6.
-			m_GemProgressMask.fillAmount = (float)num / (float)m_GemQuantityRequirement;
+			m_GemProgressMask.fillAmount = (float)num / m_GemQuantityRequirement;
 			m_GemIcon.SetSprite(m_GemItemRequirement.img, false);
 			UITintable.SetBaseColor(m_GemIcon.myImg, Color.white);
 		}

@@ -153,7 +153,7 @@ public class listItem_Unit : MonoBehaviour {
         m_RankProgressBar.SetCurrentFill(0);
 		if (r != null && BlitzHelper.currentUser.items.ContainsKey(r.reqKey)) {
 			// Represent the amount of item we have out of the amount of item for awakenning collected.
-			float fillValue = Mathf.Clamp((float)BlitzHelper.currentUser.items[r.reqKey] / (float)r.reqVal, 0f, 1f);
+			float fillValue = Mathf.Clamp((float)BlitzHelper.currentUser.items[r.reqKey] / r.reqVal, 0f, 1f);
             m_RankProgressBar.SetCurrentFill(fillValue);
         }
         else if (r == null) {

@@ -396,7 +396,7 @@ public class menu_Pvp : GameMenu
 		KeyValuePair<int,int> v = DB.PvpDB.GetNextWinsRewardsValues(BlitzHelper.currentUser.pvpDailyWins, tier);
 		int chestTier = DB.PvpDB.ChestTierForWins(BlitzHelper.currentUser.pvpDailyWins);
 		this.progressBarText.text = $"{v.Key}/{v.Value}";
-		this.progressBar.fillAmount = (float)v.Key / (float)v.Value;
+		this.progressBar.fillAmount = (float)v.Key / v.Value;
 		// ChestTierForWins gives 0 both with no wins and after a full cycle, so 0 with wins shows
 		// 5/5.
 		this.gauntletProgressText.text = (chestTier == 0 && BlitzHelper.currentUser.pvpDailyWins > 0 ? 5 : chestTier)+ "/5";

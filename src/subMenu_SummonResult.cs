@@ -276,7 +276,7 @@ public class subMenu_SummonResult : GameMenu
         m_OldPieceCount++;
         this.txtHeroPieces.text = this.m_OldPieceCount + " / " + rankupReq;
 
-        float frac = m_OldPieceCount / Mathf.Max((float)rankupReq, 1f);
+        float frac = m_OldPieceCount / Mathf.Max(rankupReq, 1f);
         SetRankBarFill(Mathf.Clamp(frac, 0, 1f));
     }
 

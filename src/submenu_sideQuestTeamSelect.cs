@@ -65,9 +65,9 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
     public void ButtonClearSlot(int slotIndex) {
         if (this.m_SelectedUnits[slotIndex] == INVALID_ID)
             return;
-        int index = Array.FindIndex(this.m_HeroPanels, (Predicate<MapHeroPanel>)(x => x.GetUnitID() == this.m_SelectedUnits[slotIndex]));
+        int index = Array.FindIndex(this.m_HeroPanels, x => x.GetUnitID() == this.m_SelectedUnits[slotIndex]);
         if (index == -1) {
-            Debug.LogError((object)string.Format("MapHeroPicker.ButtonClearSlot: Trying to clear slot filled by a unit with an ID({0}) which does not exist in the list of owned units.", (object)this.m_SelectedUnits[slotIndex]));
+            Debug.LogError(string.Format("MapHeroPicker.ButtonClearSlot: Trying to clear slot filled by a unit with an ID({0}) which does not exist in the list of owned units.", this.m_SelectedUnits[slotIndex]));
         }
         else {
             // The first tap on a filled but unhighlighted slot only highlights it and returns. A
@@ -172,9 +172,9 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
         if (this.m_SelectedUnits[slotIndex] == INVALID_ID) {
             return; // This slot is empty anyway.
         }
-        int unitIndex = Array.FindIndex(this.m_HeroPanels, (Predicate<MapHeroPanel>)(x => x.GetUnitID() == this.m_SelectedUnits[slotIndex]));
+        int unitIndex = Array.FindIndex(this.m_HeroPanels, x => x.GetUnitID() == this.m_SelectedUnits[slotIndex]);
         if (unitIndex == -1) {
-            Debug.LogError((object)string.Format("MapHeroPicker.OnWindowDrag: Trying to clear slot filled by a unit with an ID({0}) which does not exist in the list of owned units.", (object)this.m_SelectedUnits[slotIndex]));
+            Debug.LogError(string.Format("MapHeroPicker.OnWindowDrag: Trying to clear slot filled by a unit with an ID({0}) which does not exist in the list of owned units.", this.m_SelectedUnits[slotIndex]));
             return;
         }
 
@@ -313,7 +313,7 @@ public class submenu_sideQuestTeamSelect : MonoBehaviour {
             if (this.m_SelectedUnits[slotIndex] != submenu_sideQuestTeamSelect.INVALID_ID) {
                 int unitIndex = Array.FindIndex(m_HeroPanels, x => m_SelectedUnits[slotIndex] == x.GetUnitID());
                 if (unitIndex == -1) {
-                    Debug.LogError((object)string.Format("MapHeroPicker.UnitDroppedEvent: Cannot find index of map hero panel with id {0}.", (object)this.m_SelectedUnits[slotIndex]));
+                    Debug.LogError(string.Format("MapHeroPicker.UnitDroppedEvent: Cannot find index of map hero panel with id {0}.", this.m_SelectedUnits[slotIndex]));
                     return;
                 }
 

@@ -277,7 +277,7 @@ namespace DB
 			foreach (var ci in cis) { weight += ci.weight; }
 			foreach (var ci in cis)
 			{
-				var fromWeight = weight == 0 ? 1 : (float)ci.weight / (float)weight;
+				var fromWeight = weight == 0 ? 1 : (float)ci.weight / weight;
 				var subItems = FlattenItemQC(ci.itemID);
 				foreach(var qq in subItems)
 				{
