@@ -373,9 +373,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 			case "dragKey":
 			{
 				overlay.specialActionKey.SetActive(true);
-				// With no items in category 4, the step ends early and leaves the key special
+				// With no keys, the step ends early and leaves the key special
 				// action visible.
-				if (BlitzHelper.currentUser.GetItemCategoryCount(4) <= 0)
+				if (BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.Key) <= 0)
 				{
 					yield break;
 				}
@@ -745,7 +745,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 				// Auto battle is switched off so that the scripted prompts below can wait on the
 				// player's own turns.
-				PlayerPrefs.SetInt("BattleOptions_AutoBattle", 0);
+				PlayerPrefs.SetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0);
 				SceneManager.LoadScene("Battle");
 				while (SceneManager.GetActiveScene().name != "Battle")
 				{
@@ -983,7 +983,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					Singleton<AnalyticsManager>.Instance.DoTutorialStep("battle 107, wave 3", 101073);
 				}
 
-				if (battle.ID == 203)
+				if (battle.ID == DB.BattleDB.EASY_BATTLE_ID_CAERNHOLME_1)
 				{
 					Singleton<UITutorialStateManager>.Instance.SetEnabled(UITutorialType.Combat_Options, true, true);
 					while (!BattleUIManager.Instance().skillSelectionPanel.isActiveAndEnabled)

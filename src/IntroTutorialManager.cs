@@ -284,7 +284,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 			return false;
 		}
 		// Applies only while the hero picker is open with that battle id selected.
-		if (FindObjectOfType<subMenu_HeroPicker>() != null && FindObjectOfType<subMenu_HeroPicker>().m_SelectedMission != null && FindObjectOfType<subMenu_HeroPicker>().m_SelectedMission.m_BattleID == 203) {
+		if (FindObjectOfType<subMenu_HeroPicker>() != null && FindObjectOfType<subMenu_HeroPicker>().m_SelectedMission != null && FindObjectOfType<subMenu_HeroPicker>().m_SelectedMission.m_BattleID == DB.BattleDB.EASY_BATTLE_ID_CAERNHOLME_1) {
 			return true;
 		}
 		return false;
@@ -358,7 +358,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				foreach (DB.CraftingDB.cRequirement requirement in requirements) {
 					// Only requirements of this type count as coin cost; each one's reqVal is
 					// summed, so two such requirements of 100 and 50 give 150.
-					if (requirement.craftingReqType == 3) {
+					if (requirement.craftingReqType == DB.CraftingDB.CURRENCY_CRAFTING_REQUIREMENT_TYPE) {
 						coinCost += requirement.reqVal;
 					}
 				}

@@ -195,8 +195,8 @@ public class LoginManager : MonoBehaviour {
             // sends none.
             Dictionary<int, DataUsedStamina> stamina = new Dictionary<int, DataUsedStamina>()
             {
-                { 1, new DataUsedStamina(1,0,0)},
-                { 2, new DataUsedStamina(2,0,0)}
+                { StaminaManager.STAMINA_TYPE, new DataUsedStamina(StaminaManager.STAMINA_TYPE,0,0)},
+                { QuickLootStaminaManager.STAMINA_TYPE, new DataUsedStamina(QuickLootStaminaManager.STAMINA_TYPE,0,0)}
             };
             DailyShopHero dailyShopHero = null;
             int[] pvpDefenders = new int[] {};

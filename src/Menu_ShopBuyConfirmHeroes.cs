@@ -132,7 +132,7 @@ public class menu_ShopBuyConfirmHeroes : GameMenu
 
         Color costColor = Color.white;
         // Currency ID 2 shows the coin icon; any other ID shows the crown icon.
-        if (rarityData.currencyID == 2)
+        if (rarityData.currencyID == CurrencyManager.SOFT_CURRENCY_TYPE)
             imgCurrencyType.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Coin");
         else
             imgCurrencyType.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Crowns");

@@ -40,7 +40,7 @@ public class menu_ShopOOR : GameMenu
         // Cost key is the currency ID (1 crowns, 2 coins) and value is the price.
         var cost = DB.StoreDB.GetStoreItemCost(selectedItem.m_StoreObj.craftingID);
         shopParent = myParent;
-        Setup(cost.Key == 2 ? LocalUser.UserResoureType.coins : LocalUser.UserResoureType.gold, cost.Value, selectedItem.m_StoreObj.image);
+        Setup(cost.Key == CurrencyManager.SOFT_CURRENCY_TYPE ? LocalUser.UserResoureType.coins : LocalUser.UserResoureType.gold, cost.Value, selectedItem.m_StoreObj.image);
     }
 
     /// <summary>Names the shortfall of a price in coins, crowns, kitsune chips or energy; the image is the item's avatar.</summary>

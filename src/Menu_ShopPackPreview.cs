@@ -89,14 +89,14 @@ public class menu_ShopPackPreview : GameMenu
 				packLog += "\n" + item.item.name + "(" + item.item.ID + ")";
 
 				// Calc how many will be obtained.
-				int qty = (item.item.category == 10) ? DB.ItemDB.CurrencyAmount (item.item.ID) : item.maxQuantity;
+				int qty = (item.item.category == (int)global::ItemCategory.Currency) ? DB.ItemDB.CurrencyAmount (item.item.ID) : item.maxQuantity;
 
 				// This first pass only counts shown items, with the same skip rules as the display
 				// pass, so the row split knows the total in advance.
 				if (qty <= 0)
 					continue;
 
-				if (item.item.category == 5)
+				if (item.item.category == (int)global::ItemCategory.CookingINIT)
 					continue;
 				
 				itemDisplayCount++;
@@ -119,17 +119,17 @@ public class menu_ShopPackPreview : GameMenu
 			int displayedItemCount = 0;
 			foreach (DB.CraftingDB.QuantityChanceItem item in itemsAndQ) {
 				// Calc how many will be obtained.
-				int qty = (item.item.category == 10) ? DB.ItemDB.CurrencyAmount (item.item.ID) : item.maxQuantity;
+				int qty = (item.item.category == (int)global::ItemCategory.Currency) ? DB.ItemDB.CurrencyAmount (item.item.ID) : item.maxQuantity;
 
 				if (qty <= 0)
 					continue;
 
-				if (item.item.category == 5)
+				if (item.item.category == (int)global::ItemCategory.CookingINIT)
 					continue;
 				
 				// The first item of category 3 sets the hero shown in the 3D preview window; its
 				// first attribute's val1 is used as the class ID.
-				if (findClassID == 0 && (item.item.category == 3))
+				if (findClassID == 0 && (item.item.category == (int)global::ItemCategory.HeroAcquisition))
 				{
 					List<ItemAttribute> attrs = DB.ItemDB.GetItemAttributes(item.item.ID);
 					if (attrs != null)
@@ -138,8 +138,8 @@ public class menu_ShopPackPreview : GameMenu
 					
 				displayedItemCount++;
 
-				// Category 3 items are created with quantity 0; all others pass their quantity.
-				RectTransform itemContainer = listItem_SpecialOfferItem.InstantiateAsItem (DB.ItemDB.GetItem(item.item.ID), item.item.category == 3 ? 0 : qty).GetComponent<RectTransform>();
+				// Hero items are created with quantity 0; all others pass their quantity.
+				RectTransform itemContainer = listItem_SpecialOfferItem.InstantiateAsItem (DB.ItemDB.GetItem(item.item.ID), item.item.category == (int)global::ItemCategory.HeroAcquisition ? 0 : qty).GetComponent<RectTransform>();
 				// First three items go on the top row, the rest on the bottom; exactly four shown
 				// items all stay on top.
 				itemContainer.SetParent((displayedItemCount <= 3 || itemDisplayCount == 4) ? layoutGroupTop.transform : layoutGroupBottom.transform);

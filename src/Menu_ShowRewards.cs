@@ -62,9 +62,9 @@ public class menu_ShowRewards : GameMenu
             foreach (currAddedObj curAdded in resp.curAdded)
             {
                 // Currency type 1 adds to crowns, 2 to coins; other types are ignored.
-                if (curAdded.currencyType == 1)
+                if (curAdded.currencyType == CurrencyManager.HARD_CURRENCY_TYPE)
                     showRew.crowns += curAdded.amount;
-                else if (curAdded.currencyType == 2)
+                else if (curAdded.currencyType == CurrencyManager.SOFT_CURRENCY_TYPE)
                     showRew.coins += curAdded.amount;
             }
         }

@@ -105,7 +105,7 @@ public class NotificationManager
 		DB.CraftingDB.cRequirement req = DB.ClassDB.GetRankupItem(unit.classID, unit.rank);
 		if (req == null || req.reqVal <= 0)
 			return false;
-		if (req.craftingReqType == 3)
+		if (req.craftingReqType == DB.CraftingDB.CURRENCY_CRAFTING_REQUIREMENT_TYPE)
 			return CurrencyManager.getCurrency(req.reqKey) >= req.reqVal;
 		int owned;
 		return user.items != null && user.items.TryGetValue(req.reqKey, out owned) && owned >= req.reqVal;

@@ -238,7 +238,7 @@ public class RewardSequenceScreen : GameMenu
             // A unit counts only when its value is non-null. DoCharacters also drops units whose
             // class ID finds no GSCharacter, so the two counts can differ.
             returnInt += response.unitsAdded != null ? response.unitsAdded.Count(x => x.Value!=null) : 0;
-            // Hero-token items (category 11) and ordinary items are both counted here, because
+            // Hero-token items (hero pieces) and ordinary items are both counted here, because
             // DoHeroes and DoItems each show one card per item found in the DB.
             returnInt += response.itemsAdded != null ? response.itemsAdded.Count(x => DB.ItemDB.GetItem(x.itemID) != null) : 0;
             returnInt += response.curAdded != null ? response.curAdded.Count(x => x != null && x.amount > 0) : 0;
@@ -371,9 +371,9 @@ public class RewardSequenceScreen : GameMenu
                 if (c == null)
                     continue;
 
-                // Category 11 marks hero tokens. DoItems shows every other category, so each item
+                // Hero pieces are the hero tokens. DoItems shows every other category, so each item
                 // is shown exactly once between the two coroutines.
-                if (itemData.category == 11)
+                if (itemData.category == (int)global::ItemCategory.HeroPiece)
                 {
                     SetHeroData(rewardCardItem, c, item.quantity);
                     SetTextDescriptions(c.localizedDisplayName.ToUpper() + " " + c.localizedName.ToUpper(), c.localizedRarityName, string.Empty, c.rarityColor, false);
@@ -449,7 +449,7 @@ public class RewardSequenceScreen : GameMenu
                     Item itemData = DB.ItemDB.GetItem(item.itemID);
                     if (itemData != null)
                     {
-                        if (itemData.category != 11)
+                        if (itemData.category != (int)global::ItemCategory.HeroPiece)
                         {
                             string typText = string.Empty;
                             if (itemData.name.ToLower().Contains("key"))
@@ -640,11 +640,11 @@ public class RewardSequenceScreen : GameMenu
 
         switch (currencies.currencyType)
         {
-            case 2:
+            case CurrencyManager.SOFT_CURRENCY_TYPE:
                 item.currentItem.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Coin");
                 txt = I2.Loc.ScriptLocalization.TXT_UI_Shop_Coins;
                 break;
-            case 1:
+            case CurrencyManager.HARD_CURRENCY_TYPE:
                 item.currentItem.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Crowns");
                 txt = I2.Loc.ScriptLocalization.TXT_UI_Shop_Crowns;
                 break;

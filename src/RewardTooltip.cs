@@ -48,7 +48,7 @@ public class RewardTooltip : MonoBehaviour
     if (currentSideQuest != null)
     {
       Item expItem = new Item();
-      expItem.category = 19;
+      expItem.category = (int)global::ItemCategory.Experience;
       RewardTTItem expReward = new RewardTTItem(expItem, currentSideQuest.giveExp);
       rewardItems.Add(expReward);
     }

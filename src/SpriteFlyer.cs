@@ -42,9 +42,9 @@ public class SpriteFlyer : MonoBehaviour
 		int randomMod = UnityEngine.Random.Range(0,5);
     	for( int i = 0; i < quantity; i++ )
     	{
-			// For currency type 2 exactly one spawned sprite, at the random index, is item 42
+			// For coins exactly one spawned sprite, at the random index, is item 42
 			// instead.
-			if (currencyType == 2 && i == randomMod)
+			if (currencyType == CurrencyManager.SOFT_CURRENCY_TYPE && i == randomMod)
 			{
 				RectTransform rt2 = listItem_GenericItem.InstantiateAsCurrency(42, 1).GetComponent<RectTransform>();
 

@@ -23,8 +23,8 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
     private GameObject[] m_HeroObjects = new GameObject[SubMenu_PvpTeamSelect.MAX_SELECTABLE_UNITS];
     private List<int> m_LoadedUnits = new List<int>();
     private List<int> m_SelectedClassIds = new List<int>();
-    private int[] m_SelectedUnits = new int[4];
-    private int[] m_LoadingKeys = new int[4];
+    private int[] m_SelectedUnits = new int[MAX_SELECTABLE_UNITS];
+    private int[] m_LoadingKeys = new int[MAX_SELECTABLE_UNITS];
     private static readonly int MAX_LOADED_UNITS = 4;
     public Text m_PlayerName;
     public Text m_PlayerGuild;

@@ -54,7 +54,7 @@ public class SummonKeyNotifier : MonoBehaviour
             {
                 // Category 4 items with a positive count are summon keys; the first one found is
                 // enough.
-                if ((DB.ItemDB.GetItem(item_id)).category == 4 && BlitzHelper.currentUser.items[item_id] > 0)
+                if ((DB.ItemDB.GetItem(item_id)).category == (int)global::ItemCategory.Key && BlitzHelper.currentUser.items[item_id] > 0)
                 {
                     //found one. break out
                     newKeysAvailable = true;

@@ -433,7 +433,7 @@ public class VillageManager : MonoBehaviour
         {
             prefabsToDownload.Add(mt.ToString());
         }
-        prefabsToDownload.Add("Village03_Main");
+        prefabsToDownload.Add(VillageModelAssetHandler.villageModelAssetName);
         foreach (string assetBundleName in ABM.Instance.GetAssetBundleNamesForPrefabNames(prefabsToDownload))
         {
             assetBundlesToDownload.Add(assetBundleName);

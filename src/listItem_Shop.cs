@@ -129,7 +129,7 @@ public class listItem_Shop : MonoBehaviour
 		else
 		{
 			// Currency type 1 shows the crown icon; every other type shows the coin icon.
-			if (buyCost.Key == 1)
+			if (buyCost.Key == CurrencyManager.HARD_CURRENCY_TYPE)
 
 			{
 				spriteCurrencyType.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Crowns", false);
@@ -141,7 +141,7 @@ public class listItem_Shop : MonoBehaviour
 				spriteCurrencyType.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Coin", false);
 			}
 
-			if (buyCost.Key == 1)
+			if (buyCost.Key == CurrencyManager.HARD_CURRENCY_TYPE)
 
 			{
 				spriteCurrencyType.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Crowns", false);

@@ -9,23 +9,22 @@ public class listItem_SpecialOfferItem : listItem_HorizontalReward
 {
     public static listItem_SpecialOfferItem InstantiateAsItem(Item item, int quantity = 1)
     {
-		// Item categories are picked by their numbers. Unknown categories log an error and return
-		// a blank entry.
+		// Unknown item categories log an error and return a blank entry.
 		switch(item.category)
 		{
-		case 3:
+		case (int)global::ItemCategory.HeroAcquisition:
 			// For hero items, the first attribute's val1 is used as the class ID.
 			return InstantiateAsHero(GSCharacter.ByClassID(DB.ItemDB.GetItemAttributes(item.ID).FirstOrDefault().val1), quantity, item);
-		case 11:
+		case (int)global::ItemCategory.HeroPiece:
 			return InstantiateAsHeroPiece(GSCharacter.ByClassID(DB.ClassDB.GetRankupItemClass(item.ID)), quantity);
-		case 10:
+		case (int)global::ItemCategory.Currency:
 			// Currency items use their currency sprite and amount, not the quantity passed in.
 			return InstantiateAsGeneric(DB.ItemDB.CurrencySpritePath(item.ID, false), DB.ItemDB.CurrencyAmount(item.ID), item);
-		case 9:
-		case 13:
-		case 4:
+		case (int)global::ItemCategory.Misc:
+		case (int)global::ItemCategory.GuildPermissions:
+		case (int)global::ItemCategory.Key:
 			return InstantiateAsGeneric(ResourcePaths.PATH_ITEM_ICONS + (item.img != null ? item.img : string.Empty), quantity, item);
-		case 18:
+		case (int)global::ItemCategory.EnergyRefill:
 			return InstantiateAsEnergy(item);
 		default:
             Debug.LogError("SPECIAL OFFER ITEM: Couldn't handle item category: " + ((ItemCategory)(item.category)).ToString());

@@ -150,7 +150,7 @@ public class menu_Map : GameMenu
 	{
 		if (index < 0 || index >= CurrentMissions().Length) return;
 		m_MissionIndex = index;
-		PlayerPrefs.SetInt("LastSelectedMissionIndex", index);
+		PlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, index);
 		m_QuickLootButton.gameObject.SetActive(DB.BattleDB.BattleQuickLootUnlocked(GetBattleID()));
 	}
 

@@ -422,7 +422,7 @@ public class menu_Shop : GameMenu
                 {
                     KeyValuePair<int, int> cost = DB.StoreDB.GetStoreItemCost(selectedItem.craftingID);
                     // Cost key 1 is crowns and 2 is coins. Any other key is logged as Unknown.
-                    string currencyType = cost.Key  == 1 ? "Crowns" : cost.Key  == 2 ? "Coins" : "Unknown";
+                    string currencyType = cost.Key  == CurrencyManager.HARD_CURRENCY_TYPE ? "Crowns" : cost.Key  == CurrencyManager.SOFT_CURRENCY_TYPE ? "Coins" : "Unknown";
                     string itemName = "craftingID_" + selectedItem.craftingID;
 
                     if (respObj != null)

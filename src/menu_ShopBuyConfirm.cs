@@ -85,7 +85,7 @@ public class menu_ShopBuyConfirm : GameMenu
         else
         {
             currencyIcon.gameObject.SetActive(true);
-            if (cost.Key == 2)
+            if (cost.Key == CurrencyManager.SOFT_CURRENCY_TYPE)
             {
                 currencyIcon.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Coin", false);
             }
@@ -99,7 +99,7 @@ public class menu_ShopBuyConfirm : GameMenu
         this.gameObject.SetActive(true);
         
         
-        if (aStoreObj.tabID == 2)
+        if (aStoreObj.tabID == (int)menu_Shop.StoreCategory.keys)
         {
             m_ButtKeyInfo.gameObject.SetActive(true);
         }
@@ -143,8 +143,8 @@ public class menu_ShopBuyConfirm : GameMenu
             {
                 // Types 1 and 2 both use the crowns sound. The check runs after the key sound
                 // check, so a currency grant takes priority.
-                if (servResponse.curAdded[i].currencyType == 1
-                    || servResponse.curAdded[i].currencyType == 2)
+                if (servResponse.curAdded[i].currencyType == CurrencyManager.HARD_CURRENCY_TYPE
+                    || servResponse.curAdded[i].currencyType == CurrencyManager.SOFT_CURRENCY_TYPE)
                 {
                     // this covers both money items, and coin items:
                     soundToPlay = "ui_shop_newitems_crowns";
@@ -199,11 +199,11 @@ public class menu_ShopBuyConfirm : GameMenu
                 // One sprite per 30 units, clamped to between 5 and 20. For example, 90 gives 5,
                 // 300 gives 10 and 1000 gives 20.
                 float flySpriteCount = Mathf.Clamp((servResponse.curAdded[i].amount) / 30f, 5f, 20f);
-                if (servResponse.curAdded[i].currencyType == 2)
+                if (servResponse.curAdded[i].currencyType == CurrencyManager.SOFT_CURRENCY_TYPE)
                 {
                     SpriteFlyer.CreateFlyingCurrencySprite(SpriteFlyer.FlyerAnimType.BurstAndFlyToPoint, gameObject.transform.parent.transform, shopParent.flySpriteAnchorCoin, Mathf.RoundToInt(flySpriteCount), servResponse.curAdded[i].currencyType);
                 }
-                if (servResponse.curAdded[i].currencyType == 1)
+                if (servResponse.curAdded[i].currencyType == CurrencyManager.HARD_CURRENCY_TYPE)
                 {
                     SpriteFlyer.CreateFlyingCurrencySprite(SpriteFlyer.FlyerAnimType.BurstAndFlyToPoint, gameObject.transform.parent.transform, shopParent.flySpriteAnchorCrown, Mathf.RoundToInt(flySpriteCount), servResponse.curAdded[i].currencyType);
                 }

@@ -577,7 +577,7 @@ public class menu_SideQuests : GameMenu
         var noneEquipped=0;
         foreach(var slot in teamSelect.m_SelectedUnits)
         {
-            if(slot==-1)
+            if(slot==submenu_sideQuestTeamSelect.INVALID_ID)
             {
                 noneEquipped++;
             }
@@ -709,7 +709,7 @@ public class menu_SideQuests : GameMenu
         {
             var rewardItems = CraftingDB.FlattenItemQC(quest.rewardItemID);    
             // Items of category 5 are left out of the reward tooltip.
-            List<CraftingDB.QuantityChanceItem> filteredItems = rewardItems.Where(x => x.item.category != 5).ToList();
+            List<CraftingDB.QuantityChanceItem> filteredItems = rewardItems.Where(x => x.item.category != (int)global::ItemCategory.CookingINIT).ToList();
 
             if (filteredItems != null)
             {

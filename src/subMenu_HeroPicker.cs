@@ -29,7 +29,7 @@ public class subMenu_HeroPicker : MonoBehaviour
 	[SerializeField] private bool m_IsPvpMode;
 
 	MapHeroPanel[] m_HeroPanels = new MapHeroPanel[0];
-	readonly int[] m_SelectedUnits = Enumerable.Repeat(-1, MAX_SELECTABLE_UNITS).ToArray();
+	readonly int[] m_SelectedUnits = Enumerable.Repeat(INVALID_ID, MAX_SELECTABLE_UNITS).ToArray();
 
 	public bool IsPVPMode()
 	{

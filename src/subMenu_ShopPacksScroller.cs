@@ -31,7 +31,7 @@ public class subMenu_ShopPacksScroller : MonoBehaviour
 		currentIndex = (index % m_Packs.Length + m_Packs.Length) % m_Packs.Length;
 		DB.StoreDB.StoreObj pack = m_Packs[currentIndex];
 		if (m_Banner != null && !string.IsNullOrEmpty(pack.frontImage))
-			m_Banner.SetSprite("Sprites/Bundled/Store Icons/" + pack.frontImage);
+			m_Banner.SetSprite(ResourcePaths.PATH_SHOP_ITEM_AVATARS + pack.frontImage);
 		if (txtName != null)
 			txtName.text = pack.displayName;
 		if (m_ButtonLeft != null)

@@ -150,9 +150,9 @@ public class subMenu_TournamentEnd : MonoBehaviour
                     for (int j = 0; j < pvpTournyRewards[i].rewards.Length; j++)
                     {
                         Item item = DB.ItemDB.GetItem(pvpTournyRewards[i].rewards[j].itemID);
-                        // Category 2 items are packs. They are expanded into their contents so
-                        // each item is shown separately.
-                        if (item.category == 2)
+                        // Packs are expanded into their contents so each item is shown
+                        // separately.
+                        if (item.category == (int)global::ItemCategory.Pack)
                         {
                             List<Item> packItems = DB.CraftingDB.FlattenPack(item.ID);
 
@@ -202,7 +202,7 @@ public class subMenu_TournamentEnd : MonoBehaviour
     {
         switch (item.category)
         {
-            case 10:
+            case (int)global::ItemCategory.Currency:
                 if (response.curAdded == null)
                 {
                     response.curAdded = new currAddedObj[0];
