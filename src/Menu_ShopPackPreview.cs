@@ -214,7 +214,7 @@ public class menu_ShopPackPreview : GameMenu
 
 	void IAPFailureLocal(Product product, string productId, string error)
 	{
-		Debug.LogWarning("[STORE MENU FIXES TEST] IAP failure: cancelled");
+		Debug.LogWarning("[Menu_ShopPackPreview] IAP failure: cancelled");
 		listItem_Shop.IAPFailure(product, productId, error, m_SelectedStoreObj);
 		m_ButtBuy.interactable = true;
 	}

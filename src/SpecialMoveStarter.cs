@@ -76,7 +76,7 @@ public class SpecialMoveStarter
 
 	/// <summary>
 	/// Get the friend chance to trigger a friendship combo
-	/// Blitz15.6 - Friendship will not trigger if its the same hero that triggers it 
+	/// Friendship will not trigger if its the same hero that triggers it 
 	/// </summary>
 	/// <param name="triggeringCharacter">The character that is triggering the move</param>
 	/// <param name="comboCharacter">The character that has the potential to trigger a friendship combo</param>

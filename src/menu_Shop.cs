@@ -355,7 +355,7 @@ public class menu_Shop : GameMenu
             return;
 
         // Clicks are ignored while the hero deal animation is still running.
-        if (dailyHeroAnimMenuLockTime > 0)// case 8658
+        if (dailyHeroAnimMenuLockTime > 0)
             return;
         if (selectedItem.UserCanAfford(true) == false)
         {
@@ -367,7 +367,7 @@ public class menu_Shop : GameMenu
 
     public void HeroDealItemSelected(Shop_HeroDealItem selectedItem)
     {
-        if (dailyHeroAnimMenuLockTime > 0)// case 8658
+        if (dailyHeroAnimMenuLockTime > 0)
             return;
 
         menuConfrmHeroes.Setup(selectedItem, this);
@@ -601,7 +601,7 @@ public class menu_Shop : GameMenu
     public void ButtonTabClicked(int category)
     {
         // Clicking the tab that is already shown does nothing.
-        if ((dailyHeroAnimMenuLockTime > 0) || currentTab == category)// case 8658
+        if ((dailyHeroAnimMenuLockTime > 0) || currentTab == category)
             return;
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.TABSWITCH);
         SetMenuState( (StoreCategory)category );
@@ -612,7 +612,7 @@ public class menu_Shop : GameMenu
         if (isTutorial)
             return;
 
-        if (dailyHeroAnimMenuLockTime > 0)// case 8658
+        if (dailyHeroAnimMenuLockTime > 0)
             return;
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 

@@ -268,7 +268,7 @@ public class menu_ShopBuyConfirm : GameMenu
     void IAPFailureLocal(UnityEngine.Purchasing.Product product, string productId, string error)
     {
         m_ButtonBuy.interactable = true;
-        Debug.LogWarning("[STORE MENU FIXES TEST] IAP failure: cancelled");
+        Debug.LogWarning("[menu_ShopBuyConfirm] IAP failure: cancelled");
         listItem_Shop.IAPFailure(product, productId, error, selectedStoreObj);
     }
 
