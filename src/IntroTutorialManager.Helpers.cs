@@ -16,10 +16,10 @@ public partial class IntroTutorialManager : MonoBehaviour
     /// </summary>
     private void CreateGlowAndArrowHighlight(bool showGlow, GameObject targetGo, Vector2 glowAnchorMin, Vector2 glowAnchorMax, Vector2 glowAnchorPivot, Vector2 glowAnchorPos, Vector2 glowLocalScale, TipArrowData arrowData = null, bool parentToParent = true)
     {
-        if (glowTest != null)
+        if (tutorialGlow != null)
         {
-            Destroy(glowTest);
-            glowTest = null;
+            Destroy(tutorialGlow);
+            tutorialGlow = null;
         }
 
         overlay.arrowGeneral.gameObject.SetActive(false);
@@ -33,20 +33,20 @@ public partial class IntroTutorialManager : MonoBehaviour
                 // With parentToParent the glow becomes a sibling of the target rather than its
                 // child, so it is not clipped or scaled with the target's own contents.
                 Transform parent = parentToParent == true ? targetGo.transform.parent : targetGo.transform;
-                if (glowTest == null)
+                if (tutorialGlow == null)
                 {
-                    glowTest = Instantiate(this.buttonGlowPrefab2, parent, false);
+                    tutorialGlow = Instantiate(this.buttonGlowPrefab2, parent, false);
                 }
                 else
                 {
-                    glowTest.transform.SetParent(parent, false);
+                    tutorialGlow.transform.SetParent(parent, false);
                 }
 
-                RectTransform glowRect = glowTest.GetComponent<RectTransform>();
+                RectTransform glowRect = tutorialGlow.GetComponent<RectTransform>();
 
                 // First sibling draws the glow behind the target and its other siblings.
-                glowTest.transform.SetAsFirstSibling();
-                glowTest.name = "tutorialGlow";
+                tutorialGlow.transform.SetAsFirstSibling();
+                tutorialGlow.name = "tutorialGlow";
 
                 glowRect.anchorMin = glowAnchorMin;
                 glowRect.anchorMax = glowAnchorMax;
@@ -54,7 +54,7 @@ public partial class IntroTutorialManager : MonoBehaviour
                 glowRect.anchoredPosition = glowAnchorPos;
                 glowRect.localScale = glowLocalScale;
 
-                glowTest.SetActive(true);
+                tutorialGlow.SetActive(true);
             }
         }
 
@@ -118,14 +118,14 @@ public partial class IntroTutorialManager : MonoBehaviour
 
     public void DEVUIStateHelper_SetAllTutorialEndState()
     {
-        StartCoroutine(destest());
+        StartCoroutine(DevShowStartThenEndState());
     }
 
     /// <summary>
     /// Shows the start state for 4 seconds, then restores the end state; isTutorial stays true only
     /// during that wait.
     /// </summary>
-    IEnumerator destest()
+    IEnumerator DevShowStartThenEndState()
     {
         isTutorial = true;
         UIStateHelper_SetAllTutorialStartState();

@@ -78,7 +78,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 	public Camera introTutorialCamera;
 	public GameObject buttonGlowPrefab2;
 
-	private GameObject glowTest;
+	private GameObject tutorialGlow;
 	private Camera sceneCam;
 	private List<UITutorialType> stepUIStatesToDisable = new List<UITutorialType>();
 	private List<int> availableClasses = new List<int>();
@@ -538,10 +538,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				panel.mSkillButtons[i].interactable = true;
 			}
 		}
-		if (glowTest != null)
+		if (tutorialGlow != null)
 		{
-			Destroy(glowTest);
-			glowTest = null;
+			Destroy(tutorialGlow);
+			tutorialGlow = null;
 		}
 		overlay.zoopUseAoe.gameObject.SetActive(false);
 	}
@@ -597,10 +597,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				BlitzHelper.currentUser.keys.Add(key, 1);
 			}
 		}
-		if (glowTest != null)
+		if (tutorialGlow != null)
 		{
-			Destroy(glowTest);
-			glowTest = null;
+			Destroy(tutorialGlow);
+			tutorialGlow = null;
 		}
 		overlay.arrowGeneral.gameObject.SetActive(false);
 		overlay.ClearUITutorialRequiredTarget();

@@ -294,9 +294,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 							yield return null;
 						}
 
-						if (glowTest != null)
+						if (tutorialGlow != null)
 						{
-							Destroy(glowTest);
+							Destroy(tutorialGlow);
 						}
 					}
 
@@ -522,9 +522,9 @@ public partial class IntroTutorialManager : MonoBehaviour
 						CreateGlowAndArrowHighlight(true, focusObject.gameObject, new Vector2(0.5f, 0.5f),
 							new Vector2(0.5f, 0.5f), new Vector2(2.2f, -1.5f), new Vector2(0f, -3f),
 							new Vector3(1.38f, 1.26f, 1f), null, true);
-						// glowTest is assumed to be set by the highlight call just above. The
+						// tutorialGlow is assumed to be set by the highlight call just above. The
 						// per-button tweaks adjust its position and scale.
-						RectTransform glowRect = glowTest.GetComponent<RectTransform>();
+						RectTransform glowRect = tutorialGlow.GetComponent<RectTransform>();
 						if (step.glowFocus == "Butt_World")
 						{
 							CreateGlowAndArrowHighlight(false, null, Vector2.zero, Vector2.zero, Vector2.zero,
@@ -564,10 +564,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				// The special action decides when this step ends. The glow and arrow are cleaned
 				// up afterwards.
 				yield return StartCoroutine(SpecialAction(step));
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
@@ -1046,18 +1046,18 @@ public partial class IntroTutorialManager : MonoBehaviour
 					new Vector3(0.86f, 0.67f, 1f), step.tipArrowData, true);
 				// The glow's skin is set and then re-initialised. Changing initialSkinName alone
 				// does not update an already built SkeletonGraphic.
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				while (!heroCollections.rankupTutDone)
 				{
 					yield return null;
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				yield return new WaitForSeconds(5f);
@@ -1119,8 +1119,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, VillageManager.Instance.m_ButtonArena.gameObject,
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(5.7f, 0f),
 					new Vector3(0.64f, 1.03f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				// The step completes when the PvP menu appears, which means the arena button was
 				// pressed.
 				menu_Pvp pvpMenu = null;
@@ -1132,10 +1132,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
 				overlay.ClearUITutorialRequiredTarget();
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				break;
@@ -1163,8 +1163,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, fightMenu.fightButton.gameObject, new Vector2(0.5f, 0.5f),
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.8f, -1.6f),
 					new Vector3(1.18f, 0.97f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				menu_PvpVersusMenu versusMenu = null;
 				while (versusMenu == null)
 				{
@@ -1172,10 +1172,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 					yield return null;
 				}
 
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
@@ -1205,11 +1205,11 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, opponent.GetFightButton().gameObject, new Vector2(0.5f, 0.5f),
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(1.9f, -155.4f),
 					new Vector3(0.97f, 0.8f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				// The glow is parented inside a layout group here, so ignoreLayout stops it from
 				// being arranged as a list entry.
-				glowTest.AddComponent<LayoutElement>().ignoreLayout = true;
+				tutorialGlow.AddComponent<LayoutElement>().ignoreLayout = true;
 				// This waits until the opponent entry is gone or disabled, which means the fight
 				// was started.
 				while (opponent != null && opponent.isActiveAndEnabled)
@@ -1217,10 +1217,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 					yield return null;
 				}
 
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
@@ -1243,8 +1243,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, teamSelect.m_StartGameButton.gameObject, new Vector2(0.5f, 0.5f),
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.8f, -1.6f),
 					new Vector3(0.98f, 0.82f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				// Auto battle is turned off before the arena fight, and the step waits for the
 				// battle scene to load.
 				PlayerPrefs.SetInt(menu_BattleOptions.GAME_AUTOBATTLE_KEY, 0);
@@ -1355,8 +1355,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, heroSkills.GetLevelableSkillListItem().gameObject,
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(11f, -3f),
 					new Vector3(1.83f, 1f, 0f), step.tipArrowData, false);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				SkillInfoPopup skillInfo = null;
 				while (skillInfo == null)
 				{
@@ -1380,7 +1380,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				// removed and the upgrade part is skipped.
 				if (!upgradePopup.TutorialCanAffordUpgrade())
 				{
-					Destroy(glowTest);
+					Destroy(tutorialGlow);
 					overlay.arrowGeneral.gameObject.SetActive(false);
 					overlay.ClearUITutorialRequiredTarget();
 					yield break;
@@ -1392,14 +1392,14 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, upgradePopup.m_Button.gameObject, new Vector2(0.5f, 0.5f),
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(174f, -125f),
 					new Vector3(1.18f, 1.17f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				while (!upgradePopup.tutSkillIsUpgraded)
 				{
 					yield return null;
 				}
 
-				Destroy(glowTest);
+				Destroy(tutorialGlow);
 				overlay.arrowGeneral.gameObject.SetActive(false);
 				yield return new WaitForSeconds(1.5f);
 				overlay.ClearUITutorialRequiredTarget();
@@ -1590,8 +1590,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2f, -3f),
 					new Vector3(1.2f, 1.1f, 1f), step.tipArrowData, true);
 				// The quests button uses the "Square" glow skin. The others use "Rectangle".
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Square";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Square";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				menu_SideQuests sideQuestsMenu = null;
 				while (sideQuestsMenu == null)
 				{
@@ -1601,10 +1601,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
 				overlay.ClearUITutorialRequiredTarget();
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				break;
@@ -1639,18 +1639,18 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, findQuestMenu.questFrames[openSlot].pickQuestButton.gameObject,
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2f, -3f),
 					new Vector3(1f, 0.84f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				while (findQuestMenu.currentState != menu_SideQuests.ScreenState.questList)
 				{
 					yield return null;
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				break;
@@ -1706,18 +1706,18 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, goMenu.questListItems[tutorialQuestIndex].button.gameObject,
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2f, -1f),
 					new Vector3(0.76f, 0.7f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				while (goMenu.currentState != menu_SideQuests.ScreenState.teamSelect)
 				{
 					yield return null;
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				submenu_sideQuestTeamSelect goTeamSelect = goMenu.teamSelectGO.GetComponent<submenu_sideQuestTeamSelect>();
@@ -1742,8 +1742,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, startTeamSelect.m_StartGameButton.gameObject, new Vector2(0.5f, 0.5f),
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(1f, -2f),
 					new Vector3(0.95f, 0.76f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				bool questStarted = false;
 				// The existing fight callback is wrapped rather than replaced, so starting the
 				// quest still runs its normal handler after the flag is set. The wrapper is not
@@ -1763,10 +1763,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				// Once started, the step waits for the menu to return to its main state.
@@ -1789,8 +1789,8 @@ public partial class IntroTutorialManager : MonoBehaviour
 				CreateGlowAndArrowHighlight(true, speedUpMenu.questFrames[0].speedUpButton.gameObject,
 					new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(2f, -3f),
 					new Vector3(1f, 0.84f, 1f), step.tipArrowData, true);
-				glowTest.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
-				glowTest.GetComponent<SkeletonGraphic>().Initialize(true);
+				tutorialGlow.GetComponent<SkeletonGraphic>().initialSkinName = "Rectangle";
+				tutorialGlow.GetComponent<SkeletonGraphic>().Initialize(true);
 				// This step completes when that quest reports complete as non-zero.
 				while (speedUpMenu.questFrames[0].currentUserSideQuest.complete == 0)
 				{
@@ -1798,10 +1798,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				}
 
 				overlay.arrowGeneral.gameObject.SetActive(false);
-				if (glowTest != null)
+				if (tutorialGlow != null)
 				{
-					Destroy(glowTest);
-					glowTest = null;
+					Destroy(tutorialGlow);
+					tutorialGlow = null;
 				}
 
 				break;

@@ -44,8 +44,8 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 		// that key exists.
 		if (PlayerPrefs.HasKey(droidPrefKey))
 		{
-			List<int> oldNotificationIDsA = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(PlayerPrefs.GetString(droidPrefKey));
-			foreach (int id in oldNotificationIDsA)
+			List<int> oldNotificationIDs = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(PlayerPrefs.GetString(droidPrefKey));
+			foreach (int id in oldNotificationIDs)
 			{
 				LocalNotification.CancelNotification(id);
 			}
@@ -151,17 +151,17 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 					{
 						foreach (ActiveQuest aq in BlitzHelper.currentUser.activeQuests)
 						{
-							float tempSeconds = DBTimeHelper.SecondsUntilTimestamp(aq.expireTs);
+							float secondsUntilExpiry = DBTimeHelper.SecondsUntilTimestamp(aq.expireTs);
 							// Only the first quest in array order that expires within 14450 s is
 							// used, because of the break. The warning fires a minute before
 							// expiry, capped at an hour: 1800 s left gives 1740, and 10000 s left
 							// gives 3600.
-							if (tempSeconds < 14450)
+							if (secondsUntilExpiry < 14450)
 							{
 								quest = true;
-								if (tempSeconds < seconds)
+								if (secondsUntilExpiry < seconds)
 								{
-									seconds = (int)Mathf.Min(tempSeconds - 60, 60 * 60);
+									seconds = (int)Mathf.Min(secondsUntilExpiry - 60, 60 * 60);
 								}
 								break;
 							}
@@ -174,18 +174,18 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 			case NotificationType.leaveAppWithUnclaimedQuests:
 				if (BlitzHelper.currentUser != null)
 				{
-					bool qd = false;
+					bool hasUnclaimedQuest = false;
 
 					for (int i = 0; BlitzHelper.currentUser.activeQuests != null && i < BlitzHelper.currentUser.activeQuests.Length; i++)
 					{
 						// Progress of 1 or more counts as complete but unclaimed.
 						if (BlitzHelper.currentUser.activeQuests[i].progress >= 1f)
 						{
-							qd = true;
+							hasUnclaimedQuest = true;
 							break;
 						}
 					}
-					if (qd)
+					if (hasUnclaimedQuest)
 					{
 						ScheduleLocalNotification(I2.Loc.ScriptLocalization.TXT_UI_GameName_DarkMoon, I2.Loc.ScriptLocalization.TXT_SCRIPTS_LocalNotifications_ForgotToClaimDailyGoal, MinutesToSeconds(5), nt);
 					}
@@ -318,10 +318,10 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 					foreach (ServerObjects.UserSideQuest userSideQuest in Singleton<SideQuestManager>.Instance.userSideQuests)
 					{
 						// One notification per side quest, timed to its endTS.
-						int seconds2 = userSideQuest.endTS - (int)DBTimeHelper.GetCurrentDBTimestamp();
+						int secondsUntilQuestEnd = userSideQuest.endTS - (int)DBTimeHelper.GetCurrentDBTimestamp();
 
 						Debug.Log("Scheduling a quest completed notifcation for sideQuestID: " + userSideQuest.sideQuestID);
-						ScheduleLocalNotification(I2.Loc.ScriptLocalization.TXT_UI_GameName_DarkMoon, I2.Loc.ScriptLocalization.TXT_SCRIPTS_LocalNotifications_QuestCompleted, seconds2, nt);
+						ScheduleLocalNotification(I2.Loc.ScriptLocalization.TXT_UI_GameName_DarkMoon, I2.Loc.ScriptLocalization.TXT_SCRIPTS_LocalNotifications_QuestCompleted, secondsUntilQuestEnd, nt);
 					}
 				}
 				break;

@@ -313,10 +313,10 @@ public class LoginManager : MonoBehaviour {
             GSStaticData<GSExpEvent>.Fill(login.eventData != null && login.eventData.expEvents != null ? login.eventData.expEvents : new Dictionary<string, GSExpEvent>());
 
             // Temporary sanity check for tutorial progression (if server sends back zero or is unresponsive):
-            int tutorialProgressChecker = PlayerPrefs.GetInt(IntroTutorialManager.TUTORIAL_PROGRESS_KEY, 0);
-            if(tutorialProgressChecker > 0) {
-                for(int i = 1; i <= tutorialProgressChecker; i++) {
-                    // Assumes checkpointKeys has at least tutorialProgressChecker + 1 entries; a
+            int savedTutorialProgress = PlayerPrefs.GetInt(IntroTutorialManager.TUTORIAL_PROGRESS_KEY, 0);
+            if(savedTutorialProgress > 0) {
+                for(int i = 1; i <= savedTutorialProgress; i++) {
+                    // Assumes checkpointKeys has at least savedTutorialProgress + 1 entries; a
                     // larger saved value throws out of range.
                     if(!keys.ContainsKey(IntroTutorialManager.checkpointKeys[i])) {
                         keys.Add(IntroTutorialManager.checkpointKeys[i], 1);
@@ -376,9 +376,9 @@ public class LoginManager : MonoBehaviour {
         else if (!login.success && login.code == 4) { // 4 = account conflict
             // Code 4 carries the conflict details as JSON inside the error string, with "//"
             // sequences stripped before parsing.
-            string badpure = login.error.Replace("//", "");
+            string conflictJson = login.error.Replace("//", "");
             JsonSerializerSettings setting = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
-            flareErrorData conflictData = JsonConvert.DeserializeObject<flareErrorData>(badpure, setting);
+            flareErrorData conflictData = JsonConvert.DeserializeObject<flareErrorData>(conflictJson, setting);
         }
         else {
             // Any other failure can only restart the game from the popup; there is no retry in

@@ -143,9 +143,9 @@ public class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
         // Takes the first owned unit of that class; if none is owned, m_UnitID keeps its earlier
         // value.
-        var rando = BlitzHelper.currentUser.units.Values.ToList();
+        var ownedUnits = BlitzHelper.currentUser.units.Values.ToList();
         Character c =
-            rando
+            ownedUnits
                 .Where(i => i.classID == classID)
                 .FirstOrDefault();
 

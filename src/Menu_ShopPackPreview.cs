@@ -34,7 +34,7 @@ public class menu_ShopPackPreview : GameMenu
 	DB.StoreDB.IAPIOS 		m_IAPObj;
 	DB.StoreDB.IAPAndroid		m_IAPAndroid;
 	DB.StoreDB.StoreObj	m_SelectedStoreObj;
-	float			bAliveCount = 0;
+	float			buyButtonRelockTimer = 0;
 
 	Vector2 layoutGroupTopStartAnchorPos = Vector2.zero;
 	Vector3 layoutGroupTopStartLocalPos = Vector2.zero;
@@ -199,7 +199,7 @@ public class menu_ShopPackPreview : GameMenu
 	{
 		m_ButtBuy.interactable = false;
 		// The buy button re-enables after 0.8 s in Update even if no callback arrives.
-		bAliveCount = 0.8f;
+		buyButtonRelockTimer = 0.8f;
 		if (m_IAPObj != null) {
 			GameObject.FindObjectOfType<IAPPurchaser> ().BuyConsumable (m_IAPObj.productID, IAPCompleteLocal, IAPFailureLocal);
 		} else if (m_IAPAndroid != null) {
@@ -275,11 +275,11 @@ public class menu_ShopPackPreview : GameMenu
 		}
 	
 
-		if (bAliveCount > 0)
+		if (buyButtonRelockTimer > 0)
 		{
-			bAliveCount -= Time.deltaTime;
+			buyButtonRelockTimer -= Time.deltaTime;
 
-			if (bAliveCount <= 0)
+			if (buyButtonRelockTimer <= 0)
 			{
 				m_ButtBuy.interactable = true;
 			}

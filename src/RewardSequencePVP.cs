@@ -100,12 +100,12 @@ public partial class RewardSequencePVP : MonoBehaviour
         txtEnemyTrophyTotal.text = BattleInitData.pvpOpponentData.numTrophies.ToString();
         // The stored trophy count stands for the total before this battle. The change is the live
         // total minus that value. For example, 1200 stored and 1230 live shows 1200 and "+30".
-        int cTotal = PlayerPrefs.GetInt("lastTrophyCount", 0);
-        int cUpdown = BlitzHelper.currentUser.pvpTrophies - cTotal;
-        txtTrophyTotal.text = cTotal.ToString();
+        int trophiesBefore = PlayerPrefs.GetInt("lastTrophyCount", 0);
+        int trophyChange = BlitzHelper.currentUser.pvpTrophies - trophiesBefore;
+        txtTrophyTotal.text = trophiesBefore.ToString();
         // Zero counts as a gain, so a draw shows "+0" in green.
-        txtTrophyChange.text = (cUpdown >= 0) ? "+" + cUpdown.ToString() : cUpdown.ToString();
-        txtTrophyChange.color = (cUpdown >= 0) ? ColorConstants.pvpTextGreen : ColorConstants.pvpTextRed;
+        txtTrophyChange.text = (trophyChange >= 0) ? "+" + trophyChange.ToString() : trophyChange.ToString();
+        txtTrophyChange.color = (trophyChange >= 0) ? ColorConstants.pvpTextGreen : ColorConstants.pvpTextRed;
 
         if (BattleUIManager.Instance().tapoutsideDetector != null)
             BattleUIManager.Instance().tapoutsideDetector.SetActive(false);

@@ -231,28 +231,28 @@ public class RewardSequenceScreen : GameMenu
 
     private int PreCountRewards()
     {
-        int returnInt = 0;
+        int count = 0;
 
         if (response != null)
         {
             // A unit counts only when its value is non-null. DoCharacters also drops units whose
             // class ID finds no GSCharacter, so the two counts can differ.
-            returnInt += response.unitsAdded != null ? response.unitsAdded.Count(x => x.Value!=null) : 0;
+            count += response.unitsAdded != null ? response.unitsAdded.Count(x => x.Value!=null) : 0;
             // Hero-token items (hero pieces) and ordinary items are both counted here, because
             // DoHeroes and DoItems each show one card per item found in the DB.
-            returnInt += response.itemsAdded != null ? response.itemsAdded.Count(x => DB.ItemDB.GetItem(x.itemID) != null) : 0;
-            returnInt += response.curAdded != null ? response.curAdded.Count(x => x != null && x.amount > 0) : 0;
-            returnInt += response.petAdded != null ? response.petAdded.Count(x => x != null) : 0;
-            returnInt += response.energyAdded > 0 ? 1 : 0;
-            returnInt += sideQuest != null ? 1 : 0;
+            count += response.itemsAdded != null ? response.itemsAdded.Count(x => DB.ItemDB.GetItem(x.itemID) != null) : 0;
+            count += response.curAdded != null ? response.curAdded.Count(x => x != null && x.amount > 0) : 0;
+            count += response.petAdded != null ? response.petAdded.Count(x => x != null) : 0;
+            count += response.energyAdded > 0 ? 1 : 0;
+            count += sideQuest != null ? 1 : 0;
         }
 
         // The total is one less than the number of rewards, so one reward gives 0 and sets
         // oneItemOnly, which skips the summary. No rewards, or a null response, gives -1, which is
         // not 0, so the summary still runs.
-        returnInt--;
+        count--;
 
-        return returnInt;
+        return count;
     }
 
     public void DisableOverlayCanvases()
@@ -395,15 +395,15 @@ public class RewardSequenceScreen : GameMenu
     {
         if (response.curAdded != null)
         {
-            foreach (currAddedObj currencies in response.curAdded)
+            foreach (currAddedObj currency in response.curAdded)
             {
-				if (currencies != null && currencies.amount > 0)
+				if (currency != null && currency.amount > 0)
 				{
 					SetTextDescriptions(string.Empty, I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_Resources.ToUpper(), string.Empty, new Color(1f, 0.92f, 0.44f, 1f), true);
-                    SetCurrencyData(rewardCardItem, currencies);
+                    SetCurrencyData(rewardCardItem, currency);
 
                     RewardCardItem rci = InstatiateRewardItem();
-					SetCurrencyData(rci, currencies);
+					SetCurrencyData(rci, currency);
                     finalRewards.Add(rci);
 
                     if (!skipAll)
@@ -629,16 +629,16 @@ public class RewardSequenceScreen : GameMenu
         item.cardGlowColor = c.rarityColor;
     }
 
-    private void SetCurrencyData(RewardCardItem item, currAddedObj currencies)
+    private void SetCurrencyData(RewardCardItem item, currAddedObj currency)
     {
         cardAnim.initialSkinName = "default";
         item.currentItem.gameObject.SetActive(true);
-        item.zoopText.text = "x" + currencies.amount;
+        item.zoopText.text = "x" + currency.amount;
         item.glowImage.enabled = false;
 
         string txt = string.Empty;
 
-        switch (currencies.currencyType)
+        switch (currency.currencyType)
         {
             case CurrencyManager.SOFT_CURRENCY_TYPE:
                 item.currentItem.SetSprite(ResourcePaths.PATH_ITEM_AND_CURRENCY + "UI_Eco_Coin");
@@ -649,7 +649,7 @@ public class RewardSequenceScreen : GameMenu
                 txt = I2.Loc.ScriptLocalization.TXT_UI_Shop_Crowns;
                 break;
             default:
-                Debug.LogError("trying to load an icon for an unknown currency: "+currencies.currencyType);
+                Debug.LogError("trying to load an icon for an unknown currency: "+currency.currencyType);
                 break;
         }
 		titleText.text = txt.ToUpper();

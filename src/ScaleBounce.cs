@@ -30,19 +30,19 @@ public class ScaleBounce : MonoBehaviour {
 	/// </summary>
 	private void SetScale() {
 		if (m_TargetTransforms.Length == 0) {
-			float middleIndex = 1 / speed;	//for speed 1 a full bounce takes 2 seconds
-			timer = timer % (middleIndex * 2);
+			float halfPeriod = 1 / speed;	//for speed 1 a full bounce takes 2 seconds
+			timer = timer % (halfPeriod * 2);
 			
-			////negate timer > middleIndex to bounce back and forth...
-			float lerpVal = 1 - Mathf.Abs(timer-middleIndex) / middleIndex;
+			////negate timer > halfPeriod to bounce back and forth...
+			float lerpVal = 1 - Mathf.Abs(timer-halfPeriod) / halfPeriod;
 			transform.localScale = Vector3.Lerp(Vector3.one, Vector3.one * scaleSize, lerpVal);
 		} else {
 			foreach (Transform t in m_TargetTransforms) {
-				float middleIndex = 1 / speed;	//for speed 1 a full bounce takes 2 seconds
-				timer = timer % (middleIndex * 2);
+				float halfPeriod = 1 / speed;	//for speed 1 a full bounce takes 2 seconds
+				timer = timer % (halfPeriod * 2);
 
-				////negate timer > middleIndex to bounce back and forth...
-				float lerpVal = 1 - Mathf.Abs(timer-middleIndex) / middleIndex;
+				////negate timer > halfPeriod to bounce back and forth...
+				float lerpVal = 1 - Mathf.Abs(timer-halfPeriod) / halfPeriod;
 				t.localScale = Vector3.Lerp(Vector3.one, Vector3.one * scaleSize, lerpVal);
 			}
 		}

@@ -79,9 +79,9 @@ public class SkillToolTipBehaviour : MonoBehaviour {
 		if (effect.type == EffectType.Buff || effect.type == EffectType.Debuff) {
 			// Buff and Debuff effects are assumed to be StatChangeEffect; any other class with
 			// these types throws InvalidCastException here.
-			StatChangeEffect strongEffect = (StatChangeEffect)effect;
+			StatChangeEffect statChangeEffect = (StatChangeEffect)effect;
 			// The fraction is shown as an unsigned percent, e.g. -0.25 becomes "25".
-			description = description.Replace ("{0}", Mathf.Abs (strongEffect.fraction * 100).ToString ("0.#"));
+			description = description.Replace ("{0}", Mathf.Abs (statChangeEffect.fraction * 100).ToString ("0.#"));
         }
         skillDescriptionText.text = description;
 

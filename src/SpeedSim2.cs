@@ -107,12 +107,12 @@ public class SpeedSim2 : MonoBehaviour
 			else
 			{
 				// Shifts the actor into slot i and moves everyone after it up one place.
-				SimPerson temp = person;
+				SimPerson carried = person;
 				for (int j = i; j < sim.Length; j++)
 				{
-					SimPerson temp2 = sim[j];
-					sim[j] = temp;
-					temp = temp2;
+					SimPerson displaced = sim[j];
+					sim[j] = carried;
+					carried = displaced;
 				}
 				break;
 			}

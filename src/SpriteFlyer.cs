@@ -126,7 +126,7 @@ public class SpriteFlyer : MonoBehaviour
     		switch( flyAnim )
     		{
     			case FlyerAnimType.BurstAndFlyToPoint :
-    				BurstAndFlyToPoint_NonEnumTest( rt, rtTargetPoint );
+    				BurstAndFlyToPoint( rt, rtTargetPoint );
     			break;
 				case FlyerAnimType.HeroPieceBuyAnim:
 					HeroPieceBuyAnim(rt, rtTargetPoint);
@@ -142,7 +142,7 @@ public class SpriteFlyer : MonoBehaviour
 	/// </summary>
 	/// <param name="rt">Rt.</param>
 	/// <param name="rtTarget">Rt target.</param>
-	private static void BurstAndFlyToPoint_NonEnumTest( RectTransform rt, RectTransform rtTarget )
+	private static void BurstAndFlyToPoint( RectTransform rt, RectTransform rtTarget )
     {
         //burst to a random spot near its current position
         float xMod = UnityEngine.Random.Range(-2, 2);

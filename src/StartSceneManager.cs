@@ -517,20 +517,20 @@ public class StartSceneManager : MonoBehaviour
 		}
 		readyToPlay = false;
 
-		var bchar = JsonConvert.DeserializeObject<List<Character>>(getHeroPreset());
-		var cchar = JsonConvert.DeserializeObject<Dictionary<int, List<Character>>>(getEnemyPreset());
+		var heroes = JsonConvert.DeserializeObject<List<Character>>(getHeroPreset());
+		var enemyWaves = JsonConvert.DeserializeObject<Dictionary<int, List<Character>>>(getEnemyPreset());
 
 		BattleInitData.mapID = 1;
-		BattleInitData.heroes = bchar.ToArray();
+		BattleInitData.heroes = heroes.ToArray();
 		BattleInitData.enemies = new List<Character[]>();
 
-		List<int> keys = cchar.Keys.ToList();
+		List<int> keys = enemyWaves.Keys.ToList();
 		// The JSON dictionary keys are sorted so enemy waves play in numeric order and not in
 		// parse order.
 		keys.Sort();
 
 		foreach(int key in keys) {
-			BattleInitData.enemies.Add(cchar[key].ToArray());
+			BattleInitData.enemies.Add(enemyWaves[key].ToArray());
 		}
 
 		rockAnimator.SetTrigger("tap to start");

@@ -58,11 +58,11 @@ public class StatusEffectTester : MonoBehaviour {
 	{
 		// Rebuilds the target list so UnFade reverses only the latest Fade.
 		targs.Clear();
-		foreach (Renderer children in m_Tester.GetComponentsInChildren<Renderer>())
+		foreach (Renderer childRenderer in m_Tester.GetComponentsInChildren<Renderer>())
 		{
-			for (int i = 0; i < children.materials.Length; i++)
+			for (int i = 0; i < childRenderer.materials.Length; i++)
 			{
-				targs.Add(new FadeBehaviour.FadeTarget(children, i, FadeBehaviour.DEFAULT_FADE_SHADER));
+				targs.Add(new FadeBehaviour.FadeTarget(childRenderer, i, FadeBehaviour.DEFAULT_FADE_SHADER));
 			}
 		}
 		foreach (FadeBehaviour.FadeTarget targ in targs)

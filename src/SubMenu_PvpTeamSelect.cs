@@ -173,11 +173,11 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
             for (int idx = 0; idx < enemyUnits.Count; idx++)
             {
                 m_EnemyUnits[idx].gameObject.SetActive(true);
-                int tempPower = Mathf.RoundToInt(enemyUnits[idx].displayPower);
-                m_EnemyUnits[idx].SimpleSetUp(enemyUnits[idx].classID, tempPower);
-                m_EnemyUnits[idx].m_HeroPower.text = tempPower.ToString();
+                int power = Mathf.RoundToInt(enemyUnits[idx].displayPower);
+                m_EnemyUnits[idx].SimpleSetUp(enemyUnits[idx].classID, power);
+                m_EnemyUnits[idx].m_HeroPower.text = power.ToString();
                 m_EnemyUnits[idx].Unselect();
-                totalPower += tempPower;
+                totalPower += power;
             }
             // A blank name falls back to the localized unknown-user text.
             if (cachedOppData[0].username != string.Empty)
@@ -349,9 +349,9 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
         }
         // Start needs at least MIN_UNITS heroes. Below that, the button is both disabled and shown
         // greyed out.
-        bool flag = m_SelectedUnitCount >= MIN_UNITS;
-        m_StartGameButton.enabled = flag;
-        m_StartGameButton.GetComponent<UIDesaturater>().SetGreyscaled(!flag);
+        bool canStart = m_SelectedUnitCount >= MIN_UNITS;
+        m_StartGameButton.enabled = canStart;
+        m_StartGameButton.GetComponent<UIDesaturater>().SetGreyscaled(!canStart);
     }
 
     private void OnWindowDrag(int slotIndex)
@@ -718,12 +718,12 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
         }
         m_PlayerPowerTotal.text = playerPower.ToString();
 
-        float c = GSProperties.ByIdAsFloat("pvp refresh cost exponent");
-        float b = GSProperties.ByIdAsFloat("pvp refresh cost min");
-        float d = GSProperties.ByIdAsFloat("pvp refresh cost player level multiplier");
+        float refreshCostExponent = GSProperties.ByIdAsFloat("pvp refresh cost exponent");
+        float refreshCostMin = GSProperties.ByIdAsFloat("pvp refresh cost min");
+        float levelMultiplier = GSProperties.ByIdAsFloat("pvp refresh cost player level multiplier");
         //calculate cost to refresh
-        float cost = Mathf.Ceil((Mathf.Pow(opponentData.refreshCount, c) + b) 
-                  * (1 + (BlitzHelper.currentUser.GetLevel() - 1) * d));
+        float cost = Mathf.Ceil((Mathf.Pow(opponentData.refreshCount, refreshCostExponent) + refreshCostMin) 
+                  * (1 + (BlitzHelper.currentUser.GetLevel() - 1) * levelMultiplier));
         m_RefreshCost = cost;
         // Unlike the refresh handler, this shows the cost without rounding through an int. The
         // value is already whole because of Ceil.
@@ -761,11 +761,11 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
         for (int idx = 0; idx < enemyUnits.Count; idx++)
         {
             m_EnemyUnits[idx].gameObject.SetActive(true);
-            int tempPower = Mathf.RoundToInt(enemyUnits[idx].displayPower);
-            m_EnemyUnits[idx].SimpleSetUp(enemyUnits[idx].classID, tempPower);
-            m_EnemyUnits[idx].m_HeroPower.text = tempPower.ToString();
+            int power = Mathf.RoundToInt(enemyUnits[idx].displayPower);
+            m_EnemyUnits[idx].SimpleSetUp(enemyUnits[idx].classID, power);
+            m_EnemyUnits[idx].m_HeroPower.text = power.ToString();
             m_EnemyUnits[idx].Unselect();
-            totalPower += tempPower;
+            totalPower += power;
         }
         if (cachedOppData[0].username != string.Empty)
         {
@@ -824,9 +824,9 @@ public class SubMenu_PvpTeamSelect : MonoBehaviour{
             if (questIndex > -1)
             {
                 Debug.Log("Away in quest!!!");
-                var sliced = unavailable[questIndex];
-                Debug.Log("Found hero ? " + (sliced) == null ? "it's null" : "we found it");
-                var questForThisHero = sideQuestSlots.FirstOrDefault(x => x != null && x.units.Contains(sliced));
+                var awayUnitID = unavailable[questIndex];
+                Debug.Log("Found hero ? " + (awayUnitID) == null ? "it's null" : "we found it");
+                var questForThisHero = sideQuestSlots.FirstOrDefault(x => x != null && x.units.Contains(awayUnitID));
                 if (questForThisHero != null)
                 {
                     Debug.Log("Got heroSideQuest");

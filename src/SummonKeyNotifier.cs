@@ -31,7 +31,7 @@ public class SummonKeyNotifier : MonoBehaviour
     public void SetShowable(bool showable)
     {
         // True only when going from hidden to showable, which triggers a recheck.
-        bool oldbool = (isShowable == false && showable == true) ? true : false;
+        bool becameShowable = (isShowable == false && showable == true) ? true : false;
         isShowable = showable;
 
         if (!isShowable && base.gameObject.activeInHierarchy)
@@ -40,7 +40,7 @@ public class SummonKeyNotifier : MonoBehaviour
         }
 
             
-        if (oldbool == true)
+        if (becameShowable == true)
             CheckForAvailableSummons(null, null);
     }
 

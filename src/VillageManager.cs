@@ -546,13 +546,13 @@ public class VillageManager : MonoBehaviour
         newProjectionMatrix.m00 = 3.38422870636f;
         newProjectionMatrix.m11 = newProjectionMatrix.m00 * aspect;
         // Vertical field of view in degrees from m11: 2*atan(1/m11) converted from radians.
-        float m_BaseFOV = Mathf.Atan(1f / newProjectionMatrix.m11) * 360f / Mathf.PI;
+        float baseFOV = Mathf.Atan(1f / newProjectionMatrix.m11) * 360f / Mathf.PI;
         villageCamera.projectionMatrix = newProjectionMatrix;
-        villageCamera.fieldOfView = m_BaseFOV;
+        villageCamera.fieldOfView = baseFOV;
         fxCamera.projectionMatrix = newProjectionMatrix;
-        fxCamera.fieldOfView = m_BaseFOV;
+        fxCamera.fieldOfView = baseFOV;
         summonCamera.projectionMatrix = newProjectionMatrix;
-        summonCamera.fieldOfView = m_BaseFOV;
+        summonCamera.fieldOfView = baseFOV;
 
         List<ActiveQuest> newQuests = QuestManager.Instance.GetNewQuests();
         QuestManager.Instance.UpdateNotifications(newQuests);

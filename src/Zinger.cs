@@ -86,14 +86,14 @@ public class Zinger : MonoBehaviour
 			// Time counted after the delay; the curve input is clamped to 0..1, so the pose holds
 			// at the end while waiting to finish.
 			float timer = ( m_Timer - m_Delay );
-			float animationCurve = m_AnimationCurve.Evaluate(Mathf.Clamp01(timer / m_AnimationDuration));
+			float curveValue = m_AnimationCurve.Evaluate(Mathf.Clamp01(timer / m_AnimationDuration));
 
-			transform.position = Core.Util.LerpArc2( m_OriginPosition, m_Target.position, m_AnimationArc, animationCurve );
-			transform.rotation = Quaternion.Slerp(m_OriginRotation, m_Target.rotation, animationCurve );
+			transform.position = Core.Util.LerpArc2( m_OriginPosition, m_Target.position, m_AnimationArc, curveValue );
+			transform.rotation = Quaternion.Slerp(m_OriginRotation, m_Target.rotation, curveValue );
 
 			// LerpUnclamped lets curve values outside 0..1 overshoot the scale, as with a curve
 			// key above 1.
-			transform.localScale = m_OriginScale * Mathf.LerpUnclamped(m_StartScale, m_EndScale, animationCurve );
+			transform.localScale = m_OriginScale * Mathf.LerpUnclamped(m_StartScale, m_EndScale, curveValue );
 
 			if(m_Loop)
 			{

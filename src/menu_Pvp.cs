@@ -622,12 +622,12 @@ public class menu_Pvp : GameMenu
 	{
 		if (pvpdata.Length > 0)
 		{
-			pvpOppData[]  pointer = new pvpOppData[1];
+			pvpOppData[]  placementOpponent = new pvpOppData[1];
 			Dictionary<int, pvpUnitObj>  fakedData = DB.PvpDB.GetFakedOpponents(this.placementProgress);
 			// replace since there is just one enemy
-			pointer[0] = pvpdata[0];
-			pointer[0].units = fakedData;
-			pvpdata = pointer;
+			placementOpponent[0] = pvpdata[0];
+			placementOpponent[0].units = fakedData;
+			pvpdata = placementOpponent;
 			Debug.Log("pvp enemy has been faked");
 		}
     }

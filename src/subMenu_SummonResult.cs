@@ -316,16 +316,16 @@ public class subMenu_SummonResult : GameMenu
 			else if (i < 3)
 			{
 				current.Sort((GSSkill x, GSSkill y) => x.awakenLevel.CompareTo(y.awakenLevel));
-				GSSkill gSSkill = current.FindLast((GSSkill x) => x.awakenLevel <= c.awakenedLevel);
-				if (gSSkill == null)
+				GSSkill shownSkill = current.FindLast((GSSkill x) => x.awakenLevel <= c.awakenedLevel);
+				if (shownSkill == null)
 				{
-					gSSkill = current[0];
+					shownSkill = current[0];
 				}
 				// Skills whose chosen entry needs awakening above 1 are skipped and do not take a
 				// box.
-				if (gSSkill.awakenLevel <= 1)
+				if (shownSkill.awakenLevel <= 1)
 				{
-					Skill skill = Skill.FromStaticSkill(gSSkill, c, -1);
+					Skill skill = Skill.FromStaticSkill(shownSkill, c, -1);
 					this.m_SkillBoxes[i].gameObject.SetActive(true);
 					this.m_SkillBoxes[i].Setup(skill);
 					i++;

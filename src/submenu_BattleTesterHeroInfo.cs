@@ -156,15 +156,15 @@ public class submenu_BattleTesterHeroInfo : MonoBehaviour
             }
             if (this.character != null)
             {
-                Dictionary<int, int> dictionary = new Dictionary<int, int>();
+                Dictionary<int, int> unitKeys = new Dictionary<int, int>();
                 for (int i = 1; i <= num; i++)
                 {
                     if (AwakenDB.s_AwakenKeys.ContainsKey(i))
                     {
-                        dictionary[AwakenDB.s_AwakenKeys[i]] = 1;
+                        unitKeys[AwakenDB.s_AwakenKeys[i]] = 1;
                     }
                 }
-                this.character.unitKeys = dictionary;
+                this.character.unitKeys = unitKeys;
                 this.heroSelect.CharacterUpdated();
             }
             this.Refresh();

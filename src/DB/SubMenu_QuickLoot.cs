@@ -170,11 +170,11 @@ namespace DB
 			// no item can drop.
 			generic.GetComponent<listItem_GenericItem>().SetupCurrency(battleRewardType, temp.minCurrency, temp.maxCurrency, false, true);
 
-			foreach (CraftingDB.QuantityChanceItem kvp in allRewards)
+			foreach (CraftingDB.QuantityChanceItem drop in allRewards)
 			{
 				// Entries with zero chance are never shown. A hero piece gets a
 				// reset timer; the other branches build the same generic panel.
-				if (ItemDB.GetItem(kvp.item.ID).category == (int)ItemCategory.HeroPiece && kvp.chance > 0.0f)
+				if (ItemDB.GetItem(drop.item.ID).category == (int)ItemCategory.HeroPiece && drop.chance > 0.0f)
 				{
 					bool resetTime = false;
 					int timestamp = BattleDB.GetBattlePieceResetTime(m_MenuMap.GetBattleID());
@@ -191,40 +191,40 @@ namespace DB
 					tempObject.gameObject.SetActive(true);
 					string quantity = string.Empty;
 					// A fixed amount shows as "x3", a range as "2-5".
-					if (kvp.minQuantity == kvp.maxQuantity)
+					if (drop.minQuantity == drop.maxQuantity)
 					{
-						quantity = "x" + kvp.minQuantity; ;
+						quantity = "x" + drop.minQuantity; ;
 					}
 					else
 					{
-						quantity = kvp.minQuantity + "-" + kvp.maxQuantity;
+						quantity = drop.minQuantity + "-" + drop.maxQuantity;
 					}
-					tempObject.GetComponent<listItem_HeroPiece>().Setup(kvp.item, quantity, resetTime, seconds, true, true);
+					tempObject.GetComponent<listItem_HeroPiece>().Setup(drop.item, quantity, resetTime, seconds, true, true);
 					m_HeroPieces.Add(tempObject);
 
 				}
-				else if (ItemDB.GetItem(kvp.item.ID).category == (int)ItemCategory.Pet && kvp.chance > 0.0f)
+				else if (ItemDB.GetItem(drop.item.ID).category == (int)ItemCategory.Pet && drop.chance > 0.0f)
 				{
 					GameObject tempObject = GameObject.Instantiate(m_GenericItemPanel);
 					tempObject.gameObject.transform.SetParent(m_ScrollingPanelParent.transform, false);
 					tempObject.gameObject.SetActive(true);
-					tempObject.GetComponent<listItem_GenericItem>().Setup(kvp.item, kvp.minQuantity, kvp.maxQuantity, false, true);
+					tempObject.GetComponent<listItem_GenericItem>().Setup(drop.item, drop.minQuantity, drop.maxQuantity, false, true);
 
 				}
-				else if (ItemDB.GetItem(kvp.item.ID).category == (int)ItemCategory.GuildPermissions && kvp.chance > 0.0f)
+				else if (ItemDB.GetItem(drop.item.ID).category == (int)ItemCategory.GuildPermissions && drop.chance > 0.0f)
 				{
 					GameObject tempObject = GameObject.Instantiate(m_GenericItemPanel);
 					tempObject.gameObject.transform.SetParent(m_ScrollingPanelParent.transform, false);
 					tempObject.gameObject.SetActive(true);
-					tempObject.GetComponent<listItem_GenericItem>().Setup(kvp.item, kvp.minQuantity, kvp.maxQuantity, false, true);
+					tempObject.GetComponent<listItem_GenericItem>().Setup(drop.item, drop.minQuantity, drop.maxQuantity, false, true);
 
 				}
-				else if (kvp.chance > 0.0f)
+				else if (drop.chance > 0.0f)
 				{
 					GameObject tempObject = GameObject.Instantiate(m_GenericItemPanel);
 					tempObject.gameObject.transform.SetParent(m_ScrollingPanelParent.transform, false);
 					tempObject.gameObject.SetActive(true);
-					tempObject.GetComponent<listItem_GenericItem>().Setup(kvp.item, kvp.minQuantity, kvp.maxQuantity, false, true);
+					tempObject.GetComponent<listItem_GenericItem>().Setup(drop.item, drop.minQuantity, drop.maxQuantity, false, true);
 
 				}
 			}
@@ -280,20 +280,20 @@ namespace DB
 			{
 				foreach (GameObject go in m_HeroPieces)
 				{
-					listItem_HeroPiece hp = go.GetComponent<listItem_HeroPiece>();
-					if (hp.m_ResetTimer != null)
+					listItem_HeroPiece heroPiece = go.GetComponent<listItem_HeroPiece>();
+					if (heroPiece.m_ResetTimer != null)
 					{
 						// Once a piece's countdown reaches zero, its lock panel is hidden and its
 						// greyscale is cleared.
-						if (hp.m_ResetTime > 0)
+						if (heroPiece.m_ResetTime > 0)
 						{
-							hp.m_ResetTime = DBTimeHelper.SecondsUntilTimestamp(battlePieceResetTime);
-							hp.m_ResetTimer.text = TimeStringConverter.SecToString((int)hp.m_ResetTime, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+							heroPiece.m_ResetTime = DBTimeHelper.SecondsUntilTimestamp(battlePieceResetTime);
+							heroPiece.m_ResetTimer.text = TimeStringConverter.SecToString((int)heroPiece.m_ResetTime, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 						}
 						else
 						{
-							hp.m_LootResetPanel.SetActive(false);
-							hp.m_Desaturater.SetGreyscaled(false);
+							heroPiece.m_LootResetPanel.SetActive(false);
+							heroPiece.m_Desaturater.SetGreyscaled(false);
 						}
 
 					}
