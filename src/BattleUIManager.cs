@@ -534,10 +534,8 @@ public class BattleUIManager : MonoBehaviour
 			// depending on targeting and damage type, preview damage
 			var handler = GetCharacterUIHandler(possibleTargets[i]);
 			if (selectedSkill.doesDamage) {
-				float modifier = 1f;
-
 				// elemental and environmental advantage.
-				modifier = battleCharacter.character.GetDamageModifier(possibleTargets[i].character);
+				float modifier = battleCharacter.character.GetDamageModifier(possibleTargets[i].character);
 
 				handler.ShowBonusDamageEffect(modifier);
 			}

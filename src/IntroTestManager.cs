@@ -59,8 +59,7 @@ public class IntroTestManager : MonoBehaviour
 			tButton.GetComponentInChildren<Text>().text = m_TestIntros[tI].m_BossPrefab.name;
 			tButton.onClick.AddListener(()=>
 			                            {
-					IntroTestManager tMan = this;
-					tMan.TestIntro(tI);
+					TestIntro(tI);
 				});
 			tButton.gameObject.SetActive(true);
 		}
@@ -111,8 +110,7 @@ public class IntroTestManager : MonoBehaviour
 		Vector3 cameraPosition = waypointOrientation.GetPosition() + waypointOrientation.GetRotation() * cameraPositionOffset;
 		
 		Vector3 rotationLookPoint = (playerLookPoint - cameraPosition).normalized;
-		Core.SimpleTransform cameraOrientation = new Core.SimpleTransform(cameraPosition,Quaternion.LookRotation(rotationLookPoint));
-		return cameraOrientation;
+		return new Core.SimpleTransform(cameraPosition,Quaternion.LookRotation(rotationLookPoint));
 	}
 
 	/// <summary>

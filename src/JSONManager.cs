@@ -20,8 +20,7 @@ public class JSONManager : Singleton<JSONManager>
     
     public static T loadLocalJSON<T>(string filename)
     {
-        TextAsset localJSONListAsset = null;
-        localJSONListAsset = Resources.Load<TextAsset>("json/" + filename);
+        TextAsset localJSONListAsset = Resources.Load<TextAsset>("json/" + filename);
         // Throws if the resource does not exist, because Resources.Load returns null.
         return JsonConvert.DeserializeObject<T>(localJSONListAsset.text);
     }
@@ -134,8 +133,7 @@ public class JSONManager : Singleton<JSONManager>
             loadedJSONs.Remove(keyname);
         }
         
-        string baseURL = Settings.jsonAddress;
-        string fullURL = baseURL + filename + ".json";
+        string fullURL = Settings.jsonAddress + filename + ".json";
         
         downloadsInProgress.Add(keyname);
         ELog.startTimer("dl " + fullURL);

@@ -261,8 +261,7 @@ public class QuestManager {
     private List<int> GetSeenQuestIds() {
         // The "[]" default makes the first run return an empty list.
         var json = PlayerPrefs.GetString(SeenQuestsKey, "[]");
-        var list = JsonConvert.DeserializeObject<List<int>>(json);
-        return list;
+        return JsonConvert.DeserializeObject<List<int>>(json);
     }
 
     public List<ActiveQuest> GetNewQuests() {

@@ -24,9 +24,7 @@ public class menu_AccountName : GameMenu
     {
         Regex regex = new Regex(GSProperties.ByIdAsString("name validation regex"));
 
-        MatchCollection matches = regex.Matches(name);
-
-        return matches.Count > 0;
+        return regex.Matches(name).Count > 0;
     }
 
     /// <summary>

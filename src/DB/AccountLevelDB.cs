@@ -85,8 +85,7 @@ namespace DB
 
             if (obj1 != null && obj2 != null)
             {
-                float pct = Mathf.Clamp((BlitzHelper.currentUser.exp - obj1.exp) / (float)(obj2.exp - obj1.exp), 0f, 1f);
-                return pct;
+                return Mathf.Clamp((BlitzHelper.currentUser.exp - obj1.exp) / (float)(obj2.exp - obj1.exp), 0f, 1f);
             }
 
             return 0;

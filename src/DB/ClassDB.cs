@@ -205,8 +205,7 @@ namespace DB
 			    s_UnitClasses[classID].rankUp[currRank - 1] != null)
 			{
 				// Index 0 throws if the crafting entry has no requirements.
-				var craftReq = CraftingDB.GetCraftingRequirement(s_UnitClasses[classID].rankUp[currRank - 1].craftingID)[0];
-				return craftReq;
+				return CraftingDB.GetCraftingRequirement(s_UnitClasses[classID].rankUp[currRank - 1].craftingID)[0];
 			}
 			
 			return null;

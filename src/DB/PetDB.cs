@@ -84,8 +84,7 @@ namespace DB {
     public static int GetPetUnequipCost(int pID, int stars) {
       petObj p = GetPetInfo(pID);
 
-      int result = Mathf.RoundToInt(0.2f * (p.costModifier + (p.petMod * (stars - 1))));
-      return result;
+      return Mathf.RoundToInt(0.2f * (p.costModifier + (p.petMod * (stars - 1))));
     }
 
     /// <summary>
@@ -96,8 +95,7 @@ namespace DB {
     public static int GetPetUpgradeCost(int pID, int stars) {
       petObj p = GetPetInfo(pID);
 
-      int result = Mathf.RoundToInt(0.5f * (p.costModifier + (p.petMod * (stars - 1))));
-      return result;
+      return Mathf.RoundToInt(0.5f * (p.costModifier + (p.petMod * (stars - 1))));
     }
 
     /// <summary>
