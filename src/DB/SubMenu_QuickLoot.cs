@@ -93,16 +93,16 @@ namespace DB
 		{
 			m_MenuMap.m_CarouselReady = false;
 			m_MenuMap.m_LocationCarousel.Lock();
-			BattleDB.BattleRewardObj temp = BattleDB.GetBattleRewards(m_MenuMap.GetBattleID());
+			BattleDB.BattleRewardObj battleRewards = BattleDB.GetBattleRewards(m_MenuMap.GetBattleID());
 			// Hero piece chances are scaled by the battle's drop percentage, e.g. 0.5 chance times
 			// 0.2 gives 0.1; other sources added below keep their listed chance.
-			List<CraftingDB.QuantityChanceItem> allRewards = CraftingDB.FlattenCraftQC(temp.heroPieceCraftingID);
+			List<CraftingDB.QuantityChanceItem> allRewards = CraftingDB.FlattenCraftQC(battleRewards.heroPieceCraftingID);
 			foreach(CraftingDB.QuantityChanceItem item in allRewards)
 			{
-				item.chance = (item.chance*temp.heroPieceDropPct);
+				item.chance = (item.chance*battleRewards.heroPieceDropPct);
 			}
-			allRewards.AddRange(CraftingDB.FlattenCraftQC(temp.craftingID2));
-			allRewards.AddRange(CraftingDB.FlattenCraftQC(temp.craftingID3));
+			allRewards.AddRange(CraftingDB.FlattenCraftQC(battleRewards.craftingID2));
+			allRewards.AddRange(CraftingDB.FlattenCraftQC(battleRewards.craftingID3));
 			
 			//PETS!
 			List<string> petRarities = new List<string>();
@@ -162,13 +162,13 @@ namespace DB
 				allRewards.AddRange(tempPotions);
 			}
 
-			int battleRewardType = temp.currencyType;
+			int battleRewardType = battleRewards.currencyType;
 			GameObject generic = GameObject.Instantiate(m_GenericItemPanel);
 			generic.gameObject.transform.SetParent(m_ScrollingPanelParent.transform, false);
 			generic.gameObject.SetActive(true);
 			// The currency panel is created first, so it is always the leftmost entry, even when
 			// no item can drop.
-			generic.GetComponent<listItem_GenericItem>().SetupCurrency(battleRewardType, temp.minCurrency, temp.maxCurrency, false, true);
+			generic.GetComponent<listItem_GenericItem>().SetupCurrency(battleRewardType, battleRewards.minCurrency, battleRewards.maxCurrency, false, true);
 
 			foreach (CraftingDB.QuantityChanceItem drop in allRewards)
 			{

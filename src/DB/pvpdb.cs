@@ -140,20 +140,20 @@ namespace DB
                 // Sorts the distinct trophy deltas from highest to lowest, so the first rank goes
                 // to the largest gain.
                 trophyTally.Sort((int x, int y) => { return y.CompareTo(x); });
-                var rls = new Dictionary<int, List<int>>();
+                var usersByRank = new Dictionary<int, List<int>>();
                 var rank = 1; //ranking isn't 0-based; it's a 1-based index
 
                 foreach (var tRow in trophyTally)
                 {
                     // Each key is the 1-based rank of the first user in that trophy group, and its
                     // value is every user ID in the group.
-                    rls[rank] = trophyCountsToIDs[tRow];
+                    usersByRank[rank] = trophyCountsToIDs[tRow];
                     // Tied users share one rank and the next rank skips past them. Deltas 30, 30
                     // and 10 give ranks 1 (two users) and 3, with no rank 2.
-                    rank += rls[rank].Count; //in case there are multiple users with same trophy count
+                    rank += usersByRank[rank].Count; //in case there are multiple users with same trophy count
                 }
 
-                return rls;
+                return usersByRank;
             }
 
             /// <summary>
