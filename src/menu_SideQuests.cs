@@ -181,13 +181,14 @@ public class menu_SideQuests : GameMenu
 
         ServerManager.Instance.SendMSG_hurrySideQuest(ID, (resp) =>
         {
+            // The loading indicator and the input blocker go whatever the server answered.
+            Singleton<LoadingManager>.Instance.HideSmallLoad();
+            Singleton<LoadingManager>.Instance.DisableInputBlocker();
             if (resp != null)
             {
                 if (resp.success)
                 {
                     Debug.Log("We had enough crowns and made it!");
-                    Singleton<LoadingManager>.Instance.HideSmallLoad();
-                    Singleton<LoadingManager>.Instance.DisableInputBlocker();
 
                     if (resp.sideQuests != null)
                     {
@@ -200,14 +201,7 @@ public class menu_SideQuests : GameMenu
                 else
                 {
                     Debug.Log("Speed up request failed!");
-                    Singleton<LoadingManager>.Instance.HideSmallLoad();
-                    Singleton<LoadingManager>.Instance.DisableInputBlocker();
                 }
-            }
-            else
-            {
-                Singleton<LoadingManager>.Instance.HideSmallLoad();
-                Singleton<LoadingManager>.Instance.DisableInputBlocker();
             }
         });
 
