@@ -110,11 +110,12 @@ public partial class RewardSequencePVP : MonoBehaviour
         if (BattleUIManager.Instance().tapoutsideDetector != null)
             BattleUIManager.Instance().tapoutsideDetector.SetActive(false);
 
-        if (brawl != null && brawl.UserByID(BlitzHelper.currentUser.ID) != null)
+        // A brawl that does not hold the current user shows no rank, as no brawl does.
+        BrawlUser user = brawl != null ? brawl.UserByID(BlitzHelper.currentUser.ID) : null;
+        if (user != null)
         {
             int lastHighscoreRank = PlayerPrefs.GetInt("lastTournyRank", 0);
-            // The current user is checked in the condition above, the opponent lookup below.
-            int currentHighscoreRank = brawl.UserByID(BlitzHelper.currentUser.ID).rank;
+            int currentHighscoreRank = user.rank;
 
             //display our enemy's rank in the brawl (if he is in one, if not, then remove the ui for it)
             BrawlUser opponentUser = brawl.UserByID(BattleInitData.pvpOpponentData.userID);

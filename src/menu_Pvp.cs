@@ -270,11 +270,11 @@ public class menu_Pvp : GameMenu
 	{
 		nextRefresh = DBTimeHelper.GetCurrentDBTimestamp() + refreshInterval;
 
-		if (brawl != null && brawl.tier > 0 && brawl.users != null && brawl.UserByID(BlitzHelper.currentUser.ID) != null)
+		// A brawl that does not hold the current user counts as not being in a tournament;
+		// FillMiniLeaderboard also logs that case.
+		BrawlUser user = brawl != null ? brawl.UserByID(BlitzHelper.currentUser.ID) : null;
+		if (brawl != null && brawl.tier > 0 && brawl.users != null && user != null)
 		{
-			// user is checked in the condition above; FillMiniLeaderboard also logs when it is
-			// null.
-			BrawlUser user = brawl.UserByID(BlitzHelper.currentUser.ID);
 
 			ShowDailyChestProgress(brawl.tier);
 
