@@ -313,9 +313,9 @@ public class Skill : GSSkill
 				// Find out which key exists
 				// Find out what the skill level is.
 				_level = 1;
-				// Keeps the highest level whose key the character holds. With no keys found, the
-				// level stays 1. The loop stops below 60.
-				for (int i = 2; i < 60; ++i)
+				// Keeps the highest level whose key the character holds, up to the cap of 60. With
+				// no keys found, the level stays 1.
+				for (int i = 2; i <= 60; ++i)
 				{
 					if (character.HasKey(unitkeyIDForLevel(i)))
 					{

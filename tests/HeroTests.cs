@@ -145,6 +145,10 @@ public class HeroTests {
 				Assert.True(GameWorld.Stored.units.Values.Single(u => u.classID == 41).unitKeys.ContainsKey(1002));
 				Assert.Equal(900, GameWorld.Stored.currency[CurrencyManager.SOFT_CURRENCY_TYPE]);
 				Assert.Equal(1, leveled);
+				// The key for the last level, 60, counts like the others.
+				world.Restart(u => { var keys = u.units.Values.Single(h => h.classID == 41).unitKeys; keys[1059] = 1; keys[1060] = 1; });
+				OpenPage(world, 41);
+				Assert.Contains("m_SkillInfo/txtLevel: 60", world.Do("press " + Page + "m_Skills/listItem_Skill(Clone)/m_Button"));
 			} finally { SkillInfoPopup.onHeroSkillLeveled -= heard; }
 		}
 	}
