@@ -136,6 +136,11 @@ public class LoginManager : MonoBehaviour {
     /// </summary>
     void Response_CreateNewUser(string text) {
         newUserLoginObj reLog = JsonConvert.DeserializeObject<newUserLoginObj>(text);
+        // A refused create stores nothing, so the next start asks for a new user again.
+        if (!reLog.success) {
+            PopupManager.Instance().NewOkayPopup("Connection Issue", "There was an issue connecting to the game server.", () => StartSceneManager.RestartGame());
+            return;
+        }
         BlitzPlayerPrefs.SetInt("userID", reLog.userID);
         ELog.setUserID(reLog.userID);
         BlitzPlayerPrefs.SetString("userPass", reLog.pass);
