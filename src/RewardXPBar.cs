@@ -60,6 +60,10 @@ public class RewardXPBar : MonoBehaviour
   }
   public void ShowExp(Character character, int expGained = 0)
   {
+    if (m_Animating && (object)m_Character == (object)character)
+    {
+      EndAnimation();
+    }
     m_Character = character;
     m_StartingTotalXP = m_Character.exp - expGained;
     // Experience past the max-level total is never animated, so gains at the cap give zero and no
@@ -74,10 +78,6 @@ public class RewardXPBar : MonoBehaviour
     float startFill = (float)(m_StartingTotalXP - m_CurrentLevelTotalXP) / m_LevelUpXP;
     m_XPBar.fillAmount = startFill;
     m_GainedXPBar.fillAmount = 0f;
-    if (m_Animating && (object)m_Character == (object)character)
-    {
-      EndAnimation();
-    }
     m_Animating = false;
     if (m_XPText != null)
     {
