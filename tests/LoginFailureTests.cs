@@ -23,7 +23,6 @@ public class LoginFailureTests {
 	public void RefusedNewUserStoresNoAccountAndTheRestartCreatesOne() {
 		using (var world = new GameWorld()) {
 			PlayerPrefs.DeleteKey("userID");
-			PlayerPrefs.Save();
 			// The server stand-in cannot store the next user, so it answers the create with a failure.
 			string blocked = Path.Combine(world.ServerDir, "user_2.json");
 			Directory.CreateDirectory(blocked);
